@@ -1,4 +1,4 @@
--- Domain2 MariaDB schema (issue 14), the plainest form the MariaDB stores' queries read and write:
+-- Domain2 MariaDB schema, the plainest form the MariaDB stores' queries read and write:
 -- 366's DbTableCache/Table_*.cs give each table's and view's columns (GUIDs are BINARY(16), written as Guid.ToByteArray()),
 -- the insert/update statements of 366's StoreData*.cs (and the properties its dynamic inserts name) the rest.
 -- Each <X>Id column mirrors the Id of the row the GUID column <X> names: the statements write only the GUID,
@@ -123,7 +123,7 @@ CREATE TABLE t_group (
   `LastUpdaterId` INT UNSIGNED,
   `LastUpdate` DATETIME,
   `DeleteAfter` DATETIME,
-  -- issue 29: the other GroupDetail keys 366's group insert writes (GetInsertBaseString names every set key)
+  -- the other GroupDetail keys 366's group insert writes (GetInsertBaseString names every set key)
   `FullyQualifiedName` VARCHAR(255),
   `IsGeneric` TINYINT(1),
   `IsNameUnique` TINYINT(1)
@@ -334,7 +334,7 @@ CREATE TABLE t_log (
   `OperationType` INT,
   `OperationScope` INT,
   `OperationScopeDetail` TEXT,
-  `OperationResult` TEXT, -- issue 29: 261's LogInfo.OperationResult is the exception's text ("OK(0)")
+  `OperationResult` TEXT, -- 261's LogInfo.OperationResult is the exception's text ("OK(0)")
   `Application` VARCHAR(255),
   `LogData` TEXT,
   `LogTime` DATETIME
@@ -513,7 +513,7 @@ BEGIN
   SET NEW.`UserId` = (SELECT Id FROM t_user WHERE Guid = NEW.`User`);
   SET NEW.`GroupId` = (SELECT Id FROM t_group WHERE Guid = NEW.`Group`);
 END //
--- issue 29: 366's Table_TUserAuth reads ValidTo and ValidFrom as non-null dates; a record written without them
+-- 366's Table_TUserAuth reads ValidTo and ValidFrom as non-null dates; a record written without them
 -- (the seed, an auth module that leaves them unset) holds "from now, for ever"
 CREATE TRIGGER t_user_auth_ins_ids BEFORE INSERT ON t_user_auth FOR EACH ROW
 BEGIN
@@ -614,7 +614,7 @@ CREATE VIEW v_metadata AS
 SELECT m.Guid, m.User, m.`Key`, m.Value, a.Id, a.Name, u.Domain
 FROM t_user_metadata m JOIN c_application a ON a.Id = m.Application JOIN t_user u ON u.Guid = m.User;
 
--- issue 29: the system limits' use (366's GetSystemLimitation_UsedAsync selects Guid, Key, Value)
+-- the system limits' use (366's GetSystemLimitation_UsedAsync selects Guid, Key, Value)
 CREATE VIEW v_system_limit_used AS
 SELECT CAST(NULL AS BINARY(16)) AS Guid, 'Domains' AS `Key`, CAST((SELECT COUNT(*) FROM t_domain) AS CHAR) AS Value;
 CREATE VIEW v_domain_limit_used AS
@@ -715,7 +715,7 @@ INSERT INTO t_domain_user_role (Domain, User, Role) VALUES (@dom, @adm, 2);
 INSERT INTO t_user_auth (Guid, User, Type, ValidFrom, AuthData1, AuthData2, AuthData4, ChangeAfter1stLogin, ChangeDataDisabled)
   VALUES (@auth, @adm, 0, UTC_TIMESTAMP(), 'seed-salt', UNHEX(SHA2(CONCAT('seed-salt', 'admin'), 256)), 'SHA256_DS1', 0, 0);
 
--- issue 29: what the server reads at its first requests, seeded.
+-- what the server reads at its first requests, seeded.
 -- The applications a request's AppId names (the store refuses an unknown AppId): 1 = the DS1 bridge (299/365), 2 = DS2 clients.
 INSERT INTO c_application (Id, Name) VALUES (1, 'DS1_BRIDGE'), (2, 'DS2');
 -- The default domain limits (Type 'domain': 366 parses every row as a DomainLimitation key), copied for the system domain.

@@ -1,4 +1,4 @@
-// issue 18: namespaces this module imports that no part declares (some are the solution module's or the
+// Namespaces this module imports that no part declares (some are the solution module's or the
 // compiler's, some of later framework versions). Declared empty here (an empty namespace is not seen from
 // another assembly) so the usings stand; what the module needs from them shows as undeclared names.
 namespace Microsoft.Practices.Prism.Mvvm { }

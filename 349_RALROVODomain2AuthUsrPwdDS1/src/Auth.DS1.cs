@@ -25,7 +25,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd.DS1
 
         private AuthDS1() { }
 
-        // issue 14: the module interface's start (the ASP.NET Core host's AuthProvider.Initialize calls it); this module reads no settings.
+        // The module interface's start (the ASP.NET Core host's AuthProvider.Initialize calls it); this module reads no settings.
         public void Initialize(AuthModulesConfig authModulesConfig, CacheConfig cacheConfig) { }
         public static I_DS_API_InternalAuthModule GetInstance()
         {

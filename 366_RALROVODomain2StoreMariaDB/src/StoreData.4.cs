@@ -45,7 +45,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     if (groupGuid != null) filterPredicate.Add((v) => v.Guid == groupGuid.Value);
                     else
                     {
-                        // issue 29: a key names the view's field after its last dot ("GroupDetail.Name" → Name);
+                        // A key names the view's field after its last dot ("GroupDetail.Name" → Name);
                         // with no mapping no filter matched any row
                         if (filter != null && filter.Count > 0) filterPredicate.Add(DbTableBaseHelper.CreatePredicateFromFilter<TableData_VGroup>(filter,
                             DbTableBaseHelper.FieldOfFilterKey<TableData_VGroup>, m_Logger));

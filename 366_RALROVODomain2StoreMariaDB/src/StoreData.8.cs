@@ -331,7 +331,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                                 // is passed through unchanged.
                                 filterPredicate.Add(DbTableBaseHelper.CreatePredicateFromFilter<TableData_VUser>(
                                     filter,
-                                    DbTableBaseHelper.FieldOfFilterKey<TableData_VUser>, // issue 29: "UserInfoBaseData.Login" → Login
+                                    DbTableBaseHelper.FieldOfFilterKey<TableData_VUser>, // "UserInfoBaseData.Login" → Login
                                     m_Logger
                                     ));
                             }

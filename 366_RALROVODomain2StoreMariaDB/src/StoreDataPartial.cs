@@ -340,7 +340,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                     {
                         // Default rows carry no owning domain, so OwnerContext_Domain is left
                         // unset on them; the domain branch below sets it.
-                        foreach (TableData_CAuthTypePolicyDefault d in (await this.m_Table_CAuthTypePolicyDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, (a => !authType.HasValue || a.AuthType == authType)))) // issue 29: no type = every type (267 asks so)
+                        foreach (TableData_CAuthTypePolicyDefault d in (await this.m_Table_CAuthTypePolicyDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, (a => !authType.HasValue || a.AuthType == authType)))) // No type = every type (267 asks so)
                         {
                             AuthTypePolicyInfo n = new AuthTypePolicyInfo() { AuthType = d.AuthType, Key = d.Key, Value = d.Value };
                             result.Add(n);
@@ -385,7 +385,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     if (!domainGuid.HasValue)
                     {
-                        // issue 29: the table holds the system limits too (Type 'system', read by GetSystemLimitationsAsync);
+                        // The table holds the system limits too (Type 'system', read by GetSystemLimitationsAsync);
                         // only the other rows are domain limits
                         foreach (TableData_CLimitationDefault d in (await this.m_Table_CLimitationDefault.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => x.Type != "system")))
                         {

@@ -56,7 +56,7 @@ namespace RALROVO.Domain2.Store.MariaDB
                         throw new DomainException(DomainExceptionType.STORE_ERROR,
                             "Domain not found");
                     (String queryString, List<MySql.Data.MySqlClient.MySqlParameter> Parameters) = userInfoBase.UserInfoBaseData.
-                        // issue 29: the Guid is written too: the role row and the detail update below key
+                        // The Guid is written too: the role row and the detail update below key
                         // on it (skipped, the row got an empty Guid and the update matched no row)
                         GetInsertBaseString("t_user", null,
                         null,

@@ -1,4 +1,4 @@
-// issue 18: namespaces of the later diagram API that this editor imports and the built diagrams
+// Namespaces of the later diagram API that this editor imports and the built diagrams
 // (RALROVO.Diagrams) don't have; none of the names it takes from the built diagrams stand in them.
 // Declared empty here (an empty namespace is not seen from another assembly) so the usings stand;
 // what the editor would need from them shows as undeclared types once it compiles further.
@@ -18,7 +18,7 @@ namespace RALROVO.Diagrams.Wpf.Markings { }
 namespace RALROVO.Diagrams.Wpf.Presenter { }
 namespace RALROVO.Diagrams.Wpf.VisualStates { }
 
-// issue 18: other namespaces the editor imports that no part declares (the solution module's, the
+// Other namespaces the editor imports that no part declares (the solution module's, the
 // compiler's, later framework versions'), declared empty for the same reason.
 namespace RALROVO.ApplicationModel.Commands { }
 namespace RALROVO.ApplicationModel.Definitions.ActionBase { }

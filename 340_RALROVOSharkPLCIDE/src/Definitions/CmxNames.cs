@@ -1,4 +1,4 @@
-// issue 18: the item type ids and lookup names the build commands use, which no part declares;
+// The item type ids and lookup names the build commands use, which no part declares;
 // written from their callers, with the strings the other modules use for the same ids
 // (IsItem("controller"), WhereIsItem("project"), IsItem("terminal"), GlobalLookup["solution_items"]).
 namespace RALROVO.SharkPLC.IDE.Definitions

@@ -19,7 +19,7 @@ namespace RALROVO.ApplicationModel
         }
 
         /// <summary>
-        /// The nearest parent that is a T, or null (issue 17: 424's views that are no ViewModelBase,
+        /// The nearest parent that is a T, or null (424's views that are no ViewModelBase,
         /// as ViewModelBase.GetPredecessor).
         /// </summary>
         public static T GetPredecessor<T>(this IChild<object> child) where T : class

@@ -5,7 +5,7 @@ using RALROVO.ApplicationModel.Definitions;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// issue 18: written from its caller (340's RecompilationManager, which asks whether the command
+    /// Written from its caller (340's RecompilationManager, which asks whether the command
     /// being run is a compile command): a command is in a category when the category is among the
     /// command's metadata categories (MetadataBaseProperties.CommandCategories, which the modules'
     /// command metadata set, e.g. BuildCommandsCategory.SetCompile). No command is in no category.

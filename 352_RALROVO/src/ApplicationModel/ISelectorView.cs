@@ -21,7 +21,7 @@ namespace RALROVO.ApplicationModel
     }
 
     /// <summary>
-    /// issue 27: the selectors that compare an item's name with a text as their filter does (AppCore's
+    /// The selectors that compare an item's name with a text as their filter does (AppCore's
     /// <c>SelectorView</c>s).
     /// </summary>
     public interface ISelectorNameComparer
@@ -32,7 +32,7 @@ namespace RALROVO.ApplicationModel
     public static class SelectorViewNameExtensions
     {
         /// <summary>
-        /// issue 27 (written from the dialogs of 424, 312, 315 and 332): whether the item's name matches the text
+        /// (written from the dialogs of 424, 312, 315 and 332): whether the item's name matches the text
         /// as the selector's filter matches it (case ignored, the text within the name), or with
         /// <paramref name="exact"/> the whole name; a selector that doesn't compare names compares the item's text.
         /// </summary>

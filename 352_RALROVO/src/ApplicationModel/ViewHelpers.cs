@@ -19,7 +19,7 @@ namespace RALROVO.ApplicationModel
         }
 
         /// <summary>
-        /// The views up the parent chain (issue 17: 419's replace-device command calls it here;
+        /// The views up the parent chain (419's replace-device command calls it here;
         /// it is ChildExtensions.Parents).
         /// </summary>
         public static IEnumerable<object> Parents(IChild<object> view)

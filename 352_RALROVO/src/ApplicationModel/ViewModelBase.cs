@@ -160,7 +160,7 @@ namespace RALROVO.ApplicationModel
         }
 
         /// <summary>
-        /// issue 17 (419's VariableView, one per variable row): the contexts given once, as a fixed list
+        /// (419's VariableView, one per variable row): the contexts given once, as a fixed list
         /// in place of the changeable one ContextsList makes.
         /// </summary>
         protected void InitReadOnlyContexts(object[] contexts)
@@ -205,7 +205,7 @@ namespace RALROVO.ApplicationModel
 
         /// <summary>
         /// The nearest view up the parent chain (each view's IChild ParentInfo) that is a T, or null
-        /// (issue 17: written from its callers, the IDE modules' row and editor views).
+        /// (written from its callers, the IDE modules' row and editor views).
         /// </summary>
         public T GetPredecessor<T>() where T : class
         {

@@ -12,7 +12,7 @@ using RALROVO.Core.Extensions;
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>
-    /// issue 32: the column half of 357's grid views (IColumnProvider.GetColumns of the resource dialog's tree and the
+    /// The column half of 357's grid views (IColumnProvider.GetColumns of the resource dialog's tree and the
     /// page's object list), which never came; written as the other modules' column providers (332 keeps the same
     /// internal helper in its own assembly): the grid's columns made from the column rules registered for the view,
     /// each row its own view model; a column that leaves the list releases what it holds.

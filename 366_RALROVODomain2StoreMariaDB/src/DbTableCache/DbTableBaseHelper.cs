@@ -32,7 +32,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 		/// remain, the result matches no row at all.
 		/// </summary>
 		/// <summary>
-		/// issue 29: the view field a caller's filter key names. Callers name keys as "Part.Key" (338's
+		/// The view field a caller's filter key names. Callers name keys as "Part.Key" (338's
 		/// "UserInfoBaseData.Login", 366's own "DomainInfoRole.Role", the engine's "GroupDetail.Name"); a view
 		/// row holds the key as a field. The part after the last dot is the field when T has it, compared by
 		/// the field's kind (an enum by name or number, a number, a date, a flag, else as text); else null.

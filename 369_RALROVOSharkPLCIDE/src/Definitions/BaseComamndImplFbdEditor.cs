@@ -580,7 +580,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         }
 
         /// <summary>
-        /// The node's metadata to write into, found as GetMetadata finds it to read (issue 31: the pasted
+        /// The node's metadata to write into, found as GetMetadata finds it to read (the pasted
         /// node's metadata).
         /// </summary>
         static LibraryModel.Metadata GetMetadataWritable(this FbdNode node)

@@ -1,6 +1,6 @@
 using System;
 
-// issue 18: the build flags and the parameter-file key types, which no part declares; written from
+// The build flags and the parameter-file key types, which no part declares; written from
 // their callers (BuildTaskParameters, RecompilationManager, the build commands; GetParameterFileId's
 // callers in 255, 323, 330, 404 and the SetupImage tasks). The key types are written out by name
 // (ToString) into the project metadata, so only the names matter.

@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands
 {
   /// <summary>
-  /// issue 18: the build and deploy commands, written from their callers (the build menu, the command
+  /// The build and deploy commands, written from their callers (the build menu, the command
   /// implementations, BuildCommandsMetadata and the build/deploy dialogs), after the debug module's
   /// DebugCommands: exported routed commands named by their ids.
   /// </summary>

@@ -1,6 +1,6 @@
 using System;
 
-// issue 18: the code-analysis annotations the editor registrations use without importing any
+// The code-analysis annotations the editor registrations use without importing any
 // namespace (NotNull, CanBeNull, ItemNotNull on parameters, NoReorder on classes and constructors);
 // no part declares them, and the JetBrains.Annotations package's NoReorder is not valid on a
 // constructor, so they are written here, where their callers stand. Markers only.

@@ -6,7 +6,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;
 using RALROVO.SharkPLC.IDE.Definitions.Validation;
 
-// issue 18: the deploy platforms' part contracts, their MEF metadata views and the editor
+// The deploy platforms' part contracts, their MEF metadata views and the editor
 // registration contracts, which no part declares; written from their callers and implementers
 // (DeployPlatformsManager, the Unknown* stubs, EditorRegistrationBase, the export attributes, and
 // the exporters/validators/editors of 156, 159, 262, 276, 312, 346, 357, 393).

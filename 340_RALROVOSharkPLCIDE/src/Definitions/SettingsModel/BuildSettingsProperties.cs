@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SettingsModel
             "Settings.Build.ChangedUidWarning",
             false,
             obj => true,
-            PropertyFlags.Available | PropertyFlags.Changeable); // issue 18: NoUidChange has no bit left, nothing reads it
+            PropertyFlags.Available | PropertyFlags.Changeable); // NoUidChange has no bit left, nothing reads it
 
 
         /// <summary>
@@ -28,6 +28,6 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SettingsModel
             "Settings.Build.UnmappedDatapointWarning",
             false,
             obj => true,
-            PropertyFlags.Available | PropertyFlags.Changeable); // issue 18: NoUidChange has no bit left, nothing reads it
+            PropertyFlags.Available | PropertyFlags.Changeable); // NoUidChange has no bit left, nothing reads it
     }
 }

@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             "Deploy.DeployProperty",
             null,
             null,
-            // issue 18: the wide-column display flags (WideColumn, …ValueIsText, …ValueIsEditable) have no bit
+            // The wide-column display flags (WideColumn, …ValueIsText, …ValueIsEditable) have no bit
             // left in PropertyFlags and nothing reads them: dropped
             PropertyFlags.ReadOnly
         );

@@ -18,7 +18,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 18: the build of code projects, written from its callers (the build commands, the
+    /// The build of code projects, written from its callers (the build commands, the
     /// recompilation manager, the refactoring and solution commands; the bundle ids of BuildTaskMetadata)
     /// and from the tasks the editors hang on it: "RALROVO.SharkPLC.IDE.Definitions.BuildTask" hands the
     /// project's code units (CompilationUnitDescription) to the editors' pre-compile tasks
@@ -137,14 +137,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 return;
             }
 
-            // issue 27: the module the deploy links (ModulePath) is the compiler's sasm.
+            // The module the deploy links (ModulePath) is the compiler's sasm.
             FileInfo module = ModulePath(project);
             FileAccessLock.CreateDirectory(module.Directory);
             FileAccessLock.WriteTextSafe(module, string.Concat(results.Gold));
         }
 
         /// <summary>
-        /// issue 27: a project's module, bin\&lt;name&gt;.sasm beside its project file (as 419's rename
+        /// A project's module, bin\&lt;name&gt;.sasm beside its project file (as 419's rename
         /// of a project deletes it).
         /// </summary>
         public static FileInfo ModulePath(object project)
@@ -154,7 +154,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         }
 
         /// <summary>
-        /// issue 27: links the sasm modules into output (and output + "_stripped") with the linker
+        /// Links the sasm modules into output (and output + "_stripped") with the linker
         /// PathNames.LinkerPath (Tools\SharkLN.exe), an outside program that doesn't ship. Its command
         /// line is chosen here: [-u] -le|-be -e entryPoints -o output modules..., run in directory.
         /// A missing linker or one that exits other than 0 is reported (with what it wrote) and ends

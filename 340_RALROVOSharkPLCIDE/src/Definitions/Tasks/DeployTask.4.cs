@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     public static partial class DeployTask
     {
-        // issue 18: the terminal task names and DeployTerminalSingleCoreBundle stood here as well;
+        // The terminal task names and DeployTerminalSingleCoreBundle stood here as well;
         // built once, from DeployTask.Check.cs and DeployTask.6.cs (same values, the bundle initialised there).
 
         [Task("RALROVO.SharkPLC.IDE.Definitions.DeployTask.PostSetupImage", true,

@@ -1,4 +1,4 @@
-// issue 18: the MEF metadata view of VariableMetadataSectionPropertyFormatterAttribute, written from its caller
+// The MEF metadata view of VariableMetadataSectionPropertyFormatterAttribute, written from its caller
 // MetadataPropertyExportHelpers (formatters keyed by FormatterKey).
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {

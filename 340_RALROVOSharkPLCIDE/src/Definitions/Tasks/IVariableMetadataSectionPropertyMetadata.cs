@@ -1,4 +1,4 @@
-// issue 18: the MEF metadata view of VariableMetadataSectionPropertyAttribute (one attribute per
+// The MEF metadata view of VariableMetadataSectionPropertyAttribute (one attribute per
 // property, so single values), which no part declares; written from the attribute and its reader
 // MetadataPropertyExportHelpers.
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

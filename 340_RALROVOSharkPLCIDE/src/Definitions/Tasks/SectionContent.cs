@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 27: the token ids of the common variable properties in code page 2 of the project's
+    /// The token ids of the common variable properties in code page 2 of the project's
     /// metadata document (DeployTaskProjectMetadataCommonMetadataPropertiesExports, registered through
     /// AddNewToken by SetupImage). No part gives the values: they are chosen here, one per property,
     /// from 0x05 up, as code page 0 starts, clear of the WBXML global tokens AddNewToken refuses.

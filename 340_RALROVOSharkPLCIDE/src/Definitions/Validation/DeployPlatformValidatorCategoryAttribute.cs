@@ -179,7 +179,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
             CoerceOnInvalid = coerceOnInvalid;
         }
 
-        /// <summary>issue 32: as <see cref="ValidatorImplementation{TValue}.CoerceOnInvalid"/>.</summary>
+        /// <summary>As <see cref="ValidatorImplementation{TValue}.CoerceOnInvalid"/>.</summary>
         public bool CoerceOnInvalid { get; }
 
         /// <summary>

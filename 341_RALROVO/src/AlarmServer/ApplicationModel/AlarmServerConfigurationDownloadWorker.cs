@@ -5,7 +5,7 @@ namespace RALROVO.AlarmServer.ApplicationModel
 {
     /// <summary>
     /// Downloads the alarm server's configuration (alarm points and trees), as the messaging host's loader
-    /// (347 AsConfigLoader) does (issue 13: written from the messaging editor 408's calls).
+    /// (347 AsConfigLoader) does (written from the messaging editor 408's calls).
     /// </summary>
     public class AlarmServerConfigurationDownloadWorker : AlarmServerWorker
     {

@@ -3,7 +3,7 @@ using RALROVO.AlarmServer.Shared.Configuration;
 
 namespace RALROVO.AlarmServer.ApplicationModel
 {
-    /// <summary>Uploads the alarm server's configuration (issue 13: written from 408's calls).</summary>
+    /// <summary>Uploads the alarm server's configuration (written from 408's calls).</summary>
     public class AlarmServerConfigurationUploadWorker : AlarmServerWorker
     {
         private readonly ServerConfiguration m_Configuration;

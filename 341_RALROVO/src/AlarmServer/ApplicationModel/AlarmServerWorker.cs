@@ -8,7 +8,7 @@ using RALROVO.Core.RemoteAccess;
 namespace RALROVO.AlarmServer.ApplicationModel
 {
     /// <summary>
-    /// A transfer with the alarm server run as a job of the progress dialog (issue 13: the workers of the
+    /// A transfer with the alarm server run as a job of the progress dialog (the workers of the
     /// messaging editor 408 never came; written from its calls). Client data travels as the messaging
     /// engine 347 reads it (<see cref="AlarmServerClient.DownloadClientData"/>, gzip), the server's
     /// configuration through <see cref="AlarmServerClient.DownloadConfiguration"/>/<see cref="AlarmServerClient.UploadConfiguration"/>.

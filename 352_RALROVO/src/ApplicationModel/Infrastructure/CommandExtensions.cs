@@ -4,7 +4,7 @@ using System.Windows.Input;
 namespace RALROVO.ApplicationModel.Infrastructure
 {
     /// <summary>
-    /// Which commands run (issue 17: written from 419's solution commands, which close, save or
+    /// Which commands run (written from 419's solution commands, which close, save or
     /// archive differently when called from within another command).
     /// </summary>
     public static class CommandExtensions

@@ -22,7 +22,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         private readonly Dictionary<RoutedCommand, CommandRegistration> m_Registrations = new Dictionary<RoutedCommand, CommandRegistration>();
         private readonly List<Action<RoutedCommand, ICommand>> m_Attached = new List<Action<RoutedCommand, ICommand>>();
         private int m_ActiveCommands;
-        // issue 31: the commands running now (IsActiveCommandInCategory)
+        // The commands running now (IsActiveCommandInCategory)
         private readonly List<RoutedCommand> m_RunningCommands = new List<RoutedCommand>();
 
         public IEnumerable<CommandRegistration> Registrations
@@ -128,7 +128,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         }
 
         /// <summary>
-        /// issue 31 (written from 375's start/stop commands, which run one at a time): true while a command of the
+        /// (written from 375's start/stop commands, which run one at a time): true while a command of the
         /// category (its metadata's CommandCategories) runs.
         /// </summary>
         public bool IsActiveCommandInCategory(string category)

@@ -5,7 +5,7 @@ using RALROVO.ApplicationModel.Infrastructure;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// issue 17 (written from its callers in 424 and 255: an editor asked to select an element, to open its
+    /// (written from its callers in 424 and 255: an editor asked to select an element, to open its
     /// port monitor): the target's own implementation of the command run when it can run with the parameter
     /// (CommandableExtensions.CanInvoke/Invoke on the target); else a command context that has already ended,
     /// as the routed command's InvokeIfCan gives.

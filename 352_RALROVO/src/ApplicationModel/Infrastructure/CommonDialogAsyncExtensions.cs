@@ -7,7 +7,7 @@ namespace RALROVO.Core.Extensions
     /// Shows a system file dialog (open, save) as a promise of itself, as dialog logics are shown
     /// (DialogLogicAsyncExtensions): awaiting it gives the dialog as an Option (none when the user
     /// cancelled); OnResult() resumes only when a file was chosen. Written from its callers
-    /// (issue 17: 419's open commands, 369, 375).
+    /// (419's open commands, 369, 375).
     /// </summary>
     public static class CommonDialogAsyncExtensions
     {
@@ -21,7 +21,7 @@ namespace RALROVO.Core.Extensions
             return completion.Task.AsActivity();
         }
 
-        /// <summary>issue 27: the same for a Windows Forms file dialog (424's value-list download).</summary>
+        /// <summary>The same for a Windows Forms file dialog (424's value-list download).</summary>
         public static PromiseContext<T> ShowFormsAsync<T>(this T dialog) where T : System.Windows.Forms.CommonDialog
         {
             var completion = new TaskCompletionSource<T>();

@@ -6,7 +6,7 @@ using System.Windows.Threading;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// Keyed delayed actions on the calling (UI) thread (issue 17: written from its callers, the IDE
+    /// Keyed delayed actions on the calling (UI) thread (written from its callers, the IDE
     /// modules' views refreshing sorted and filtered collection views): an action added under a
     /// key runs once the delay has passed without another action added under that key; a later
     /// one replaces the pending action and starts the delay again, so a burst of changes gives one
@@ -45,7 +45,7 @@ namespace RALROVO.Core.Extensions
     }
 
     /// <summary>
-    /// The delayed refresh of a collection view (one refresh for a burst of changes); issue 27: of any
+    /// The delayed refresh of a collection view (one refresh for a burst of changes); of any
     /// collection view (424's table import refreshes the default view it gets as an ICollectionView).
     /// </summary>
     public static class CollectionViewDelayedRefreshExtensions

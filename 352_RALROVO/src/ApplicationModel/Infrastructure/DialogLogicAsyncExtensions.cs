@@ -25,7 +25,7 @@ namespace RALROVO.Core.Extensions
         }
 
         /// <summary>
-        /// The same in a frame with one Close button (issue 17: 424's scanner and replicate dialogs,
+        /// The same in a frame with one Close button (424's scanner and replicate dialogs,
         /// 273, 283, 375): Close gives the dialog's current result; closing the window, none.
         /// </summary>
         public static PromiseContext<T> ShowCloseAsync<T>(this IDialogLogic<T> dialog, string title = null, string closeButtonLabel = null, bool hideWindowTitleButtons = false, bool invokeDirectly = false)

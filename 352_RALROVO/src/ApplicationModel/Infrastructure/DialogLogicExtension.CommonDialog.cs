@@ -6,7 +6,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
     public static partial class DialogLogicExtension
     {
         /// <summary>
-        /// issue 17 (written from its callers in 255, 258, 312, 377, 419): shows a common dialog (a system
+        /// (written from its callers in 255, 258, 312, 377, 419): shows a common dialog (a system
         /// dialog or a window); accepted, it is handed to onResult, else onCancel is called (when given).
         /// </summary>
         public static void ShowCommonDialog<T>(this T dialog, Action<T> onResult, Action onCancel)

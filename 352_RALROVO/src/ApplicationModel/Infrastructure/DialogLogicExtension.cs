@@ -13,7 +13,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         /// <summary>
         /// Shows the dialog (its view comes from the window's data templates); OK hands its
         /// result to onResult, Cancel or closing the window calls onCancel. invokeDirectly is
-        /// taken as the callers pass it (the window is shown either way). An extension since issue 32 (312's
+        /// taken as the callers pass it (the window is shown either way). An extension (312's
         /// property-grid wrappers call it on the dialog).
         /// </summary>
         public static void Show<Td>(this IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false)
@@ -23,7 +23,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         }
 
         /// <summary>
-        /// Shows the dialog in a modal window framed with a Close button (issue 17, for ShowCloseAsync):
+        /// Shows the dialog in a modal window framed with a Close button (for ShowCloseAsync):
         /// Close hands the dialog's current result to onResult, closing the window calls onCancel.
         /// </summary>
         public static void ShowClose<Td>(IDialogLogic<Td> dialog, string title, Action<Td> onResult, Action onCancel, string closeButtonLabel = null, bool hideWindowTitleButtons = false)

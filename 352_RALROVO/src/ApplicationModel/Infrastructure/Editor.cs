@@ -5,7 +5,7 @@ using RALROVO.ApplicationModel.Lookup;
 namespace RALROVO.ApplicationModel.Infrastructure
 {
     /// <summary>
-    /// A view opened for a document in a region of the shell (issue 17: written from its callers,
+    /// A view opened for a document in a region of the shell (written from its callers,
     /// 419's open-editor and solution commands, 369, 262, the shell's document adapter): while open
     /// it stands in the global lookup under "editor", where the commands find the editor of a
     /// document (by Document and ViewKey) or of a view (by ViewModel). Disposing it closes the view:
@@ -33,7 +33,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
 
         public string ViewKey { get; private set; }
 
-        /// <summary>issue 27: closed (424's address view skips closed editors).</summary>
+        /// <summary>Closed (424's address view skips closed editors).</summary>
         public bool IsDisposed => m_Disposed;
 
         /// <summary>

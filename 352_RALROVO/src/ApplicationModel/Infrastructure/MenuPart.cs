@@ -177,7 +177,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
             return Define( path, parameter, command, name, hint, iconName, System.Reflection.Assembly.GetCallingAssembly().FullName, false, false, visibilityPredicates );
         }
 
-        // issue 17: a command entry with a hint and no icon (424's Modbus scanner menu)
+        // A command entry with a hint and no icon (424's Modbus scanner menu)
         public static MenuPartDefinition Define( MenuPath path, object parameter, RoutedCommand command, string name, string hint )
         {
             return Define( path, parameter, command, name, hint, null, System.Reflection.Assembly.GetCallingAssembly().FullName, false, false );
@@ -243,7 +243,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         }
 
         /// <summary>
-        /// issue 31: a command entry as the FBD editor (369) names it: the command it supports, its label, the
+        /// A command entry as the FBD editor (369) names it: the command it supports, its label, the
         /// parameter it hands the command (meta), its icon, and an identifier (kept in the part's metadata as
         /// "identifier"; nothing reads it).
         /// </summary>

@@ -46,7 +46,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
 
         /// <summary>
         /// A sub-path of the given name: <c>BaseMenuPaths.CM_Specific &gt;&gt; "name"</c> (the form 424's
-        /// menus use; issue 17), as Create(parent, name).
+        /// menus use), as Create(parent, name).
         /// </summary>
         public static MenuPath operator >>(MenuPath parent, string name)
         {

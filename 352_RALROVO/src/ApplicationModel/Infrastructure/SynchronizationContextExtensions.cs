@@ -6,7 +6,7 @@ namespace RALROVO.Core.Extensions
     using RALROVO.ApplicationModel;
 
     /// <summary>
-    /// Sends or posts a callback to a synchronization context "in context" (issue 17: written from
+    /// Sends or posts a callback to a synchronization context "in context" (written from
     /// its callers, the diagrams' graph and the IDE modules): the activity contexts that extend the
     /// caller's lifetime are captured and made current while the callback runs, then released, as
     /// the activity awaitables resume their continuations.
@@ -24,14 +24,14 @@ namespace RALROVO.Core.Extensions
         }
 
         /// <summary>
-        /// issue 27 (371's licence-feature state, 369, 312): a post without a state.
+        /// (371's licence-feature state, 369, 312): a post without a state.
         /// </summary>
         public static void Post(this SynchronizationContext syncContext, SendOrPostCallback callback)
         {
             syncContext.Post(callback, null);
         }
 
-        /// <summary>issue 31 (375's certificate dialog and its action mediator): a send without a state.</summary>
+        /// <summary>(375's certificate dialog and its action mediator): a send without a state.</summary>
         public static void Send(this SynchronizationContext syncContext, SendOrPostCallback callback)
         {
             syncContext.Send(callback, null);

@@ -4,7 +4,7 @@ using RALROVO.ApplicationModel.Infrastructure;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// issue 17: a bundle declared with Tuple&lt;T1, T2, T3, T4&gt; takes its four arguments in turn
+    /// A bundle declared with Tuple&lt;T1, T2, T3, T4&gt; takes its four arguments in turn
     /// (419's LoadTask.InvokeLoadMany), as the Tuple&lt;T1&gt; form takes its one.
     /// </summary>
     public static partial class TaskExtensions
@@ -18,7 +18,7 @@ namespace RALROVO.Core.Extensions
         }
 
         /// <summary>
-        /// issue 17: a bundle declared with Tuple&lt;T1, T2&gt; started with its two arguments, its
+        /// A bundle declared with Tuple&lt;T1, T2&gt; started with its two arguments, its
         /// context to await (419's, 371's and 375's ValidateVariableCollectionTask calls).
         /// </summary>
         public static TaskBundleContext<Tparameter, Tresult> InvokeAsync<Tparameter, Tresult, T1, T2>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2>> definition, Tparameter parameters, T1 argument1, T2 argument2)
@@ -29,7 +29,7 @@ namespace RALROVO.Core.Extensions
             return bundle.AsActivity();
         }
 
-        /// <summary>issue 27: the Tuple&lt;T1, T2&gt; bundle started (424's configuration download after detection).</summary>
+        /// <summary>The Tuple&lt;T1, T2&gt; bundle started (424's configuration download after detection).</summary>
         public static TaskBundle<Tparameter, Tresult> Invoke<Tparameter, Tresult, T1, T2>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2>> definition, Tparameter parameters, T1 argument1, T2 argument2)
             where Tparameter : TaskBundleParameters
         {
@@ -38,14 +38,14 @@ namespace RALROVO.Core.Extensions
             return bundle;
         }
 
-        /// <summary>issue 27: the Tuple&lt;T1, T2, T3, T4&gt; bundle started, its context to await (424's module address task).</summary>
+        /// <summary>The Tuple&lt;T1, T2, T3, T4&gt; bundle started, its context to await (424's module address task).</summary>
         public static TaskBundleContext<Tparameter, Tresult> InvokeAsync<Tparameter, Tresult, T1, T2, T3, T4>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2, T3, T4>> definition, Tparameter parameters, T1 argument1, T2 argument2, T3 argument3, T4 argument4)
             where Tparameter : TaskBundleParameters
         {
             return definition.Invoke(parameters, argument1, argument2, argument3, argument4).AsActivity();
         }
 
-        /// <summary>issue 31: the Tuple&lt;T1, T2, T3&gt; bundle started, its context to await (375's time setup).</summary>
+        /// <summary>The Tuple&lt;T1, T2, T3&gt; bundle started, its context to await (375's time setup).</summary>
         public static TaskBundleContext<Tparameter, Tresult> InvokeAsync<Tparameter, Tresult, T1, T2, T3>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2, T3>> definition, Tparameter parameters, T1 argument1, T2 argument2, T3 argument3)
             where Tparameter : TaskBundleParameters
         {
@@ -54,7 +54,7 @@ namespace RALROVO.Core.Extensions
             return bundle.AsActivity();
         }
 
-        /// <summary>issue 31: the Tuple&lt;T1, T2&gt; bundle built, not started (375's system log download).</summary>
+        /// <summary>The Tuple&lt;T1, T2&gt; bundle built, not started (375's system log download).</summary>
         public static TaskBundle<Tparameter, Tresult> Build<Tparameter, Tresult, T1, T2>(this TaskBundleDefinition<Tparameter, Tresult, Tuple<T1, T2>> definition, Tparameter parameters, T1 argument1, T2 argument2)
             where Tparameter : TaskBundleParameters
         {

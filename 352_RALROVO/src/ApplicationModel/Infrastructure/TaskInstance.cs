@@ -16,7 +16,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         [ThreadStatic]
         internal static TaskInstance CurrentInternal;
         public static TaskInstance Current { get { return CurrentInternal; } }
-        /// <summary>issue 31 (375's certificate download reads its cancellation from it): the bundle of the task running on this thread.</summary>
+        /// <summary>(375's certificate download reads its cancellation from it): the bundle of the task running on this thread.</summary>
         public static TaskBundle CurrentBundle { get { return CurrentInternal?.ParentBundle; } }
         internal long m_StartTime;
 

@@ -13,12 +13,12 @@ namespace RALROVO.ApplicationModel.Infrastructure
         Center,
         Document,
         /// <summary>
-        /// issue 17 (419's object list): a tool pane the layout leaves to the docking manager, in
+        /// (419's object list): a tool pane the layout leaves to the docking manager, in
         /// no side pane; appended, so the members above keep their values.
         /// </summary>
         Anchorable,
         /// <summary>
-        /// issue 27 (371's alarm view): the top of the right side; the shell has one right pane.
+        /// (371's alarm view): the top of the right side; the shell has one right pane.
         /// </summary>
         RightTop = Right
     }

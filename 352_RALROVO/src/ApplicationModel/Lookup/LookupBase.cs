@@ -38,7 +38,7 @@ namespace RALROVO.ApplicationModel.Lookup
         public abstract void SetValue(string key, object value);
 
         /// <summary>
-        /// issue 27 (371's alarm rows, 340's deploy rows): several values under the key at once (a sequence value).
+        /// (371's alarm rows, 340's deploy rows): several values under the key at once (a sequence value).
         /// </summary>
         public void SetValue(string key, object first, object second, params object[] more)
         {

@@ -4,7 +4,7 @@ using System.Linq;
 namespace RALROVO.ApplicationModel.Lookup
 {
     /// <summary>
-    /// issue 17, written from its callers (419's controller editor, 255's BACnet and 332's IEC 104
+    /// Written from its callers (419's controller editor, 255's BACnet and 332's IEC 104
     /// server editors, 330's history editor): an editor's own lookup, made per editor and put under
     /// its composite lookup or into the UI context's. No caller sets a value on it or gives it
     /// children, so it is the plainest lookup: the values set on it (as SingleElementLookup keeps

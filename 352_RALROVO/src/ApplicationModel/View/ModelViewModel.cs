@@ -92,7 +92,7 @@ namespace RALROVO.ApplicationModel.View
         public string ViewName { get; private set; }
 
 
-        protected ModelViewModel(string viewname, T wrappedItem = default) // issue 27: 424's and 404's item editors start with no item
+        protected ModelViewModel(string viewname, T wrappedItem = default) // 424's and 404's item editors start with no item
         {
             ViewName = viewname;
             // Goes through the setter so the initial item is subscribed too. The virtual hooks

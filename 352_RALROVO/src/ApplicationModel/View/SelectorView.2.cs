@@ -67,7 +67,7 @@ namespace RALROVO.ApplicationModel.View
 		}
 
 		/// <summary>
-		/// issue 27 (the dialogs of 424, 312, 315 and 332 find the typed item among the filtered ones): as the
+		/// (the dialogs of 424, 312, 315 and 332 find the typed item among the filtered ones): as the
 		/// filter's match, or with <paramref name="exact"/> the whole name equal to the text, case ignored.
 		/// </summary>
 		public bool CompareName( T item, string comparsionString, bool exact )
@@ -83,7 +83,7 @@ namespace RALROVO.ApplicationModel.View
 		}
 
 		/// <summary>
-		/// issue 27 (283's and 371's dialogs hold a selector for their lifetime): drops the filtered and suggested
+		/// (283's and 371's dialogs hold a selector for their lifetime): drops the filtered and suggested
 		/// queries, which follow the items and the texts.
 		/// </summary>
 		public void Dispose( )

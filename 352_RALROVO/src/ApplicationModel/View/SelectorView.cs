@@ -41,7 +41,7 @@ namespace RALROVO.ApplicationModel.View
 				this.m_Inner.Text = value;
 			}
 		}
-        /// <summary>issue 27: an item's name is compared by the wrapped selector, on the wrapped item.</summary>
+        /// <summary>An item's name is compared by the wrapped selector, on the wrapped item.</summary>
         bool ISelectorNameComparer.CompareName(object item, string text, bool exact)
         {
             return item is T typed && this.m_Inner.CompareName(m_ToInner(typed), text, exact);

@@ -44,7 +44,7 @@ namespace RALROVO.ApplicationModel.View
         public Func<object> HeaderGenerator;
         public Func<object, IViewModel, IViewModel> CellViewGenerator;
         /// <summary>
-        /// issue 27 (371's watch and variable-browser columns, 312's editors): the cell view is made once per row
+        /// (371's watch and variable-browser columns, 312's editors): the cell view is made once per row
         /// and column and kept by a row view that caches its cells (ICellViewCache), under the column's key.
         /// </summary>
         public bool UseCellViewCache;

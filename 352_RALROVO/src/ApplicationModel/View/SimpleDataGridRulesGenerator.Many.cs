@@ -6,7 +6,7 @@ namespace RALROVO.ApplicationModel.View
 	public abstract partial class SimpleDataGridRulesGenerator
 	{
 		/// <summary>
-		/// issue 17 (written from 419's table export, as AlarmChannelsView gathers its columns): the column
+		/// (written from 419's table export, as AlarmChannelsView gathers its columns): the column
 		/// rules every given generator makes for the target, generator by generator.
 		/// </summary>
 		public static IEnumerable<SimpleDataGridColumnRules> GenerateRulesFor( IEnumerable<SimpleDataGridRulesGenerator> generators, object target )

@@ -27,7 +27,7 @@ namespace RALROVO.ApplicationModel.View
         }
 
         /// <summary>
-        /// Issue 32: the view a <see cref="ViewFactoryKey{TResult, TArg1}"/> registered under the view key for the
+        /// The view a <see cref="ViewFactoryKey{TResult, TArg1}"/> registered under the view key for the
         /// target's type (or the nearest base type), made with the argument (357's page views take their gadget-view
         /// factory); null when none is registered.
         /// </summary>

@@ -7,7 +7,7 @@ using System.Threading;
 namespace RALROVO.ApplicationModel
 {
     /// <summary>
-    /// Jobs run as one (issue 13: written from the messaging editor 408, which shows a group of downloads
+    /// Jobs run as one (written from the messaging editor 408, which shows a group of downloads
     /// or uploads in one progress dialog and then reads each job's own result and error). The group is
     /// Running while its jobs work and Completed when all have ended, whether they completed or failed;
     /// its state description is computed by the given function (408 names the job under way).

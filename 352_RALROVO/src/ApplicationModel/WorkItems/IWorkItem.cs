@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace RALROVO.ApplicationModel
 {
     /// <summary>
-    /// A job shown in a progress dialog (issue 13: written from its callers, RALROVO.Controls.Wpf's
+    /// A job shown in a progress dialog (written from its callers, RALROVO.Controls.Wpf's
     /// WorkItemControl/ProgressDialogV2 and the messaging editor 408). <see cref="Start"/> begins the work
     /// off the calling thread; "WorkStatus" is raised through PropertyChanged on each change.
     /// </summary>

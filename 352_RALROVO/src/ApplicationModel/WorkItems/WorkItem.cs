@@ -5,7 +5,7 @@ using System.Threading;
 namespace RALROVO.ApplicationModel
 {
     /// <summary>
-    /// A single job run on a thread-pool thread (issue 13: the base of the alarm-server workers the
+    /// A single job run on a thread-pool thread (the base of the alarm-server workers the
     /// messaging editor 408 creates). Started while <see cref="Work"/> runs, then Completed, or Failed with
     /// the exception as <see cref="Error"/>. A job cancelled before it began does not run and fails.
     /// </summary>

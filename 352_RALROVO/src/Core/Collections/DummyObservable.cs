@@ -5,7 +5,7 @@ namespace RALROVO.Core.Collections
     using System.Linq;
 
     /// <summary>
-    /// A fixed list offered where an observable one is taken (issue 17: written from its callers,
+    /// A fixed list offered where an observable one is taken (written from its callers,
     /// the IDE's dialogs and state models: the choices of a combo box, a controller's read state):
     /// made once from its items and never changed afterwards, so it tells of no change.
     /// <see cref="Create()"/> without items lists every value of an enum <typeparamref name="T"/>

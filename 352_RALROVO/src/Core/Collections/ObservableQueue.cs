@@ -4,7 +4,7 @@ using System.Collections.Specialized;
 namespace RALROVO.Core.Collections
 {
     /// <summary>
-    /// issue 18: a first-in first-out queue that announces what is put in and taken out, written from its
+    /// A first-in first-out queue that announces what is put in and taken out, written from its
     /// callers (the debug engine's channel state keeps the port monitor's entries in one: the
     /// communication side enqueues, the port monitor views dequeue while Count > 0).
     /// </summary>

@@ -29,7 +29,7 @@ namespace RALROVO.Core.Extensions
         }
 
         /// <summary>
-        /// issue 17 (written from its callers in 240 and 419): posts the action to the UI context when the
+        /// (written from its callers in 240 and 419): posts the action to the UI context when the
         /// context has ended, without the current contexts (ContinueInContextPost takes them along); gives
         /// the context back, so a caller can await its end.
         /// </summary>
@@ -49,7 +49,7 @@ namespace RALROVO.Core.Extensions
         }
 
         /// <summary>
-        /// Posts the action to the UI context at once, attached to the context (issue 17: 419's and the
+        /// Posts the action to the UI context at once, attached to the context (419's and the
         /// modules' callers): the context is held, and current, until the action has run, so it ends
         /// only after it (see ActivityAwaitableBuilder.Attach).
         /// </summary>

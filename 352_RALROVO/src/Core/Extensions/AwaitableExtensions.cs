@@ -73,7 +73,7 @@ namespace RALROVO.Core.Extensions
       return new ActivityAwaitableBuilder<T>( ctx );
     }
     /// <summary>
-    /// issue 17 (419 awaits a keyed command's context so): with false the continuation does not
+    /// (419 awaits a keyed command's context so): with false the continuation does not
     /// come back through the captured context, it resumes on a pool thread; with true it is posted
     /// there.
     /// </summary>
@@ -96,7 +96,7 @@ namespace RALROVO.Core.Extensions
       //optimized case: do NOT resume the context in which the promise was resolved
       return new ActivityAwaitableBuilder<PromiseContext<T>>( ctx ).WhenDisposed().Post();
     }
-    /// <summary>A task awaited as an activity (issue 17: 419 awaits an event's WaitOneAsync this way), as its promise is.</summary>
+    /// <summary>A task awaited as an activity (419 awaits an event's WaitOneAsync this way), as its promise is.</summary>
     public static ActivityAwaitableBuilder<PromiseContext<T>> ConfigureAwait<T>( this System.Threading.Tasks.Task<T> task )
     {
       return task.AsActivity().ConfigureAwait();

@@ -9,7 +9,7 @@ namespace RALROVO.Core.Extensions
 {
     public static partial class Collections
     {
-        /// <summary>issue 17 (419's data-point rules): the one item as a sequence.</summary>
+        /// <summary>(419's data-point rules): the one item as a sequence.</summary>
         public static IEnumerable<T> Yield<T>(this T item)
         {
             yield return item;

@@ -54,7 +54,7 @@ namespace RALROVO.Core.Extensions
         }
 
         /// <summary>
-        /// The target's own implementation of the command can run with the parameter (issue 17: 419 asks
+        /// The target's own implementation of the command can run with the parameter (419 asks
         /// it of an item so): an item's as its definition assigns it (Item.CanInvoke); for another
         /// commandable target, its command attached to the routed command.
         /// </summary>
@@ -86,7 +86,7 @@ namespace RALROVO.Core.Extensions
         }
 
         /// <summary>
-        /// issue 31 (283's Create Global runs AddItem after its dialog): the command's implementations as they
+        /// (283's Create Global runs AddItem after its dialog): the command's implementations as they
         /// stand now serve its invocations for the rest of the current command context (a dialog shown meanwhile
         /// changes the lookup they are gathered from). Outside a command context it does nothing.
         /// </summary>
@@ -118,7 +118,7 @@ namespace RALROVO.Core.Extensions
                 .FirstOrDefault(c => c is IRoutedCommandAttacheable a && a.Command == command);
             if (own != null || target == null)
                 return own;
-            // issue 27: else the implementation its definition assigns it, as an item's (371's debug scope:
+            // Else the implementation its definition assigns it, as an item's (371's debug scope:
             // Definition(typeof(DebugScope)))
             return DefinitionManager.Current.GetDefinition(target)?.AssignedCommands.OfType<IRoutedCommandAttacheable>()
                 .Where(x => x.Command == command).OfType<ICommandPrototype>()

@@ -3,7 +3,7 @@ using System;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// issue 18: written from 340's callers (the deploy platforms' MEF imports): the lazy part is made on
+    /// Written from 340's callers (the deploy platforms' MEF imports): the lazy part is made on
     /// first access under the caller's composition lock.
     /// </summary>
     public static class LazyLockExtensions

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// IndexOf within a range of a list, as List&lt;T&gt;.IndexOf(item, index[, count]) (issue 17: written
+    /// IndexOf within a range of a list, as List&lt;T&gt;.IndexOf(item, index[, count]) (written
     /// from 419's flat-view callers, which search from a previous index, then wrap to the start).
     /// </summary>
     public static class ListRangeIndexOfExtensions

@@ -1,7 +1,7 @@
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// Issue 17: written from 419's trace of an unresolved metadata target (the class never came).
+    /// Written from 419's trace of an unresolved metadata target (the class never came).
     /// </summary>
     public static class ObjectStringExtensions
     {

@@ -7,7 +7,7 @@ using Void = RALROVO.ApplicationModel.Infrastructure.Void;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// issue 18: how the modules start a task bundle, written from their callers (the build, deploy, upload,
+    /// How the modules start a task bundle, written from their callers (the build, deploy, upload,
     /// debug and refactoring commands: bundle.Build(parameters[, argument]) then Start/Join,
     /// bundle.Invoke(...) giving the running bundle, await bundle.InvokeAsync(...) giving its context,
     /// TaskExtensions.Invoke&lt;Tparameter, Tresult, Targ&gt;(bundle, parameters, argument) in the static form).
@@ -102,7 +102,7 @@ namespace RALROVO.Core.Extensions
             return (TaskBundleContext<Tparameter, Tresult>)bundle.BundleActivityContext;
         }
 
-        /// <summary>The context of a started bundle of any kind (issue 17: 419 awaits its save bundles so).</summary>
+        /// <summary>The context of a started bundle of any kind (419 awaits its save bundles so).</summary>
         public static TaskBundleContext AsActivity(this TaskBundle bundle)
         {
             return bundle.BundleActivityContext;
@@ -114,7 +114,7 @@ namespace RALROVO.Core.Extensions
             return task.ParentBundle.SomeFailed();
         }
 
-        /// <summary>Whether a task of the bundle has failed (issue 17: 419 checks its save bundles so).</summary>
+        /// <summary>Whether a task of the bundle has failed (419 checks its save bundles so).</summary>
         public static bool SomeFailed(this TaskBundle bundle)
         {
             return bundle.Subtasks.Any(x => x.OperationResult == TaskOperationResult.Failed);

@@ -31,7 +31,7 @@ namespace RALROVO.Core.Extensions
             return target != null;
         }
 
-        /// <summary>The typed form (issue 17: 419's undo items read their document back this way).</summary>
+        /// <summary>The typed form (419's undo items read their document back this way).</summary>
         public static bool TryGetTarget<T>(this WeakReference reference, out T target) where T : class
         {
             target = reference.Target as T;
@@ -155,7 +155,7 @@ namespace RALROVO.Core.Extensions
             switch (args.Action)
             {
                 case NotifyCollectionChangedAction.Reset:
-                    // issue 17: 419's callers give no reset handler
+                    // 419's callers give no reset handler
                     if (reset != null) reset();
                     return;
                 case NotifyCollectionChangedAction.Move:

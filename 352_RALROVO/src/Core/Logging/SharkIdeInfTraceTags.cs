@@ -28,7 +28,7 @@ namespace RALROVO.Core.Logging
 		public static readonly TraceTags SearchEngine = TraceTags.Create("search");
 		public static readonly TraceTags RuntimeEngine = TraceTags.Create("runtime");
 		public static readonly TraceTags DeployEngine = TraceTags.Create("deploy");
-		// issue 27: the debug engine's (371's port monitor, 424's address view) and the validation's (424's table import,
+		// The debug engine's (371's port monitor, 424's address view) and the validation's (424's table import,
 		// 312, 332) traces, as the engines above
 		public static readonly TraceTags DebugEngine = TraceTags.Create("debug");
 		public static readonly TraceTags ValidationEngine = TraceTags.Create("validation");

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 namespace RALROVO.Core.Text.RegularExpressions
 {
     /// <summary>
-    /// issue 32 (written from the solution fixes of 156 and 357 that compare stored type names): type-name helpers.
+    /// (written from the solution fixes of 156 and 357 that compare stored type names): type-name helpers.
     /// </summary>
     public static class TypeNameRegularExpressions
     {

@@ -79,7 +79,7 @@ namespace RALROVO.Core.UndoRedo
     }
 
     /// <summary>
-    /// issue 31: written from its callers (332's device import, 424's table import): an undo step that changes nothing,
+    /// Written from its callers (332's device import, 424's table import): an undo step that changes nothing,
     /// marking where a document's history took a transaction.
     /// </summary>
     public class EmptyUndoItem : UndoItem

@@ -23,7 +23,7 @@ namespace RALROVO.Core.Utility
             if (part != null) m_Parts.Add(part);
         }
 
-        /// <summary>issue 31: several parts at once (156's history profile view adds its subscriptions so).</summary>
+        /// <summary>Several parts at once (156's history profile view adds its subscriptions so).</summary>
         public void Add(T part, params T[] parts)
         {
             Add(part);
@@ -61,7 +61,7 @@ namespace RALROVO.Core.Utility
         }
     }
 
-    /// <summary>issue 31 (369's ladder ordering): a comparer from a comparison.</summary>
+    /// <summary>(369's ladder ordering): a comparer from a comparison.</summary>
     public static class ComparerFactory
     {
         public static IComparer<T> Create<T>(Func<T, T, int> compare)
@@ -77,7 +77,7 @@ namespace RALROVO.Core.Utility
             return new DelegateComparer<T>(equals, getHashCode);
         }
 
-        /// <summary>issue 31 (369's code generator): T taken from a sequence of it (an anonymous type).</summary>
+        /// <summary>(369's code generator): T taken from a sequence of it (an anonymous type).</summary>
         public static IEqualityComparer<T> Create<T>(IEnumerable<T> sample, Func<T, T, bool> equals, Func<T, int> getHashCode)
         {
             return Create(equals, getHashCode);

@@ -67,7 +67,7 @@ namespace RALROVO.Core.Utility
 
         /// <summary>
         /// Every node reachable from the given ones (the starts included), each after all of its
-        /// predecessors among them (issue 17: 419's library loading and 369's FBD ordering pass their roots).
+        /// predecessors among them (419's library loading and 369's FBD ordering pass their roots).
         /// </summary>
         public IEnumerable<T> GetOrdering(T[] starts)
         {

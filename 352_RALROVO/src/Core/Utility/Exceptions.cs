@@ -3,7 +3,7 @@ using System;
 namespace RALROVO.Core.Utility
 {
     /// <summary>
-    /// issue 18 (written from its callers in 282, 262, 312, 357, 424): the exception a switch over an
+    /// (written from its callers in 282, 262, 312, 357, 424): the exception a switch over an
     /// enum throws for a value it has no case for (the caller throws what this gives).
     /// </summary>
     public static class Exceptions

@@ -34,7 +34,7 @@ namespace RALROVO.Core.Utility
         }
 
         /// <summary>
-        /// issue 31 (369's note images, moved to and back from the recycle bin): moves the file to the target
+        /// (369's note images, moved to and back from the recycle bin): moves the file to the target
         /// (replacing it when overwrite is set), retrying while either is held.
         /// </summary>
         public static FileAccessResult MoveFile(this FileInfo source, FileInfo target, bool overwrite, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
@@ -48,7 +48,7 @@ namespace RALROVO.Core.Utility
         }
 
         /// <summary>
-        /// Writes the listed files into a new zip archive at zipFile (issue 17: 419's solution
+        /// Writes the listed files into a new zip archive at zipFile (419's solution
         /// archive), each under its PathInZip; the archive is opened with PerformActionSafe's retries.
         /// </summary>
         public static FileAccessResult ZipFiles(this FileInfo zipFile, IEnumerable<ZipDefinitionItem> files, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
@@ -62,7 +62,7 @@ namespace RALROVO.Core.Utility
         }
 
         /// <summary>
-        /// issue 31 (393's legacy web definitions, zipped, unpacked into a folder of the solution): writes each
+        /// (393's legacy web definitions, zipped, unpacked into a folder of the solution): writes each
         /// entry of the zip archive under the folder at its path in the archive; the archive is opened with
         /// PerformActionSafe's retries.
         /// </summary>
@@ -83,7 +83,7 @@ namespace RALROVO.Core.Utility
         }
 
         /// <summary>
-        /// issue 32 (357's SVG copy in the graphic export): opens the files, each with its mode, access and share and
+        /// (357's SVG copy in the graphic export): opens the files, each with its mode, access and share and
         /// retrying while it is held, and hands the streams to the action (closed after it); a file that can't be
         /// opened is null in its place. An exception of the action goes to onFinalFailureAction with
         /// ExceptionHandlingOption.Throw and no file (thrown without one).

@@ -4,7 +4,7 @@ using System.IO;
 namespace RALROVO.Core.Utility
 {
     /// <summary>
-    /// issue 18: the text/data/directory forms the build engine (340) and other IDE modules call, written
+    /// The text/data/directory forms the build engine (340) and other IDE modules call, written
     /// from their callers as the file forms beside them (retrying while the file is held).
     /// </summary>
     public static partial class FileAccessLock
@@ -34,7 +34,7 @@ namespace RALROVO.Core.Utility
             return data;
         }
 
-        /// <summary>issue 31 (375's certificate dialogs, 393): the file's whole text, null when it can't be read.</summary>
+        /// <summary>(375's certificate dialogs, 393): the file's whole text, null when it can't be read.</summary>
         public static string ReadTextSafe(this FileInfo file, string errorMessage = null, Action<ExceptionHandlingOption, Exception> handler = null)
         {
             string text = null;

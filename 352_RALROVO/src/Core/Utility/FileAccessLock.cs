@@ -18,7 +18,7 @@ namespace RALROVO.Core.Utility
         /// When the file cannot be opened the action gets null; an exception of the action, or the
         /// last opening error, goes to onFinalFailureAction with ExceptionHandlingOption.Throw
         /// (without one it is thrown). errorMessage is the text the caller gives for the failure
-        /// (issue 17: the callers pass it before the failure action; nothing here shows it).
+        /// (the callers pass it before the failure action; nothing here shows it).
         /// </summary>
         public static FileAccessResult PerformActionSafe(this FileInfo file, Action<FileStream> action, FileMode mode = FileMode.Open, FileAccess access = FileAccess.ReadWrite, FileShare share = FileShare.None, string errorMessage = null, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
         {
@@ -52,7 +52,7 @@ namespace RALROVO.Core.Utility
             return stream != null ? FileAccessResult.Sucess : Fail(openError, onFinalFailureAction);
         }
 
-        /// <summary>The form without a share mode (issue 17: 419's callers): shares as the form above does by default.</summary>
+        /// <summary>The form without a share mode (419's callers): shares as the form above does by default.</summary>
         public static FileAccessResult PerformActionSafe(this FileInfo file, Action<FileStream> action, FileMode mode, FileAccess access, string errorMessage, Action<ExceptionHandlingOption, Exception> onFinalFailureAction = null)
             => file.PerformActionSafe(action, mode, access, FileShare.None, errorMessage, onFinalFailureAction);
 

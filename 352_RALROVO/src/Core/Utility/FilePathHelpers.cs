@@ -4,7 +4,7 @@ using System.IO;
 namespace RALROVO.Core.Utility
 {
     /// <summary>
-    /// Path helpers of the IDE's dialogs and caches (issue 17: the class never came; written from
+    /// Path helpers of the IDE's dialogs and caches (the class never came; written from
     /// its callers in 419). Windows' extended-length form (\\?\ prefix) is what a user is never shown.
     /// </summary>
     public static class FilePathHelpers
@@ -24,7 +24,7 @@ namespace RALROVO.Core.Utility
             return path;
         }
 
-        /// <summary>The file's path as a user is shown it (issue 17: from the callers in 332/375/419/424).</summary>
+        /// <summary>The file's path as a user is shown it (from the callers in 332/375/419/424).</summary>
         public static string GetUserFriendlyPath(this FileSystemInfo file)
         {
             return file == null ? null : file.FullName.WithoutExtendedPrefix();
@@ -37,7 +37,7 @@ namespace RALROVO.Core.Utility
         }
 
         /// <summary>
-        /// issue 27 (written from 424's table import): the file at the path, when the path is one (not empty, no
+        /// (written from 424's table import): the file at the path, when the path is one (not empty, no
         /// invalid characters) and the file exists; its folder names are kept as written (<see cref="GetEscapedSafePath"/>).
         /// </summary>
         public static bool TryFileToFileInfo(string path, out FileInfo file)

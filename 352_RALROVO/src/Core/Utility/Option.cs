@@ -39,7 +39,7 @@ namespace RALROVO.Core.Utility
         // 419's archive command casts the awaited dialog result to its value: no value casts to the default (null), as its check expects.
         public static explicit operator T(Option<T> option) { return option.GetValueOrDefault(); }
 
-        // issue 31: a value given where an option is expected is that value (283's refactor chunks take initial values so)
+        // A value given where an option is expected is that value (283's refactor chunks take initial values so)
         public static implicit operator Option<T>(T value) { return new Option<T>(value); }
 
         public override string ToString() { return HasValue ? Convert.ToString(m_Value) : "<none>"; }

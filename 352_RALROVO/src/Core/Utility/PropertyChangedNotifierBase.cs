@@ -19,7 +19,7 @@ namespace RALROVO.Core.Utility
         [field: NonSerialized]
         public event PropertyChangingEventHandler PropertyChanging;
 
-        /// <summary>issue 27: whether a new value differs from the old one (the test DoPropertyChange makes; 424's template editors' setters ask it).</summary>
+        /// <summary>Whether a new value differs from the old one (the test DoPropertyChange makes; 424's template editors' setters ask it).</summary>
         public static bool IsChange<T>(T oldValue, T newValue)
         {
             return !EqualityComparer<T>.Default.Equals(oldValue, newValue);

@@ -3,7 +3,7 @@ using System;
 namespace RALROVO.Core.Utility
 {
     /// <summary>
-    /// issue 31 (369's FBD editor hands its layout refresh to the undo manager's events): a delegate calling the
+    /// (369's FBD editor hands its layout refresh to the undo manager's events): a delegate calling the
     /// given one on its target through a weak reference, so the subscription does not keep the target alive; once
     /// the target is collected the call does nothing.
     /// </summary>

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// A debounced collection-view refresh (issue 17: written from the callers in 357 and 419, whose
+    /// A debounced collection-view refresh (written from the callers in 357 and 419, whose
     /// comments give it: "the refresh is debounced by the delay; a cancelled refresh throws
     /// OperationCanceledException"). A later call for the same view within the delay cancels the
     /// earlier one; the refresh runs where the caller awaits (the UI thread).

@@ -12,7 +12,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
     /// <summary>
-    /// issue 32: the delete command's usage collectors (written from the delete parts that read their data). Each
+    /// The delete command's usage collectors (written from the delete parts that read their data). Each
     /// records, for the items being deleted, who still uses them: the keys the prompts read ("key" lists the
     /// used items' names or the kinds of users, "key.name" the users' names).
     /// </summary>

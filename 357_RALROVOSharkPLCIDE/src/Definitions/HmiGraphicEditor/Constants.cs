@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         Image
     }
 
-    /// <summary>issue 32: the graphic export's folder of each content type (its content URIs point into it).</summary>
+    /// <summary>The graphic export's folder of each content type (its content URIs point into it).</summary>
     public static class FileContentTypeExtensions
     {
         public static string GetDirectoryName(this FileContentType type) => type == FileContentType.Image ? "images" : type.ToString().ToLowerInvariant();

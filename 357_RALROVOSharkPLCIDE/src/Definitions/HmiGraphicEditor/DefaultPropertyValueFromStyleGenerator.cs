@@ -5,7 +5,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
-    // issue 32: the mark GadgetStyleManager's check looks for (a property's default comes from the styles).
+    // The mark GadgetStyleManager's check looks for (a property's default comes from the styles).
     /// <summary>A default-value generator that takes the value from the gadget's styles.</summary>
     public interface IDefaultPropertyValueFromStyleGenerator
     {

@@ -713,7 +713,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         }
 
         /// <summary>
-        /// issue 32: the states of the enumerated type of the gadget's linked variable (as the text editor's
+        /// The states of the enumerated type of the gadget's linked variable (as the text editor's
         /// generator makes them), formatted as the gadget's text; null for a link of another type.
         /// </summary>
         private static Tuple<HmiGraphicStateMappings, bool> GetDefaultStatesMapping_EnumeratedType(object obj, object variable)

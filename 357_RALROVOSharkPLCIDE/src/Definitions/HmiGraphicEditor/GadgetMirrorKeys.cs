@@ -4,7 +4,7 @@ using RALROVO.Core.Utility;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
-    // issue 32: the mirror keys and property holder the mirrored gadgets (GraphicGadgetMirror,
+    // The mirror keys and property holder the mirrored gadgets (GraphicGadgetMirror,
     // LiveMirroredGadget) use, written from their callers.
 
     /// <summary>

@@ -349,7 +349,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 PropertyFlags.Instance |
                 PropertyFlags.LocalRootCoercion);
 
-        // issue 32: set by the gadget sets whose views draw a frame of their own (159); false leaves the frame off
+        // Set by the gadget sets whose views draw a frame of their own (159); false leaves the frame off
         [ItemDefinition]
         [Definition(typeof(GadgetBase))]
         public static readonly SimplePropertyDefinition<bool> ShowGadgetBorderProperty =

@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         {
         }
 
-        /// <summary>issue 32: value mappings (the kind the parameterless form gives), as the alarm and default-state callers build them.</summary>
+        /// <summary>Value mappings (the kind the parameterless form gives), as the alarm and default-state callers build them.</summary>
         public HmiGraphicStateMappings(IEnumerable<HmiGraphicStateMapping> mappings)
           : this(StateMappingType.Value, mappings)
         {

@@ -55,7 +55,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         public string TemplateName => ParentItem.Get(ItemProperties.NameProperty);
 
         /// <summary>
-        /// issue 32: the solution tree's name postfix, the kind of element the template is made for followed by the
+        /// The solution tree's name postfix, the kind of element the template is made for followed by the
         /// graphic template's document extension (as the text template's ".fb.text"…); none for another kind.
         /// </summary>
         public string Postfix
@@ -74,7 +74,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         }
 
         /// <summary>
-        /// issue 32: the page size of a terminal template's display, from the terminal's hardware capabilities
+        /// The page size of a terminal template's display, from the terminal's hardware capabilities
         /// (capabilities.hmi.graphicaldisplay.width/height); else, and for other templates, the default resolution's.
         /// </summary>
         public int HwCapsPageWidth => GetHwCapsPageSize("width", GraphicEditorPageResolutionDefinition.Default.Width);
@@ -175,7 +175,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         };
 
         /// <summary>
-        /// issue 32 (written from the page view's paste, as the text template's AdaptPastedEntry): the links of a pasted
+        /// (written from the page view's paste, as the text template's AdaptPastedEntry): the links of a pasted
         /// gadget are rewritten for this template's type (a terminal template keeps device links and adapts a link from
         /// the source's device); a link that can't be adapted is cleared, so no link foreign to this template stays.
         /// </summary>

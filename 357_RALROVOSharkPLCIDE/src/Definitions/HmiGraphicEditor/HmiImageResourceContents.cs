@@ -7,7 +7,7 @@ using RALROVO.Core.Utility;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
-    // issue 32: the two kinds of image resource content the resource dialog tells apart
+    // The two kinds of image resource content the resource dialog tells apart
     // (SelectHmiResourceDialogTreeView) and HmiImageResource.Content gives, written from their callers.
 
     /// <summary>A bitmap file (PNG, JPEG…): the picture WPF decodes and its size in pixels.</summary>

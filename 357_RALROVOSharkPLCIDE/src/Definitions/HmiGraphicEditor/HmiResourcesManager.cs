@@ -262,7 +262,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         }
     }
     /// <summary>
-    /// issue 32: the image-resource folders the property grid's image pickers offer: a gadget's (or a style
+    /// The image-resource folders the property grid's image pickers offer: a gadget's (or a style
     /// preview's) own HMI project's resources folder, and those of every HMI project in the solution.
     /// </summary>
     public static class HmiResourcesFolderExtensions

@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         private partial class GadgetRulesGenerator
         {
             /// <summary>
-            /// issue 32: the gadget properties' rules, put together from the generator's own pieces (each property's
+            /// The gadget properties' rules, put together from the generator's own pieces (each property's
             /// setter, options, predicates, sensitivity and dialog): every value goes through the setter that marks it
             /// as set on the gadget, a property resets to the gadget manager's default, a mirror is read-only, position
             /// and size follow group membership and auto size, the link-action properties show with their action, the

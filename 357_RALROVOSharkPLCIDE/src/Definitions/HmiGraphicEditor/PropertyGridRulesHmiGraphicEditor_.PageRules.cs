@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         private partial class PageRulesGenerator
         {
             /// <summary>
-            /// issue 32: the page properties' rules, put together from the generator's own pieces: the title resets to
+            /// The page properties' rules, put together from the generator's own pieces: the title resets to
             /// "Page n", the user group is chosen among the groups (reset to the default group), the grid size is
             /// validated, the background image is chosen in the resource dialog, the styles among the styles (reset to
             /// the template's). A regular page of a user or device HMI becomes a mirror by choosing a template; a
@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             }
 
             /// <summary>
-            /// issue 32: the mirror variable's dialog offers the variables of the page's own template, the first
+            /// The mirror variable's dialog offers the variables of the page's own template, the first
             /// selected page's variable preselected.
             /// </summary>
             private SelectHmiVariableDialog VariableDialogFactory(object obj, SimplePropertyGridRules<string> rules)
@@ -107,7 +107,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
         private partial class HmiGraphicTemplateItemRulesGenerator
         {
             /// <summary>
-            /// issue 32: the graphic template item's rules, from the generator's own pieces: the page resolution is
+            /// The graphic template item's rules, from the generator's own pieces: the page resolution is
             /// chosen among the defined resolutions, the page width and height are writable while it is custom, the
             /// styles are chosen among the styles (reset to the default styles), the header is shown as on or off.
             /// A property without pieces keeps its default view.

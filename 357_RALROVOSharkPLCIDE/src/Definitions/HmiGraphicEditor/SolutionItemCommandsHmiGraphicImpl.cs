@@ -9,7 +9,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 {
     /// <summary>
-    /// issue 32: the graphic template item's page commands (<see cref="SolutionItemCommandsHmiGraphic"/>), on its document's
+    /// The graphic template item's page commands (<see cref="SolutionItemCommandsHmiGraphic"/>), on its document's
     /// pages, each one change: add a page of the template's page size after the last one, delete the given page
     /// (parameter: the page), move the given page to a position (parameter: the page and its new index).
     /// </summary>

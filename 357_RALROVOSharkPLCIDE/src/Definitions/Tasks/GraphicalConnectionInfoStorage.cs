@@ -13,7 +13,7 @@ using Variable = RALROVO.SharkPLC.IDE.HmiData.Variable;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
-    // issue 32: the graphic export's connection store (BuildHmiGraphicTemplateBundleParameters, 159's
+    // The graphic export's connection store (BuildHmiGraphicTemplateBundleParameters, 159's
     // display export), written from its callers: one HMI connection in the export's connection profile,
     // its variables created once for each communication id, offset and length, and the history ids the
     // device image gives them.

@@ -15,7 +15,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Validation;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 32: the terminal display export the "display" platform's exporter runs, written from its
+    /// The terminal display export the "display" platform's exporter runs, written from its
     /// caller: the module's shared export steps over the assigned template, in the order the web
     /// exporters take them (the pages, their variables, their files, then their page models).
     /// </summary>
@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             HmiGraphicalTemplateExportTasks.CreatePageModelsBundle.Invoke(parameters);
         }
 
-        // issue 31: the single steps, as the web exporters (393) hand theirs to this export.
+        // The single steps, as the web exporters (393) hand theirs to this export.
         public static void RegisterTerminalPagesImpl(BuildHmiGraphicTemplateBundleParameters parameters) =>
             HmiGraphicalTemplateExportTasks.RegisterPagesBundle.Invoke(parameters);
 

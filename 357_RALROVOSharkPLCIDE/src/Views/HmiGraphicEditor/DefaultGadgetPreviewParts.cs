@@ -5,7 +5,7 @@ using RALROVO.SharkPLC.IDE.HmiData;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
-    // issue 32: the parts of a style's gadget preview (GadgetStyleManager.ComposeDefaultGadgetPreview creates
+    // The parts of a style's gadget preview (GadgetStyleManager.ComposeDefaultGadgetPreview creates
     // one of each type its styleable properties name, in their order, each given the preview view), written
     // from those callers: border (100), background (200), background image (300), drawn in that order.
 

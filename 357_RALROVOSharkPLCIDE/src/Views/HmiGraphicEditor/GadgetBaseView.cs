@@ -369,7 +369,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
         }
 
         /// <summary>
-        /// issue 32 (the date-time setter): the input action of a date, date-and-time, time-of-day or duration variable,
+        /// (the date-time setter): the input action of a date, date-and-time, time-of-day or duration variable,
         /// 399's class of its type; false (no action) for another type.
         /// </summary>
         protected static bool TryCreateDateOrTimeInputAction(ElementaryType type, out IOnEventVariableAction action)
@@ -405,7 +405,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             };
 
         /// <summary>
-        /// issue 32 (the slider gadget): 399's value slider of the numeric type, else of the fallback type, over the range
+        /// (the slider gadget): 399's value slider of the numeric type, else of the fallback type, over the range
         /// and step given in that type; null when neither is numeric.
         /// </summary>
         protected static ValueSliderBase CreateValueSliderOrDefault(ElementaryType type, double minValue, double maxValue, double step, ElementaryType fallback = null)

@@ -11,7 +11,7 @@ using RALROVO.SharkPLC.IDE.Views.ObjectList;
 
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
-    // issue 32: the rows of a graphic page's object list (GraphicEditorPageObjectListProvider registers them
+    // The rows of a graphic page's object list (GraphicEditorPageObjectListProvider registers them
     // for the gadget views and creates one for each ungrouped gadget), written from the provider and its
     // column rules: a gadget's row, a group's row listing the group's gadgets, a template's or pop-up's row.
 

@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 			return this.m_CreateGadgetView(gadget, page);
 		}
 
-		// issue 31: the editor view takes its factories in the interface's form (the export's editor, 156's SCADA export)
+		// The editor view takes its factories in the interface's form (the export's editor, 156's SCADA export)
 		IGraphicGadgetView IHmiGadgetViewFactory<IGraphicGadgetView>.CreateGadgetView(GadgetBase gadget, IHmiPageView parent)
 		{
 			return CreateGadgetView(gadget, parent as IGraphicEditorPageView);

@@ -8,7 +8,7 @@ using RALROVO.SharkPLC.IDE.Definitions;
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
     /// <summary>
-    /// issue 32: the editor view of the image gadget ("image": the gadget definitions, the page's
+    /// The editor view of the image gadget ("image": the gadget definitions, the page's
     /// background image, the live pages' background), written from its callers as its live twin
     /// LiveImageGadgetView draws it: a panel holding the image resource's picture, stretched, rotated
     /// and mirrored as the gadget says, following the gadget's and the resource's changes.

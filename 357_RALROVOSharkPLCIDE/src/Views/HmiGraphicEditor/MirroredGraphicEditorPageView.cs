@@ -13,9 +13,9 @@ using RALROVO.SharkPLC.IDE.HmiData;
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
     /// <summary>
-    /// issue 32: the view of a mirrored page (a page showing another template's page), written from its
+    /// The view of a mirrored page (a page showing another template's page), written from its
     /// callers with only what they use: the lookup each such view gets and the mirrored-page menu
-    /// predicate. issue 31: a page view of the editor as the graphic pages are (the SCADA export's editor
+    /// predicate. A page view of the editor as the graphic pages are (the SCADA export's editor
     /// creates it): it holds no gadgets of its own, so it has no variables, files, selection or clipboard
     /// content; it is referenced, deleted and grouped as any page.
     /// </summary>

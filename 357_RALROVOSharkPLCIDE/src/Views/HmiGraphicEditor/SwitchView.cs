@@ -4,7 +4,7 @@ using RALROVO.SharkPLC.IDE.HmiData;
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
     /// <summary>
-    /// issue 32: the editor's view of a switch element (399's <see cref="Switch"/>: one content for each
+    /// The editor's view of a switch element (399's <see cref="Switch"/>: one content for each
     /// state, chosen on the device by its evaluators), written from its callers (the state-mapped gadget
     /// views, the digital setter buttons): the editor has no value to evaluate, so it shows one state, the
     /// preview state (the one kept while it is still listed, else the first).

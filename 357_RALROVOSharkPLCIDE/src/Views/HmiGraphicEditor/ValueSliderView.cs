@@ -5,7 +5,7 @@ using RALROVO.SharkPLC.IDE.HmiData;
 namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
 {
     /// <summary>
-    /// issue 32: the editor's view of a value slider element (399's <see cref="ValueSliderBase"/>, of the
+    /// The editor's view of a value slider element (399's <see cref="ValueSliderBase"/>, of the
     /// linked variable's type), written from its caller (the slider gadget view, which replaces the element
     /// when the variable's type changes).
     /// </summary>

@@ -20,7 +20,7 @@ using RALROVO.SharkPLC.IDE.Definitions.ProjectModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 {
 	/// <summary>
-	/// The FBD diagram of a code unit (issue 18: never came; written from its callers in 369, 312,
+	/// The FBD diagram of a code unit (never came; written from its callers in 369, 312,
 	/// 262 and 340): its nodes (with their ports), links and notes. It is the code unit's document
 	/// (FbdLanguage.CreateDocument), saved with the solution as an "fbdGraph" element, the one
 	/// FbdLanguage.GetCanBeCreatedFrom/GetKind look for (with the unit's "codeKind"), and read back

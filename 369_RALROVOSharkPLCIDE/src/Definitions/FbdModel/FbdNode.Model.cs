@@ -17,7 +17,7 @@ using ICloneable = System.ICloneable;
 namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 {
 	/// <summary>
-	/// A block of an FBD graph (issue 18: never came; written from its callers in 369, 312, 262
+	/// A block of an FBD graph (never came; written from its callers in 369, 312, 262
 	/// and 340): a call (Call), a global variable (VariableRef), a field declared on the diagram
 	/// (FieldDef), or a function block instance (FieldDef and Call), with its ports. Saved with
 	/// its graph: its name, what it refers to, its ports and its properties (position...).

@@ -17,7 +17,7 @@ using ICloneable = System.ICloneable;
 namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 {
 	/// <summary>
-	/// A port of an FBD node (issue 18: this file came as an empty namespace; written from its
+	/// A port of an FBD node (this file came as an empty namespace; written from its
 	/// callers in 369, 312, 262 and 340): the argument it stands for (Variable: a parameter of the
 	/// called block, the node's own field, an expression such as the return value), its side
 	/// (Orientation), its position among the node's ports (LayoutOrder) and its settings. Saved inside

@@ -4,7 +4,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 {
 	/// <summary>
 	/// Treats two field definitions as one field of the diagram when their names are equal
-	/// (issue 18: never came; written from its callers, which find the nodes of one field with it
+	/// (never came; written from its callers, which find the nodes of one field with it
 	/// and key the nodes by field). Two nulls are equal, a null and a field are not.
 	/// </summary>
 	public class FieldComparer : IEqualityComparer<FieldDefinition>

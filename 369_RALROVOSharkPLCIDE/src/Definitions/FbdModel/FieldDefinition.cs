@@ -13,7 +13,7 @@ using ICloneable = System.ICloneable;
 namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 {
 	/// <summary>
-	/// A variable declared on an FBD diagram (issue 18: never came; written from its callers in
+	/// A variable declared on an FBD diagram (never came; written from its callers in
 	/// 369, 312, 262 and 340): its name, its type, its kind (local, input, output of the unit),
 	/// its initial value, modifiers and persistency. The node declaring it saves it.
 	/// </summary>

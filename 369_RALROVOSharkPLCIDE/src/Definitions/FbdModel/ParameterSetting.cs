@@ -10,7 +10,7 @@ using ICloneable = System.ICloneable;
 namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 {
 	/// <summary>
-	/// The settings of a port of a call box (issue 31: never came; written from its callers in 369):
+	/// The settings of a port of a call box (never came; written from its callers in 369):
 	/// whether the port shows (Visible; a hidden port loses its links), whether its value is negated,
 	/// the value it takes while unlinked (DefaultValue, as ST text) and whether it is a public input or
 	/// output of the unit. Name and VariableKind are those of the port's parameter (the settings grid

@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.FbdModel
 {
 	/// <summary>
-	/// issue 31: the check an FBD port's expression text passes before an ExpressionReference is made of it
+	/// The check an FBD port's expression text passes before an ExpressionReference is made of it
 	/// (written from its callers in 369, which remake a port's expression reference for another module).
 	/// </summary>
 	public static class ValidationHelpers

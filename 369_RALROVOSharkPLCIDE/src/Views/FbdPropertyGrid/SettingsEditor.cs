@@ -9,7 +9,7 @@ using RALROVO.SharkPLC.IDE.Definitions.FbdModel;
 namespace RALROVO.SharkPLC.IDE.Views.FbdPropertyGrid
 {
 	/// <summary>
-	/// The "Parameters Settings" editor of the selected boxes (issue 31: never came; written from its callers:
+	/// The "Parameters Settings" editor of the selected boxes (never came; written from its callers:
 	/// 369's property grid rules, the settings grid that groups the rows by VariableKind and sorts them by Name,
 	/// and SettingsEditorCommands): the settings of the boxes' ports, and the commands adding a dynamic input or
 	/// output to each box or removing its last one (with the links at that port).

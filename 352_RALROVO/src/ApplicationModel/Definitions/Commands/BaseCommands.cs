@@ -96,7 +96,7 @@ namespace RALROVO.ApplicationModel.Definitions.Commands
       [Export]
       public static readonly RoutedCommand Collapse = new RoutedCommand("Collapse", typeof(BaseCommands));
 
-      // issue 17: the context menu's tree items "Collapse All"/"Expand All" (419) name these
+      // The context menu's tree items "Collapse All"/"Expand All" (419) name these
       [Export]
       public static readonly RoutedCommand CollapseAll = new RoutedCommand("CollapseAll", typeof(BaseCommands));
 

@@ -14,7 +14,7 @@ namespace RALROVO.ApplicationModel.Definitions.Commands
       [Export]
       public static readonly RoutedCommand Remove = new RoutedCommand("Remove", typeof(DialogCommands));
 
-      // issue 31: the history profiles dialog (156) clones the selected profiles
+      // The history profiles dialog (156) clones the selected profiles
       [Export]
       public static readonly RoutedCommand Clone = new RoutedCommand("Clone", typeof(DialogCommands));
 

@@ -1,9 +1,9 @@
 namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
 {
-    // issue 18: the forms the build/deploy module's tasks (340) are declared with: the source line and
+    // The forms the build/deploy module's tasks (340) are declared with: the source line and
     // file the task stands at, with no, one or two tasks it runs after; and a task's order among the
     // others with the tasks it runs after (named arguments order:, after:).
-    // issue 31: the web editor's (393) tasks stand at their line after two, three or four tasks (the file optional).
+    // The web editor's (393) tasks stand at their line after two, three or four tasks (the file optional).
     public partial class TaskAttribute
     {
         public TaskAttribute(string id, int line, string file)

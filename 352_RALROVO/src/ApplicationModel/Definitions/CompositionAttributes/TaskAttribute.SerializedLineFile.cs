@@ -1,6 +1,6 @@
 namespace RALROVO.ApplicationModel.Definitions.CompositionAttributes
 {
-    // issue 18: the forms the history engine's (330) deploy tasks are declared with: serialized or not,
+    // The forms the history engine's (330) deploy tasks are declared with: serialized or not,
     // one or two tasks they run after, and the source line and file the task stands at; and 255's serialized
     // task after two tasks at a position in the scheduler's order (as TaskAttribute.SerializedLine.cs for one).
     public partial class TaskAttribute

@@ -19,7 +19,7 @@ namespace RALROVO.Core.Extensions
             return new ActionDisposable(() => target.Unsubscribe(token));
         }
 
-        /// <summary>The form with the filter first (issue 17: 419's rules subscribe this way).</summary>
+        /// <summary>The form with the filter first (419's rules subscribe this way).</summary>
         public static IDisposable Subscribe<T>(this EventDefinition<T> @event, Predicate<T> matchPredicate, Action<T> action, ThreadOption threadOption = ThreadOption.PublisherThread)
         {
             return @event.Subscribe(action, threadOption, matchPredicate);

@@ -1,6 +1,6 @@
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
-    // issue 17: what the IDE's property-grid rules (419) and HMI commands (312) test a property for:
+    // What the IDE's property-grid rules (419) and HMI commands (312) test a property for:
     // a property whose values are aggregated (AggregablePropertyDefinition<T>, DefineAggregable).
     public interface IAggregablePropertyDefinition
     {

@@ -10,7 +10,7 @@ using RALROVO.Core.Utility;
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
     /// <summary>
-    /// A node of a document (issue 17: written from its callers in 352, 419 and the IDE modules).
+    /// A node of a document (written from its callers in 352, 419 and the IDE modules).
     /// Its type id names its definition (properties and commands registered for that id in the
     /// DefinitionManager); its property values live in the property definitions' stores, keyed by
     /// the item. Saved as an element carrying its type id, its properties and its item children
@@ -45,7 +45,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         }
 
         /// <summary>
-        /// issue 27 (371's controller views follow it: nameof(Item.Name)): the item's name, its Name property.
+        /// (371's controller views follow it: nameof(Item.Name)): the item's name, its Name property.
         /// </summary>
         public string Name => RALROVO.ApplicationModel.Definitions.BaseProperties.NameProperty.Get(this);
 

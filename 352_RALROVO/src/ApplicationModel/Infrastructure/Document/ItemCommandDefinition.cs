@@ -26,7 +26,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         }
 
         /// <summary>
-        /// issue 27: the form without type arguments the modules write for an item's command (371's controller
+        /// The form without type arguments the modules write for an item's command (371's controller
         /// and variables-collection commands): the target an Item, any parameter.
         /// </summary>
         public static ItemCommandDefinition<Item, object> Create(RoutedCommand mapping, Action<Item, object> exec, Func<Item, object, bool> canexec)

@@ -3,7 +3,7 @@ using System;
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
     /// <summary>
-    /// The factory of document items (issue 17: written from its callers, e.g. 419's
+    /// The factory of document items (written from its callers, e.g. 419's
     /// Factory.Current.Create("terminal", NameProperty, "Terminal")): every type id makes an Item
     /// of that id (exported through Factory's InheritedExport).
     /// </summary>

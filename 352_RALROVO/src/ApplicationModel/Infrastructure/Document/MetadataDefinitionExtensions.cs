@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
     /// <summary>
-    /// MetadataDefinition's value lookups called on the target (issue 17: the form 419's metadata
+    /// MetadataDefinition's value lookups called on the target (the form 419's metadata
     /// properties call, x.GetValue(DisplayName, filter)).
     /// </summary>
     public static class MetadataDefinitionExtensions

@@ -5,7 +5,7 @@ using RALROVO.Core.Utility;
 
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
-    // issue 17: the store's transactions, written from their callers (419's configuration commands,
+    // The store's transactions, written from their callers (419's configuration commands,
     // the hardware modules' detection commands): "the backing store chain is swapped inside a
     // transaction, together with the flags, so they change as one unit"; "property hints are batched
     // in transactions, so all ... are committed together when the block ends".

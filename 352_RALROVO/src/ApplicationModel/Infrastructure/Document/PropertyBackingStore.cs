@@ -132,7 +132,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         /// </summary>
         private void OnItemChanged(object sender, NotifyDictionaryChangedEventArgs<PropertyKey, object> args)
         {
-            // issue 17: held back while a transaction is open (see CreateTransaction)
+            // Held back while a transaction is open (see CreateTransaction)
             if (IsInTransaction)
             {
                 m_HeldChanges.Add(args);

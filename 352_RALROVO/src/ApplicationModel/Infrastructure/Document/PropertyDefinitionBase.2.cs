@@ -52,7 +52,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
         /// <summary>
         /// The value the property's initializer gives for the target; false (and default) when it
-        /// has none (issue 17: written from 419's VariableRuntimeInfoEx).
+        /// has none (written from 419's VariableRuntimeInfoEx).
         /// </summary>
         public static bool TryGetInitializer(PropertyDefinitionBase<T> property, object target, out T value)
         {

@@ -302,7 +302,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
         /// <summary>
         /// The same with the flags in third place, no initializer (the form 424's link and protocol
-        /// parameters call; issue 17).
+        /// parameters call).
         /// </summary>
         public static AggregablePropertyDefinition<T>
             DefineAggregable<T>(

@@ -49,7 +49,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Persistent = Serializable,
         Persistable = Serializable,
         PersistentProperty = Serializable,
-        // issue 31: the web editor's (393) device properties: saved (the persistency bits), the item's own category
+        // The web editor's (393) device properties: saved (the persistency bits), the item's own category
         PersistencyMask = Serializable,
         OwnerScope = CategoryNormal,
         // the flags every Define* takes when none are given
@@ -125,14 +125,14 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NoClone = 1UL << 43,                       // the alarm channel's owner: left out of clones
         InaccessibleFromScript = 1UL << 44,        // the alarm channel's owner: out of script access
 
-        // issue 18 (282): the flags the TPG editor gives the single values it edits in its grid
+        // (282): the flags the TPG editor gives the single values it edits in its grid
         // (SimplePropertyGrid.GenerateSingle's property flags; nothing reads them yet)
         Editable = 1UL << 45,                      // the schedule's state and minute cells: edited in place
         Visible = 1UL << 46,                       // the same cells: shown
         Inline = 1UL << 47,                        // the same cells: shown inline in the editor
         DefaultView = 1UL << 48,                   // the TPG editor's state descriptions and default value: the default view
 
-        // issue 17 (424): the names the hardware definitions give their properties. Those naming a 352 bit
+        // (424): the names the hardware definitions give their properties. Those naming a 352 bit
         // join it: saved but not shown in the grid (the internal category, saved), "persisent" (sic),
         // project-persistent, permanent and JSON-saved properties are saved ones, attribute-ignored and
         // non-serializable ones local, browsable/editable/read-write/simple ones ordinary, a change that
@@ -175,11 +175,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         HasStandardValuesExclusive = 1UL << 61,    // the communication target's list: only its standard values
         UpstreamFromView = 1UL << 62,              // the processor template group's parameters: taken from the view
         IsReferenced = 1UL << 63,                  // the Modbus server's element address: referenced
-        // issue 18 (340): the build engine's settings (build warnings: an ordinary setting, saved
+        // (340): the build engine's settings (build warnings: an ordinary setting, saved
         // with the user settings); its other names (NoUidChange, WideColumn…) have no bit left and nothing reads them
         Available = CategoryNormal,
         Changeable = Serializable,
-        // issue 31 (369): the FBD editor's names. Graphical data kept with the document, saved-always ones and the
+        // (369): the FBD editor's names. Graphical data kept with the document, saved-always ones and the
         // copy/paste tags (copied as a reference) are saved and copied bits; the generator's results, values never
         // read back from the document and the editor's recent lists are kept in memory only (the internal category:
         // neither saved nor copied); the others name no bit that any code reads: declared empty, granting nothing
@@ -193,7 +193,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         ApplyToLinks = Empty,
         Invalidate = Empty,
         Scalar = Empty,
-        // issue 27 (371): the debug engine's runtime values (channel, state, alarms, stamps, port-monitor settings)
+        // (371): the debug engine's runtime values (channel, state, alarms, stamps, port-monitor settings)
         // are not saved: the local category; its NonRuntime, RuntimeReadOnly and Parcel name no bit that any code
         // reads (no bit is left): declared empty, granting nothing
         NotSerialized = CategoryLocal,
@@ -202,7 +202,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NonRuntime = Empty,
         RuntimeReadOnly = Empty,
         Parcel = Empty,
-        // issue 31 (284): the terminal's settings, saved and copied with their item; its SSCP terminal's connection
+        // (284): the terminal's settings, saved and copied with their item; its SSCP terminal's connection
         // settings (Hidden | Publish | Bound | Display) are saved (published to the file), copied with the item (bound
         // to it) and shown (282's Visible)
         IsPersistable = Serializable,
@@ -247,14 +247,14 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Collectable = Empty,
         Generable = Empty,
         ChannelSourceProperty = Empty,
-        // issue 31 (255): the BACnet server point's properties: shown in the grid is the ordinary category, a
+        // (255): the BACnet server point's properties: shown in the grid is the ordinary category, a
         // change needing a rebuild marks the compilation changed; StronglyIndexed and ShowInValueBrowser name no
         // bit any code reads: declared empty, granting nothing
         ShowInPropertyGrid = CategoryNormal,
         RequiresRebuild = NeedsRebuild,
         StronglyIndexed = Empty,
         ShowInValueBrowser = Empty,
-        // issue 31 (147): the cloud access settings of a controller and of a device's cloud access link are saved but not
+        // (147): the cloud access settings of a controller and of a device's cloud access link are saved but not
         // copied with their item (the ordinary category, saved, not copied), public-read and public-write ones open to
         // public access (its required ones are mandatory, as 330's below); Validatable, LocalConfigurationDependent and
         // HardwareTargetDependent name no bit any code reads: declared empty, granting nothing
@@ -265,11 +265,11 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Validatable = Empty,
         LocalConfigurationDependent = Empty,
         HardwareTargetDependent = Empty,
-        // issue 31 (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
+        // (337): the ST editor's settings are saved ones (Persistent); their Optional and Result name no
         // bit any code reads: declared empty, granting nothing
         Optional = Empty,
         Result = Empty,
-        // issue 31 (330): the history engine's names. The history id fixture is run-time only (Volatile, the local
+        // (330): the history engine's names. The history id fixture is run-time only (Volatile, the local
         // category), the persistent history id map's change is not undone (NoUndo), the probes' settings (metadata,
         // state map, sampling rate, decimal places) are ordinary saved ones (Writeable); the metadata and state-map
         // editors' cells are edited in place (EditAllowed) and must have a value (Required, Mandatory); the others name
@@ -284,21 +284,21 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         AllowMultiSelect = Empty,
         IsProperty = Empty,
         IsDataPointAdapting = Empty,
-        // issue 31 (256): the Hauser data points' parameters (saved, IsPersistent); IsSemanticData and
+        // (256): the Hauser data points' parameters (saved, IsPersistent); IsSemanticData and
         // DeferredParsingToInflatedObject name no bit that any code reads: declared empty, granting nothing
         IsSemanticData = Empty,
         DeferredParsingToInflatedObject = Empty,
-        // issue 31 (370): the LCD parameters, saved in design mode, affect the document's state (as ModifyDocument);
+        // (370): the LCD parameters, saved in design mode, affect the document's state (as ModifyDocument);
         // SaveAsSchedule names no bit that any code reads: declared empty, granting nothing
         SaveInDesignMode = Serializable,
         AffectState = AffectsDocumentState,
         SaveAsSchedule = Empty,
-        // issue 31 (160): the Moxa settings (saved, IsPersistent) start from None (no flags); NoProjectToController and
+        // (160): the Moxa settings (saved, IsPersistent) start from None (no flags); NoProjectToController and
         // AssociatedBuildResult name no bit that any code reads: declared empty, granting nothing
         None = Empty,
         NoProjectToController = Empty,
         AssociatedBuildResult = Empty,
-        // issue 31 (375): the HW tools' settings: item-scoped, XML-saved and loaded ones are ordinary saved ones (the
+        // (375): the HW tools' settings: item-scoped, XML-saved and loaded ones are ordinary saved ones (the
         // item's category, saved), import/export ones exported with the instance, public ones open to public access,
         // strictly mandatory ones mandatory; DocumentNeutral, RuntimeLoad and NotLocalizable name no bit that any code
         // reads (no bit is left): declared empty, granting nothing
@@ -311,13 +311,13 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         DocumentNeutral = Empty,
         RuntimeLoad = Empty,
         NotLocalizable = Empty,
-        // issue 31 (155): the SMA Net device and point settings the device search fills are saved ones
+        // (155): the SMA Net device and point settings the device search fills are saved ones
         // (RuntimeManaged an ordinary property, PersistentNotCached the saved bit); StoredInImage names no bit
         // any code reads: declared empty, granting nothing
         RuntimeManaged = Normal,
         PersistentNotCached = Serializable,
         StoredInImage = Empty,
-        // issue 31 (368): the K-bus settings the user edits are saved and copied (EditableByUser), their change marks
+        // (368): the K-bus settings the user edits are saved and copied (EditableByUser), their change marks
         // the compilation changed (AffectRebuild, as NeedsRebuild); IgnoreBuild names no bit any code reads: empty
         EditableByUser = Copyable | Serializable,
         AffectRebuild = ChangeMarkerMask,
@@ -326,7 +326,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         // notified when changed (RaisePropertyChanged, as AutoEvent)
         EditLive = Editable,
         RaisePropertyChanged = Notify,
-        // issue 31 (315): the MQTT settings' names: a configurable one is ordinary (shown, copied, saved), one stored
+        // (315): the MQTT settings' names: a configurable one is ordinary (shown, copied, saved), one stored
         // in the document saved, an externalizable one exported with the instance, a layered or inheritable one
         // aggregated (its value taken through the prototype's layers)
         Configurable = Normal,
@@ -334,7 +334,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         Externalizable = ExportWithInstance,
         Layered = Aggregable,
         Inheritable = Aggregable,
-        // issue 31 (417): the UPLC internal bus settings: selectable ones ordinary, attribute-saved ones saved; the
+        // (417): the UPLC internal bus settings: selectable ones ordinary, attribute-saved ones saved; the
         // assigned-property editor's values edited in place (as 282's Editable); StrongReference, EnumFlags,
         // IntRangeFlags, IncludeErrors and SuppressTrivialValues name no bit any code reads: declared empty
         Selectable = Normal,
@@ -344,7 +344,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         EnumFlags = Empty,
         IntRangeFlags = Empty,
         IncludeErrors = Empty,
-        // issue 31 (156): the SCADA data point table's names: a data point gadget's own properties are ordinary ones
+        // (156): the SCADA data point table's names: a data point gadget's own properties are ordinary ones
         // (MountingPropertyFlags); a history profile's name, URL and user must have a value (NotNull, as Required);
         // the table template's view state (visual tree key, hierarchy) is not saved with it (TransientByDefault, as Transient);
         // UniqueItem names no bit any code reads: declared empty, granting nothing
@@ -353,7 +353,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NotNull = Mandatory,
         UniqueItem = Empty,
         SuppressTrivialValues = Empty,
-        // issue 31 (151): the FenteVo settings. The server's protocol and device settings, held by any item type and
+        // (151): the FenteVo settings. The server's protocol and device settings, held by any item type and
         // target (TypeConstrainedAny, TargetConstrainedAny), are ordinary ones, their values taken through the layers
         // (CommonInheritForFragments, as Inheritable); the MTU parameters and the variables' FenteVo metadata are always
         // carried with their item (AlwaysTransfer: copied and saved), the metadata shown (HasUiVisibility, as Visible);
@@ -364,7 +364,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         AlwaysTransfer = Copyable | Serializable,
         HasUiVisibility = Visible,
         ReverseReferenceCheck = Empty,
-        // issue 32 (312): the HMI base's names. Saved ones (serialized, persisted, saved with their context or in the
+        // (312): the HMI base's names. Saved ones (serialized, persisted, saved with their context or in the
         // solution file) are the saved bit, cloned ones the copied bit; the shared and writable settings (public,
         // writable and serialized; common) ordinary ones; the view and runtime states, local settings and dynamic
         // (computed) values are kept at run time only (the local category); a change that affects the modification
@@ -390,7 +390,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         NeverModifies = Empty,
         AdjustBehavior = Empty,
         REGISTRY = Empty,
-        // issue 32 (357): the graphic editor's names. A gadget's own properties (Instance) are ordinary ones (saved,
+        // (357): the graphic editor's names. A gadget's own properties (Instance) are ordinary ones (saved,
         // copied with the gadget), as are user-assignable ones; saved-and-restored and storable ones are the saved bit,
         // clonable and deep-cloned ones the copied bit, copy-serializable ones both; hidden ones the internal
         // category, grid-displayed ones the ordinary category; a change that dirties the document changes its state;

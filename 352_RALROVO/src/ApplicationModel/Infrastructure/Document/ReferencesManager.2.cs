@@ -5,7 +5,7 @@ using RALROVO.Core.Collections;
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
     /// <summary>
-    /// The forms 419's references call (issue 17, written from those callers): a plain lookup, a
+    /// The forms 419's references call (written from those callers): a plain lookup, a
     /// registration that reports the instance already registered under an equal key, the lookup or
     /// registration without the element type argument, and updaters that get each group as an array.
     /// </summary>

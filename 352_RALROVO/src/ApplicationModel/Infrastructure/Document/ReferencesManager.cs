@@ -78,7 +78,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 
         /// <summary>
         /// As GetExistingOrRegisterNew; isNew tells whether the reference was registered now (no
-        /// equal one was), so the result is the argument itself (issue 17: from the callers in 419).
+        /// equal one was), so the result is the argument itself (from the callers in 419).
         /// </summary>
         public static T GetExistingOrRegisterNew<T, U>(T reference, out bool isNew) where T : DeferredReference<U>
         {

@@ -4,7 +4,7 @@ using RALROVO.ApplicationModel.Definitions;
 namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
     /// <summary>
-    /// The root item of a solution (issue 17: written from its callers in 419): type id
+    /// The root item of a solution (written from its callers in 419): type id
     /// "solution", saved to and loaded from the solution file, holding the document context (undo,
     /// change log) its items share.
     /// </summary>

@@ -4,7 +4,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
 {
     /// <summary>
     /// Names a part of an item that is saved in a file of its own beside the item's definition
-    /// file (issue 17: written from its callers, 419's item metadata and Save/Load tasks): the
+    /// file (written from its callers, 419's item metadata and Save/Load tasks): the
     /// part's file extension, the item property holding the part's document and whether an
     /// existing file may be overwritten.
     /// </summary>
@@ -29,7 +29,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.Document
         }
 
         /// <summary>
-        /// issue 32 (357's image resources, each kept in a file of its own): a part whose extension, file name
+        /// (357's image resources, each kept in a file of its own): a part whose extension, file name
         /// (without extension) and folder are read from the item; an existing file is kept.
         /// </summary>
         public static StandalonePartMetadata Create<T>(PropertyDefinitionBase<T> property, PropertyDefinitionBase<string> extensionProperty,

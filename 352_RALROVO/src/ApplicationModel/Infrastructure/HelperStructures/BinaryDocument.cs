@@ -3,7 +3,7 @@ using System.IO;
 namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
 {
     /// <summary>
-    /// A standalone part holding plain bytes (issue 17: written from its callers, 419's compiled
+    /// A standalone part holding plain bytes (written from its callers, 419's compiled
     /// VM image and library module image, 340's deploy, 357's DummyCopyDocument): stored and loaded
     /// as the stream's bytes as they are.
     /// </summary>

@@ -3,7 +3,7 @@ using System.Windows.Media.Imaging;
 namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
 {
     /// <summary>
-    /// An image property's value as the property grid shows it (issue 17: written from its callers,
+    /// An image property's value as the property grid shows it (written from its callers,
     /// 419's code-unit metadata image and 369's FBD note image): the stored file name, the loaded
     /// picture and the preview size; stretchedOnViewport fills the preview, else the picture keeps
     /// its own size within it.

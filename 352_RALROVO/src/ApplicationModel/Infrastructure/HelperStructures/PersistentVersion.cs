@@ -4,7 +4,7 @@ using RALROVO.Core.Persistence.Serialization;
 namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
 {
     /// <summary>
-    /// A major.minor version saved with a document (issue 17: written from its caller, 419's
+    /// A major.minor version saved with a document (written from its caller, 419's
     /// solution VersionProperty, which reads 1.0 where none was saved).
     /// </summary>
     [SerializationGuid("5B0F3C56-9E54-4B8E-9C61-2F4C8D0A7E13")]

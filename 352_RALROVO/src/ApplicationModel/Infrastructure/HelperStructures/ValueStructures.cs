@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
 {
-    // issue 17: the editable value holders of the IDE's property grids and nullable value editors
+    // The editable value holders of the IDE's property grids and nullable value editors
     // (419's Nullable*ValueEditControl, its ST type descriptors, task parameter views), written from
     // those callers. Each is edited through its text (StringValue, or EditProperty) and holds the
     // parsed value (Ticks, TimeSpan, DateTime, ValueProperty), null while the text does not parse.
@@ -271,7 +271,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
             }
         }
 
-        /// <summary>issue 31: a property's error as the history profiles dialog (156) reads it: text that is no time span.</summary>
+        /// <summary>A property's error as the history profiles dialog (156) reads it: text that is no time span.</summary>
         public string this[string propertyName] => propertyName == nameof(StringValue) && m_TimeSpan == null ? "Invalid time span" : null;
 
         public object Clone()
@@ -303,7 +303,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
 
         public DateTimeValue() { }
 
-        /// <summary>issue 31 (375's daylight editor): a holder of the time (none for null).</summary>
+        /// <summary>(375's daylight editor): a holder of the time (none for null).</summary>
         public DateTimeValue(DateTime? dateTime) { DateTime = dateTime; }
 
         public DateTime? DateTime
@@ -353,7 +353,7 @@ namespace RALROVO.ApplicationModel.Infrastructure.HelperStructures
 
     /// <summary>
     /// An IP address edited as its text (EditProperty); ValueProperty is the accepted address as its text (null
-    /// while the text is no address; an empty text where allowEmpty). issue 31: the callers (375's network and
+    /// while the text is no address; an empty text where allowEmpty). The callers (375's network and
     /// routing editors, 255's BACnet address) build it from the stored text and store ValueProperty back as text.
     /// </summary>
     public class IPAddressValue : ICloneable, INotifyPropertyChanged

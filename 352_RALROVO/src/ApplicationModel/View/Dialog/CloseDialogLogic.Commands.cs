@@ -6,7 +6,7 @@ namespace RALROVO.ApplicationModel.View.Dialog
 {
 	public partial class CloseDialogLogic<T>
 	{
-		/// <summary>Raised when Close has ended the dialog (its window closes then; issue 17, as CancelOkDialogLogic).</summary>
+		/// <summary>Raised when Close has ended the dialog (its window closes then, as CancelOkDialogLogic).</summary>
 		internal event Action Ended;
 
 		/// <summary>Frames the dialog with a Close command that ends it with its current result.</summary>

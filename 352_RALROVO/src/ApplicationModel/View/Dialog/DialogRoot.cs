@@ -7,7 +7,7 @@ using RALROVO.Core.Utility;
 namespace RALROVO.ApplicationModel.View.Dialog
 {
     /// <summary>
-    /// issue 17, written from its callers (419's dialog handler, 283's rename dialog): a dialog as the
+    /// Written from its callers (419's dialog handler, 283's rename dialog): a dialog as the
     /// IDE shows it in a window of its own, found under "IDialog": its content (the dialog logic or
     /// its frame), the window title (bound, so a change shows), whether it is shown at once rather
     /// than posted, and the activity contexts of the code that asked for it (current while it is

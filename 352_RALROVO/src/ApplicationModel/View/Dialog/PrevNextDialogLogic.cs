@@ -6,7 +6,7 @@ using RALROVO.ApplicationModel.Infrastructure;
 namespace RALROVO.ApplicationModel.View.Dialog
 {
     /// <summary>
-    /// issue 27: written from its callers (the commissioning, detection, value-list and attach wizards of 424 and the
+    /// Written from its callers (the commissioning, detection, value-list and attach wizards of 424 and the
     /// hardware modules): one page of a wizard and how the frame treats it. The flags follow the callers' positional
     /// order: a page that runs an operation in a modal of its own (outerIsModal: progress pages), whether Back
     /// leaves it and by how many pages (a page found after a progress page goes back past it: 2), the last page
@@ -54,7 +54,7 @@ namespace RALROVO.ApplicationModel.View.Dialog
     }
 
     /// <summary>
-    /// issue 31 (375's controller configuration item builds its wizard with it): a page made a stage by itself,
+    /// (375's controller configuration item builds its wizard with it): a page made a stage by itself,
     /// close = the page ends the wizard (its last step).
     /// </summary>
     public static class PrevNextDialogLogicStageExtensions

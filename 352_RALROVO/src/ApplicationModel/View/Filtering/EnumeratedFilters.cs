@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace RALROVO.ApplicationModel.View.Filtering
 {
-    // issue 17: the enumerated filter values and equal filters the IDE modules' grids create (424, 156,
+    // The enumerated filter values and equal filters the IDE modules' grids create (424, 156,
     // 255, 262, 330, 371, 377), written from their callers.
 
     /// <summary>

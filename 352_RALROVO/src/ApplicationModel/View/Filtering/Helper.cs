@@ -8,7 +8,7 @@ namespace RALROVO.ApplicationModel.View.Filtering
     public static class Helper
     {
         /// <summary>
-        /// issue 17 (419's and 424's grid columns, beside Sorting.Helper.GetSortForType): the column filter of a
+        /// (419's and 424's grid columns, beside Sorting.Helper.GetSortForType): the column filter of a
         /// property: its value, as text, containing the entered text; a row without the property does not pass.
         /// </summary>
         public static FilterBase GetFilterForType(PropertyDefinitionBase targetProperty)

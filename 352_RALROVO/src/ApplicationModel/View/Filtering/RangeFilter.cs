@@ -2,7 +2,7 @@ using System;
 
 namespace RALROVO.ApplicationModel.View.Filtering
 {
-    // issue 17: the range filter over a plain (not nullable) value the IDE modules' grids create
+    // The range filter over a plain (not nullable) value the IDE modules' grids create
     // (424, 255, 332, 371), written from their callers beside NullableRangeFilter<T>.
 
     /// <summary>

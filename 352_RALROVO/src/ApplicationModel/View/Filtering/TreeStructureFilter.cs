@@ -177,7 +177,7 @@ namespace RALROVO.ApplicationModel.View.Filtering
 		}
 
 		/// <summary>
-		/// The flags given at once (issue 17: from 419's VariableView, which passes the defaults above:
+		/// The flags given at once (from 419's VariableView, which passes the defaults above:
 		/// three false flags and -1, the bools in the order the parameterless constructor sets them).
 		/// </summary>
 		public TreeStructureFilterItemFlags(bool filterResult, bool expandByUser, bool expandByFilter, int changeCounter)

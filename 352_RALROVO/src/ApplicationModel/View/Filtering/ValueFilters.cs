@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace RALROVO.ApplicationModel.View.Filtering
 {
-    // issue 17: the value filters the IDE modules' grids and explorers create (419, 156, 262, 312,
+    // The value filters the IDE modules' grids and explorers create (419, 156, 262, 312,
     // 332, 357, 371, 240), written from their callers: each takes the target's value (and whether
     // the target has it) and the value the user entered; without a valid entered value it lets
     // every target pass.
@@ -36,7 +36,7 @@ namespace RALROVO.ApplicationModel.View.Filtering
     {
         public static ContainFilter<T> Create<T>(Func<object, (T, bool)> targetValue, FilterValue<T> filterValue = null)
         {
-            // issue 17: 424's grids give the filter value, or null for an empty one
+            // 424's grids give the filter value, or null for an empty one
             return new ContainFilter<T>(targetValue, filterValue ?? new FilterValue<T>());
         }
     }

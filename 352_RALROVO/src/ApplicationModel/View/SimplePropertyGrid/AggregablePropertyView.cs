@@ -1,6 +1,6 @@
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
 {
-    // issue 17: the outermost layer the IDE's common property-grid rules (419) put on every
+    // The outermost layer the IDE's common property-grid rules (419) put on every
     // property view; the modules' editors (312, 424) reset its rules and target when they close.
     // What the layer shows of an aggregated value no caller tells: it adds its name ("aggregable")
     // to the view chain and passes everything else to the wrapped view.

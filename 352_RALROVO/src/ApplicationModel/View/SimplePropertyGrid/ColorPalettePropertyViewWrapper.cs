@@ -5,7 +5,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     using RALROVO.Controls.Wpf;
 
     /// <summary>
-    /// issue 31, written from its callers (369's note colour, 159's HMI colours): a colour property edited by
+    /// Written from its callers (369's note colour, 159's HMI colours): a colour property edited by
     /// picking one of the palette's colours.
     /// </summary>
     public class ColorPalettePropertyViewWrapper : SimplePropertyViewWrapper<Color>

@@ -11,7 +11,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         {
         }
 
-        /// <summary>The form with a clone logic and no subscription logic (issue 17: 419's callers).</summary>
+        /// <summary>The form with a clone logic and no subscription logic (419's callers).</summary>
         public EditablePropertyViewWrapper(SimplePropertyView<T> view, Func<T, T> cloneLogic)
             : this(view, cloneLogic, null)
         {

@@ -36,9 +36,9 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     	/// can start from the current value.
     	/// </summary>
     	/// <summary>
-    	/// issue 27: the form of OpenDialogPropertyViewWrapper&lt;T&gt; (a wrapped view, editable or not) for a dialog
+    	/// The form of OpenDialogPropertyViewWrapper&lt;T&gt; (a wrapped view, editable or not) for a dialog
     	/// yielding a Td (424's Modbus server variable mapping calls it); canOpen, when given, also decides whether the
-    	/// dialog can be opened for the wrapped item (issue 31: 320's template rules).
+    	/// dialog can be opened for the wrapped item (320's template rules).
     	/// </summary>
     	public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, bool isWrappedItemEditable, Func<object, SimplePropertyGridRules<T>, IDialogLogic<Td>> dialogFactory, Action<object, SimplePropertyGridRules<T>, Td> onResult, Action<object, SimplePropertyGridRules<T>> onCancel, string title, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false, Func<object, SimplePropertyGridRules<T>, bool> canOpen = null)
     	    : base(view)

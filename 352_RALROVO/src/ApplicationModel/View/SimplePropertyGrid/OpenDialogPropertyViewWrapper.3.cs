@@ -9,7 +9,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         /// <summary>
         /// Offers OpenDialog (while the property is writable): it shows the dialog the factory
         /// makes for the target in an OK/Cancel frame; the result or the cancel is handed to the
-        /// callbacks, then the value is read again (issue 27: public, its button labels optional, as 424's generic
+        /// callbacks, then the value is read again (public, its button labels optional, as 424's generic
         /// parser rules call it).
         /// </summary>
         public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, Func<object, SimplePropertyGridRules<T>, IDialogLogic<T>> dialogFactory, Action<object, SimplePropertyGridRules<T>, T> onResult, Action<object, SimplePropertyGridRules<T>> onCancel, string title, string okButtonLabel = null, string cancelButtonLabel = null, bool invokeDirectly = false)

@@ -6,8 +6,8 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     public partial class OpenDialogPropertyViewWrapper<T>
     {
         /// <summary>
-        /// The form 419's ST type descriptors call (issue 17): the dialog's title is made from the
-        /// target when the dialog opens; the value is read again when it closes. issue 31: 375's daylight editor
+        /// The form 419's ST type descriptors call: the dialog's title is made from the
+        /// target when the dialog opens; the value is read again when it closes. 375's daylight editor
         /// gives no title factory (the property's display name is the title).
         /// </summary>
         public OpenDialogPropertyViewWrapper(SimplePropertyView<T> view, Func<object, SimplePropertyGridRules<T>, IDialogLogic<T>> dialogFactory, Func<object, string> titleFactory = null)

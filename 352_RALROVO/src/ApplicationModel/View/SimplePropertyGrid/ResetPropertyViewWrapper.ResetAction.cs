@@ -2,7 +2,7 @@ using System;
 
 namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
 {
-    // issue 17: the form the IDE modules' property-grid rules create (419, 159, 156…): a reset
+    // The form the IDE modules' property-grid rules create (419, 159, 156…): a reset
     // action on the target alone (most of them an undoable unset) and whether the reset is offered.
     public partial class ResetPropertyViewWrapper<T>
     {
@@ -16,7 +16,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         }
 
         /// <summary>
-        /// issue 27 (424's address-view section values): a reset action after which the value is read again
+        /// (424's address-view section values): a reset action after which the value is read again
         /// (autoChangeEvent) or, for an action that raises the change itself, not.
         /// </summary>
         public ResetPropertyViewWrapper(SimplePropertyView<T> viewModel, Action<object> resetAction, bool autoChangeEvent, bool isPropertyResetEnabled = true)

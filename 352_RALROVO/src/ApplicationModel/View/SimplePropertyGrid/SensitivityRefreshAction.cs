@@ -11,7 +11,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         DefaultRefresh = 1,
         RefreshValue = 2,
         RefreshVisual = 4,
-        /// <summary>issue 31: named by the web editor's template row (393); the view refreshes neither on it.</summary>
+        /// <summary>Named by the web editor's template row (393); the view refreshes neither on it.</summary>
         BeforeSave = 8,
     }
 }

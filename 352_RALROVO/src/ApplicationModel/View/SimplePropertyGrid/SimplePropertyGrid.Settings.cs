@@ -3,7 +3,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     public partial class SimplePropertyGrid
     {
         /// <summary>
-        /// issue 17 (written from 419's solution handlers, the only callers): whether the grid opens its
+        /// (written from 419's solution handlers, the only callers): whether the grid opens its
         /// categories on its own. The IDE sets it from the loaded solution's settings and resets it when the
         /// solution closes; the grid that reads it never came (README).
         /// </summary>

@@ -7,7 +7,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     public partial class SimplePropertyGrid
     {
         /// <summary>
-        /// issue 17, written from its callers (419's value views, 265's data point cells, 320's
+        /// Written from its callers (419's value views, 265's data point cells, 320's
         /// evaluator views: GenerateSingle(source, target, property)): the view of one property of a
         /// target outside a grid, with the rules the grid parts defined for the target's type make
         /// for it (the target reached from targetSource). The first generator's rules come first,

@@ -8,7 +8,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     public partial class SimplePropertyGrid
     {
         /// <summary>
-        /// issue 17 (written from its callers in 419, 282, 330, 368, 375): the view of one value of several
+        /// (written from its callers in 419, 282, 330, 368, 375): the view of one value of several
         /// targets at once (a grid cell editing one field across the selected rows), read and written
         /// through getValue/setValue. It shows the targets' common value, or defaultValue when they differ
         /// or there is none; a value set is set on every target. The context is where the targets come
@@ -64,7 +64,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         }
 
         /// <summary>
-        /// issue 32 (312's dataset-editor cells and commissioning values): the view of one property of the target
+        /// (312's dataset-editor cells and commissioning values): the view of one property of the target
         /// made from several rules, as the compound form above takes them (the typed ones combined, every one wrapping).
         /// </summary>
         public static IViewModel GenerateSingle(object target, PropertyDefinitionBase property, params SimplePropertyGridRules[] rules)
@@ -82,7 +82,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             }
         }
 
-        /// <summary>issue 27: as above, of one target (424's address-view section values).</summary>
+        /// <summary>As above, of one target (424's address-view section values).</summary>
         public static IViewModel GenerateSingle<TContext, TTarget, TValue>(TContext context, TTarget target, string valueName,
             Func<TTarget, TValue> getValue, Action<TTarget, TValue> setValue, TValue defaultValue, PropertyFlags syncFlags,
             params SimplePropertyGridRules[] rules)
@@ -92,7 +92,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     }
 
     /// <summary>
-    /// issue 27 (written from its callers, 424's address-view rows and value-replication editors): the editor of one
+    /// (written from its callers, 424's address-view rows and value-replication editors): the editor of one
     /// value of one object a view holds (a value of no document, named by the caller, e.g. "Temporary.X.Value"), the
     /// view being where it comes from.
     /// </summary>

@@ -98,7 +98,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
         }
 
         /// <summary>
-        /// issue 27 (424's generic parser rules look for the data points a parser belongs to): the first targets up the
+        /// (424's generic parser rules look for the data points a parser belongs to): the first targets up the
         /// compound target's chain of parents that the predicate takes, with the property they were left through;
         /// null when none does.
         /// </summary>

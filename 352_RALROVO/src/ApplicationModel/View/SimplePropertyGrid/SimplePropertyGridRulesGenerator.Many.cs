@@ -7,7 +7,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
     public abstract partial class SimplePropertyGridRulesGenerator
     {
         /// <summary>
-        /// issue 31 (369's variable-model proxy forwards a node's property to the generators of the variable it
+        /// (369's variable-model proxy forwards a node's property to the generators of the variable it
         /// stands for): the rules the generators make for the property of the target, the first generator's
         /// first and the others filling what it leaves unset, as GenerateSingle combines them; Item2 tells
         /// whether any generator made some (when none did, Item1 is null).

@@ -15,7 +15,7 @@ namespace RALROVO.ApplicationModel.View.SimplePropertyGrid
             .GetMethods(BindingFlags.Instance | BindingFlags.NonPublic)
             .First(x => x.Name == "GenerateRulesFor" && x.IsGenericMethodDefinition);
 
-        /// <summary>Rules that add nothing: the property keeps its default display (issue 17: from the
+        /// <summary>Rules that add nothing: the property keeps its default display (from the
         /// modules' generators, which return them for the properties they don't handle).</summary>
         public static SimplePropertyGridRules<T> EmptyRules<T>()
         {

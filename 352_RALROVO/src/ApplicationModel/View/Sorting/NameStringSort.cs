@@ -15,7 +15,7 @@ namespace RALROVO.ApplicationModel.View.Sorting
         {
         }
 
-        // issue 17: the form 424's grids use, the value and whether the row has it as a value tuple
+        // The form 424's grids use, the value and whether the row has it as a value tuple
         public NameStringSort(Func<object, (string, bool)> valueGetter)
             : this(x => { var v = valueGetter(x); return Tuple.Create(v.Item1, v.Item2); })
         {

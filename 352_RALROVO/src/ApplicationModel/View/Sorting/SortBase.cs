@@ -107,7 +107,7 @@ namespace RALROVO.ApplicationModel.View.Sorting
             return new Sort<T>(x => x is Ttarget ? targetValue((Ttarget)x) : Tuple.Create(default(T), false));
         }
 
-        // issue 17: the forms 424's grids use, the value and whether the row has it as a value tuple
+        // The forms 424's grids use, the value and whether the row has it as a value tuple
         public static Sort<T> Create<T>(Func<object, (T, bool)> targetValue)
             where T : IComparable<T>
         {

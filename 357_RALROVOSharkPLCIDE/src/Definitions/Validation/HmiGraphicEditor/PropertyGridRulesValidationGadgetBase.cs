@@ -49,7 +49,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
             = new(Gadgets.TemplateProperty, DisallowMirroringCycles, true);
 
     /// <summary>
-    /// issue 32: a template or pop-up gadget may not show, directly or through the gadgets of the template it
+    /// A template or pop-up gadget may not show, directly or through the gadgets of the template it
     /// links, the template that holds it (its mirror would contain itself).
     /// </summary>
     private static ValidationResult DisallowMirroringCycles(object target, GraphicTemplateLink link) {
@@ -1900,7 +1900,7 @@ public static partial class PropertyGridRulesValidationGadgetBase {
 
     #region String and DT links
 
-    // issue 32: the string and DT link predicates other gadget sets (159) pass for both the type and the type-definition form
+    // The string and DT link predicates other gadget sets (159) pass for both the type and the type-definition form
 
     public static bool StringGadgetTypePredicate(Type type) {
         return type.GetTypeBaseType() is StringType;

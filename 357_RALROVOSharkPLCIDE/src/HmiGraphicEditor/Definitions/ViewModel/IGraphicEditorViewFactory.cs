@@ -1,6 +1,6 @@
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel
 {
-    // issue 32: the factory pair its implementers (GraphicEditorViewFactoryDefault, ...Commissioning) declare
+    // The factory pair its implementers (GraphicEditorViewFactoryDefault, ...Commissioning) declare
     // under their region names: the page views and the gadget views of one editor.
     /// <summary>Creates an editor's page views and the gadget views on them.</summary>
     public interface IGraphicEditorViewFactory<out TPageView, out TGadgetView> : IHmiPageViewFactory<TPageView>, IHmiGadgetViewFactory<TGadgetView>

@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace RALROVO.Controls.Wpf
 {
-    // issue 32: the SVG helper the graphic export (357) and the text page's icon (346) call, written
+    // The SVG helper the graphic export (357) and the text page's icon (346) call, written
     // from its callers. No served package renders SVG into a WPF drawing, so GetCreate gives no picture
     // (a stand-in, named in the README); reading a document and fixing its size are done for real.
     /// <summary>

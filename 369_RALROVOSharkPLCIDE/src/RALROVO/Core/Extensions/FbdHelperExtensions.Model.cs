@@ -15,7 +15,7 @@ using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 namespace RALROVO.Core.Extensions
 {
 	/// <summary>
-	/// issue 31: the FBD model's helpers its callers in 369, 312, 262, 330 and 156 use and that never came:
+	/// The FBD model's helpers its callers in 369, 312, 262, 330 and 156 use and that never came:
 	/// the variable model a node or port shows when debugging, the dynamic ports of a box (named "in&lt;n&gt;" /
 	/// "out&lt;n&gt;", the n-th element of the box's IN/OUT array, or the n-th input of a built-in function
 	/// with a variable count), the references to other modules' elements, and the node undo step.

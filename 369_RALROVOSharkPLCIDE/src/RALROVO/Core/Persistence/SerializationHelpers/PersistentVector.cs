@@ -4,7 +4,7 @@ using RALROVO.Core.Persistence.Serialization;
 namespace RALROVO.Core.Persistence.SerializationHelpers
 {
 	/// <summary>
-	/// issue 18: a vector that can be saved like the other persistent helpers of this namespace, written
+	/// A vector that can be saved like the other persistent helpers of this namespace, written
 	/// from its callers (the FBD editor's copy keeps the copied elements' top-left corner in the copy
 	/// workspace as one, and the paste takes the mouse position relative to it as a Vector).
 	/// </summary>

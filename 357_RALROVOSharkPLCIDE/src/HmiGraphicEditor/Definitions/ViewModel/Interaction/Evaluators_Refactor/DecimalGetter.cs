@@ -5,7 +5,7 @@ using RALROVO.SharkPLC.ImageParser.TypeModel;
 namespace RALROVO.SharkPLC.IDE.HmiGraphicEditor.Definitions.ViewModel.Interaction.Evaluators_Refactor
 {
   /// <summary>
-  /// issue 32 (written from the value-state evaluator): a value of any primitive runtime type read as a decimal,
+  /// (written from the value-state evaluator): a value of any primitive runtime type read as a decimal,
   /// the key the evaluator's known states are looked up by.
   /// </summary>
   public struct DecimalGetter : IPrimitiveTypeDispatcher<decimal>
