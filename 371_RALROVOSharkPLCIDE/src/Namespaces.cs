@@ -1,4 +1,4 @@
-// issue 18: namespaces this module imports that no part declares (some are the solution module's or the
+// Namespaces this module imports that no part declares (some are the solution module's or the
 // compiler's, some of later framework versions). Declared empty here (an empty namespace is not seen from
 // another assembly) so the usings stand; what the module needs from them shows as undeclared names.
 namespace RALROVO.ApplicationModel.ActivityLogging { }
@@ -83,5 +83,5 @@ namespace RALROVO.SharkPLC.IDE.Extensions { }
 namespace RALROVO.SharkPLC.IDE.Scada { }
 namespace RALROVO.SharkPLC.IDE.View.Dialog { }
 
-// issue 27: a class 371's controller tasks import with `using static` and use nothing of; no part declares it
+// A class 371's controller tasks import with `using static` and use nothing of; no part declares it
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks { static class DefinitionsUtils { } }

@@ -1,4 +1,4 @@
-// issue 31: namespaces this module imports that no part declares (some of the solution module's, the
+// Namespaces this module imports that no part declares (some of the solution module's, the
 // framework's or the hardware base's, of later versions). Declared empty here (an empty namespace is not
 // seen from another assembly) so the usings stand; what the module needs from them shows as undeclared names.
 namespace Bindable.Linq.Helpers { }

@@ -1,4 +1,4 @@
-// issue 31: namespaces the OPC export's files import and no part declares (declared empty here: an empty namespace of
+// Namespaces the OPC export's files import and no part declares (declared empty here: an empty namespace of
 // another assembly is not seen).
 namespace RALROVO.ApplicationModel.Services.HistoryEngine { }
 namespace RALROVO.Core.Text { }

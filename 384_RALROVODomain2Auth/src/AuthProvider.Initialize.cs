@@ -10,7 +10,7 @@ using DataModel = RALROVO.Domain2.Shared.DataModel;
 namespace RALROVO.Domain2.Auth
 {
     /// <summary>
-    /// issue 14: the start 410's engine calls (Domain2ApiImpl), written from that caller and from the constructor,
+    /// The start 410's engine calls (Domain2ApiImpl), written from that caller and from the constructor,
     /// which reads the same settings from app.config for the WCF host: here they come from the host's options,
     /// and the auth modules of this generation (395, 338, 429) are initialised with theirs.
     /// </summary>

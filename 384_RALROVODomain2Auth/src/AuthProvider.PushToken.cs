@@ -6,7 +6,7 @@ using RALROVO.Domain2.Shared.Audit;
 namespace RALROVO.Domain2.Auth
 {
     /// <summary>
-    /// issue 29: written from its caller (410's GetTokenInfo, which hands in the push token of the caller's mobile
+    /// Written from its caller (410's GetTokenInfo, which hands in the push token of the caller's mobile
     /// device): the latest token and vendor per user, held in the process as the auth tokens are.
     /// </summary>
     public partial class AuthProvider

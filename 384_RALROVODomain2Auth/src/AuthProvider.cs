@@ -53,7 +53,7 @@ namespace RALROVO.Domain2.Auth
             System.Configuration.Configuration configuration = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
             try
             {
-                // issue 14: the ASP.NET Core host has no app.config settings; it calls Initialize with its options instead.
+                // The ASP.NET Core host has no app.config settings; it calls Initialize with its options instead.
                 if (configuration.AppSettings.Settings["Auth.MaxValidTokensPerUser"] == null)
                 {
                     return;

@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.View
     public partial class AlarmLogView
         {
         /// <summary>
-        /// issue 31 (the class's column half never came; written from its fields and as 369's library element
+        /// (the class's column half never came; written from its fields and as 369's library element
         /// selector builds its grid): one column a row property, the grid settings kept under DataGridSessionKey,
         /// the user's sorts in UserSort (also the current sort) and no filter set. Each call drops what the
         /// previous one made.

@@ -76,7 +76,7 @@ namespace RALROVO.SharkPLC.IDE.View
 
         #region Construction
         /// <summary>
-        /// issue 31 (the constructor never came; written from its callers and the members beside it): the network
+        /// (the constructor never came; written from its callers and the members beside it): the network
         /// item's routing table as rows (none without a network item); a row's edits, an added or a removed row
         /// rebuild the result.
         /// </summary>

@@ -3,7 +3,7 @@ using RALROVO.Domain2.Shared.DataModel;
 namespace RALROVO.Domain2.Auth.Data
 {
     /// <summary>
-    /// issue 14: written from its callers (AuthProvider.CheckTokenValidityAsync, 410's EngineExtensions): whether a token
+    /// Written from its callers (AuthProvider.CheckTokenValidityAsync, 410's EngineExtensions): whether a token
     /// is valid, its user, and whether that user must change the auth data after the first login.
     /// </summary>
     public class CheckTokenValidityResult

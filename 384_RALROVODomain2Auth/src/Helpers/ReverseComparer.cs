@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace RALROVO.Domain2.Auth.Helpers
 {
     /// <summary>
-    /// issue 14: written from AuthProvider, its caller (no part declares it): orders by the given comparer, reversed,
+    /// Written from AuthProvider, its caller (no part declares it): orders by the given comparer, reversed,
     /// so the auth modules are tried from the highest auth type down.
     /// </summary>
     public class ReverseComparer<T> : IComparer<T>

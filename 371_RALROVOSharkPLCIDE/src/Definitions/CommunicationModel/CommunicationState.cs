@@ -22,7 +22,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CommunicationModel
         /// </summary>
         Faulted = 3,
         /// <summary>
-        /// issue 27: a started channel, as 375's state checks spell a running one
+        /// A started channel, as 375's state checks spell a running one
         /// </summary>
         Started = Running,
     }

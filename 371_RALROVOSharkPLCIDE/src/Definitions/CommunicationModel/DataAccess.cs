@@ -12,7 +12,7 @@ using RALROVO.SharkPLC.ImageParser;
 namespace RALROVO.SharkPLC.IDE.Definitions.CommunicationModel
 {
     /// <summary>
-    /// issue 27, written from its callers (the variable retrieval and the debug channel): the debug engine's
+    /// Written from its callers (the variable retrieval and the debug channel): the debug engine's
     /// reader of variable values. Connect logs in to the controller as its connection settings say and tells how
     /// the project there stands to the controller's compiled image; ReadData reads whole variable sections
     /// (grouped by the task that reads them) and decodes each value with the section's type, as the controller

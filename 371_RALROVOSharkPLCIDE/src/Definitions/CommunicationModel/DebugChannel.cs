@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CommunicationModel
     }
 
     /// <summary>
-    /// issue 27, written from its callers (the debug-mode switch, the debugger and alarm commands, the state
+    /// Written from its callers (the debug-mode switch, the debugger and alarm commands, the state
     /// wait): a controller's debug communication while the IDE is in remote debug. Open gives the controller
     /// its channel (closing one it had) and starts it on a thread of its own: it logs in, then every cycle
     /// carries out the actions handed to it, reads the controller's state into its StateModel and the values

@@ -204,7 +204,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.PortMonitor
     {
         WithoutTime,
         Present,
-        // issue 27: the other names of the views and parsers (371, 424): no time is without time, a known time is
+        // The other names of the views and parsers (371, 424): no time is without time, a known time is
         // present; a tag carrying its own timestamp gets nothing added (a new value)
         NoTime = WithoutTime,
         TimeKnown = Present,

@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel
         }
 
         /// <summary>
-        /// issue 27 (the interface's member never came): takes over the alarm tree of another model.
+        /// (the interface's member never came): takes over the alarm tree of another model.
         /// </summary>
         public bool Update(AlarmsModel source)
         {

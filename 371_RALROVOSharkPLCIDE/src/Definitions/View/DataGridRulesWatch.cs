@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View {
         }
 
         /// <summary>
-        /// issue 27 (the watch's debug columns): the controller of the row's watch entry, null without one.
+        /// (the watch's debug columns): the controller of the row's watch entry, null without one.
         /// </summary>
         internal static Item GetTargetPlc(object rowView) {
             return TryGetWatchVariableView(rowView)?.TargetPlc.GetElementSafe();

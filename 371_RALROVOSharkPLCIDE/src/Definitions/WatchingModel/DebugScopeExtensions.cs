@@ -7,7 +7,7 @@ using RALROVO.SharkPLC.IDE.Definitions.WatchingModel.Service;
 namespace RALROVO.SharkPLC.IDE.Definitions.WatchingModel
 {
     /// <summary>
-    /// issue 27, written from its callers (371's watch and property grid, 369's FBD editor): a code unit's
+    /// Written from its callers (371's watch and property grid, 369's FBD editor): a code unit's
     /// debug scope, the stop position its DebugScopeProperty holds, and whether it names a controller there is.
     /// </summary>
     public static class DebugScopeExtensions
@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.WatchingModel
         }
 
         /// <summary>
-        /// issue 31 (337's ST editor, 369's FBD editor): the breakpoints set in the document's code unit. While
+        /// (337's ST editor, 369's FBD editor): the breakpoints set in the document's code unit. While
         /// debugging remotely with a valid scope, those on the scope's controller only (where the editors set
         /// them then); else those on every controller (the editors set one on each).
         /// </summary>

@@ -1,7 +1,7 @@
 namespace RALROVO.ApplicationModel
 {
     /// <summary>
-    /// issue 27, written from its caller (371's watch refresh, which stamps the variables of the active code
+    /// Written from its caller (371's watch refresh, which stamps the variables of the active code
     /// editors): whether a view model is the active one; one that can't be activated is not.
     /// </summary>
     public static class ViewModelActivityExtensions

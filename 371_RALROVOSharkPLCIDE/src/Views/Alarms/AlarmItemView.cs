@@ -17,7 +17,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Input;
 
-// issue 27: the alarm point's definition is the build engine's alarm image definition (340)
+// The alarm point's definition is the build engine's alarm image definition (340)
 using AlarmDefinition = RALROVO.SharkPLC.IDE.Definitions.Tasks.AlarmImageDefinition;
 
 namespace RALROVO.SharkPLC.IDE.Views.Alarms

@@ -9,7 +9,7 @@ using RALROVO.SharkPLC.IDE.Definitions.ControllerStateModel;
 namespace RALROVO.SharkPLC.IDE.Views.ControllerState
 {
     /// <summary>
-    /// issue 27, written from its callers (the controller status tree: StatusView and the licence/certificate
+    /// Written from its callers (the controller status tree: StatusView and the licence/certificate
     /// rows), as the alarm tree's rows are: a row of one state model in the status view's flat list, with its
     /// "info" view, its children and its expansion; an expanded row keeps its visible descendants in the list.
     /// A row is a leaf unless its children are given (ChildrenSource).
@@ -85,7 +85,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerState
         }
     }
 
-    // issue 27: the info views of a task's exception, stack entry and interruption the status view registers
+    // The info views of a task's exception, stack entry and interruption the status view registers
 
     public class ExceptionInfoView : StatusInfoViewBase<ExceptionModel>
     {

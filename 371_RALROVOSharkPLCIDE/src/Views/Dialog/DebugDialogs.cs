@@ -10,7 +10,7 @@ using RALROVO.Drivers.SscpClient;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
-    // issue 27: the dialogs' logic the debug engine's commands show (371; 312's and 424's commissioning choose
+    // The dialogs' logic the debug engine's commands show (371; 312's and 424's commissioning choose
     // their controllers with SelectControllersDialog too), written from those callers. Their WPF views never
     // came and are not written: WPF does not run here.
 

@@ -7,7 +7,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 namespace RALROVO.SharkPLC.IDE.Views.PortMonitor
 {
     /// <summary>
-    /// issue 27, written from its callers (the port monitor views of 371 and 424's Modbus one): the port monitor
+    /// Written from its callers (the port monitor views of 371 and 424's Modbus one): the port monitor
     /// tab of one channel, telling whether the channel's port monitor is enabled and when that changes.
     /// </summary>
     public class PortMonitorTabBase : PropertyChangedNotifierBase, IDisposable

@@ -12,7 +12,7 @@ using RALROVO.SharkPLC.IDE.Views;
 namespace RALROVO.SharkPLC.IDE.Views.PortMonitor
 {
     /// <summary>
-    /// issue 27, written from its caller (424's address view editor, "Open port monitor"): the port monitor
+    /// Written from its caller (424's address view editor, "Open port monitor"): the port monitor
     /// tool, one controller chosen in <see cref="PlcSelector"/> and one tab (a <see cref="PortMonitorTabBase"/>,
     /// shown by the views registered for it) for each of that controller's channels.
     /// </summary>

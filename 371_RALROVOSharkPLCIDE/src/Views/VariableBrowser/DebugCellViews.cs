@@ -9,7 +9,7 @@ using RALROVO.Core.Extensions;
 
 namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 {
-    // issue 27: the debug columns' cells of the variable browser, the watch and the structured value editor (371's
+    // The debug columns' cells of the variable browser, the watch and the structured value editor (371's
     // grid rules), written from those callers: what a cell shows of one variable on one controller. Their WPF
     // templates never came and are not written: WPF does not run here.
 
@@ -55,7 +55,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 
     /// <summary>
     /// The variable's value read from the controller, and whether the controller has it in manual mode or
-    /// in communication error (the flags of its root variable's value node; issue 31, for 369's ports).
+    /// in communication error (the flags of its root variable's value node, for 369's ports).
     /// </summary>
     public class ValueView : ViewModelBase, IVariableRuntimeInfoView, IDisposable
     {

@@ -7,7 +7,7 @@ using RALROVO.SharkPLC.IDE.Definitions.WatchingModel;
 namespace RALROVO.SharkPLC.IDE.Views.Watching
 {
     /// <summary>
-    /// issue 27, written from its caller (the ribbon's "Debug scope" part, shown in remote debug): the debug scope
+    /// Written from its caller (the ribbon's "Debug scope" part, shown in remote debug): the debug scope
     /// of the active code document, the controller and instance its values are watched in. Its WPF view never
     /// came (WPF does not run here).
     /// </summary>

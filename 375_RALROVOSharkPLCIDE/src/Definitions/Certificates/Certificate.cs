@@ -8,7 +8,7 @@ using RALROVO.SharkPLC.IDE.Definitions.X509;
 namespace RALROVO.SharkPLC.IDE.Definitions.Certificates
 {
     /// <summary>
-    /// issue 31 (written from its callers, the certificate dialog's views): one shown field of a certificate;
+    /// (written from its callers, the certificate dialog's views): one shown field of a certificate;
     /// a group (Validity, PublicKeyInfo, Extensions, Sha256Fingerprints) holds its items as children.
     /// </summary>
     public sealed class CertificateProperty
@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Certificates
     }
 
     /// <summary>
-    /// issue 31 (written from its callers): a certificate as the certificate dialog shows it: its fields by
+    /// (written from its callers): a certificate as the certificate dialog shows it: its fields by
     /// CertificatePropertyType, and the certificate it issued in the same chain (Child).
     /// </summary>
     public sealed class Certificate : IX509Asset

@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Commands
 		public static readonly RoutedCommand SetParameters = new RoutedCommand("RALROVO.SharkPLC.IDE.Infrastructure.Controller.SetParameters", typeof(ControllerCommands));
 
 
-		// issue 31: the configuration export (the controller configuration item's command: the upload's file without
+		// The configuration export (the controller configuration item's command: the upload's file without
 		// sending it); named as its siblings
 		[Export]
 		public static readonly RoutedCommand ExportParameters = new RoutedCommand("RALROVO.SharkPLC.IDE.Infrastructure.Controller.ExportParameters", typeof(ControllerCommands));

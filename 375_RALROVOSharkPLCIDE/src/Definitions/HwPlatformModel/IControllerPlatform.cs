@@ -86,10 +86,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
 
         string TranslateFwVersion(PlcBasicInfo basicInfo);
 
-        /// <summary>issue 31: the name prefix of a new network interface of the type (the network tree's add command).</summary>
+        /// <summary>The name prefix of a new network interface of the type (the network tree's add command).</summary>
         string GetNetworkInterfaceName(Item controller, string nicType);
 
-        /// <summary>issue 31: the default interface an old solution gets (the network solution fix), or null.</summary>
+        /// <summary>The default interface an old solution gets (the network solution fix), or null.</summary>
         NetworkInterfaceParameters GetDefaultInterfaceLegacy(AdvancedNetworkParameters advancedNetwork);
     }
 

@@ -406,7 +406,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
     }
 
     /// <summary>
-    /// issue 31 (written from its callers): an interface's name is its type's XML key and a number (nic0,
+    /// (written from its callers): an interface's name is its type's XML key and a number (nic0,
     /// wlan0, vlan0…; a prefix chosen here, no part gives the platforms' own).
     /// </summary>
     public virtual string GetNetworkInterfaceName(Item controller, string nicType)
@@ -415,7 +415,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel
     }
 
     /// <summary>
-    /// issue 31: an old solution's one interface becomes the platform's first network card, fixed, the
+    /// An old solution's one interface becomes the platform's first network card, fixed, the
     /// default one and enabled (the solution fix then fills it from the old interface settings).
     /// </summary>
     public virtual NetworkInterfaceParameters GetDefaultInterfaceLegacy(AdvancedNetworkParameters advancedNetwork)

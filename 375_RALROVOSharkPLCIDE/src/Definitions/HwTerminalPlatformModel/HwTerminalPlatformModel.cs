@@ -129,7 +129,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HwTerminalPlatformModel
         /// <summary>
         /// A null assembly falls back to the assembly running this code for resource lookup.
         /// </summary>
-        /// <summary>issue 31: a terminal that must sit on a DSL network (275's terminal platforms name it; nothing reads it).</summary>
+        /// <summary>A terminal that must sit on a DSL network (275's terminal platforms name it; nothing reads it).</summary>
         public bool IsDslNetworkTerminalConstraint { get; }
 
         public ResourceTerminalPlatform( string resourceHwCapsName, Assembly sourceAssembly, string parametersId = null, string assignedDeviceParametersId = null, bool fullResourceName = false, bool isDslNetworkTerminalConstraint = false )

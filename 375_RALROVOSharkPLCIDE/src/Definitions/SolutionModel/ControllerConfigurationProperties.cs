@@ -75,7 +75,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         public static readonly PropertyDefinitionBase<bool> EnableDotnetProperty =
             PropertyDefinitions.DefineSimple("Controller.Configuration.EnableDotnet", (bool)false);
 
-        /// <summary> issue 31 (written from the network tree and the logging metadata): the routing table and the
+        /// <summary> (written from the network tree and the logging metadata): the routing table and the
         ///           logging settings, on the configurations that have the advanced network settings. </summary>
         [ItemDefinition]
         [Definition("config.param.Winruntime")]

@@ -255,7 +255,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             PropertyDefinitions.DefineSimple<string>("NetworkInterface.PinCode", null, null, DefaultFlags);
 
         /// <summary>
-        /// issue 31 (written from its callers, the network tree, its commands and the solution fix that
+        /// (written from its callers, the network tree, its commands and the solution fix that
         /// writes the interfaces as "Fixed" and "IsDefault" elements): an interface the platform gives (not
         /// removable), and the default one (it takes the legacy routing settings); both false by default.
         /// </summary>
@@ -284,7 +284,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             PropertyDefinitions.DefineSimple<bool>("NetworkInterface.IsDefault", false, null, DefaultFlags);
 
         /// <summary>
-        /// issue 31: the identifications of the interfaces a bridge joins (the tree shows them as its
+        /// The identifications of the interfaces a bridge joins (the tree shows them as its
         /// children, AddNetworkInterfaceReference adds one); written as "ReferencedInterfaces" items.
         /// </summary>
         [CompositionAttributes.ItemDefinition]
@@ -293,7 +293,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             PropertyDefinitions.DefineSimple<IEnumerable<string>>("NetworkInterface.ReferencedInterfaces", null, null, DefaultFlags);
 
         /// <summary>
-        /// issue 31 (164's MK platforms set it on the interfaces they give): an interface kept out of the uploaded
+        /// (164's MK platforms set it on the interfaces they give): an interface kept out of the uploaded
         /// configuration (the device sets it up itself); false by default.
         /// </summary>
         [CompositionAttributes.ItemDefinition]

@@ -81,7 +81,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 			PropertyDefinitions.DefineSimple<string>("NetworkService.dns", "192.168.1.1");
 
 		/// <summary>
-		/// issue 31 (written from the network tree's gateway setting): how the default gateway is given: the
+		/// (written from the network tree's gateway setting): how the default gateway is given: the
 		/// static gateway above (the default), the routing table, or none.
 		/// </summary>
 		[ItemDefinition]

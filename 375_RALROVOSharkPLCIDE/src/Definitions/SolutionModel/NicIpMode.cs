@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         None = 0,
         Static = 1,
         Dhcp = 2,
-        /// <summary>issue 31: the interface takes the address the device itself has (164's second MK port); a new value</summary>
+        /// <summary>The interface takes the address the device itself has (164's second MK port); a new value</summary>
         FromDevice = 3
     }
 }

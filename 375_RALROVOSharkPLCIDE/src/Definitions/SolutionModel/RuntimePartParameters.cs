@@ -189,7 +189,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             PropertyFlags.DocumentNeutral | PropertyFlags.ImportExport | PropertyFlags.Serialize
         );
         /// <summary>
-        /// issue 31 (written from the certificate metadata, which hides it in favour of its switches): the
+        /// (written from the certificate metadata, which hides it in favour of its switches): the
         /// certificate settings, on every runtime variant.
         /// </summary>
         [ItemDefinition, Definition(typeof(RuntimePartParameters))]

@@ -20,7 +20,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		public readonly static PropertyDefinitionBase<SdCardParameters> SdCardProperty =
 			PropertyDefinitions.DefineSimple<SdCardParameters>("RuntimePart.Storage", initializer: (x) => new SdCardParameters());
 
-		/// <summary>issue 31 (written from the controller's property grid rules): keep the history in RAM; off by default.</summary>
+		/// <summary>(written from the controller's property grid rules): keep the history in RAM; off by default.</summary>
 		[ItemDefinition]
 		[Definition(typeof(StorageParameters))]
 		public readonly static PropertyDefinitionBase<bool> UseHistoryInRamProperty =

@@ -12,7 +12,7 @@ using RALROVO.Drivers.SscpParser;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 31 (written from the HW tools' controller commands, HwToolCommandImpl and the status view): the
+    /// (written from the HW tools' controller commands, HwToolCommandImpl and the status view): the
     /// one-step controller operations, each a bundle of one task under the key HwToolsTaskMetadata names. Each
     /// logs in with the controller's connection parameters, sends its request and logs out; an SSCP error or a
     /// refused connection is reported on the controller (DeployTask.EmitError) and ends the task Failed.

@@ -17,7 +17,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 31 (written from its callers: the configuration commands and dialogs, the platform modules' task
+    /// (written from its callers: the configuration commands and dialogs, the platform modules' task
     /// steps): the controller's hardware configuration as the controller keeps it, the file /sys/hwcfg in the
     /// hardware-configuration WBXML (319's token table), an &lt;hwconfiguration&gt; root with a &lt;runtime&gt;
     /// element. The base steps map the runtime's network settings (runtime/lwip/ipv4: usedhcp, ip, mask,
@@ -140,7 +140,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     }
 
     /// <summary>
-    /// issue 31 (written from its callers: the configuration upload dialog and export command, the platform
+    /// (written from its callers: the configuration upload dialog and export command, the platform
     /// modules' steps): the inputs and messages of a configuration upload; ExportOnly writes the file beside the
     /// solution instead of sending it.
     /// </summary>

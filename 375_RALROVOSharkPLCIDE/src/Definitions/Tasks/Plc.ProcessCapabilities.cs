@@ -11,7 +11,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
-    /// <summary>issue 31 (written from its callers): a controller's capabilities read from it (RawData) and parsed.</summary>
+    /// <summary>(written from its callers): a controller's capabilities read from it (RawData) and parsed.</summary>
     public class ProcessCapabilitiesParams : TaskBundleParameters
     {
         public Item Controller { get; }
@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     }
 
     /// <summary>
-    /// issue 31 (written from its callers: the attach and runtime-upload commands, the platforms' own capability
+    /// (written from its callers: the attach and runtime-upload commands, the platforms' own capability
     /// files, 147's Init2 step): the controller's capabilities, the file /sys/hwcaps in WBXML with the
     /// hardware-configuration token table (a name chosen here), are downloaded (BundleDownload), then decoded
     /// and set on the controller (BundleParse: Init, the modules' Init2 steps, ParseConfigurationFile). The

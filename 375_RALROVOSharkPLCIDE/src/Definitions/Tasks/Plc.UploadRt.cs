@@ -98,7 +98,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         [Task(UploadRtBundleKey)]
         /// <summary>
-        /// issue 31 (written from the upload wizard's decision page, as UploadRtImpl judges it): the platform's runtime
+        /// (written from the upload wizard's decision page, as UploadRtImpl judges it): the platform's runtime
         /// suits the controller unless the version rules call it unsupported or the firmware too old; message is the
         /// rule's text.
         /// </summary>

@@ -7,7 +7,7 @@ using RALROVO.SharkPLC.IDE.Definitions.HwPlatformModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 31 (written from its callers, the runtime-upload command and wizard and UploadRtTask): the
+    /// (written from its callers, the runtime-upload command and wizard and UploadRtTask): the
     /// parameters of a runtime upload bundle. The upload task fills the versions and the version error
     /// text; the wait task and the command read them after the upload.
     /// </summary>

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.X509
 {
-    // issue 31: System (a store's built-in certificate; the certificate row shows it in normal weight) is named by
+    // System (a store's built-in certificate; the certificate row shows it in normal weight) is named by
     // the certificate view only; no parser gives it
     public enum X509AssetOrigin { Controller, External, System }
     public enum X509AssetType { Certificate, PrivateKey }

@@ -8,7 +8,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Certificates;
 namespace RALROVO.SharkPLC.IDE.Definitions.X509
 {
     /// <summary>
-    /// issue 31 (written from its callers, the certificate dialog's managers and download tab): PEM text of one
+    /// (written from its callers, the certificate dialog's managers and download tab): PEM text of one
     /// asset type, base64 in lines of the given length between "-----BEGIN label-----" and "-----END label-----"
     /// (CERTIFICATE, PRIVATE KEY; any "... PRIVATE KEY" label decodes as a key).
     /// </summary>
@@ -73,7 +73,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.X509
     }
 
     /// <summary>
-    /// issue 31: reads the assets of one type from PEM text (the controller's store files and the files the user
+    /// Reads the assets of one type from PEM text (the controller's store files and the files the user
     /// picks hold PEM); data is that text's bytes.
     /// </summary>
     public abstract class X509AssetParserBase : IX509AssetParser
@@ -103,7 +103,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.X509
     }
 
     /// <summary>
-    /// issue 31: certificates; a certificate issued by another one read with it becomes that one's child (one
+    /// Certificates; a certificate issued by another one read with it becomes that one's child (one
     /// chain per root), and the roots are returned.
     /// </summary>
     public class CertificateParser : X509AssetParserBase
@@ -144,7 +144,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.X509
         }
     }
 
-    /// <summary>issue 31: private keys, kept as their raw bytes.</summary>
+    /// <summary>Private keys, kept as their raw bytes.</summary>
     public class KeyParser : X509AssetParserBase
     {
         public override X509AssetType Type => X509AssetType.PrivateKey;

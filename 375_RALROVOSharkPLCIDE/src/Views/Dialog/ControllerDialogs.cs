@@ -18,7 +18,7 @@ using RALROVO.SharkPLC.IDE.Definitions.HwTerminalPlatformModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 
-// issue 31: the dialog logic of the HW tools' controller operations, written from their callers (HwToolCommandImpl's
+// The dialog logic of the HW tools' controller operations, written from their callers (HwToolCommandImpl's
 // attach, configuration, runtime, terminal, log and time commands; the status view). Their views never came; the
 // members are those the commands read, each page writing its choice into the wizard's shared result.
 namespace RALROVO.SharkPLC.IDE.Views.Dialog

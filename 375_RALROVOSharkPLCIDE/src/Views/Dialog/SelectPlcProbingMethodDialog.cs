@@ -148,7 +148,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         }
 
         /// <summary>
-        /// issue 31: the form the controller configuration item's commands use (no manual or address-range choice):
+        /// The form the controller configuration item's commands use (no manual or address-range choice):
         /// whether the reboot checkbox shows, its first value and its text.
         /// </summary>
         public SelectPlcProbingMethodDialog(ControllerOperationResultBase result, bool showCheckBox, bool defaultCheckBox, string checkBoxContent = null)
@@ -158,7 +158,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
             CheckBoxContent = checkBoxContent;
         }
 
-        /// <summary>issue 31: the reboot checkbox's text (null: the view's own).</summary>
+        /// <summary>The reboot checkbox's text (null: the view's own).</summary>
         public string CheckBoxContent { get; }
 
         #endregion Constructors

@@ -27,7 +27,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 {
 	public class ControllerConfigurationItemView : ViewModelBase, ISolutionItemView
 	{
-		// issue 31: the tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
+		// The tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
 		public string AutomationId => "ControllerConfigurationItemView";
 
 		#region IChild<SolutionDocumentView>, ISolutionItemView

@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
    /// </summary>
    public class NetworkInterfaceItemView : ViewModelBase, ISolutionItemView, IDeletable, ICompoundView<ISolutionItemView>, IDisposable
    {
-      // issue 31: the tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
+      // The tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
       public string AutomationId => "NetworkInterfaceItemView";
 
       ObservableCollectionImpl<ISolutionItemView> m_Children = new ObservableCollectionImpl<ISolutionItemView>();

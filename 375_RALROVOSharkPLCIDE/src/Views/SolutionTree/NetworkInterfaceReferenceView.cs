@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
    /// </summary>
    public class NetworkInterfaceReferenceView : ViewModelBase, ISolutionItemView, IDeletable, IDisposable
    {
-      // issue 31: the tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
+      // The tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
       public string AutomationId => "NetworkInterfaceReferenceView";
 
       public string NetworkInterfaceReferenceId { get; private set; }

@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree;
 
 public class NetworkItemView : ViewModelBase, ISolutionItemView, IFocusSelectOnLoad, IDisposable
 {
-    // issue 31: the tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
+    // The tree's automation id (ISolutionItemView), the class name as 419's solution items give theirs
     public string AutomationId => "NetworkItemView";
 
     private bool m_Disposed;

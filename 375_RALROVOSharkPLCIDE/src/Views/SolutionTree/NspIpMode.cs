@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
         /// </summary>
         RoutingTable,
         /// <summary>
-        /// issue 31: no address set (the network item's DNS mode when no DNS server is given); a new value
+        /// No address set (the network item's DNS mode when no DNS server is given); a new value
         /// </summary>
         Disabled
     }

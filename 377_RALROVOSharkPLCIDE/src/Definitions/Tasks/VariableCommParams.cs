@@ -7,7 +7,7 @@ using RALROVO.SharkPLC.ImageParser;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 31 (written from its caller, the OPC export): where a client reads a variable of a controller's last
+    /// (written from its caller, the OPC export): where a client reads a variable of a controller's last
     /// compilation, as the SSCP data points' deploy (424) resolves it: the communication uid of its root variable
     /// from the persistent id map, the offset and length of its value (a field path's member) in that variable's
     /// section. False when the variable is not in the compiled program (no id or no section).
