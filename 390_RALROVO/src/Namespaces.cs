@@ -1,5 +1,5 @@
 // Namespaces 390's files (and 250's) import but use nothing from; no part declares them.
-// Declared empty so the using directives resolve (issue 16).
+// Declared empty so the using directives resolve.
 namespace RALROVO.Core.Text { }
 namespace RALROVO.Core.Aop { }
 namespace RALROVO.Core.DataStructures { }

@@ -1,7 +1,7 @@
-// Generated-code pieces of the lexer and parser that never came (issue 16), in the plain shape the
+// Generated-code pieces of the lexer and parser that never came, in the plain shape the
 // ANTLR 3 C# target emits. The grammar never shipped: the decision tables hold only the start state
 // (DFA79/DFA184: the halves that never came); their Predict tries the alternatives instead
-// (PredictByTrial, issue 28). tokenNames is the token-type table, listed from the token constants the
+// (PredictByTrial). tokenNames is the token-type table, listed from the token constants the
 // parser declares (index = token type).
 #pragma warning disable 168, 219, 162
 using Antlr.Runtime;

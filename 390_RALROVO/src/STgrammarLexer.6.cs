@@ -148,7 +148,7 @@ public partial class STgrammarLexer : Lexer {
     }
 
     private class DFA174 : DFA {
-        // issue 28: the states SpecialStateTransition174 names: 0 takes the first digit ('0'..'9') to 1;
+        // The states SpecialStateTransition174 names: 0 takes the first digit ('0'..'9') to 1;
         // 1, 3, 4 and 7 are its special states 0..3 (after a digit, a run of digits, a '_', a longer
         // run); 5 accepts the exponent form (alternative 1, synpred5), 6 the fixed point (2, synpred6),
         // 2 the plain integer (3).

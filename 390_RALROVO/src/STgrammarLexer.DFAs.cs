@@ -1,6 +1,6 @@
-// The decision DFAs the generated code constructs but whose classes never came (issue 16), in the plain
+// The decision DFAs the generated code constructs but whose classes never came, in the plain
 // shape the ANTLR 3 C# target emits. The grammar and its tables never shipped: each Predict tries the
-// decision's alternatives (PredictByTrial, STgrammarLexer.Predict.cs, issue 28).
+// decision's alternatives (PredictByTrial, STgrammarLexer.Predict.cs).
 #pragma warning disable 168, 219, 162
 using Antlr.Runtime;
 

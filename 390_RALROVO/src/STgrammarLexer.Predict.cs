@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Antlr.Runtime;
 
 namespace RALROVO.SharkPLC.Compiler {
-// The lexer's decisions without their tables (issue 28). The grammar and the prediction tables never
+// The lexer's decisions without their tables. The grammar and the prediction tables never
 // shipped, but every token rule and every alternative is there with its backtracking guards, so a
 // decision is made as ANTLR 3's lexer makes it with backtracking: each alternative is tried with mark,
 // state.backtracking++ and rewind, the longest match wins and a tie goes to the earlier alternative.

@@ -2,7 +2,7 @@ using Antlr.Runtime;
 
 namespace RALROVO.SharkPLC.Compiler {
 // The older ANTLR 3 C# runtime's name for the default token channel, which one lexer part still
-// uses; the 3.5 runtime calls it TokenChannels.Default (issue 16).
+// uses; the 3.5 runtime calls it TokenChannels.Default.
 public partial class STgrammarLexer : Lexer
 {
     private const int DEFAULT_TOKEN_CHANNEL = TokenChannels.Default;

@@ -1,8 +1,8 @@
-// The decision DFAs the generated code constructs but whose classes never came (issue 16): the loop
+// The decision DFAs the generated code constructs but whose classes never came: the loop
 // continuations of orExpression (89), xorExpression (90), andExpression (92), mulExpression (96),
 // postfixOperExpression (101) and the statement list of assignmentStatement (109). Written in the plain
 // shape the ANTLR 3 C# target emits; the grammar and its tables never shipped, so each Predict decides
-// from the next token, as the rules' follow sets show (issue 28): the loop goes on while that token
+// from the next token, as the rules' follow sets show: the loop goes on while that token
 // starts another round (its operator, a postfix operator, another statement), and ends otherwise.
 #pragma warning disable 168, 219, 162
 using Antlr.Runtime;

@@ -1,4 +1,4 @@
-// The rule-return classes the generated parser uses but which never came (issue 16). Written in the
+// The rule-return classes the generated parser uses but which never came. Written in the
 // plain shape the ANTLR 3 C# target emits: an AST rule-return scope with the fields the rules set.
 using System.Collections.Generic;
 using Antlr.Runtime;

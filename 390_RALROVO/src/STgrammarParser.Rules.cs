@@ -1,4 +1,4 @@
-// The parser rules the generated code calls but which never came (issue 16): statement (with the
+// The parser rules the generated code calls but which never came: statement (with the
 // ifStatement/caseStatement rules it names and their sub-statements), mulExpression, powerExpression,
 // unaryExpression, objectAccess, indexAccess, assignmentStatementOper, typeSpecification,
 // derivedTypeSpecification, arrayFieldInitialValue, realLiteral and bitstringLiteral.

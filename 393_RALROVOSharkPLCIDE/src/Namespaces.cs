@@ -1,4 +1,4 @@
-// issue 31: namespaces 393's files import that no part declares (or only empty, in another module; the graphic
+// Namespaces 393's files import that no part declares (or only empty, in another module; the graphic
 // data model's are named only by the web exporter's usings, which use none of their types). Declared empty here
 // (an empty namespace is not seen from another assembly) so the usings stand.
 namespace IDE.Definitions.HmiGraphicEditor { }

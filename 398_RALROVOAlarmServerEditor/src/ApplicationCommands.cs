@@ -1,4 +1,4 @@
-// issue 13: the CTP ribbon (Microsoft.Windows.Controls.Ribbon) is the framework's System.Windows.Controls.Ribbon,
+// The CTP ribbon (Microsoft.Windows.Controls.Ribbon) is the framework's System.Windows.Controls.Ribbon,
 // whose buttons take plain commands: its RibbonCommand is a RoutedUICommand
 using RibbonCommand = System.Windows.Input.RoutedUICommand;
 

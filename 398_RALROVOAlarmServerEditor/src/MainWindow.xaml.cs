@@ -129,7 +129,7 @@ namespace RALROVO.AlarmServer.Editor
         {
             // Owner is set so the modal dialog stays above the main window and is centred and
             // minimised with it.
-            // issue 13: the profiles editor is 386's ConnectionProfilesEditor (the services and the profile store
+            // The profiles editor is 386's ConnectionProfilesEditor (the services and the profile store
             // as the connection dialog gives them)
             var dlg = new ConnectionProfilesEditor(new[] { ServerIdentity.SERVICE_AlarmServer }) { ConnectionProfilesService = new FileConnectionProfilesService(), Owner = this };
             dlg.ShowDialog();
@@ -181,7 +181,7 @@ namespace RALROVO.AlarmServer.Editor
             InitializeComponent();
             // The skin dictionary is merged after InitializeComponent, so it joins any resources
             // the XAML already declared.
-            // issue 13: the framework's Ribbon has no skins (PopularApplicationSkins was the CTP ribbon's); it takes the system theme
+            // The framework's Ribbon has no skins (PopularApplicationSkins was the CTP ribbon's); it takes the system theme
             // Resources.MergedDictionaries.Add(PopularApplicationSkins.Office2007Black);
         }
 

@@ -41,7 +41,7 @@ using RALROVO.Core.Persistence.Serialization;
 		public string Password { get; set; }
 		public byte SscpAddress { get; set; }
 		public string ProxyId { get; set; }
-		/// <summary>issue 31: the device's time zone (the web export's config carries it; not saved here).</summary>
+		/// <summary>The device's time zone (the web export's config carries it; not saved here).</summary>
 		public string TimeZone { get; set; }
 		public List<Variable> Variables { get; private set; }
 		public List<SscpAlarmPoint> AlarmPoints { get; private set; }

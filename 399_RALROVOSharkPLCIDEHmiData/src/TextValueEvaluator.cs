@@ -15,7 +15,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData
 		public string StringFormat { get; set; }
 
 		/// <summary>
-		/// issue 32 (357's date-time indicator): the time zone a date-time value is shown in, written as the
+		/// (357's date-time indicator): the time zone a date-time value is shown in, written as the
 		/// "timeZone" attribute only when set.
 		/// </summary>
 		public string TimeZone { get; set; }

@@ -25,7 +25,7 @@ using RALROVO.Core.Persistence.Serialization;
 		public int Length { get; set; }
 		public int Offset { get; set; }
 		public byte Type { get; set; }
-		/// <summary>issue 31: the time zone source of a system date-time variable (the web export's config carries it; not saved here).</summary>
+		/// <summary>The time zone source of a system date-time variable (the web export's config carries it; not saved here).</summary>
 		public string TimeZoneSource { get; set; }
 		#endregion
 

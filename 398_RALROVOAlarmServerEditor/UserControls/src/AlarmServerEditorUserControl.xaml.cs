@@ -17,7 +17,7 @@ using MessageBox = RALROVO.Controls.Wpf.MessageBox;
 namespace RALROVO.AlarmServer.UserControls
 {
     /// <summary>
-    /// The alarm-server editor control (issue 13: never came; written from 398's MainWindow). Its data context
+    /// The alarm-server editor control (never came; written from 398's MainWindow). Its data context
     /// is an <see cref="AlarmServerEditor"/>; it handles the editor's commands: a new configuration, open and save
     /// as a file (ServerConfiguration's own format), download from and upload to the alarm server (the
     /// alarm-server workers of 341, as the messaging editor 408 runs them in the progress dialog), and the

@@ -18,7 +18,7 @@ using RALROVO.ApplicationModel.Definitions.CompositionAttributes;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
-    // issue 31: the library's Core (its Gettext), not the HMI base's RALROVO.SharkPLC.IDE.Core
+    // The library's Core (its Gettext), not the HMI base's RALROVO.SharkPLC.IDE.Core
     using Core = RALROVO.Core;
 
     public static class DeployTaskWeb

@@ -11,7 +11,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Validation;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 31: the upload of a graphic HMI's exported files, written from its callers (the web upload to a
+    /// The upload of a graphic HMI's exported files, written from its callers (the web upload to a
     /// controller, the terminal's upload list): the device's memory limits checked over the files, and a
     /// terminal's files queued for its uploader.
     /// </summary>

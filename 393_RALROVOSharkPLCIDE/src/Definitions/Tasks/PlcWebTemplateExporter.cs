@@ -155,7 +155,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 		private static WebpanelDirectory[] m_WebpanelDirectories;
 
-		// issue 31: an alarm variable's communication uid, as the HMI offsets resolve it (the id map of a
+		// An alarm variable's communication uid, as the HMI offsets resolve it (the id map of a
 		// controller or the uid section of a data source); 0 when the variable has none.
 		private static uint GetCommUid(VariableSection section, object idMap)
 		{

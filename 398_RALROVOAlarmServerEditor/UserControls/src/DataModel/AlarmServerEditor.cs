@@ -6,7 +6,7 @@ using RALROVO.AlarmServer.Shared.Configuration;
 namespace RALROVO.AlarmServer.DataModel
 {
     /// <summary>
-    /// The alarm-server editor's data context (issue 13: never came; written from 398's MainWindow, which takes
+    /// The alarm-server editor's data context (never came; written from 398's MainWindow, which takes
     /// it always to hold a configuration and stops its update on closing). A configuration comes new, from a
     /// file, or from the alarm server (<see cref="AlarmServerConfigurationView.Client"/> set); it is saved to a
     /// file or uploaded.

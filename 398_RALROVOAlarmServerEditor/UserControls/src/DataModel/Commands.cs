@@ -3,7 +3,7 @@ using System.Windows.Input;
 namespace RALROVO.AlarmServer.DataModel
 {
     /// <summary>
-    /// The alarm-server editor's commands (issue 13: never came; written from 398's MainWindow, which relays each
+    /// The alarm-server editor's commands (never came; written from 398's MainWindow, which relays each
     /// ribbon command to them with the editor control as target, where AlarmServerEditorUserControl handles them).
     /// </summary>
     public static class Commands

@@ -18,7 +18,7 @@ namespace RALROVO.SharkPLC.Compiler
         /// </summary>
         ProcessOnlyChanged = 0x00000004,
         /// <summary>
-        /// issue 31: the flag the ST editor's completion (337) recompiles with; no phase reads it, it grants nothing.
+        /// The flag the ST editor's completion (337) recompiles with; no phase reads it, it grants nothing.
         /// </summary>
         DoNotAddCheckedGM = 0x00000008
     }

@@ -7,7 +7,7 @@ using RALROVO.AlarmServer.Shared.Configuration;
 namespace RALROVO.AlarmServer.DataModel.View
 {
     /// <summary>
-    /// An alarm-server configuration as the editor holds it (issue 13: never came; written from 398's callers):
+    /// An alarm-server configuration as the editor holds it (never came; written from 398's callers):
     /// the configuration, the alarm server it was downloaded from, and the refresh of its alarm points' states
     /// from that server (StartRefresh/StopRefresh; the window stops it on closing). While updating, the states
     /// changed since the last call (<see cref="AlarmServerClient.GetChangedStates"/>) become the points'

@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.Compiler.Ast
             FEdge = 1 << 9,
             External = 1 << 12,
             Global = 1 << 13,
-            // issue 31: a PERSISTENT section's flag, which the ST editor's refactoring (337) tests; the parser
+            // A PERSISTENT section's flag, which the ST editor's refactoring (337) tests; the parser
             // knows no such section and sets this bit on no group
             Persistent = 1 << 3,
         }

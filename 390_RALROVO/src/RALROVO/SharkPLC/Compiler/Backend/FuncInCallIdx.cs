@@ -3,7 +3,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
     /// <summary>
     /// Argument indexes of a built-in function call: 0 and 1 are the ENO and EN slots
     /// (GenConditionalEval, PushArgumentsSkipEnEno), so the first real argument is index 2.
-    /// Written from its callers (issue 16): the class never came.
+    /// Written from its callers: the class never came.
     /// </summary>
     internal static class FuncInCallIdx
     {

@@ -92,7 +92,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
         DebugInfo,
         /// <summary>
         /// Operations the sasm translator names (and emits nothing for) but which came with no IF
-        /// class; written from that switch (issue 16).
+        /// class; written from that switch.
         /// </summary>
         ControlFlow,
         ArrayInit,

@@ -606,7 +606,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend {
 		/// skipInitialValue declares a parameter's "._value" buffer (internal, written by the prologue,
 		/// so it has no initial value); global leaves out the IN/OUT keywords (a program's variables).
 		/// (Its callers name these parameters; the declaration had declareInternal/omitFlagInOut/
-		/// vkOverride/addFlags for the same four, issue 16.)
+		/// vkOverride/addFlags for the same four.)
 		/// </summary>
 		public void CGGenerateCode(Variable st,
 			bool skipInitialValue = false, bool global = false, Variable.Kind? overrideVarKind = default,

@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
 {
     /// <summary>
     /// The built-in functions GenerateBifCodeGenMap names but whose generators never came
-    /// (issue 16): numeric and time conversions, time arithmetic, date/time concat and split,
+    ///: numeric and time conversions, time arithmetic, date/time concat and split,
     /// time totals and the string functions. Written from the map, the base library's
     /// prototypes (Library.cs) and the generators beside them, with the same instructions.
     /// Time values are 64-bit counts as the lexer writes them (TimeConversions): TIME, TOD, DATE

@@ -6,7 +6,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
 {
     /// <summary>
     /// The call translation of the sasm generator and the ENO store of the built-in functions,
-    /// which never came (issue 16). Written from their callers (Translate's Operation.Call,
+    /// which never came. Written from their callers (Translate's Operation.Call,
     /// GenConditionalEval), from the callee side CGGenerateCallableCode emits (parameters in
     /// prototype order: ENO and EN first; by-value inputs as values, outputs, in-outs and
     /// structured or string inputs as addresses, NULL when left out; a method reads its object

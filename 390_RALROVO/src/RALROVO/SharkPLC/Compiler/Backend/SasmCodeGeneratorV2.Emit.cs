@@ -6,7 +6,7 @@ using RALROVO.SharkPLC.Compiler.STLib;
 namespace RALROVO.SharkPLC.Compiler.Backend
 {
     /// <summary>
-    /// The line writers of the sasm generator, which never came (issue 16); written from their
+    /// The line writers of the sasm generator, which never came; written from their
     /// callers. <c>m_Code</c> is the unit's output, where the declarations are written; the lines of a
     /// body go to the code fragment PushCodeBuilder opens, and PopCodeBuilder closes it and returns its
     /// text (which the caller writes on, e.g. <c>m_Code.Append(PopCodeBuilder())</c>, or keeps, as a

@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 {
 	/// <summary>
 	/// Phase 4 of the compiler (<c>Compiler.Generate_NeedsLock</c>): the semantic analysis of a unit,
-	/// run after the three declaration phases (issue 16 wrote the frame, issue 28 the checks). A
+	/// run after the three declaration phases. A
 	/// visitor walked over the unit's executable code in the analysis phase (declarations, types and
 	/// initial values are the declaration parser's), so the nodes the declaration check marked
 	/// ignored are passed over. It resolves names by <see cref="ScopeRules"/> (every executable block

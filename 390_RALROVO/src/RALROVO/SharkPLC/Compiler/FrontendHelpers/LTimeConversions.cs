@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.Compiler.FrontendHelpers
     /// The long (L-prefixed) time literals: LTIME, LTOD, LDT, LDATE. Their values are nanoseconds
     /// (TimeFormatHelpers divides them by 100 to get CLR ticks), counted from the same StartStamp as
     /// <see cref="TimeConversions"/>, whose checks and errors they share. Written from its callers
-    /// (the lexer, TimeFormatHelpers, the sasm generator), issue 16: the class never came.
+    /// (the lexer, TimeFormatHelpers, the sasm generator), the class never came.
     /// </summary>
     public static class LTimeConversions
     {

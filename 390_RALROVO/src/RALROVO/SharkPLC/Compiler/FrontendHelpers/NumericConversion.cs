@@ -6,7 +6,7 @@ using System.Numerics;
 namespace RALROVO.SharkPLC.Compiler.FrontendHelpers
 {
     /// <summary>
-    /// The literal conversions the grammar's actions call (issue 16: the class never came; written from
+    /// The literal conversions the grammar's actions call (the class never came; written from
     /// those calls and the messages it reports). Like <see cref="TimeConversions"/>, a radix conversion
     /// gives the value as decimal digits and reports a problem through the recognizer.
     /// </summary>

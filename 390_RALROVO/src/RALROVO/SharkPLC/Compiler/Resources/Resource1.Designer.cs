@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.Compiler.Resources {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
-    ///   (issue 16: the class and its .resx never came; only the four keys StringTemplateFormatter reads.)
+    ///   (the class and its .resx never came; only the four keys StringTemplateFormatter reads.)
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

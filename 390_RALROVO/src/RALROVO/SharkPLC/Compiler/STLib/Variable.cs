@@ -3,7 +3,7 @@ namespace RALROVO.SharkPLC.Compiler.STLib
     /// <summary>
     /// A declared variable (or parameter, or structure field) of a POU, a structure or the global
     /// scope: its type, its kind (VAR, VAR_INPUT…), its modifiers, access and persistency.
-    /// Written from its callers in 390 and 250 (issue 16): the class never came.
+    /// Written from its callers in 390 and 250: the class never came.
     /// </summary>
     public class Variable : LibraryElement
     {
@@ -15,12 +15,12 @@ namespace RALROVO.SharkPLC.Compiler.STLib
             Invalid, Default, Variable, ExternalKind, ExtWithDirect,
             Temporary = Temp, VarTemp = Temp, VarInput = In, VarOutput = Out, VarInOut = Inout,
             Input = In, Output = Out, InOut = Inout,
-            // issue 18: a literal constant's kind (340's metadata export leaves its value to the property); a new value
+            // A literal constant's kind (340's metadata export leaves its value to the property); a new value
             ConstantLiteral = ExtWithDirect + 1,
-            // issue 31: the kinds the refactoring module (283) names for a variable bound to hardware and one
+            // The kinds the refactoring module (283) names for a variable bound to hardware and one
             // mapped through another; the compiler gives no variable these kinds (new values)
             HardVariable, MappingVia,
-            // issue 31: the kind the ST editor's refactoring (337) names for an enumeration's value; enumeration
+            // The kind the ST editor's refactoring (337) names for an enumeration's value; enumeration
             // values are no variables here, so no variable has it (a new value)
             EnumerationValue
         }
@@ -29,7 +29,7 @@ namespace RALROVO.SharkPLC.Compiler.STLib
 
         public enum AccessModifiers { None, Constant, Public }
 
-        // issue 31: Persistent, the persistency the ST and FBD editors (337, 369) name beside Retain; the parser
+        // Persistent, the persistency the ST and FBD editors (337, 369) name beside Retain; the parser
         // knows no PERSISTENT section and gives no variable this value (a new value)
         public enum Persistency { Auto, NonRetain, Retain, Constant, Persistent }
 

@@ -4,7 +4,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
 {
     /// <summary>
     /// The two-argument Format the callers use on the shared formatters (Formatters.*): formats
-    /// with no outer provider. Written from its callers (issue 16): it never came.
+    /// with no outer provider. Written from its callers: it never came.
     /// </summary>
     public static class FormatterExtensions
     {
