@@ -11,7 +11,7 @@ using RALROVO.Domain2.Shared.DebugDiagnostic;
 namespace RALROVO.NetCore.Domain2.Host
 {
     /// <summary>
-    /// issue 14: the start of the ASP.NET Core Domain2 server, which no part holds. It binds 410's options from
+    /// The start of the ASP.NET Core Domain2 server, which no part holds. It binds 410's options from
     /// appsettings.json (one section each), creates the engine (which starts the store on MariaDB and the auth
     /// provider) and serves 406's controllers with Kestrel at Urls (127.0.0.1).
     /// </summary>

@@ -5,7 +5,7 @@ using RALROVO.Domain2.Shared.Audit;
 namespace RALROVO.Domain2.Engine
 {
     /// <summary>
-    /// issue 29: written from its callers (the role setting operations in Domain2ApiImpl.Permissions.cs): the engine's
+    /// Written from its callers (the role setting operations in Domain2ApiImpl.Permissions.cs): the engine's
     /// logger, set by Domain2ApiImpl when it starts, and the audit context of the running call, which these
     /// operations take over as their caller (BaseResponseCreator) hands it in and give back when they end.
     /// </summary>

@@ -1,7 +1,7 @@
 namespace RALROVO.Domain2.Engine
 {
     /// <summary>
-    /// issue 29: the operation kinds SetDomainAsync checks in a request's OperType, numbered as 261's
+    /// The operation kinds SetDomainAsync checks in a request's OperType, numbered as 261's
     /// DeterminePermissionType reads an operType (0 create, 1 update).
     /// </summary>
     internal static class DB

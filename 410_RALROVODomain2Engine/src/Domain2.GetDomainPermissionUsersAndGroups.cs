@@ -23,7 +23,7 @@ namespace RALROVO.Domain2.Engine
     {
         public async Task<GetDomainPermissionUsersAndGroupsResponse> GetDomainPermissionUsersAndGroups(GetDomainPermissionUsersAndGroupsRequest req, UserInfoBase authUser, AuditMessageCtx auditMessageCtx)
         {
-            var permissionCtx = PermissionContext.GetDomainPermissionUsersAndGroups; // issue 29: the operation this method implements (Domain2Names-joins.md)
+            var permissionCtx = PermissionContext.GetDomainPermissionUsersAndGroups; // The operation this method implements (Domain2Names-joins.md)
             // The predicate marks the value invalid when it is missing or Guid.Empty. Later lines
             // read req.Domain.Value, which relies on this check.
             EngineExtensions.CheckInputValue(req.Domain, "domain", d => !d.HasValue || d == Guid.Empty);

@@ -58,7 +58,7 @@ namespace RALROVO.Domain2.Engine
                         // any keys and deleted when it reports none, so sending only the Guid asks
                         // for a delete.
                         var keysToUpdateByNullValue = info.GetKeysToUpdateByNullValueNoGuid<ContactInfo, ContactInfo.ContactInfoKeys>();
-                        // issue 29: 261's ContactInfo carries no creation date (DateCreatedUTC has no
+                        // 261's ContactInfo carries no creation date (DateCreatedUTC has no
                         // counterpart, Domain2Names-joins.md), so there is nothing to strip here.
                         if (keysToUpdateByNullValue.Count > 0)
                         {
@@ -66,7 +66,7 @@ namespace RALROVO.Domain2.Engine
                             permissionType, permissionCtx))
                             {
                                 await Store.Store.GetInstance().UpdateContactInfoAsync(info, 
-                                    keysToUpdateByNullValue /* issue 29: DateModifiedUTC has no counterpart; the sent keys are written */
+                                    keysToUpdateByNullValue /* DateModifiedUTC has no counterpart; the sent keys are written */
                                 , transactionName, auditMessageCtx);
                             }
                             else
@@ -318,7 +318,7 @@ namespace RALROVO.Domain2.Engine
 
         /// <summary>
         /// Returns the user's effective role in the domain, or Unknown when none matches.
-        /// issue 29: 261's model holds one DomainInfoRole (the owning domain); the roles in other
+        /// 261's model holds one DomainInfoRole (the owning domain); the roles in other
         /// domains are the store's external-domain rows (GetUserExternalDomainsAsync), so the
         /// effective roles are those two together.
         /// </summary>

@@ -127,7 +127,7 @@ namespace RALROVO.Domain2.Engine
 
         private async Task<Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>> GetDomainExternalUsersAsync_InternalMerged(Guid domainId, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            // issue 29: the store gives the roles held directly and those reached through groups (no part declares the
+            // The store gives the roles held directly and those reached through groups (no part declares the
             // role-list query this read was written for); per user the highest role wins, as before
             var usersRoles = await Domain2.Store.Store.GetInstance().GetDomainExternalUsersAsync(domainId, transactionName, auditMessageCtx);
             return usersRoles.Item1.Concat(usersRoles.Item2).GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.Max(y => y.Value));
@@ -135,7 +135,7 @@ namespace RALROVO.Domain2.Engine
 
         private async Task<Dictionary<Guid, DomainInfoRole.DomainInfoRoleKeys_Role>> GetDomainExternalGroupsAsync_InternalMerged(Guid domainId, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            // issue 29: the store gives the roles held directly and those reached through groups (no part declares the
+            // The store gives the roles held directly and those reached through groups (no part declares the
             // role-list query this read was written for); per group the highest role wins, as before
             var groupsRoles = await Domain2.Store.Store.GetInstance().GetDomainExternalGroupsAsync(domainId, transactionName, auditMessageCtx);
             return groupsRoles.Item1.Concat(groupsRoles.Item2).GroupBy(x => x.Key).ToDictionary(x => x.Key, x => x.Max(y => y.Value));

@@ -153,7 +153,7 @@ namespace RALROVO.Domain2.Engine
                     userInfo.UserInfoBase.CheckInputsToNull(UserInfoBase.UserInfoBaseKeys.DomainInfoRole);
                     // name must not be empty
                     userInfo.UserInfoBase.UserInfoBaseData.CheckInputsToNullAnToStringEmpty(UserInfoBaseData.UserInfoBaseDataKeys.Name);
-                    // email (issue 29: 261 keeps it in UserInfoDetail.Mail) is filled with an empty
+                    // email (261 keeps it in UserInfoDetail.Mail) is filled with an empty
                     // string below when not sent
                     // over domain mandatory
                     userInfo.UserInfoBase.DomainInfoRole.CheckInputsToNullAnToStringEmpty(DomainInfoRole.DomainInfoRoleKeys.Role);

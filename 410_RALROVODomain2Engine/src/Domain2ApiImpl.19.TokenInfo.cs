@@ -14,7 +14,7 @@ using RALROVO.Domain2.Shared.DataModel;
 
 namespace RALROVO.Domain2.Engine
 {
-    // issue 29: left out of the build (406's csproj). GetTokenInfoAsync (Domain2ApiImpl.cs, its _Internal body)
+    // Left out of the build (406's csproj). GetTokenInfoAsync (Domain2ApiImpl.cs, its _Internal body)
 is the built GetTokenInfo; this inner handler is an alternate no route calls.
     public partial class Domain2ApiImpl
     {

@@ -32,7 +32,7 @@ namespace RALROVO.Domain2.Engine
         #region === GetUserDevices ===
         public async Task<GetUserDevicesResponse> GetUserDevices(GetUserDevicesRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
         {
-            // issue 29: the operation this handler implements (Domain2Names-joins.md)
+            // The operation this handler implements (Domain2Names-joins.md)
             var permissionCtx = PermissionContext.GetUserDevices;
             // Determine proper permission type for the authenticated user
             PermissionTypes authenticatedUserPermType =
@@ -64,7 +64,7 @@ namespace RALROVO.Domain2.Engine
             {
                 res.GlobalResult = new GlobalResult()
                 {
-                    Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT // issue 29: the partial-data result 261 gives a filtered read
+                    Result = (uint)DomainExceptionType.USR_PART_DATA_RIGHT // The partial-data result 261 gives a filtered read
                 };
             }
             return res;

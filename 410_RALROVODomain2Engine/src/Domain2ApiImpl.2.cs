@@ -259,7 +259,7 @@ namespace RALROVO.Domain2.Engine
                 var userId = authUser.UserInfoBaseData.FullyQualifiedName == "Ds2Config{EA7D0604-04DC-4F6D-B329-B3EFB7FE5F14}\\ServiceAccount" ? authUser.OwnerContext_Domain : (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, resetLink.User, null, null, null, null, true, true, true, false, String.Empty, auditMessageCtx))[0].OwnerContext_Domain;
 
                 //*** check possible auth info if is correct and changes are allowed ***********
-                // issue 29: the new login data (UserNewAuthInfo) decides; the request's own AuthInfo (the
+                // The new login data (UserNewAuthInfo) decides; the request's own AuthInfo (the
                 // caller's sign-in, absent with a token) made a reset by token a silent no-op
                 if (req.GetUserNewAuthInfoRaw() != null)
                 {

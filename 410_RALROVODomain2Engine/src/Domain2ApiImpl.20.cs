@@ -36,7 +36,7 @@ namespace RALROVO.Domain2.Engine
             AuditMessageCtx auditMessageCtx,
             bool authUserChangeAfter1stLogin = false)
         {
-            // issue 29: the operation this method implements, and the diagnostic BaseResponseCreator put in the audit context
+            // The operation this method implements, and the diagnostic BaseResponseCreator put in the audit context
             var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainInfo;
             var debugDiagnostic = auditMessageCtx.DebugDiagnostic;
             /* Audit */
@@ -202,14 +202,14 @@ namespace RALROVO.Domain2.Engine
             bool authUserChangeAfter1stLogin,
             AuditMessageCtx auditMessageCtx)
         {
-            var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSetting; // issue 29: the operation this method implements
+            var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSetting; // The operation this method implements
             GetDomainDefaultSettingResponse rs = new GetDomainDefaultSettingResponse();
             // No domain Guid is passed, so the permission type is determined without a target
             // domain.
             var permissionTypeDeterminedByEngine = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, null, null);
             auditMessageCtx.PermType = (PermissionDataKeys.PermissionTypes)permissionTypeDeterminedByEngine;
 
-            // issue 29: no domain asked → the store's defaults (null domain); the two reads fill the
+            // No domain asked → the store's defaults (null domain); the two reads fill the
             // response, each filtered by the caller's permission as 261's setters do.
             var resultMaxUsers = await Store.Store.GetInstance().GetDomainLimitationsAsync(null, null, auditMessageCtx);
             var tmpMaxUsersOfAuthType = await Store.Store.GetInstance().GetDomainAuthTypePolicyAsync(null, null, null, auditMessageCtx);

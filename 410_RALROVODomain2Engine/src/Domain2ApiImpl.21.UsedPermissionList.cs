@@ -21,14 +21,14 @@ using System.Threading.Tasks;
 
 namespace RALROVO.Domain2.Engine
 {
-    // issue 29: moved out of Domain2ApiImpl.21.cs and left out of the build: a GetDomainUsedPermissionList written against another
+    // Moved out of Domain2ApiImpl.21.cs and left out of the build: a GetDomainUsedPermissionList written against another
     // model (store GetDomainPermissionRolesAsync, HelperFunctions.ConstructDKeys, response Set_Participant) that nothing calls;
     // Domain2ApiImpl.22.cs holds the one built
     public partial class Domain2ApiImpl
     {
 		public async Task<GetDomainUsedPermissionListResponse> GetDomainUsedPermissionList(GetDomainUsedPermissionListRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
 		{
-			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainUsedPermissionList; // issue 29: the operation this method implements
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainUsedPermissionList; // The operation this method implements
 			auditMessageCtx.PermType = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, (System.Guid?)null, req.Domain, null);
 
 			GetDomainUsedPermissionListResponse res = new GetDomainUsedPermissionListResponse();

@@ -25,7 +25,7 @@ namespace RALROVO.Domain2.Engine
 	{
 		public async Task<GetDomainDefaultSettingResponse> GetDomainDefaultSetting(GetDomainDefaultSettingRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
 		{
-			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSetting; // issue 29: the operation this method implements
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSetting; // The operation this method implements
 			// The permission type is stored on the audit context before any store call, so the
 			// lookups below are audited with it.
 			auditMessageCtx.PermType = PermissionExtension.DeterminePermissionType(authUser, permissionCtx, (System.Guid?)null, req.Domain, null);
@@ -61,7 +61,7 @@ namespace RALROVO.Domain2.Engine
 
 		public async Task<GetDomainDefaultSettingBasedOnLinkCodeResponse> GetDomainDefaultSettingBasedOnLinkCode(GetDomainDefaultSettingBasedOnLinkCodeRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
 		{
-			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSettingBasedOnLinkCode; // issue 29: the operation this method implements
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainDefaultSettingBasedOnLinkCode; // The operation this method implements
 			PermissionDataKeys.PermissionTypes permType = PermissionDataKeys.PermissionTypes.READ;
 			auditMessageCtx.PermType = permType;
 

@@ -20,7 +20,7 @@ namespace RALROVO.Domain2.Engine
 			// req.Domain.Value is read below, so this check must stay first.
 			req.Domain.CheckInputValue("domain", x => x.HasValue ? x == Guid.Empty : true);
 
-			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainUsedPermissionList; // issue 29: the operation this method implements
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetDomainUsedPermissionList; // The operation this method implements
 			PermissionDataKeys.PermissionTypes permType = authUser.DeterminePermissionType(permissionCtx, null, req.Domain);
 			auditMessageCtx.PermType = permType;
 
@@ -48,7 +48,7 @@ namespace RALROVO.Domain2.Engine
 			try
 			{
 				//1. Internal Users who do have **explicit/"DEFINED"** permissions -> permissions
-				// issue 29: the store's read, with permissions (includes_PermissionInfos); the cache/attribute switches have no counterpart
+				// The store's read, with permissions (includes_PermissionInfos); the cache/attribute switches have no counterpart
 				var users = await Store.Store.GetInstance().GetUserInfoBaseAsync(req.Domain, null, null, null, null, null,
 						false, false, false, true, tranId, auditMessageCtx);
 				addPermissionsActionToDict(users.SelectMany(u => u.PermissionInfo_Effective));

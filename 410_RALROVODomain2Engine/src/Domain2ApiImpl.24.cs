@@ -27,7 +27,7 @@ namespace RALROVO.Domain2.Engine
             var rt = new GetGroupInfoResponse();
 
             PermissionDataKeys.PermissionContext permissionCtxDomain = PermissionDataKeys.PermissionContext.GetGroupInfo;
-            // issue 29: the operation this method implements, and the diagnostic BaseResponseCreator put in the audit context
+            // The operation this method implements, and the diagnostic BaseResponseCreator put in the audit context
             PermissionDataKeys.PermissionContext permissionCtxGroup = PermissionDataKeys.PermissionContext.GetGroupInfo;
             var debugDiagnostic = auditMessageCtx.DebugDiagnostic;
             Dictionary<string, string> filter = req.Filter.ConvertToDictionary();

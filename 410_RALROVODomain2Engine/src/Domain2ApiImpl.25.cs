@@ -23,7 +23,7 @@ namespace RALROVO.Domain2.Engine
         {
             PermissionContext permissionContext = PermissionContext.GetGroupUsersAndGroups;
             PermissionContext relationPermissionContext = PermissionContext.GetGroupUsersAndGroups;
-            PermissionContext permissionCtx = PermissionContext.GetGroupUsersAndGroups; // issue 29: the operation this method implements
+            PermissionContext permissionCtx = PermissionContext.GetGroupUsersAndGroups; // The operation this method implements
 
             var permType = authUser.DeterminePermissionType(permissionCtx, ctxDomainGuid: req.Domain);
             var groupInfo = new GroupInfo() { OwnerContext_Domain = req.Domain };
@@ -97,7 +97,7 @@ namespace RALROVO.Domain2.Engine
         #region Domain
         public async Task<AddGroupToDomainResponse> AddGroupToDomainAsync(AddGroupToDomainRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
         {
-            PermissionContext permissionCtx = PermissionContext.AddGroupToDomain; // issue 29: the operation this method implements
+            PermissionContext permissionCtx = PermissionContext.AddGroupToDomain; // The operation this method implements
             //!Input check
             {
                 DomainInfoRole.DomainInfoRoleKeys_Role roleForCheckInput = DomainInfoRole.DomainInfoRoleKeys_Role.Member;

@@ -23,7 +23,7 @@ namespace RALROVO.Domain2.Engine
         {
             // Checks on users use this merged user context, while the separate domain check below
             // uses App_UserAPI alone.
-            // issue 29: the operation this method implements; ToUserPermissionContext has no counterpart
+            // The operation this method implements; ToUserPermissionContext has no counterpart
             // in 261, whose contexts are plain operations (Domain2Names-joins.md)
             var permissionCtxUser = PermissionContext.GetUserBaseInfo;
             var filterDict = req.Filter.ConvertToDictionary();
@@ -83,7 +83,7 @@ namespace RALROVO.Domain2.Engine
                 req.OrderBy.ConvertToDictionary(),
                 req.PageFrom, req.PageTo,
                 includingDomainInfoDetail: req.IncludingDomainInfo == true ? true : false,
-                includingUserInfoBaseData: true, includingUserInfoDetail: true, // issue 29: the base info is these two parts
+                includingUserInfoBaseData: true, includingUserInfoDetail: true, // The base info is these two parts
                 includingPermissions: req.IncludingPermissionInfo == true ? true : false,
                 transactionName: null,
                 auditMessageCtx: auditMessageCtx

@@ -18,7 +18,7 @@ using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 
 namespace RALROVO.Domain2.Engine
 {
-    // issue 29: moved out of Domain2ApiImpl.28.cs and left out of the build: an AddUserToDomainAsync written against another request
+    // Moved out of Domain2ApiImpl.28.cs and left out of the build: an AddUserToDomainAsync written against another request
     // model (DomainUser, DomainUsers, OverwriteSameIdentityProviderUser, DomainInfoDetail.DomainHighLevel) that nothing calls;
     // Domain2ApiImplAccount_user_domain_mgmt.cs holds the one built
     public partial class Domain2ApiImpl

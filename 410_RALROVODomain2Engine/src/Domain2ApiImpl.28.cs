@@ -27,7 +27,7 @@ namespace RALROVO.Domain2.Engine
 		public async Task<GetUserPermissionListForDomainResponse> GetUserPermissionListForDomainAync(GetUserPermissionListForDomainRequest req,
            UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)
         {
-            var permissionCtxUser = PermissionDataKeys.PermissionContext.GetUserPermissionListForDomain; // issue 29: the operation this method implements
+            var permissionCtxUser = PermissionDataKeys.PermissionContext.GetUserPermissionListForDomain; // The operation this method implements
             // *** 检查输入参数 ***
             var permType = authUser.DeterminePermissionType(permissionCtxUser, req.User, req.Domain);
             auditMessageCtx.PermType = permType;

@@ -24,7 +24,7 @@ using Newtonsoft.Json.Linq;
 
 namespace RALROVO.Domain2.Engine
 {
-    // issue 29: moved out of Domain2ApiImpl.3.cs and left out of the build: the typed domain reads written against another model
+    // Moved out of Domain2ApiImpl.3.cs and left out of the build: the typed domain reads written against another model
     // (GetDomainInfoRequest.Domain/OnlyEnable, a store GetDomainInfoAsync/GetDomainDefaultSettingAsync, DomainDefaultSettings lists);
     // Domain2ApiImpl.DomainReads.Api.cs hands the same requests to the handlers on 261's model (.20.cs, .21.cs)
     public partial class Domain2ApiImpl

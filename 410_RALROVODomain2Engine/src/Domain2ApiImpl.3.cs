@@ -201,7 +201,7 @@ namespace RALROVO.Domain2.Engine
             return await EngineExtensions.BaseResponseCreator(getUserDevices, Logger, permissionCtx, debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    // issue 29: the handler on 261's request (Guid, Domain, Application) is GetUserDevices (19.cs)
+                    // The handler on 261's request (Guid, Domain, Application) is GetUserDevices (19.cs)
                     return await GetUserDevices(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
                 }, true, true);
         }

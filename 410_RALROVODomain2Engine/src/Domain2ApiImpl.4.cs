@@ -197,7 +197,7 @@ namespace RALROVO.Domain2.Engine
                             // taken from the external-user maps. The read lock is requested per
                             // user inside the transaction.
                             UserInfoBase userBaseInfo = checkPermissionHelperFunc(
-                                (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, userId, null, null, null, null, false, true, req.IncludingUserInfoDetail ?? false, req.IncludingPermissionInfoForDomain ?? false, transactionName, auditMessageCtx) /* issue 29: the store read in full (Domain2Names-joins.md) */)[0],
+                                (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, userId, null, null, null, null, false, true, req.IncludingUserInfoDetail ?? false, req.IncludingPermissionInfoForDomain ?? false, transactionName, auditMessageCtx) /* The store read in full (Domain2Names-joins.md) */)[0],
                                 externalUsers.Item1[userId]
                                 );
                             UserInfoFull userFull = null;
@@ -243,7 +243,7 @@ namespace RALROVO.Domain2.Engine
                                 // Same load and permission path as the role loop, but with the
                                 // role taken from the group map.
                                 UserInfoBase userBaseInfo = checkPermissionHelperFunc(
-                                    (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, userId, null, null, null, null, false, true, req.IncludingUserInfoDetail ?? false, req.IncludingPermissionInfoForDomain ?? false, transactionName, auditMessageCtx) /* issue 29: the store read in full (Domain2Names-joins.md) */)[0],
+                                    (await Store.Store.GetInstance().GetUserInfoBaseAsync(null, userId, null, null, null, null, false, true, req.IncludingUserInfoDetail ?? false, req.IncludingPermissionInfoForDomain ?? false, transactionName, auditMessageCtx) /* The store read in full (Domain2Names-joins.md) */)[0],
                                     externalUsers.Item2[userId]
                                     );
                                 UserInfoFull userFull = null;

@@ -93,7 +93,7 @@ namespace RALROVO.Domain2.Engine
                 }
 
                 return new SetAddressInfoResponse() { };
-            }); // issue 29: useTransaction has no counterpart; the store writes run in their own transaction
+            }); // UseTransaction has no counterpart; the store writes run in their own transaction
         }
 
         #endregion
@@ -136,7 +136,7 @@ namespace RALROVO.Domain2.Engine
 
                 return new DeleteDomainResponse() { };
 
-            }); // issue 29: useTransaction has no counterpart; the store writes run in their own transaction
+            }); // UseTransaction has no counterpart; the store writes run in their own transaction
         }
 
         #endregion
@@ -180,7 +180,7 @@ namespace RALROVO.Domain2.Engine
 
                 return new DeleteContactInfoResponse() { };
 
-            }); // issue 29: useTransaction has no counterpart; the store writes run in their own transaction
+            }); // UseTransaction has no counterpart; the store writes run in their own transaction
         }
 
         #endregion
@@ -225,7 +225,7 @@ namespace RALROVO.Domain2.Engine
 
                 return new DeleteAddressInfoResponse() { };
 
-            }); // issue 29: useTransaction has no counterpart; the store writes run in their own transaction
+            }); // UseTransaction has no counterpart; the store writes run in their own transaction
         }
 
         #endregion

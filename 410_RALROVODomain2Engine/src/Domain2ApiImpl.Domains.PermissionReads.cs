@@ -18,7 +18,7 @@ using RALROVO.Domain2.Engine.Extensions;
 
 namespace RALROVO.Domain2.Engine
 {
-    // issue 29: moved out of Domain2ApiImpl.Domains.cs and left out of the build: two typed permission reads written against another
+    // Moved out of Domain2ApiImpl.Domains.cs and left out of the build: two typed permission reads written against another
     // model (UserInfoBase.UserID, GetDomainPermissionUsersAndGroupsRequest.ID/Name, store GetDomainPermissionsAsync/
     // GetDomainPermissionUsersAndGroupsAsync); Domain2ApiImpl.PermissionReads.Api.cs hands the requests to the handlers on 261's
     // model (.22.cs, Domain2.GetDomainPermissionUsersAndGroups.cs)

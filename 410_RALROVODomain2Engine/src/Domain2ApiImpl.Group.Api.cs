@@ -8,7 +8,7 @@ using RALROVO.Domain2.Shared.RemoteData;
 namespace RALROVO.Domain2.Engine
 {
     /// <summary>
-    /// issue 29: the typed group reads the routes of Domain2ApiImpl.Group.cs call (GetGroupInfoAsync(req, debugDiagnostic),
+    /// The typed group reads the routes of Domain2ApiImpl.Group.cs call (GetGroupInfoAsync(req, debugDiagnostic),
     /// GetGroupUsersAndGroupsAsync(req, debugDiagnostic)), written as their sibling operations are: BaseResponseCreator
     /// authenticates the caller under the operation's context, and the handler with the caller and the audit context
     /// (Domain2ApiImpl.24.cs, .25.cs) does the work.

@@ -7,7 +7,7 @@ using RALROVO.Domain2.Shared.RemoteData;
 namespace RALROVO.Domain2.Engine
 {
     /// <summary>
-    /// issue 29: the typed permission reads the routes call (Domain2ApiImpl.7.cs), handing each request, as the sibling
+    /// The typed permission reads the routes call (Domain2ApiImpl.7.cs), handing each request, as the sibling
     /// operations do, to its handler on 261's model: GetDomainUsedPermissionListAsync (Domain2ApiImpl.22.cs) and
     /// GetDomainPermissionUsersAndGroups (Domain2.GetDomainPermissionUsersAndGroups.cs).
     /// </summary>

@@ -19,7 +19,7 @@ namespace RALROVO.Domain2.Engine
 {
 	public partial class Domain2ApiImpl
 	{
-		// issue 29: the activity scope these operations start is off (LogActivity.ForceStart)
+		// The activity scope these operations start is off (LogActivity.ForceStart)
 		private const bool LOGGING_ENABLED = false;
 		#region Public
 		public async Task<SetRoleDefaultSettingResponse> SetRoleDefaultSettingAsync(
@@ -28,7 +28,7 @@ namespace RALROVO.Domain2.Engine
 			bool authUserChangeAfter1stLogin,
 			AuditMessageCtx auditMessageCtx)
 		{
-			var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleDefaultSetting; // issue 29: the operation this method implements
+			var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleDefaultSetting; // The operation this method implements
 			var context = string.Empty;
 			// The audit context is obtained or replaced before the null-user check, but that check
 			// sits outside the try block, so a missing user throws without reaching EndOfService.
@@ -116,7 +116,7 @@ namespace RALROVO.Domain2.Engine
 			bool authUserChangeAfter1stLogin,
 			AuditMessageCtx auditMessageCtx)
 		{
-			var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleDefaultSetting; // issue 29: the operation this method implements
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleDefaultSetting; // The operation this method implements
 			var context = string.Empty;
 			auditMessageCtx = AppControl.Instance.AuditCtx.GetOrReplaceIfExist(auditMessageCtx);
 			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.USR_NO_RIGHT, "No user provided!");
@@ -199,7 +199,7 @@ namespace RALROVO.Domain2.Engine
 			bool authUserChangeAfter1stLogin,
 			AuditMessageCtx auditMessageCtx)
 		{
-			var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleLimitSetting; // issue 29: the operation this method implements
+			var permissionCtx = PermissionDataKeys.PermissionContext.SetRoleLimitSetting; // The operation this method implements
 			var context = string.Empty;
 			auditMessageCtx = AppControl.Instance.AuditCtx.GetOrReplaceIfExist(auditMessageCtx);
 			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.USR_NO_RIGHT, "No user provided!");
@@ -276,7 +276,7 @@ namespace RALROVO.Domain2.Engine
 			bool authUserChangeAfter1stLogin,
 			AuditMessageCtx auditMessageCtx)
 		{
-			var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleLimitSetting; // issue 29: the operation this method implements
+			var permissionCtx = PermissionDataKeys.PermissionContext.GetRoleLimitSetting; // The operation this method implements
 			var context = string.Empty;
 			auditMessageCtx = AppControl.Instance.AuditCtx.GetOrReplaceIfExist(auditMessageCtx);
 			if (authUser == null) throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.USR_NO_RIGHT, "No user provided!");

@@ -17,7 +17,7 @@ using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 namespace RALROVO.Domain2.Engine
 {
     /// <summary>
-    /// issue 29: the first step of the two-step domain registration, written from its callers: the
+    /// The first step of the two-step domain registration, written from its callers: the
     /// route (Domain2ApiImpl.7.cs, "/admin/json/set/registerDomain_phase1"), the second step
     /// (Domain2ApiImpl.5.cs: it reads the registration link by code, wants the domain in state
     /// REGISTRATION and its administrator named by the link's User, and activates both) and the

@@ -75,7 +75,7 @@ namespace RALROVO.Domain2.Engine
                                         var adminAuthInfo = req.GetDomainInfoRaw().GetFirstValueAsArrayOfKVP(DomainInfoFull.DomainInfoFullKeys.AdminInfo.ToString());
                                         if (adminAuthInfo?.Length > 0)
                                         {                                            
-                                            // issue 29: the admin's whole raw entry: its AuthInfo list holds the AuthData values
+                                            // The admin's whole raw entry: its AuthInfo list holds the AuthData values
                                             // (its UserInfoBase part, handed before, holds none)
                                             EngineExtensions.FillAuthDataFromKVData(domainInfo.AdminInfo[0].AuthInfo, adminAuthInfo[0]); //that's only one admin in AdminInfo
                                         }

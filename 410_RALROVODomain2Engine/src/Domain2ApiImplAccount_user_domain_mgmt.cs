@@ -41,7 +41,7 @@ namespace RALROVO.Domain2.Engine
 
             #endregion
 
-            var permissionCtx = PermissionDataKeys.PermissionContext.AddUserToDomain; // issue 29: the operation this method implements
+            var permissionCtx = PermissionDataKeys.PermissionContext.AddUserToDomain; // The operation this method implements
             var tranId = "AddUserToDomain_" + Guid.NewGuid().ToString();
             var store = Store.Store.GetInstance();
             // All store calls below carry tranId, so one rejected or missing user rolls back every

@@ -36,7 +36,7 @@ namespace RALROVO.Domain2.Engine
 
             #endregion
 
-            var permissionCtx = PermissionDataKeys.PermissionContext.ChangeUserDomainRole; // issue 29: the operation this method implements
+            var permissionCtx = PermissionDataKeys.PermissionContext.ChangeUserDomainRole; // The operation this method implements
             var tranId = "ChangeUserDomainRole_" + Guid.NewGuid().ToString();
             var store = Store.Store.GetInstance();
             store.StartTransaction(tranId, false);

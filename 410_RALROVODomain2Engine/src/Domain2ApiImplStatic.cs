@@ -4,7 +4,7 @@ using RALROVO.Domain2.Shared.RemoteData;
 namespace RALROVO.Domain2.Engine
 {
     /// <summary>
-    /// issue 29: written from its caller (GetSystemLimitsAsync, Domain2ApiImpl.Domains.cs: "the limits come from a static
+    /// Written from its caller (GetSystemLimitsAsync, Domain2ApiImpl.Domains.cs: "the limits come from a static
     /// source and do not depend on the request or the caller"): the system limitations and their usage as the store holds them.
     /// </summary>
     internal static class Domain2ApiImplStatic

@@ -18,7 +18,7 @@ using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 
 namespace RALROVO.Domain2.Engine
 {
-    // issue 29: left out of the build (406's csproj). An inner GetRoleDefaultSetting nothing calls (store
+    // Left out of the build (406's csproj). An inner GetRoleDefaultSetting nothing calls (store
 GetRoleDefaultSettingAsync, TryParseEnum and a response built from a list: none declared);
 Domain2ApiImpl.Permissions.cs's GetRoleDefaultSettingAsync is the one built.
     public partial class Domain2ApiImpl

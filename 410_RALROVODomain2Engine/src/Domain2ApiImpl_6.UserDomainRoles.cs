@@ -17,7 +17,7 @@ using PermissionDataKeys = RALROVO.Domain2.Shared.Permissions.PermissionDataKeys
 
 namespace RALROVO.Domain2.Engine
 {
-    // issue 29: moved out of Domain2ApiImpl_6.cs and left out of the build: AddUserToDomain and ChangeUserDomainRole written
+    // Moved out of Domain2ApiImpl_6.cs and left out of the build: AddUserToDomain and ChangeUserDomainRole written
     // against another role model (PermissionDataKeys.DomainRoleKeys Viewer/Editor/Admin, a store AddOrRemoveUserDomainRoleAsync,
     // Changes, request members User/Role no part declares); Domain2ApiImpl_6.cs hands both requests to the handlers written on
     // 261's request model

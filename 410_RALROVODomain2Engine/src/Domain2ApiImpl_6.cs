@@ -104,7 +104,7 @@ public partial class Domain2ApiImpl : IDisposable
 
 
     /// <summary>
-    /// issue 29: hands the request, as the sibling operations do, to the handler written on 261's request model
+    /// Hands the request, as the sibling operations do, to the handler written on 261's request model
     /// (Domain2ApiImplAccount_user_domain_mgmt.cs: the users of req.Users, each with its role).
     /// </summary>
     public async Task<AddUserToDomainResponse> AddUserToDomainAsync(AddUserToDomainRequest addUserToDomainRequest,
@@ -117,7 +117,7 @@ public partial class Domain2ApiImpl : IDisposable
     }
 
     /// <summary>
-    /// issue 29: hands the request, as the sibling operations do, to the handler written on 261's request model
+    /// Hands the request, as the sibling operations do, to the handler written on 261's request model
     /// (Domain2ApiImplAccount_user_mgmt.cs: the users of req.Users, each with its role).
     /// </summary>
     public async Task<ChangeUserDomainRoleResponse> ChangeUserDomainRoleAsync(ChangeUserDomainRoleRequest ChangeUserDomainRoleRequest,

@@ -21,7 +21,7 @@ using Newtonsoft.Json;
 
 namespace RALROVO.Domain2.Engine
 {
-    // issue 29: moved out of Domain2ApiImpl_User.cs and left out of the build: a GetUserPermissionListForDomain written against
+    // Moved out of Domain2ApiImpl_User.cs and left out of the build: a GetUserPermissionListForDomain written against
     // another request model (Filter, Guid, Including..., PermissionInfo.UserRoleGuid, a store AccessTransaction) that nothing calls once
     // the typed entry point hands the request to Domain2ApiImpl.28.cs's handler, written on 261's request (User, Domain)
     public partial class Domain2ApiImpl

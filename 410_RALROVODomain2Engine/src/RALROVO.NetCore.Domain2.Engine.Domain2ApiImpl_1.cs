@@ -36,7 +36,7 @@ namespace RALROVO.Domain2.Engine
                             , bool authUserChangeAfter1stLogin
                             , AuditMessageCtx auditMessageCtx)
         {
-            var permissionCtx = PermissionDataKeys.PermissionContext.ChangeGroupDomainRole; // issue 29: the operation this method implements
+            var permissionCtx = PermissionDataKeys.PermissionContext.ChangeGroupDomainRole; // The operation this method implements
             string transactionId = null;
             // Serves only as the out target for the parse done during input validation.
             DomainInfoRoleKeys_Role roleForCheckInput = default(DomainInfoRoleKeys_Role);
@@ -180,7 +180,7 @@ namespace RALROVO.Domain2.Engine
                           , bool authUserChangeAfter1stLogin
                           , AuditMessageCtx auditMessageCtx)
         {
-            var permissionCtx = PermissionDataKeys.PermissionContext.GetPermissionList; // issue 29: the operation this method implements
+            var permissionCtx = PermissionDataKeys.PermissionContext.GetPermissionList; // The operation this method implements
             var permList = AllPermissionDataBase.GetPermissionDatabase();
 
 
@@ -199,7 +199,7 @@ namespace RALROVO.Domain2.Engine
                                 Guid = x.Guid
                             }));
 
-            // issue 29: OWNED has no counterpart; READ is what 261's GetPermissionList relation requires
+            // OWNED has no counterpart; READ is what 261's GetPermissionList relation requires
             var permType = PermissionDataKeys.PermissionTypes.READ;
 
             auditMessageCtx.PermType = permType;

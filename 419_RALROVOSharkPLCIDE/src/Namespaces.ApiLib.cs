@@ -1,2 +1,2 @@
-// Namespaces 419's files import and use nothing from (issue 17): declared empty.
+// Namespaces 419's files import and use nothing from: declared empty.
 namespace ApiLib { }

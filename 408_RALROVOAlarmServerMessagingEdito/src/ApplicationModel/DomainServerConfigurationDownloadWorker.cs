@@ -8,7 +8,7 @@ using DialogServerIdentity = RALROVO.Dialogs.Wpf.ServerIdentity;
 namespace RALROVO.AlarmServer.ApplicationModel
 {
     /// <summary>
-    /// Reads the domain's users and groups for the messaging editor (issue 13: 408's worker never came;
+    /// Reads the domain's users and groups for the messaging editor (408's worker never came;
     /// written from its call): logged in at the domain server of the connection profile through 360's
     /// editor client, as the alarm-server editors read the domain.
     /// </summary>

@@ -3,7 +3,7 @@ using System;
 namespace RALROVO.ASPNetCore.ActiveLogging
 {
     /// <summary>
-    /// issue 29: written from its callers (Domain2ApiImpl.Permissions.cs, which start every role setting operation in
+    /// Written from its callers (Domain2ApiImpl.Permissions.cs, which start every role setting operation in
     /// one with LOGGING_ENABLED = false and Level.DisableAll): an activity scope that logs nothing at that level.
     /// </summary>
     public static class LogActivity

@@ -633,7 +633,7 @@ namespace RALROVO.Domain2.Engine.Extensions
 		#endregion
 
 		/// <summary>
-		/// issue 29: written from its callers (the role setting reads in Domain2ApiImpl.Permissions.cs): whether the
+		/// Written from its callers (the role setting reads in Domain2ApiImpl.Permissions.cs): whether the
 		/// asked domain is one the predicate accepts, or the asked role (a DomainInfoRoleKeys_Role value) is below the
 		/// user's own role in its domain.
 		/// </summary>

@@ -268,7 +268,7 @@ namespace RALROVO.SCADA.Shared.Data
 	{
 		Stop = 0,
 		LocalStart = 1,
-		// The steps of a start the plug-ins test (issue 30); a project start (StartProject) carries
+		// The steps of a start the plug-ins test; a project start (StartProject) carries
 		// them all. Stop and LocalStart are written by name (project behaviours), so the plug-ins'
 		// Run/RunRuntime are LocalStart at their callers (136's alarm server tests bit 1 where its
 		// newer copy 263 tests Run).

@@ -38,7 +38,7 @@ namespace RALROVO.SCADA.Shared.Diagnostics
 		InternalException = StartFailed,
 		StopError = StopFailed,
 		StoppedWithError = StopFailed,
-		// the plug-ins' names (issue 30): a sub-plugin marked Precreated, StartProcess or Ok (232) is
+		// the plug-ins' names: a sub-plugin marked Precreated, StartProcess or Ok (232) is
 		// started next only while it still counts as starting
 		Precreated = Starting,
 		StartProcess = Starting,

@@ -14,7 +14,7 @@ namespace RALROVO.SCADA.Shared.Diagnostics
     Inited,
     Started,
     Eval,
-    // the plug-ins' names for their sub-plugins' phases (issue 30)
+    // the plug-ins' names for their sub-plugins' phases
     Precreated = None,
     NotRunning = None,
     Stopped = None,

@@ -12,7 +12,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess
         /// </summary>
         public bool Changed;
 
-        /// <summary>The item's current version (the modules' answers, issue 30).</summary>
+        /// <summary>The item's current version (the modules' answers).</summary>
         public string Version;
 
         /// <summary>The name of an item a name identifies (a schema image).</summary>

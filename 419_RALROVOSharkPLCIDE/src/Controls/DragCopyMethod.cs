@@ -7,7 +7,7 @@ using RALROVO.Core.Persistence.Serialization;
 namespace RALROVO.SharkPLC.IDE.Controls
 {
     /// <summary>
-    /// issue 17 (written from its caller, the solution's drag adapter): drags what the view model copies
+    /// (written from its caller, the solution's drag adapter): drags what the view model copies
     /// (<see cref="ICopyPaste.Copy"/>), as a copy, under <see cref="DataFormat"/>.
     /// </summary>
     public class DragCopyMethod : IDrag

@@ -6,7 +6,7 @@ using RALROVO.Core.Persistence.Serialization;
 namespace RALROVO.SharkPLC.IDE.Controls
 {
     /// <summary>
-    /// issue 17 (written from its callers, the solution's and the FBD editor's drop adapters): a drop of what a
+    /// (written from its callers, the solution's and the FBD editor's drop adapters): a drop of what a
     /// <see cref="DragCopyMethod"/> dragged is pasted into the target (<see cref="ICopyPaste.Paste"/>) when it
     /// accepts it.
     /// </summary>

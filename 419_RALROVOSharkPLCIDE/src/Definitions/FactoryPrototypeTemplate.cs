@@ -5,7 +5,7 @@ using RALROVO.Core.Persistence.Xml;
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
     /// <summary>
-    /// issue 17 (no part declares it; written from the channel export, its only caller, and the import
+    /// (no part declares it; written from the channel export, its only caller, and the import
     /// beside it): a prototype in the form of a hardware definition file, the "template" root in the
     /// namespace the channel import (OnChannelImport_Executed) reads .hw files with.
     /// </summary>

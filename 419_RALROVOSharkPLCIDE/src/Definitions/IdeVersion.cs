@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     using Microsoft.Deployment.WindowsInstaller;
 
     /// <summary>
-    /// The IDE version a solution was saved with, or of an installed or running IDE (issue 17: written
+    /// The IDE version a solution was saved with, or of an installed or running IDE (written
     /// from its callers: the launcher 252, <see cref="IdeVersionValidator"/>, the solution's
     /// <c>IdeVersionProperty</c> set on save, the solution fixes that compare revisions). A solution
     /// stores it under its <c>IdeVersionProperty</c> element as the attributes product, version and
@@ -53,7 +53,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         public string DisplayName => IsSet ? $"{ProductName} {VersionNumber}".Trim() : String.Empty;
 
         /// <summary>
-        /// issue 31 (375's network solution fix asks for the 2.x versions): the version number's dot-separated parts,
+        /// (375's network solution fix asks for the 2.x versions): the version number's dot-separated parts,
         /// false when it has none or one is no number.
         /// </summary>
         public bool GetProductVersionParts(out int[] parts)

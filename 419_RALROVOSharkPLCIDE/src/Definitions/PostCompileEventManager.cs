@@ -9,7 +9,7 @@ using Microsoft.Practices.Composite.Presentation.Events;
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
     /// <summary>
-    /// issue 17, written from its callers (419's clone/paste/rename of code units, the close-solution
+    /// Written from its callers (419's clone/paste/rename of code units, the close-solution
     /// command, 283's rename, 369's FBD refactoring): actions that wait for a project's next
     /// compilation. When BuildEvents.CompilationFinishedEvent names the project, its actions run on a
     /// background thread, each after its delay (ms; none when not given), in the order they were added, and are dropped;

@@ -6,7 +6,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     /// <summary>
     /// Shared holder of the project types the modules export under "ProjectTypeDescription" (type id
     /// and file extension), by which a project file given to open finds its item type. Written
-    /// from its callers (issue 17: 419's solution start, 340) in the style of the editors'
+    /// from its callers (419's solution start, 340) in the style of the editors'
     /// imports holders.
     /// </summary>
     public sealed class SolutionImports

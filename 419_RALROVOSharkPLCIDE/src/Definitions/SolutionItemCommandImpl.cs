@@ -313,7 +313,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         #endregion SetActiveConfigurationCommand
 
         #region AddDataPointCommand
-        // (issue 17: m_DefaultAddDataPointParameter, the names AddDataPoint takes without parameters, is the one
+        // (m_DefaultAddDataPointParameter, the names AddDataPoint takes without parameters, is the one
         // in SolutionItemCommandImpl.3.cs that its callback reads; a second declaration here, read by nothing, was dropped)
 
         [ItemDefinition]

@@ -5,7 +5,7 @@ using RALROVO.ApplicationModel.View.SimplePropertyGrid;
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>
-    /// issue 17, written from its caller (the GSM alarm channel's Commands property opens it in a
+    /// Written from its caller (the GSM alarm channel's Commands property opens it in a
     /// dialog) and its sibling, 154's CommandsEditor over CommandsItemEditor: the commands of all
     /// selected GSM channel parameters edited together, one row editor per command position.
     /// </summary>

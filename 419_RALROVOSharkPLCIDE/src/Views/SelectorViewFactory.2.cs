@@ -8,7 +8,7 @@ using RALROVO.Core.Extensions;
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>
-    /// issue 18 (written from its caller, 340's DeployPlatformsManager: the deploy target selector): a selector
+    /// (written from its caller, 340's DeployPlatformsManager: the deploy target selector): a selector
     /// over the solution's items the given predicate takes (controllers and terminals), narrowed by the active
     /// editor's target filter (SetFilter), matched by name as ControllerSelector.
     /// </summary>
@@ -19,7 +19,7 @@ namespace RALROVO.SharkPLC.IDE.Views
             return new Lazy<ItemSelectorView>(() => new ItemSelectorView(predicate), true);
         }
 
-        /// <summary>issue 31 (330's add-probe dialog: its history logs): the same, as the selector its caller holds.</summary>
+        /// <summary>(330's add-probe dialog: its history logs): the same, as the selector its caller holds.</summary>
         public static Lazy<ApplicationModel.ISelectorView<Item>> CreateItem(Func<Item, bool> predicate)
         {
             return new Lazy<ApplicationModel.ISelectorView<Item>>(() => new ItemSelectorView(predicate), true);

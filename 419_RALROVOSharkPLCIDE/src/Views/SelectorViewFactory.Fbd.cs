@@ -10,7 +10,7 @@ namespace RALROVO.SharkPLC.IDE.Views
     public static partial class SelectorViewFactory
     {
         /// <summary>
-        /// issue 31 (369's type, variable and box selectors of a code unit's diagram): the selector over what the
+        /// (369's type, variable and box selectors of a code unit's diagram): the selector over what the
         /// type manager knows (every module's types, variables and callables; the code unit does not narrow it)
         /// that passes the filter, ordered by the sort key (by name without one), made when first asked.
         /// </summary>

@@ -10,7 +10,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>
-    /// issue 17 (written from its callers in 424 and 332: the type and variable selectors of the import tools and
+    /// (written from its callers in 424 and 332: the type and variable selectors of the import tools and
     /// the data-point dialogs): a selector over what the type manager knows (types, variables, callables) that pass
     /// the caller's filter, in the caller's order; and one over the variable manager's variables that pass a filter.
     /// </summary>

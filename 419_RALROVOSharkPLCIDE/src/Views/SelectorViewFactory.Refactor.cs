@@ -9,7 +9,7 @@ using RALROVO.SharkPLC.IDE.Views.CodeModel;
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>
-    /// issue 31 (written from its callers, 283's global variable dialog and 240's autogen settings): the selectors
+    /// (written from its callers, 283's global variable dialog and 240's autogen settings): the selectors
     /// of a new global variable's type (every type the type manager knows) and of the project it goes into (any
     /// project; an executable one for simple mode's generated variables).
     /// </summary>

@@ -14,7 +14,7 @@ using RALROVO.SharkPLC.IDE.Views.CodeModel;
 namespace RALROVO.SharkPLC.IDE.Views
 {
     /// <summary>
-    /// issue 17 (written from its callers in 419: the task, mapping and data-point editors, the add-watch dialog): the
+    /// (written from its callers in 419: the task, mapping and data-point editors, the add-watch dialog): the
     /// selectors the editors offer, each a new selector over what the type manager knows (its variables and callables)
     /// or over the solution's controllers, matched by name.
     /// </summary>
@@ -37,10 +37,10 @@ namespace RALROVO.SharkPLC.IDE.Views
         /// <summary>The solution's controllers.</summary>
         public static ISelectorView<Item> ControllerSelector => new ItemSelectorView(x => x.IsItem("controller"));
 
-        /// <summary>issue 31: the controllers, as views (a history probe's controller, 330).</summary>
+        /// <summary>The controllers, as views (a history probe's controller, 330).</summary>
         public static ISelectorView<SolutionModel.ItemView> ControllerViewSelector => ControllerSelector.ToViewSelector().Value;
 
-        /// <summary>issue 27: the controllers and data sources, as views (an SSCP device's source, 424).</summary>
+        /// <summary>The controllers and data sources, as views (an SSCP device's source, 424).</summary>
         public static ISelectorView<SolutionModel.ItemView> ControllerAndDataSourceViewSelector
             => new ItemSelectorView(x => x.IsAnyItemOf("controller", "dataSource")).ToViewSelector().Value;
 

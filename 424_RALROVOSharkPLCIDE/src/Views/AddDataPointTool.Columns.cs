@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Views
     public partial class AddDataPointTool
     {
         /// <summary>
-        /// issue 27 (the tool's column half never came; written as 424's other column providers do it): the variable
+        /// (the tool's column half never came; written as 424's other column providers do it): the variable
         /// grid's columns, made from the column rules registered for this view; a column that leaves the list
         /// releases what it holds.
         /// </summary>

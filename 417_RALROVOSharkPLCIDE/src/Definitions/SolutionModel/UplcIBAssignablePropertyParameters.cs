@@ -91,7 +91,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 {
     /// <summary>
-    /// issue 31 (written from its caller, the assigned-property editor): a prototype property's register placement
+    /// (written from its caller, the assigned-property editor): a prototype property's register placement
     /// set on its UPLC internal bus parameters (its AssignedParameters), each field by its setter.
     /// </summary>
     public static class UplcIBAssignablePropertyExtensions

@@ -9,7 +9,7 @@ using RALROVO.SharkPLC.Compiler.Utilities;
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
 {
     /// <summary>
-    /// issue 17 (written from its callers: 419's name helpers, 369's FBD editor): an FBD port bound to an expression
+    /// (written from its callers: 419's name helpers, 369's FBD editor): an FBD port bound to an expression
     /// text rather than a variable; <see cref="ExpressionType"/> tells its kind ("retval", "dynin", "dynout"), and
     /// <see cref="Reference"/> is the element the expression stands on (refactored with it). The validation handed
     /// to <see cref="Create"/> is asked before the reference is made.
@@ -30,7 +30,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
 
         public string ExpressionType => m_ExpressionType;
 
-        // issue 31: 369's project rename moves an expression's element to the project's new module
+        // 369's project rename moves an expression's element to the project's new module
         public DeferredReference Reference
         {
             get => m_Reference;

@@ -11,7 +11,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
     public sealed partial class VariableModel
     {
         /// <summary>
-        /// issue 18 (written from its callers, the deploy metadata exports of 340 and 282): the offset and
+        /// (written from its callers, the deploy metadata exports of 340 and 282): the offset and
         /// type, within the type <paramref name="root"/>, of the value the models lead to, each model one
         /// step of the path (its own part of FieldPath: ".field", ".base", "[i]"), as GetOffsetAndLength looks
         /// a model up in its root's section; false when the path does not lead through the type.
@@ -25,7 +25,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         }
 
         /// <summary>
-        /// issue 31 (the server deploys of 255, 149 and 151 pass the deploy's compiled image): GetOffsetAndLength
+        /// (the server deploys of 255, 149 and 151 pass the deploy's compiled image): GetOffsetAndLength
         /// within the image's section of the model's root variable.
         /// </summary>
         public bool GetOffsetAndLength(Image image, out bool readOnly, out uint offset, out uint length)

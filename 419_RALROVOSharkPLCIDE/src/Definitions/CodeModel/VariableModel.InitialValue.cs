@@ -6,7 +6,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
     public sealed partial class VariableModel
     {
         /// <summary>
-        /// issue 31 (written from its callers: 283's instance-initial-value view and its Make Initial Value, 262's
+        /// (written from its callers: 283's instance-initial-value view and its Make Initial Value, 262's
         /// HMI gadgets): the initial value this instance starts with, as ST initializer text: its root variable's
         /// initializer over its type's default, followed down the model's path (a structure or function block
         /// member by name, an array element by its position; a segment or base-class layer stands for the value of

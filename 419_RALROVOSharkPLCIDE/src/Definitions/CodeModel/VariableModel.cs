@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         /// <summary>What a model stands for within its parent.</summary>
         public abstract class ModelRole
         {
-            /// <summary>issue 27 (371's manual-mode errors): a field's or array element's own name, else null.</summary>
+            /// <summary>(371's manual-mode errors): a field's or array element's own name, else null.</summary>
             public virtual string FieldName => null;
         }
 
@@ -153,7 +153,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         /// <summary>The variable of the root above this model (the enclosing global or program variable).</summary>
         public Variable VariableParentOrSelf => VariableModelParentOrSelf.Variable;
 
-        /// <summary>issue 27 (371's alarm tree): the chain above the model, outermost first, without the model.</summary>
+        /// <summary>(371's alarm tree): the chain above the model, outermost first, without the model.</summary>
         public static ReadOnlySpan<VariableModel> GetParents(VariableModel model)
         {
             var chain = GetParentsAndSelf(model);
@@ -339,7 +339,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
             return GetOffsetAndLength(sectionMap, out readOnly, out offset, out length, out _);
         }
 
-        /// <summary>The same, with the type of the value (issue 27: 424's and 332's server exports take it).</summary>
+        /// <summary>The same, with the type of the value (424's and 332's server exports take it).</summary>
         public bool GetOffsetAndLength(IDictionary<SectionMapKey, ProgramPartSection> sectionMap, out bool readOnly, out uint offset, out uint length, out DataTypeSection type)
         {
             readOnly = false;

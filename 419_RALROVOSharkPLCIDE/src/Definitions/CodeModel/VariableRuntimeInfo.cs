@@ -33,7 +33,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel
         private readonly System.Collections.Concurrent.ConcurrentDictionary<int, ValueModel> m_StackValues = new System.Collections.Concurrent.ConcurrentDictionary<int, ValueModel>();
 
         /// <summary>
-        /// issue 31 (337's watches): the variable's value on the stack of a task (a function's or method's
+        /// (337's watches): the variable's value on the stack of a task (a function's or method's
         /// variable lives there), one value model per task, made on first use.
         /// </summary>
         public ValueModel GetStackValue(int taskNumber)

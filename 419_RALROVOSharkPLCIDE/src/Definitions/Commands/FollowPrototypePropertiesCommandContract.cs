@@ -6,7 +6,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Commands
     using Core.Extensions;
 
     /// <summary>
-    /// issue 17 (no part declares it; written from its one caller, the update of a device to its prototype's
+    /// (no part declares it; written from its one caller, the update of a device to its prototype's
     /// newest version, after the sibling contracts such as UpdateFromLibraryCommandContract): the devices
     /// whose properties are to follow to the next version of their prototype, kept in the current command
     /// context's workspace for the command's run. No part reads them: what follows the properties never

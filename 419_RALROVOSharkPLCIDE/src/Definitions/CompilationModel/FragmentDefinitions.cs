@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 {
     /// <summary>
-    /// Item type names the compilation properties are registered for (issue 17: written from its
+    /// Item type names the compilation properties are registered for (written from its
     /// caller, <see cref="CompilationProperties"/>: the solution's project, controller, code unit and
     /// deploy items, as the other property sets name them with <c>[Definition("project")]</c>…).
     /// </summary>

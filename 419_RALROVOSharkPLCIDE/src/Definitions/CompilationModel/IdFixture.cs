@@ -19,11 +19,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CompilationModel
 		{
 			DoNothing,
 			ClearCurrentIdsAndRecreateEverything,
-			// issue 18 (340's variable id map): the fixture is not looked into (the extractors' default when none is
+			// (340's variable id map): the fixture is not looked into (the extractors' default when none is
 			// given), and ids are kept with new ones above the current maximum (the id map's default); new values
 			DoNotInspect,
 			MinIdBoundary,
-			// issue 31 (330's history ids): the fixture gives every id (below MinAutomaticId, new ones above it); a new value
+			// (330's history ids): the fixture gives every id (below MinAutomaticId, new ones above it); a new value
 			FullyDefine
 		}
 

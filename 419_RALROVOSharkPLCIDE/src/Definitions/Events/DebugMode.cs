@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Events
 	{
 		Start,
 		Stop,
-		// issue 27: the debug engine (371) announces the remote debug's start and the return to local work
+		// The debug engine (371) announces the remote debug's start and the return to local work
 		RemoteDebug = Start,
 		Local = Stop
 	}

@@ -21,7 +21,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel {
     /// </summary>
     public static class MetadataProperties {
 
-        // issue 17: the names of the metadata document's XML (read and written by MetadataDocument); no part gives
+        // The names of the metadata document's XML (read and written by MetadataDocument); no part gives
         // them, so a metadata file written by another build of the IDE would not be read back
         public const string MetadataElementsNamespaceUri = "http://dev.jalmedor.eu/shark-ide-2";
         public const string MetadataSectionElementName = "metadata";

@@ -4,7 +4,7 @@ using RALROVO.SharkPLC.IDE.Views.HwEditor;
 namespace RALROVO.SharkPLC.IDE.Definitions.Menu
 {
     /// <summary>
-    /// issue 17, written from its callers (419's hardware-editor ribbon group, 240's simple-mode
+    /// Written from its callers (419's hardware-editor ribbon group, 240's simple-mode
     /// context items): the hardware editor, or one of its rows, is among the current menu contexts;
     /// a group or data point, or a device, is among them.
     /// </summary>

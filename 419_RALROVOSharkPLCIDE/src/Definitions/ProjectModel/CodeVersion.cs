@@ -6,7 +6,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.ProjectModel
     using RALROVO.Core.Persistence.Serialization;
 
     /// <summary>
-    /// The version of a code unit or device prototype (issue 17: written from its callers). Its text
+    /// The version of a code unit or device prototype (written from its callers). Its text
     /// form, as the property grids and the new-code-unit dialog ask for it, is "v{major}_{minor}"
     /// (e.g. "v1_2"), or "vNone" for <see cref="None"/>; a prototype id appends it as one more dotted
     /// segment. A new version of a code unit is (major, minor + 1). Versions are equal by value.

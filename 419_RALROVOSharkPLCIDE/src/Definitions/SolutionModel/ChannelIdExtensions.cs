@@ -15,7 +15,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		public abstract bool Match (Item channel);
 		public abstract uint ChannelId (Item channelOrDevice);
 		/// <summary>
-		/// issue 17: of the generators matching a channel, the one of highest priority wins (424's
+		/// Of the generators matching a channel, the one of highest priority wins (424's
 		/// SSCP-over-TCP generator, 10, before the plain TCP one); equal priorities keep export order.
 		/// </summary>
 		public virtual int Priority => 0;

@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     public static partial class ControllerProperties
     {
         /// <summary>
-        /// issue 18 (written from its caller, 340's hardware-resources check): when set, a controller whose
+        /// (written from its caller, 340's hardware-resources check): when set, a controller whose
         /// allocated points exceed the platform's total gets a warning instead of a failed deploy. Off by default.
         /// </summary>
         [ItemDefinition]

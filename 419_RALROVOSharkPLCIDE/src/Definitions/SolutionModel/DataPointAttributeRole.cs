@@ -24,13 +24,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		DriverSpecific08,
 		DriverSpecific09,
 		DriverSpecific10,
-		// issue 18: the read-only and write-only attribute roles 340's deploy check tests a group's mappings against
+		// The read-only and write-only attribute roles 340's deploy check tests a group's mappings against
 		// (read: Readable, Passive; write: Writable, WritablePassive); new values, after the driver slots
 		Readable,
 		Passive,
 		Writable,
 		WritablePassive,
-		// issue 27: the attribute points 424's deploy reads by role (the SSCP channel's error LED, the Modbus
+		// The attribute points 424's deploy reads by role (the SSCP channel's error LED, the Modbus
 		// channels' active/passive telegram timeouts, the Piranha groups' forward/feedback/status points and the
 		// root device's output attribute); new values, after the others
 		ErrLed,
@@ -40,11 +40,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		FeedbackValue,
 		CommunicationStatus,
 		OutputAttribute,
-		// issue 31: simple mode's (240) plain (no attribute) and regular attribute roles of an output point; new
+		// Simple mode's (240) plain (no attribute) and regular attribute roles of an output point; new
 		// values, after the others
 		None,
 		Regular,
-		// issue 31: the UPLC internal bus channels' attribute points: the one whose full name names the client driver
+		// The UPLC internal bus channels' attribute points: the one whose full name names the client driver
 		// (417) and the Modbus channel's receive/transmit points (269); new values, after the others
 		Common,
 		RX,

@@ -9,7 +9,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
     {
         Data,
         Attribute,
-        // issue 31: simple mode's (240) output data point; a new value no data point is given
+        // Simple mode's (240) output data point; a new value no data point is given
         Output
     }
 }

@@ -10,12 +10,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         Data,
         Attribute,
         ServerChannel,
-        // issue 31: the device roles simple mode (240) tests for (a channel's controller, an input device, a
+        // The device roles simple mode (240) tests for (a channel's controller, an input device, a
         // library device); new values that no device is given, so its checks of them never hold
         Controller,
         Input,
         Library,
-        // issue 32: the HMI device role 312's commissioning device filter leaves out; a new value no device is given
+        // The HMI device role 312's commissioning device filter leaves out; a new value no device is given
         HmiDeviceRole
     }
 }

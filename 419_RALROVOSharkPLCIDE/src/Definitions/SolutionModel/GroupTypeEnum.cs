@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		/// </summary>
 		ReadOnly = 0,
 		WriteOnly = 1,
-		// issue 27: the processor-template groups of 424's generic parser editors (a text formatter's group, a
+		// The processor-template groups of 424's generic parser editors (a text formatter's group, a
 		// library of names, JSON string and key mappings), which no other part names; new values
 		Text = 2,
 		Library = 3,

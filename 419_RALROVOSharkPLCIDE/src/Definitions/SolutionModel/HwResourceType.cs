@@ -11,9 +11,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 		StatCounters,
 		SystemResources,
 		LicencedFeature,
-		// issue 17: a serial port claimed by a deploy (424's SSCP/server deploys, 152's EnOcean setup)
+		// A serial port claimed by a deploy (424's SSCP/server deploys, 152's EnOcean setup)
 		SerialPort,
-		// issue 32: the HMI data files an HMI export claims (312's template validation)
+		// The HMI data files an HMI export claims (312's template validation)
 		HmiData
 	}
 }

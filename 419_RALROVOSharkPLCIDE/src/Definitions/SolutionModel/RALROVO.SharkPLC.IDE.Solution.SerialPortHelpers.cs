@@ -385,7 +385,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             return (new uint[] { 5, 6, 7, 8, 9 });
         }
 
-        // issue 17: the parity, stop-bits and flow-control lists never came; written as the two above
+        // The parity, stop-bits and flow-control lists never came; written as the two above
         // (the port's capabilities, else every value of the enum).
         public static Parity[] GetSupportedParity(Item targetChannelOrPlc, ushort comPortNumber)
         {

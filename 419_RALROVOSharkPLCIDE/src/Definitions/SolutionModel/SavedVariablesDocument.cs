@@ -132,7 +132,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             return m_Variables.GetEnumerator();
         }
 
-        // issue 27: the pairs typed (371's variable upload reads their Key and Value)
+        // The pairs typed (371's variable upload reads their Key and Value)
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();

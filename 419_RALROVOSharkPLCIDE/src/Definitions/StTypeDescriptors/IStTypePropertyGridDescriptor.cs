@@ -43,7 +43,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 		NotDefined = 0x00,
 		VariableBrowser = 0x01,
 		FBDEditor = 0x02,
-		// issue 18: the editors 282's descriptors (and 369) name
+		// The editors 282's descriptors (and 369) name
 		Dialog = 0x04,
 		PropertyGrid = 0x08,
 		Values = 0x10,

@@ -10,7 +10,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 17 (no part declares it; written from its caller, the solution-loaded handler, and the deploy's
+    /// (no part declares it; written from its caller, the solution-loaded handler, and the deploy's
     /// own check of the same name, 340's DeployTask.CheckHwPrototypesImpl): once a solution is loaded, the
     /// devices whose HW prototype is unsupported or obsolete (419's names for the deploy check's
     /// Deleted/Deprecated, as its texts say) are reported with the deploy check's texts and levels (error,

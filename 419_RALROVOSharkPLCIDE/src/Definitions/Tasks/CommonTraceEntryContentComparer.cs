@@ -4,7 +4,7 @@ using System.Linq;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 17 (written from its caller, the results console's ResultsView): trace entry contents
+    /// (written from its caller, the results console's ResultsView): trace entry contents
     /// compared by value, so another instance with the same content (item, sub-items, category,
     /// message, file, line, column and code) counts as the same.
     /// </summary>

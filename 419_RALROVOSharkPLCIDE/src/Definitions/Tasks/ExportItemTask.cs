@@ -14,7 +14,7 @@ using RALROVO.SharkPLC.IDE.Views.HwEditor;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 17 (no part declares it; written from its callers: the channel/device table export, which
+    /// (no part declares it; written from its callers: the channel/device table export, which
     /// builds it on the dialog's result and a hardware editor, and 332's IEC104 export, which writes its
     /// rows through FormatCsvToBuffer/GetCharBytes, and 375's alarm log export, which takes its CreateHeader; the task name is the one ExportItemTaskMetadata
     /// translates): the editor's rows written to the chosen file, one line per row, the chosen columns'

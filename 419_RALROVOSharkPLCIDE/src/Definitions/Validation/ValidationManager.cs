@@ -9,7 +9,7 @@ using RALROVO.Core.Extensions;
 namespace RALROVO.SharkPLC.IDE.Definitions.Validation
 {
     /// <summary>
-    /// issue 17: written from its callers (419's ValidationExtensions and property-grid rules). The property
+    /// Written from its callers (419's ValidationExtensions and property-grid rules). The property
     /// validators the modules export (<c>[Export(typeof(PropertyValueValidatorBase))]</c> with one or more
     /// <see cref="PropertyValueValidatorMetadataAttribute"/>s: a target type, optionally a target type id, a
     /// validator group) are gathered from the application's container once, when first asked for.
@@ -48,7 +48,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
         }
 
         /// <summary>
-        /// issue 31 (written from its callers, 332's variable choices for IEC 104 points): the validators of the groups
+        /// (written from its callers, 332's variable choices for IEC 104 points): the validators of the groups
         /// given that validate the property for targets of the type given (and of the type id, when one is given): those
         /// a target of that type would be checked by.
         /// </summary>
@@ -68,7 +68,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
         }
 
         /// <summary>
-        /// issue 27 (written from its callers: 424's state-mapping and 312's link dialogs, 159): a validation of a value
+        /// (written from its callers: 424's state-mapping and 312's link dialogs, 159): a validation of a value
         /// of the property against every target, by the validators of the groups given registered for each; null when
         /// no target has any.
         /// </summary>
@@ -89,7 +89,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
         }
 
         /// <summary>
-        /// issue 31 (written from its callers, 255's BACnet server editor and 357): the value validated for the target
+        /// (written from its callers, 255's BACnet server editor and 357): the value validated for the target
         /// by the target's validators of the property in the groups given, the highest-priority result (OK without any).
         /// </summary>
         public static ValidationResult ValidateThroughValidators<T>(object target, T value, PropertyDefinitionBase property, params string[] validatorKeys)

@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.Validation
 {
     /// <summary>
-    /// The outcome of validating a property or an item (issue 17: written from its callers in the
+    /// The outcome of validating a property or an item (written from its callers in the
     /// solution module and the modules): a level and a message. Levels are ordered, so callers
     /// compare them (at least Warning, at least Error). <see cref="OK"/> is the plain success;
     /// <see cref="Ignored"/> a success the caller tells apart by reference (nothing was checked).
@@ -40,7 +40,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
     }
 
     /// <summary>
-    /// A validation result of a quantity against its range (issue 17: written from its callers, the
+    /// A validation result of a quantity against its range (written from its callers, the
     /// memory and template validators and the progress-colour converter): the message names the
     /// quantity; <see cref="Pct"/> is how much of the range the current value takes.
     /// </summary>

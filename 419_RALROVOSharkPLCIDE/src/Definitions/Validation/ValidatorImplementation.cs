@@ -21,7 +21,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
         private readonly bool m_ValidateNullAndEmpty;
 
         /// <summary>
-        /// caresAboutTarget defaults to true; validators that check only the value pass false. issue 31 (375's
+        /// caresAboutTarget defaults to true; validators that check only the value pass false. (375's
         /// validators name it): without validateNullAndEmpty a null or empty value passes unchecked; by default
         /// every value reaches the validation.
         /// </summary>
@@ -35,11 +35,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Validation
             m_ValidateNullAndEmpty = validateNullAndEmpty;
         }
 
-        /// <summary>issue 32: the page-size validators (357) mark an invalid value as one to be coerced; no setter path
+        /// <summary>The page-size validators (357) mark an invalid value as one to be coerced; no setter path
         /// of the property system coerces yet, so the value is only reported.</summary>
         public bool CoerceOnInvalid { get; }
 
-        /// <summary>issue 32: the text-menu page's validators (346) mark themselves as custom; nothing reads it.</summary>
+        /// <summary>The text-menu page's validators (346) mark themselves as custom; nothing reads it.</summary>
         public bool HasCustomValidation { get; }
 
         public override ValidationResult Validate(object target, TValue value)

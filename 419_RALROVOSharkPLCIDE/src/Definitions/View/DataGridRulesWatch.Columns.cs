@@ -8,7 +8,7 @@ using RALROVO.SharkPLC.IDE.Views.VariableBrowser;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {
-    // issue 17: the watch list's column set and its value cell, moved here from DataGridRulesWatch.cs and left out of the build
+    // The watch list's column set and its value cell, moved here from DataGridRulesWatch.cs and left out of the build
     // (419's csproj, README): it is written for a later data-grid API that no part holds
     public static partial class DataGridRulesWatch
     {

@@ -6,7 +6,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 namespace RALROVO.SharkPLC.IDE.Views.CodeModel
 {
     /// <summary>
-    /// issue 17, written from its caller (TransformEditor, the data point's transformation editor):
+    /// Written from its caller (TransformEditor, the data point's transformation editor):
     /// the editor of one default argument of the targets' transformation, by name. It shows the
     /// targets' common value (null when they differ); a value set is set on every target, on a copy
     /// of its transform parameters (the property keeps its values unshared, as the grid's setter does).

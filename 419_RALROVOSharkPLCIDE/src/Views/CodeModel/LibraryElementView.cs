@@ -31,7 +31,7 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
         /// </summary>
         public string DisplayName => WrappedItem?.Element?.GetDisplayName();
 
-        /// <summary>issue 31 (369's library element selector column): the element's namespace.</summary>
+        /// <summary>(369's library element selector column): the element's namespace.</summary>
         public string Namespace => WrappedItem.GetNamespacePlain();
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Views.CodeModel
         private static readonly ConcurrentDictionary<Tuple<StType, MethodInfo>, PropertyDefinitionBase> m_TargetValueProperties = new ConcurrentDictionary<Tuple<StType, MethodInfo>, PropertyDefinitionBase>();
 
         /// <summary>
-        /// issue 31 (369's FBD value rows while debugging): the value of the runtime info the delegate finds for
+        /// (369's FBD value rows while debugging): the value of the runtime info the delegate finds for
         /// each target (a node's variable in its graph's debug scope; none gives no value); set, it is that runtime
         /// info's value to write. Made by the type's descriptor, one per type and delegate.
         /// </summary>

@@ -11,7 +11,7 @@ using StType = RALROVO.SharkPLC.Compiler.STLib.Type;
 namespace RALROVO.SharkPLC.IDE.Views.CodeModel
 {
     /// <summary>
-    /// issue 31, written from its callers (283's variable browser rules, global variable dialog and instance
+    /// Written from its callers (283's variable browser rules, global variable dialog and instance
     /// initial value; 369's FBD fields) and from 419's metadata of the names it gives them: the value of a
     /// variable model as one controller reads it ("Temporary.Value.Debug." and the controller's id, which the
     /// metadata's display name reads back; set, it is the runtime info's value to write), and a value edited as

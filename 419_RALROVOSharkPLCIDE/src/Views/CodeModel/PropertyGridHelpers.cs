@@ -11,7 +11,7 @@ using StType = RALROVO.SharkPLC.Compiler.STLib.Type;
 namespace RALROVO.SharkPLC.IDE.Views.CodeModel
 {
     /// <summary>
-    /// issue 27, written from its caller (371's manual mode switches a function block instance through its
+    /// Written from its caller (371's manual mode switches a function block instance through its
     /// enable member, written as a value): the value of a variable's runtime info as a property, typed by the
     /// elementary type's CLR value (other types: object). Reading gives the value read; setting it asks for the
     /// value to be written (the runtime info's ValueToWrite). One property per type.

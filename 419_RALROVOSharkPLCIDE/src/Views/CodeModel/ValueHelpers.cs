@@ -7,7 +7,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service;
 namespace RALROVO.SharkPLC.IDE.Views.CodeModel
 {
     /// <summary>
-    /// issue 17, written from its callers (419's saved-values load, 283's initial-value refactoring,
+    /// Written from its callers (419's saved-values load, 283's initial-value refactoring,
     /// 371's variable retrieval; all post it to the UI context before values are bound or read).
     /// </summary>
     public static class ValueHelpers

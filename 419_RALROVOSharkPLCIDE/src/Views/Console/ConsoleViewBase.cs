@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Console {
     #endregion
 
     /// <summary>
-    /// A console pane over trace entries of one type (issue 17: the class never came; written from its
+    /// A console pane over trace entries of one type (the class never came; written from its
     /// subclass ResultsView and its string sibling TextConsoleViewBase2). As the sibling does, every
     /// ApplicationEvents.TraceEvent of type T goes to OnEntry on the UI thread, and the subclass adds it to
     /// Entries; Children holds each entry's "console" view (ResultsView registers ResultsEntryView as

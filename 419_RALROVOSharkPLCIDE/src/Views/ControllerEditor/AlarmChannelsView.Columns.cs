@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
     public partial class AlarmChannelsView
     {
         /// <summary>
-        /// issue 17 (the class's other half never came; written from its fields and from the sibling
+        /// (the class's other half never came; written from its fields and from the sibling
         /// column providers, e.g. 330's HistoryLogView): the grid's columns, made from the column rules
         /// registered for this view (ControllerMessagingViewMetadata). A column that leaves the list
         /// releases what it holds; Dispose unhooks and drops the query (m_Columns).

@@ -11,7 +11,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
     public partial class MappingEditor
     {
         /// <summary>
-        /// issue 17 (the controller editor makes its mapping tab with the controller; only the
+        /// (the controller editor makes its mapping tab with the controller; only the
         /// parameterless constructor came): what the class's fields and its unused handlers ask for,
         /// as the sibling tab AlarmChannelsView does it: its parent info, flat list, own lookup and
         /// commands, the flat list following Children, and one row per child item of the controller

@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Views.DeviceSelectorDialog
     private IDisposable m_ChildrenUpdaterSubscription;
 
     /// <summary>
-    /// issue 17 (the class's other half never came; written from its fields, its item views and the
+    /// (the class's other half never came; written from its fields, its item views and the
     /// sibling tree view SelectVariableDialogBaseTreeView): the tree's rows. Adds and removes in
     /// Children add or remove the item with its visible descendants in FlatView, a reset rebuilds
     /// FlatView; then the root category's categories and devices become the roots.
@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Views.DeviceSelectorDialog
     }
 
     /// <summary>
-    /// issue 17 (as above; as 419's table export and AlarmChannelsView take theirs): the column
+    /// (as above; as 419's table export and AlarmChannelsView take theirs): the column
     /// rules registered for this view, highest priority first (none
     /// registered: no columns).
     /// </summary>

@@ -12,7 +12,7 @@ using RALROVO.Core.Gettext;
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
     /// <summary>
-    /// issue 17, written from its caller (the Print command, SolutionCommandImpl) and the page
+    /// Written from its caller (the Print command, SolutionCommandImpl) and the page
     /// converters beside it (PageMarginBitmapSourceConverter, PageOrientationBitmapSourceConverter):
     /// the code units to print (checked in a list) laid out in one document, page by page, with a
     /// page margin (PageMargin's None/Narrow/Normal/Wide) and orientation. Whenever an item is checked

@@ -3,7 +3,7 @@ using RALROVO.Core.Utility;
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
     /// <summary>
-    /// issue 17, written from its caller (the Print command, SolutionCommandImpl): one printable code
+    /// Written from its caller (the Print command, SolutionCommandImpl): one printable code
     /// unit of the print dialog's list: its view, name and full name, and whether it is printed
     /// (checked; the active document's unit starts checked).
     /// </summary>

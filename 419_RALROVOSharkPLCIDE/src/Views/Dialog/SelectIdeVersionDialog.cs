@@ -6,7 +6,7 @@ using RALROVO.SharkPLC.IDE.Definitions;
 namespace RALROVO.SharkPLC.IDE.Views.Dialog
 {
     /// <summary>
-    /// issue 17, written from its caller (IdeVersionValidator, when a solution is opened and several
+    /// Written from its caller (IdeVersionValidator, when a solution is opened and several
     /// IDE versions are installed): the hint, the installed IDEs to pick from (as the launcher lists
     /// them), or this instance instead, and whether this instance closes when another opens the
     /// solution. Its result is the picked installation; it has one once an installation is picked or

@@ -10,7 +10,7 @@ using System.Windows.Media.Imaging;
 namespace RALROVO.SharkPLC.IDE.Views.HwEditor
 {
     /// <summary>
-    /// The hardware editor of a channel or device (issue 17: no part declares it; written from its callers:
+    /// The hardware editor of a channel or device (no part declares it; written from its callers:
     /// DeviceHwEditorFactory and the table export create it on an item, HwEditorItemView finds it as its
     /// predecessor and fills its flat list, the modules' column rules and menu predicates read RootNode).
     /// Its one child is the view of the item it is opened on, whose rows and expanded descendants the item

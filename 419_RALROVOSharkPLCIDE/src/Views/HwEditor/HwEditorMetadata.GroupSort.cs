@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HwEditor
     public partial class GroupSort
     {
       /// <summary>
-      /// The group an item sorts under (issue 17: written from CompareImplementation): a group its own,
+      /// The group an item sorts under (written from CompareImplementation): a group its own,
       /// a data point its parent group, null for one not in a group.
       /// </summary>
       private static Item GetGroup(Item item)

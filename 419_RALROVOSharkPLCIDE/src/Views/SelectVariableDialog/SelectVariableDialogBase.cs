@@ -6,7 +6,7 @@ using RALROVO.ApplicationModel.View.Dialog;
 namespace RALROVO.SharkPLC.IDE.Views.SelectVariableDialog
 {
     /// <summary>
-    /// issue 27: written from its callers (424's AddDataPointDialog, 312's SelectHmiVariableDialog): the logic of a
+    /// Written from its callers (424's AddDataPointDialog, 312's SelectHmiVariableDialog): the logic of a
     /// dialog that picks variables in a variable tree. It keeps the rows the tree reports selected, in selection
     /// order, and leaves the result to the subclass (UpdateResultInternal, run on each selection change it asks
     /// for); the tree goes with the dialog.

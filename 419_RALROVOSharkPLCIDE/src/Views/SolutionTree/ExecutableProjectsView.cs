@@ -4,7 +4,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 
     /// <summary>
     /// Folder node of the solution tree (the solution's executable projects; the menus test for it).
-    /// Which items it lists shows in no caller: its declared shape only, no children (issue 17).
+    /// Which items it lists shows in no caller: its declared shape only, no children.
     /// </summary>
     public class ExecutableProjectsView : SolutionItemView
     {

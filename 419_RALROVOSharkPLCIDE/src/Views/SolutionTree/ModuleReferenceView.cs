@@ -4,7 +4,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 
     /// <summary>
     /// Tree node of a module reference (its metadata gives the project- and library-reference icons); its
-    /// callers use only the base's members (issue 17: written from its callers).
+    /// callers use only the base's members (written from its callers).
     /// </summary>
     public class ModuleReferenceView : SolutionItemView
     {

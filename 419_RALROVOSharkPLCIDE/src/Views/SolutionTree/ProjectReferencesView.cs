@@ -4,7 +4,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 
     /// <summary>
     /// Folder node of the solution tree (a project's references, put first among the project's children).
-    /// Which items it lists shows in no caller: its declared shape only, no children (issue 17).
+    /// Which items it lists shows in no caller: its declared shape only, no children.
     /// </summary>
     public class ProjectReferencesView : SolutionItemView
     {

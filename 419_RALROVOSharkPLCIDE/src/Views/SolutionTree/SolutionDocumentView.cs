@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 
     /// <summary>
     /// The solution explorer's document view (an editor's view model over the solution document):
-    /// the tree's items shown as one flat list (issue 17: the members its callers use; how the
+    /// the tree's items shown as one flat list (the members its callers use; how the
     /// editor builds it and fills the list first shows in no caller).
     /// </summary>
     public class SolutionDocumentView : ModelViewModel<Item>, IFlatListView<ISolutionItemView>
@@ -28,7 +28,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
         }
 
         /// <summary>
-        /// issue 31 (written from 375's tree items, which call it after their children change): the flat list's
+        /// (written from 375's tree items, which call it after their children change): the flat list's
         /// default view is refreshed, so its sort and filter apply again.
         /// </summary>
         public void CollectionViewRefresh()

@@ -16,7 +16,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
 
     /// <summary>
     /// Base of the solution explorer's item views: wraps a solution item, shows its children
-    /// through the views registered under "default" (issue 17: written from its callers and
+    /// through the views registered under "default" (written from its callers and
     /// subclasses in 419 and the modules; the flat-view expansion follows the tree's other item
     /// views, 312's folder views and 375's network views, and copy/paste/delete go through
     /// SolutionRules as 357's image item view does).

@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
     /// The solution's own node, at the top of the tree (the expand/collapse-all commands skip it).
     /// Its folder views come first among its children, as a project's references view does: each
     /// module exports its folder view keys under "ProjectFolderViewKey" and registers the folder
-    /// view under that key for the solution document (312's HmiProjects/HmiLibraries; issue 17).
+    /// view under that key for the solution document (312's HmiProjects/HmiLibraries).
     /// </summary>
     public class SolutionRootItemView : SolutionItemView
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace RALROVO.SharkPLC.IDE.Views.TerminalEditor
 {
     /// <summary>
-    /// The terminal editor that shows the imported ITerminalSubEditors (issue 17: no part declares it).
+    /// The terminal editor that shows the imported ITerminalSubEditors (no part declares it).
     /// Shape only, as its callers (ITerminalEditorAttachment, TerminalEditorMenuPredicates, 312's
     /// BaseCommandsImplHmiBase) use it: how it builds its tabs shows in no caller, so AllViews is abstract.
     /// </summary>

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
 {
-    // issue 17: the form the property-grid rules call (419's common metadata and variable rules,
+    // The form the property-grid rules call (419's common metadata and variable rules,
     // 255, 262, 312, 330, 377): the undo goes to the active variable browser's document context.
     public static partial class VariableBrowserUndoHelpers
     {

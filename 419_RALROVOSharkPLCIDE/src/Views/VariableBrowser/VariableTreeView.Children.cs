@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
         private ChildrenPreprocessors m_ChildrenPreprocessors;
 
         /// <summary>
-        /// issue 17 (written from the constructor, its only caller): the conditions a root view must meet
+        /// (written from the constructor, its only caller): the conditions a root view must meet
         /// to stay among Children; one added removes the roots that fail it (the order is the caller's
         /// key; nothing reads it).
         /// </summary>
@@ -23,7 +23,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
         }
 
         /// <summary>
-        /// issue 17: the grid's columns with what each holds (released when the column leaves the
+        /// The grid's columns with what each holds (released when the column leaves the
         /// list, as the constructor asks). The part that made the columns (GetColumns, the rules
         /// subscription, the data grid session) never came, so it stays empty.
         /// </summary>
@@ -50,7 +50,7 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
     internal static class VariableTreeViewChildren
     {
         /// <summary>
-        /// issue 17 (written from VariableTreeView's constructor): the variables' tree views added
+        /// (written from VariableTreeView's constructor): the variables' tree views added
         /// to the list, its notifications held back until all are in when it can hold them.
         /// </summary>
         internal static void AddRangeDeferNotifications(this IObservableList<VariableView> children, IEnumerable<VariableModel> models)

@@ -4,7 +4,7 @@ using System.Windows.Input;
 namespace RALROVO.SharkPLC.IDE.Definitions.Commands
 {
     /// <summary>
-    /// Issue 17: written from its one caller (AddressViewCommands): the routed command of a given
+    /// Written from its one caller (AddressViewCommands): the routed command of a given
     /// name, made once per name (the name must stay unique).
     /// </summary>
     static class CommandProvider

@@ -14,7 +14,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         ReadHoldingRegisters = 3,
         WriteSingleRegister = 6,
         WriteMultipleRegisters = 16,
-        // issue 17: the other function codes of the Modbus protocol 424's frame parser and monitor name
+        // The other function codes of the Modbus protocol 424's frame parser and monitor name
         ReadExceptionStatus = 7,
         Diagnostics = 8,
         FetchCommEventCounter = 11,

@@ -9,7 +9,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         Shift = 1,
         SendMessage = 2,
         SendMessageAndShift = 3,
-        // issue 27: the contents 424's Modbus server deploy gives the devices of a Piranha tree (the built-in modules
+        // The contents 424's Modbus server deploy gives the devices of a Piranha tree (the built-in modules
         // after a top-level gateway, the master thread's gateway, system data deeper down); new values
         BuildInModules = 4,
         MasterThreadGateway = 5,

@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
         HwConfiguration,
         Deploy,
         Custom,
-        // issue 31: the terminal's assigned device (284): not chosen yet (its solution events make it HwConfiguration
+        // The terminal's assigned device (284): not chosen yet (its solution events make it HwConfiguration
         // once the device refers to a data source), through the link protocol, straight to a data source, through a proxy
         Default,
         Link,

@@ -6,7 +6,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         /// These use the v2 codes, beginning at 2.
         /// </summary>
         /// <summary>
-        /// issue 31: an input without a module setting, read as a constant (269's internal-bus deploy gives it to the
+        /// An input without a module setting, read as a constant (269's internal-bus deploy gives it to the
         /// inputs no device defines); no part gives its code: 0, below the v2 codes
         /// </summary>
         AI_CONST = 0,

@@ -15,7 +15,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using static RALROVO.SharkPLC.IDE.Definitions.SolutionModel.DataPointProperties;
 using RALROVO.SharkPLC.IDE.Views.Dialog;
-using static RALROVO.SharkPLC.IDE.Definitions.Tasks.ExportItemTask; // issue 17: FormatCsvToBuffer, GetCharBytes (419)
+using static RALROVO.SharkPLC.IDE.Definitions.Tasks.ExportItemTask; // FormatCsvToBuffer, GetCharBytes (419)
 
 
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks

@@ -721,7 +721,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         }
 
         /// <summary>
-        /// issue 31, written from its caller (320's text-parser deploy) and the MQTT deploy (315), which makes its data
+        /// Written from its caller (320's text-parser deploy) and the MQTT deploy (315), which makes its data
         /// points' parsers from the same settings: the parser of one data point from its generic-parser parameters.
         /// A kind the image reads (MessageProcessors' IGenericParser.Read) gets its parser, whatever the transport: the
         /// text parser's reader (290) hands the value its extractor found to the parser's UpdateValue. Of the other

@@ -247,7 +247,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                                     // "imported", so these names must stay in step.
                                                     Id = "create.global",
                                                     FullName = "Globals/imported",
-                                                    Kind = CodeUnitKind.Mixed, // issue 31: a unit of declarations only (283's Mixed)
+                                                    Kind = CodeUnitKind.Mixed, // A unit of declarations only (283's Mixed)
                                                     ImplementationLanguage = "st",
                                                     Children = chunks
                                                 }
@@ -1072,7 +1072,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     && compoundIdentifier.Compounds[componentEndIndex + 2] is IIdentifier)
                 {
                     componentEndIndex += 3;
-                    // issue 27: created as 332's twin creates it (no case flag; Create has none)
+                    // Created as 332's twin creates it (no case flag; Create has none)
                     namespacePrefix = CasePreservingCompoundIdentifier.Create(
                         compoundIdentifier.Compounds.Take(componentEndIndex));
                     continue;
@@ -1092,7 +1092,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (model != null)
                 {
                     // at this moment have MappedVariable identifier with subfield - try to resolve the field
-                    // issue 27: the rest's tokens as 332's twin reads them (a partial path; its Original render, the value)
+                    // The rest's tokens as 332's twin reads them (a partial path; its Original render, the value)
                     IdentifierHelpers.Tokenizer tokenizer = default;
                     tokenizer.Reset(IdentifierHelpers.Peek(compoundIdentifier.Compounds.AsSpan(componentEndIndex), IdentifierRenderType.Value, false), true);
 
@@ -1137,7 +1137,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 if (model != null)
                 {
                     // OK -> same as above
-                    // issue 27: the rest's tokens as 332's twin reads them (a partial path; its Original render, the value)
+                    // The rest's tokens as 332's twin reads them (a partial path; its Original render, the value)
                     IdentifierHelpers.Tokenizer tokenizer = default;
                     tokenizer.Reset(IdentifierHelpers.Peek(compoundIdentifier.Compounds.AsSpan(3), IdentifierRenderType.Value, false), true);
 
@@ -1339,7 +1339,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 formatInfo.Separator = separator;
                 // Index 0 of each translation array is English and index 1 is Czech.
                 // SetupLocalizations must keep that order.
-                formatInfo.Locale = combinationIndex == 0 ? Locale.English : Locale.Czech; // issue 27: CzechRepublic, the enum's Czech
+                formatInfo.Locale = combinationIndex == 0 ? Locale.English : Locale.Czech; // CzechRepublic, the enum's Czech
                 return true;
             }
 

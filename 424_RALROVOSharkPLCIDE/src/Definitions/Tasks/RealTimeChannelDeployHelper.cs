@@ -16,7 +16,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// issue 27: written from its callers (the real-time client drivers' deploy classes of 424 and of the hardware
+    /// Written from its callers (the real-time client drivers' deploy classes of 424 and of the hardware
     /// modules, which derive from it, and the channel-id generators, deploy tasks and grid rules that call its static
     /// helpers), as its sibling ServerDeployHelper does for the server drivers. It holds the controller's channels,
     /// devices, groups and data points of one link/communication protocol pair (RealTimeChannelDeployStructuresContainer)

@@ -35,7 +35,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks {
             private byte m_CurrentDeviceAddress;
 
             /// <summary>
-            /// issue 27: written from its caller (the SSCP-over-TCP channel-id generator): the endpoint an SSCP device
+            /// Written from its caller (the SSCP-over-TCP channel-id generator): the endpoint an SSCP device
             /// reaches its source controller or data source at, found as GetDeviceEndpoint finds it but without
             /// reporting; a host endpoint (forceDns, or a data source's host) is an SscpDnsEndPoint, an address an
             /// SscpIpEndPoint, each with the device's SSCP address, proxy id and SSL flags. False when there is none.

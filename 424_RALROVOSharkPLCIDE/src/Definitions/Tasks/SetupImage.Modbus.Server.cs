@@ -1,4 +1,4 @@
-using ModbusDataPointParameters = RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel.ModbusDataPointParameters; // issue 17: the server's data point (register, function, mapped variable), not the Hw one
+using ModbusDataPointParameters = RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel.ModbusDataPointParameters; // The server's data point (register, function, mapped variable), not the Hw one
 using RALROVO.ApplicationModel.Infrastructure.Document;
 using RALROVO.Core.Collections;
 using RALROVO.Core.Extensions;

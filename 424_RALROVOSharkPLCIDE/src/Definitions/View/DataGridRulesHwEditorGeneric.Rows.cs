@@ -5,7 +5,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 
 namespace RALROVO.SharkPLC.IDE.Definitions.View
 {
-	// issue 17: written from the callers (the generic parameter columns, the Modbus group columns): the hardware
+	// Written from the callers (the generic parameter columns, the Modbus group columns): the hardware
 	// editor's rows are its items; a data point row is the data point, and a row's group is found as the group
 	// columns' own view (GroupPropertyValueView.Group) finds it.
 	public static partial class DataGridRulesHwEditorGeneric

@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor
     public partial class BlockSectionsView
     {
         /// <summary>
-        /// issue 17 (the class's column half never came; written as its sibling column providers, 330's
+        /// (the class's column half never came; written as its sibling column providers, 330's
         /// HistoryLogView and 419's AlarmChannelsView, do it): the grid's columns, made from the column
         /// rules registered for this view (BlockSectionsView.DataGridRules); a column that leaves the list releases what it holds.
         /// </summary>

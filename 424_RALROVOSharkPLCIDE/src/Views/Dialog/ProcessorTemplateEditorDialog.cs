@@ -1,4 +1,4 @@
-using RALROVO.SharkPLC.Compiler.Utilities; // issue 17: CanonicalEquals
+using RALROVO.SharkPLC.Compiler.Utilities; // CanonicalEquals
 using System;
 using System.Buffers;
 using System.Collections.Generic;

@@ -24,7 +24,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Processors;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
-using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // issue 17: VariableView, 419 keeps it there
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // VariableView, 419 keeps it there
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ExecutableImage;

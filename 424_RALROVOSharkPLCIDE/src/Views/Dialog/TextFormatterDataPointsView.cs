@@ -15,7 +15,7 @@ using RALROVO.SharkPLC.ExecutableImage;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
-using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // issue 17: VariableView, 419 keeps it there
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // VariableView, 419 keeps it there
 using RALROVO.SharkPLC.ImageParser;
 
 using CommandModel = RALROVO.ApplicationModel.Infrastructure.RoutedCommandModel<object>;

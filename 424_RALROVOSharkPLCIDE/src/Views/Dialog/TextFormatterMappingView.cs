@@ -16,7 +16,7 @@ using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
 using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
-using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // issue 17: VariableView, 419 keeps it there
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // VariableView, 419 keeps it there
 using VariableType = RALROVO.SharkPLC.ExecutableImage.IOBinaryParsingBaseParameters.VariableType;
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog

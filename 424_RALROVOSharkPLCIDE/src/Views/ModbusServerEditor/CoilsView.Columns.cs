@@ -12,7 +12,7 @@ namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
     public partial class CoilsView
     {
         /// <summary>
-        /// issue 17 (the class's column half never came; written as its sibling column providers, 330's
+        /// (the class's column half never came; written as its sibling column providers, 330's
         /// HistoryLogView and 419's AlarmChannelsView, do it): the grid's columns, made from the column
         /// rules registered for this view (CoilsViewDataGridRules); a column that leaves the list releases
         /// what it holds.

@@ -20,7 +20,7 @@ using static RALROVO.Core.Gettext.GT;
 namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 {
     /// <summary>
-    /// issue 27: the Modbus server device's editor (registered as the "editor" view of a Modbus server device), which
+    /// The Modbus server device's editor (registered as the "editor" view of a Modbus server device), which
     /// never came; written from its callers (its coils and registers lists, the module's registration, the menu
     /// predicates) as its sibling, 332's IEC 104 server editor: the device's own lookup scope, the coils and the
     /// registers lists of its data points (the device is their root node, this editor their parent), and the

@@ -5,7 +5,7 @@ using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 namespace RALROVO.SharkPLC.IDE.Views.ModbusServerEditor
 {
     /// <summary>
-    /// issue 27 (written from NestedValueView.Create, which makes one for a grid row and a property of the row's data
+    /// (written from NestedValueView.Create, which makes one for a grid row and a property of the row's data
     /// point parameters): the view of that property's value on the parameters nested in the row's data point.
     /// </summary>
     public class NestedValueView<T> : SimplePropertyView<T>

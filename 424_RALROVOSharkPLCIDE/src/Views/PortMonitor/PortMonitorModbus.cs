@@ -26,7 +26,7 @@ namespace RALROVO.SharkPLC.IDE.Views.PortMonitor
 				var entry = channelStateModel.PortMonitorEntries.Dequeue();
 
 				// Diagnostic and higher formats decode protocol messages; lower ones print plain
-				// text lines (issue 27: the channel's format; the diagnostic one is 371's Modbus, the format
+				// text lines (the channel's format; the diagnostic one is 371's Modbus, the format
 				// that decodes Modbus/RTU telegrams, the highest).
 				if( ChannelProperties_Communication.PortMonitorFormatProperty.Get( m_WrappedItem.Channel ) >= PortMonitorOutputFormat.Modbus )
 				{

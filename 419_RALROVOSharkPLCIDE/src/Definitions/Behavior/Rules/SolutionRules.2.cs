@@ -9,7 +9,7 @@ using Type = RALROVO.SharkPLC.Compiler.STLib.Type;
 namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
 {
     /// <summary>
-    /// issue 18: the data point type rules 340's deploy check (and 240's generated variables) call, written
+    /// The data point type rules 340's deploy check (and 240's generated variables) call, written
     /// from those callers and the transformation code 340 generates (tmp := t.forward(in := field value),
     /// the software value is tmp; t.reverse the other way; KnownStIdentifiers: forward is field to internal).
     /// </summary>

@@ -9,7 +9,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
     public static partial class SolutionRules
     {
         /// <summary>
-        /// issue 32 (written from the HMI bundlers, 357): the content a copy of the item carries, its document
+        /// (written from the HMI bundlers, 357): the content a copy of the item carries, its document
         /// as stored (else, for an item whose content is a part of its own such as an image resource, its first
         /// standalone part's document), in a buffer rented from <paramref name="pool"/> that the caller returns;
         /// only the first <paramref name="contentSize"/> bytes are the content. Null where the item has none.

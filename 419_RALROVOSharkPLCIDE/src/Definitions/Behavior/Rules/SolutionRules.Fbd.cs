@@ -8,7 +8,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
     public static partial class SolutionRules
     {
         /// <summary>
-        /// issue 31 (369): the name a new FBD box is offered, the called block's or the field type's own name
+        /// (369): the name a new FBD box is offered, the called block's or the field type's own name
         /// (the editor then makes it unique among the diagram's names).
         /// </summary>
         public static string SuggestNameFrom(DeferredReference reference)
@@ -17,7 +17,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         }
 
         /// <summary>
-        /// issue 31 (369): whether something that is no item of the tree (a diagram's box) may take the name: a
+        /// (369): whether something that is no item of the tree (a diagram's box) may take the name: a
         /// valid, non-empty name; the reason is told to the user when not. An item is checked as above.
         /// </summary>
         public static bool ValidateRenameDialog(object target, string name)

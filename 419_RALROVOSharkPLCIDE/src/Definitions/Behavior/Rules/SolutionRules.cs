@@ -102,7 +102,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         }
 
         /// <summary>
-        /// issue 27 (written from 424's and 332's table imports): names for new items under the parent, the
+        /// (written from 424's and 332's table imports): names for new items under the parent, the
         /// base name followed by a sequence number in <see cref="DuplicitFormat"/> ("Element_0", "Element_1"…),
         /// the numbers counted up from 0 and skipping names an item below the parent has (case ignored).
         /// </summary>
@@ -125,7 +125,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         }
 
         /// <summary>
-        /// issue 27 (written from 424's processor template editor and 315's MQTT parser editor): the names of
+        /// (written from 424's processor template editor and 315's MQTT parser editor): the names of
         /// the items of the type below the scope (the scope included), the items being edited left out.
         /// </summary>
         public static HashSet<string> GetNamesInScope(Item scope, IEnumerable<Item> except, string typeId, IEqualityComparer<string> comparer)

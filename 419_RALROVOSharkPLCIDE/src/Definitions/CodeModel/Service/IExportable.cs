@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 {
     /// <summary>
-    /// issue 17: written from its one caller, <see cref="VariableManager"/>, which is exported under this contract
+    /// Written from its one caller, <see cref="VariableManager"/>, which is exported under this contract
     /// besides its own (<c>[Export(typeof(IExportable))]</c>); nothing imports it and no member of it is called.
     /// Its namespace is not told: it stands in its caller's.
     /// </summary>

@@ -21,7 +21,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View.STTypePropertyGridRules
 		/// </summary>
 		FBDEditor = 2,
 		/// <summary>
-		/// issue 18: the editors 282's TPG/alarm descriptors name (None is no editor)
+		/// The editors 282's TPG/alarm descriptors name (None is no editor)
 		/// </summary>
 		None = NotDefined,
 		Runtime = 4,

@@ -1,6 +1,6 @@
 namespace RALROVO.ApplicationModel.Infrastructure
 {
-    // issue 17: named by the server menus (424's Modbus server, 255's BACnet, 332's IEC 104); the server items'
+    // Named by the server menus (424's Modbus server, 255's BACnet, 332's IEC 104); the server items'
     // types as the hardware definitions register them
     public static partial class IsItem
     {

@@ -28,7 +28,7 @@ namespace RALROVO.ApplicationModel.Infrastructure
         public static readonly MenuPredicate Terminal = OfType( "terminal" );
         public static readonly MenuPredicate TerminalChannel = OfType( "terminalChannel" );
         public static readonly MenuPredicate SavedVariablesCollection = OfType( "savedvarscollection" );
-        // issue 17: MenuPredicates names it; of the saved-variables item types (VariableCommandsImpl) the
+        // MenuPredicates names it; of the saved-variables item types (VariableCommandsImpl) the
         // one beside the collection is its group
         public static readonly MenuPredicate SavedVariablnorvaTia = OfType( "savedvarsgroup" );
     }

@@ -97,7 +97,7 @@ namespace RALROVO.Core.Extensions
     }
     
     /// <summary>
-    /// issue 17 (written from its caller, the manager's rebuild): the variable models under the manager, each
+    /// (written from its caller, the manager's rebuild): the variable models under the manager, each
     /// root followed by the models below it, depth first, given one by one as the walk reaches them.
     /// </summary>
     public static System.Collections.Generic.IEnumerable<VariableModel> DescendantsLazy(this RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service.VariableManager manager)

@@ -4,7 +4,7 @@ using System.IO;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// Sizes around .NET's GZipStream (issue 17: written from the callers in 357, 419, 424, which rent
+    /// Sizes around .NET's GZipStream (written from the callers in 357, 419, 424, which rent
     /// buffers by these sizes).
     /// </summary>
     public static class GZipHelpers

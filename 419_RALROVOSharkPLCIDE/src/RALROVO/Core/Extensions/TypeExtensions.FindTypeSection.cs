@@ -13,7 +13,7 @@ namespace RALROVO.Core.Extensions
     {
         /// <summary>
         /// The first section of the given kind along the DerivedTypeSection chain, the section itself
-        /// first; null when there is none (issue 17: written from the callers in 419 and 156, as
+        /// first; null when there is none (written from the callers in 419 and 156, as
         /// IsEnumType walks the chain).
         /// </summary>
         public static TSection FindTypeSection<TSection>(this DataTypeSection typeSection)

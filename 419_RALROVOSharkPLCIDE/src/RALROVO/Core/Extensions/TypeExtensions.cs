@@ -164,7 +164,7 @@ namespace RALROVO.Core.Extensions
             return typeSection is EnumSection;
         }
 
-        // issue 31: the SCADA data point gadget rules (156) accept subrange variables
+        // The SCADA data point gadget rules (156) accept subrange variables
         public static bool IsSubrangeType(this Type type)
         {
             return type is SubrangeType;

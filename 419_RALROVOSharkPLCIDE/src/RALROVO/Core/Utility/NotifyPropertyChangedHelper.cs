@@ -5,7 +5,7 @@ using RALROVO.Core.Extensions;
 namespace RALROVO.Core.Utility
 {
     /// <summary>
-    /// A property-changed subscription ended by disposing it (issue 17: written from the caller in
+    /// A property-changed subscription ended by disposing it (written from the caller in
     /// 419's WatchVariableView, through the library's AddPropertyChangedHandler).
     /// </summary>
     public static class NotifyPropertyChangedHelper

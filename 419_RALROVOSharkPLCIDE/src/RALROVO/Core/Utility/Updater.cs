@@ -5,7 +5,7 @@ using System.Linq;
 namespace RALROVO.Core.Utility
 {
     /// <summary>
-    /// issue 17, written from its callers (419's parameter metadata editor; 371's controller state
+    /// Written from its callers (419's parameter metadata editor; 371's controller state
     /// models call it the same way): brings a list to the new items in place, keeping equal items.
     /// </summary>
     public static class Updater
@@ -17,7 +17,7 @@ namespace RALROVO.Core.Utility
         /// True when the list changed.
         /// </summary>
         /// <summary>
-        /// issue 27 (371's controller-state models): brings the target to the source through the target's own
+        /// (371's controller-state models): brings the target to the source through the target's own
         /// IUpdatable&lt;T&gt;; true when it took the source.
         /// </summary>
         public static bool Update<T>(T target, T source) where T : class

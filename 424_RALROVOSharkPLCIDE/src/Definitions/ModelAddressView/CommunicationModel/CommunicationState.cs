@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel
 {
     /// <summary>
-    /// issue 27, written from its callers (AddressViewSession, BlockSectionView): the state of an address view's
+    /// Written from its callers (AddressViewSession, BlockSectionView): the state of an address view's
     /// communication session; a block section writing its values and its return to normal are told to the session
     /// as states too. The debug channel's CommunicationState (371) is another enum.
     /// </summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// issue 27: written from its callers (the processor templates, which keep their data point names only when
+    /// Written from its callers (the processor templates, which keep their data point names only when
     /// nothing changed): two dictionaries hold the same entries, whatever their order.
     /// </summary>
     internal static class DictionarySetEqualsExtensions

@@ -3,7 +3,7 @@ using System;
 namespace RALROVO.Core.Extensions
 {
     /// <summary>
-    /// issue 17 (written from its callers, the data block list's range filters): a pair's two items handed
+    /// (written from its callers, the data block list's range filters): a pair's two items handed
     /// to a function, e.g. a (value, valid) pair converted to another value type.
     /// </summary>
     public static class ValueTupleApplyExtensions

@@ -3,8 +3,8 @@ using System;
 namespace RALROVO.Core.Utility
 {
     /// <summary>
-    /// issue 17 (written from its callers, the value-list upload and download tasks' progress): a value held
-    /// within [min, max]; an extension since issue 32 (312's Modbus commissioning node and dataset value cells call
+    /// (written from its callers, the value-list upload and download tasks' progress): a value held
+    /// within [min, max]; an extension (312's Modbus commissioning node and dataset value cells call
     /// it on the value).
     /// </summary>
     public static class MathOperations

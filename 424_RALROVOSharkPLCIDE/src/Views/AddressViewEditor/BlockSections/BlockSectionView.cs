@@ -14,7 +14,7 @@ using RALROVO.SharkPLC.Compiler.STLib;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hw;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel;
-// issue 27: the session's state, not the debug channel's (both namespaces are imported)
+// The session's state, not the debug channel's (both namespaces are imported)
 using CommunicationState = RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.CommunicationModel.CommunicationState;
 using RALROVO.SharkPLC.IDE.Definitions.ModelAddressView.DataModel;
 using RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog;

@@ -13,7 +13,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
     internal sealed partial class ImportModbusTableTool
     {
         /// <summary>
-        /// issue 17 (the class's column half never came; written as its sibling column providers, 330's
+        /// (the class's column half never came; written as its sibling column providers, 330's
         /// HistoryLogView and 419's AlarmChannelsView, do it): the grid's columns, made from the column
         /// rules registered for this view (ImportModbusTableToolDataGridRules); a column that leaves the list releases what it holds.
         /// </summary>

@@ -26,7 +26,7 @@ using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
-using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // issue 17: VariableView, 419 keeps it there
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // VariableView, 419 keeps it there
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.IDE.Controls;
 using RALROVO.SharkPLC.IDE.Definitions;
@@ -593,7 +593,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
 
                 // Rows with an error or an incomplete reference are still returned for mapping,
                 // but they are never added as definitions.
-                if (item.VariableErrorState == VariableErrorState.NoError && !string.IsNullOrEmpty(name) && // issue 27: None, the no-error state (332's Ok here)
+                if (item.VariableErrorState == VariableErrorState.NoError && !string.IsNullOrEmpty(name) && // None, the no-error state (332's Ok here)
                     reference != null && typeReference != null)
                 {
                     // Names are compared with the dictionary's comparer, which ignores case.

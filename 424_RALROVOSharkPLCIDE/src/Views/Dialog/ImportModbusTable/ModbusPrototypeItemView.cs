@@ -6,7 +6,7 @@ using RALROVO.ApplicationModel;
 using RALROVO.Core.Extensions;
 using RALROVO.SharkPLC.Compiler;
 using RALROVO.SharkPLC.Compiler.STLib;
-using static RALROVO.SharkPLC.Compiler.STLib.Library; // issue 27: BaseLibrary, a member of the class
+using static RALROVO.SharkPLC.Compiler.STLib.Library; // BaseLibrary, a member of the class
 using RALROVO.SharkPLC.Compiler.Utilities;
 using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Server.Modbus;
 using RALROVO.SharkPLC.IDE.Definitions.CodeModel;
@@ -15,7 +15,7 @@ using RALROVO.SharkPLC.IDE.Definitions.Commands;
 using RALROVO.SharkPLC.IDE.Definitions.ModbusServerModel;
 using RALROVO.SharkPLC.IDE.Definitions.Tasks;
 using RALROVO.SharkPLC.IDE.Views.CodeModel;
-using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // issue 17: VariableView, 419 keeps it there
+using RALROVO.SharkPLC.IDE.Views.VariableBrowser; // VariableView, 419 keeps it there
 
 namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
 {
@@ -215,7 +215,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
                 // Cleared first so that an earlier parse result cannot outlive a new commit that
                 // resolves nothing.
                 m_ParsedVariable = null;
-                var declaredVariable = FindSelectedView(VariableSelector)?.WrappedItem?.GetRef(); // issue 27: the view wraps the model, the row holds its reference
+                var declaredVariable = FindSelectedView(VariableSelector)?.WrappedItem?.GetRef(); // The view wraps the model, the row holds its reference
                 // A name not found in the selector is handed to the import tool, which may resolve
                 // it into a new variable model.
                 if (declaredVariable == null &&
@@ -325,7 +325,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
             }
             else
             {
-                VariableErrorState = isValid ? VariableErrorState.NoError : VariableErrorState.InvalidType; // issue 27: the type error (332's TypeMismatch here)
+                VariableErrorState = isValid ? VariableErrorState.NoError : VariableErrorState.InvalidType; // The type error (332's TypeMismatch here)
                 TypeError = false;
             }
             // The tool may be absent when the view is not yet attached to a parent, hence the null

@@ -10,7 +10,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ImportModbusTable
         InvalidName,
 
         /// <summary>
-        /// issue 27 (written from its caller): a new variable's name some module's default namespace already has
+        /// (written from its caller): a new variable's name some module's default namespace already has
         /// (332's AlreadyExists); the row gets no definition and counts in no error list.
         /// </summary>
         VariableExists

@@ -10,7 +10,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ReplicateValueDialog
     internal sealed partial class ReplicateValueDialog
     {
         /// <summary>
-        /// issue 27 (the run the Replicate command starts never came; written from the dialog's callbacks and its
+        /// (the run the Replicate command starts never came; written from the dialog's callbacks and its
         /// per-target write): connects as RefreshValue does, writes the edited value to every enabled target in
         /// turn with the progress shown and each target's status marked, until done or cancelled; a connection
         /// error is shown as the alert, and the connection is always closed.

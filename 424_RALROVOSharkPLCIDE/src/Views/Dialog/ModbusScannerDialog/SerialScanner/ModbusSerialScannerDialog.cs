@@ -38,7 +38,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.ModbusScannerDialog.SerialScanner
             SerialPortBaudRates.CBR_2400,
             SerialPortBaudRates.CBR_4800,
             SerialPortBaudRates.CBR_9600,
-            (SerialPortBaudRates)14400, // issue 17: 14400 bps, a rate 419's list (the port settings) does not offer
+            (SerialPortBaudRates)14400, // 14400 bps, a rate 419's list (the port settings) does not offer
             SerialPortBaudRates.CBR_19200,
             SerialPortBaudRates.CBR_38400,
             SerialPortBaudRates.CBR_57600,
