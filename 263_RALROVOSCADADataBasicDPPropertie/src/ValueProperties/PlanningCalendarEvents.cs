@@ -257,18 +257,18 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                 // Accumulated events that end before the current main event starts are copied
                 // through. One lying wholly inside the last result piece is dropped. One reaching
                 // past it is cut to start at that piece's end, so the result pieces never overlap.
-                while (i < events.Count && events[(int)i].Definition.End < eventsMain[iMain].Definition.Start)
+                while (i < events.Count && events[i].Definition.End < eventsMain[iMain].Definition.Start)
                 {
-                    if (result.Count == 0 || events[(int)i].Definition.Start >= result[result.Count - 1].Definition.End)
+                    if (result.Count == 0 || events[i].Definition.Start >= result[result.Count - 1].Definition.End)
                     {
-                        result.Add(result.Count, events[(int)i].Clone());
+                        result.Add(result.Count, events[i].Clone());
                     }
-                    else if (events[(int)i].Definition.Start < result[(int)result.Count - 1].Definition.End
-                        && events[(int)i].Definition.End > result[(int)(int)result.Count - 1].Definition.End)
+                    else if (events[i].Definition.Start < result[result.Count - 1].Definition.End
+                        && events[i].Definition.End > result[result.Count - 1].Definition.End)
                     {
-                        PlanningCalendarEvent item0 = events[(int)i].Clone();
-                        item0.Definition.Start = result[(int)result.Count - 1].Definition.End;
-                        result.Add(result.Count, item0);
+                        PlanningCalendarEvent trimmed = events[i].Clone();
+                        trimmed.Definition.Start = result[result.Count - 1].Definition.End;
+                        result.Add(result.Count, trimmed);
                     }
 
                     i++;
@@ -280,14 +280,14 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                     break;
 
                 PlanningCalendarEvent planningCalendarEventMain = eventsMain[iMain];
-                PlanningCalendarEvent planningCalendarEvent = events[(int)i];
+                PlanningCalendarEvent planningCalendarEvent = events[i];
 
                 bool subtractHourAndChangeIndex = false;
 
                 DateTime _start = (planningCalendarEventMain.Definition.Start < planningCalendarEvent.Definition.Start ? planningCalendarEventMain.Definition.Start : planningCalendarEvent.Definition.Start);
                 // The new piece never starts before the end of the last piece, so overlapping
                 // input still gives adjacent output.
-                DateTime _d1 = (result.Count > 0 ? result[(int)result.Count - 1].Definition.End : DateTime.MinValue);
+                DateTime _d1 = (result.Count > 0 ? result[result.Count - 1].Definition.End : DateTime.MinValue);
                 if (_start < _d1)
                     _start = _d1;
 
@@ -367,19 +367,19 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
             while (iMain < eventsMain.Length)
             {
-                if (result.Count == 0 || eventsMain[(int)iMain].Definition.Start >= result[result.Count - 1].Definition.End)
+                if (result.Count == 0 || eventsMain[iMain].Definition.Start >= result[result.Count - 1].Definition.End)
                 {
-                    PlanningCalendarEvent item = eventsMain[(int)iMain].Clone();
+                    PlanningCalendarEvent item = eventsMain[iMain].Clone();
                     item.Definition.ParentLayer = layerName;
                     result.Add(result.Count, item);
                 }
-                else if (eventsMain[(int)iMain].Definition.Start < result[(int)result.Count - 1].Definition.End
-                    && eventsMain[(int)iMain].Definition.End > result[(int)(int)result.Count - 1].Definition.End)
+                else if (eventsMain[iMain].Definition.Start < result[result.Count - 1].Definition.End
+                    && eventsMain[iMain].Definition.End > result[result.Count - 1].Definition.End)
                 {
-                    PlanningCalendarEvent item0 = eventsMain[(int)iMain].Clone();
-                    item0.Definition.ParentLayer = layerName;
-                    item0.Definition.Start = result[(int)result.Count - 1].Definition.End;
-                    result.Add(result.Count, item0);
+                    PlanningCalendarEvent trimmed = eventsMain[iMain].Clone();
+                    trimmed.Definition.ParentLayer = layerName;
+                    trimmed.Definition.Start = result[result.Count - 1].Definition.End;
+                    result.Add(result.Count, trimmed);
                 }
 
                 iMain++;
@@ -387,16 +387,16 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
             while (i < events.Count)
             {
-                if (result.Count == 0 || events[(int)i].Definition.Start >= result[result.Count - 1].Definition.End)
+                if (result.Count == 0 || events[i].Definition.Start >= result[result.Count - 1].Definition.End)
                 {
-                    result.Add(result.Count, events[(int)i].Clone());
+                    result.Add(result.Count, events[i].Clone());
                 }
-                else if (events[(int)i].Definition.Start < result[(int)result.Count - 1].Definition.End
-                    && events[(int)i].Definition.End > result[(int)(int)result.Count - 1].Definition.End)
+                else if (events[i].Definition.Start < result[result.Count - 1].Definition.End
+                    && events[i].Definition.End > result[result.Count - 1].Definition.End)
                 {
-                    PlanningCalendarEvent item0 = events[(int)i].Clone();
-                    item0.Definition.Start = result[(int)result.Count - 1].Definition.End;
-                    result.Add(result.Count, item0);
+                    PlanningCalendarEvent trimmed = events[i].Clone();
+                    trimmed.Definition.Start = result[result.Count - 1].Definition.End;
+                    result.Add(result.Count, trimmed);
                 }
 
                 i++;
@@ -419,18 +419,18 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
             int i = 0;
             while (iMain < eventsMain.Length)
             {
-                while (i < events.Count && events[(int)i].Definition.End < eventsMain[(int)iMain].Definition.Start)
+                while (i < events.Count && events[i].Definition.End < eventsMain[iMain].Definition.Start)
                 {
-                    if (result.Count == 0 || events[(int)i].Definition.Start >= result[result.Count - 1].Definition.End)
+                    if (result.Count == 0 || events[i].Definition.Start >= result[result.Count - 1].Definition.End)
                     {
-                        result.Add(result.Count, events[(int)i].Clone());
+                        result.Add(result.Count, events[i].Clone());
                     }
-                    else if (events[(int)i].Definition.Start < result[(int)result.Count - 1].Definition.End
-                        && events[(int)i].Definition.End > result[(int)(int)result.Count - 1].Definition.End)
+                    else if (events[i].Definition.Start < result[result.Count - 1].Definition.End
+                        && events[i].Definition.End > result[result.Count - 1].Definition.End)
                     {
-                        PlanningCalendarEvent item0 = events[(int)i].Clone();
-                        item0.Definition.Start = result[(int)result.Count - 1].Definition.End;
-                        result.Add(result.Count, item0);
+                        PlanningCalendarEvent trimmed = events[i].Clone();
+                        trimmed.Definition.Start = result[result.Count - 1].Definition.End;
+                        result.Add(result.Count, trimmed);
                     }
                     i++;
                 }
@@ -439,10 +439,10 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                 // next one starts at or after its end, or the next one lies wholly inside it. In
                 // the last case i is not advanced. That event is checked again against later main
                 // events or in the tail loop.
-                if (i >= events.Count || events[(int)i].Definition.Start >= eventsMain[(int)iMain].Definition.End
-                        || (events[(int)i].Definition.Start >= eventsMain[(int)iMain].Definition.Start && events[(int)i].Definition.End <= eventsMain[(int)iMain].Definition.End))
+                if (i >= events.Count || events[i].Definition.Start >= eventsMain[iMain].Definition.End
+                        || (events[i].Definition.Start >= eventsMain[iMain].Definition.Start && events[i].Definition.End <= eventsMain[iMain].Definition.End))
                 {
-                    PlanningCalendarEvent item = eventsMain[(int)iMain].Clone();
+                    PlanningCalendarEvent item = eventsMain[iMain].Clone();
                     item.Definition.ParentLayer = layerName;
                     result.Add(result.Count, item);
                 }
@@ -451,29 +451,29 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                     bool subtractHour = false;
                     // The accumulated event spans the main one. For each consecutive main event it
                     // covers, the part of the accumulated event before that main event is added,
-                    // then the main event itself. item0_Start then moves to that main event's end.
-                    if (events[(int)i].Definition.Start <= eventsMain[(int)iMain].Definition.Start
-                        && events[(int)i].Definition.End >= eventsMain[(int)iMain].Definition.End)
+                    // then the main event itself. beforeStart then moves to that main event's end.
+                    if (events[i].Definition.Start <= eventsMain[iMain].Definition.Start
+                        && events[i].Definition.End >= eventsMain[iMain].Definition.End)
                     {
-                        DateTime item0_Start = events[(int)i].Definition.Start;
+                        DateTime beforeStart = events[i].Definition.Start;
 
-                        while (iMain < eventsMain.Length && (events[(int)i].Definition.Start <= eventsMain[(int)iMain].Definition.Start
-                            && events[(int)i].Definition.End >= eventsMain[(int)iMain].Definition.End))
+                        while (iMain < eventsMain.Length && (events[i].Definition.Start <= eventsMain[iMain].Definition.Start
+                            && events[i].Definition.End >= eventsMain[iMain].Definition.End))
                         {
-                            PlanningCalendarEvent item0 = events[(int)i].Clone();
-                            item0.Definition.Start = item0_Start;
-                            item0.Definition.End = eventsMain[(int)iMain].Definition.Start;
+                            PlanningCalendarEvent before = events[i].Clone();
+                            before.Definition.Start = beforeStart;
+                            before.Definition.End = eventsMain[iMain].Definition.Start;
 
-                            if (result.Count > 0 && item0.Definition.Start < result[(int)result.Count - 1].Definition.End)
-                                item0.Definition.Start = result[(int)result.Count - 1].Definition.End;
+                            if (result.Count > 0 && before.Definition.Start < result[result.Count - 1].Definition.End)
+                                before.Definition.Start = result[result.Count - 1].Definition.End;
 
-                            result.Add(result.Count, item0);
+                            result.Add(result.Count, before);
 
-                            PlanningCalendarEvent item1 = eventsMain[(int)iMain].Clone();
-                            item1.Definition.ParentLayer = layerName;
-                            result.Add(result.Count, item1);
+                            PlanningCalendarEvent mainPiece = eventsMain[iMain].Clone();
+                            mainPiece.Definition.ParentLayer = layerName;
+                            result.Add(result.Count, mainPiece);
 
-                            item0_Start = item1.Definition.End;
+                            beforeStart = mainPiece.Definition.End;
                             iMain++;
                         }
 
@@ -486,42 +486,42 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                     // The accumulated event reaches the start of the current main event. Its part
                     // before that start is kept, unless it is empty after trimming to the last
                     // piece. The main event follows, and the accumulated event is done.
-                    if (iMain < eventsMain.Length && events[(int)i].Definition.End >= eventsMain[(int)iMain].Definition.Start
-                        && events[(int)i].Definition.Start <= eventsMain[(int)iMain].Definition.Start)
+                    if (iMain < eventsMain.Length && events[i].Definition.End >= eventsMain[iMain].Definition.Start
+                        && events[i].Definition.Start <= eventsMain[iMain].Definition.Start)
                     {
-                        PlanningCalendarEvent item1 = events[(int)i].Clone();
-                        item1.Definition.End = eventsMain[(int)iMain].Definition.Start;
+                        PlanningCalendarEvent before = events[i].Clone();
+                        before.Definition.End = eventsMain[iMain].Definition.Start;
 
-                        if (result.Count > 0 && item1.Definition.Start < result[(int)result.Count - 1].Definition.End)
-                            item1.Definition.Start = result[(int)result.Count - 1].Definition.End;
+                        if (result.Count > 0 && before.Definition.Start < result[result.Count - 1].Definition.End)
+                            before.Definition.Start = result[result.Count - 1].Definition.End;
 
-                        if (item1.Definition.Start < item1.Definition.End)
-                            result.Add(result.Count, item1);
+                        if (before.Definition.Start < before.Definition.End)
+                            result.Add(result.Count, before);
 
-                        PlanningCalendarEvent item2 = eventsMain[(int)iMain].Clone();
-                        item2.Definition.ParentLayer = layerName;
-                        result.Add(result.Count, item2);
+                        PlanningCalendarEvent mainPiece = eventsMain[iMain].Clone();
+                        mainPiece.Definition.ParentLayer = layerName;
+                        result.Add(result.Count, mainPiece);
 
                         i++;
                         subtractHour = false;
                     }
-                    else if (iMain < eventsMain.Length && eventsMain[(int)iMain].Definition.Start < events[(int)i].Definition.Start
-                        && eventsMain[(int)iMain].Definition.End > events[(int)i].Definition.Start && eventsMain[(int)iMain].Definition.Start < events[(int)i].Definition.End)
+                    else if (iMain < eventsMain.Length && eventsMain[iMain].Definition.Start < events[i].Definition.Start
+                        && eventsMain[iMain].Definition.End > events[i].Definition.Start && eventsMain[iMain].Definition.Start < events[i].Definition.End)
                     {
-                        PlanningCalendarEvent item2 = eventsMain[(int)iMain].Clone();
-                        item2.Definition.End = events[(int)i].Definition.Start;
+                        PlanningCalendarEvent mainPiece = eventsMain[iMain].Clone();
+                        mainPiece.Definition.End = events[i].Definition.Start;
 
-                        result.Add(result.Count, item2);
+                        result.Add(result.Count, mainPiece);
                     }
-                    else if (result.Count > 0 && result[(int)result.Count - 1].Definition.End < events[(int)i].Definition.End)
+                    else if (result.Count > 0 && result[result.Count - 1].Definition.End < events[i].Definition.End)
                     {
-                        PlanningCalendarEvent item1 = events[(int)i].Clone();
-                        item1.Definition.Start = result[(int)result.Count - 1].Definition.End;
+                        PlanningCalendarEvent after = events[i].Clone();
+                        after.Definition.Start = result[result.Count - 1].Definition.End;
 
-                        if (iMain + 1 < eventsMain.Length && eventsMain[(int)(iMain + 1)].Definition.Start < item1.Definition.End)
-                            item1.Definition.End = eventsMain[(int)(iMain + 1)].Definition.Start;
+                        if (iMain + 1 < eventsMain.Length && eventsMain[iMain + 1].Definition.Start < after.Definition.End)
+                            after.Definition.End = eventsMain[iMain + 1].Definition.Start;
 
-                        result.Add(result.Count, item1);
+                        result.Add(result.Count, after);
                     }
 
                     if (subtractHour)
@@ -534,16 +534,16 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
             // Leftover accumulated events are appended with the same trimming as the flush loop.
             while (i < events.Count)
             {
-                if (result.Count == 0 || events[(int)i].Definition.Start >= result[result.Count - 1].Definition.End)
+                if (result.Count == 0 || events[i].Definition.Start >= result[result.Count - 1].Definition.End)
                 {
-                    result.Add(result.Count, events[(int)i].Clone());
+                    result.Add(result.Count, events[i].Clone());
                 }
-                else if (events[(int)i].Definition.Start < result[(int)result.Count - 1].Definition.End
-                    && events[(int)i].Definition.End > result[(int)(int)result.Count - 1].Definition.End)
+                else if (events[i].Definition.Start < result[result.Count - 1].Definition.End
+                    && events[i].Definition.End > result[result.Count - 1].Definition.End)
                 {
-                    PlanningCalendarEvent item0 = events[(int)i].Clone();
-                    item0.Definition.Start = result[(int)result.Count - 1].Definition.End;
-                    result.Add(result.Count, item0);
+                    PlanningCalendarEvent trimmed = events[i].Clone();
+                    trimmed.Definition.Start = result[result.Count - 1].Definition.End;
+                    result.Add(result.Count, trimmed);
                 }
                 i++;
             }
@@ -606,9 +606,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
             {
                 foreach (PlanningCalendarEvent item in events_MustBeSortedByStart)
                 {
-                    PlanningCalendarEvent item0 = item;
-                    if (!editptermitted || item0.Definition.Start < from || item0.Definition.End > to)
-                        eventsInLayer.Add(eventsInLayer.Count, item0);
+                    if (!editptermitted || item.Definition.Start < from || item.Definition.End > to)
+                        eventsInLayer.Add(eventsInLayer.Count, item);
                 }
             }
 
@@ -656,8 +655,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                 {
                     foreach (PlanningCalendarEvent item in events_MustBeSortedByStart)
                     {
-                        PlanningCalendarEvent item0 = item;
-                        eventsInLayer[item0.Definition.Id] = item0;
+                        eventsInLayer[item.Definition.Id] = item;
                     }
                 }
 
@@ -797,10 +795,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
         {
             foreach (PlanningCalendarEvent item in events.Values)
             {
-                PlanningCalendarEvent item0 = item;
-                if (!excludeNewDefId || newDefinition.Id != item0.Definition.Id)
+                if (!excludeNewDefId || newDefinition.Id != item.Definition.Id)
                 {
-                    PlanningCalendarEventDefinition eventDefinition = item0.Definition;
+                    PlanningCalendarEventDefinition eventDefinition = item.Definition;
                     if (newDefinition.Start > eventDefinition.Start && newDefinition.Start < eventDefinition.End)
                         return true;
                     if (newDefinition.End > eventDefinition.Start && newDefinition.End < eventDefinition.End)
@@ -855,12 +852,11 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
                 {
                     foreach (PlanningCalendarEvent item in events_MustBeSortedByStart)
                     {
-                        PlanningCalendarEvent item0 = item;
-                        if (maxRevision < item0.Revision)
-                            maxRevision = item0.Revision;
-                        if (maxId < item0.Definition.Id)
-                            maxId = item0.Definition.Id;
-                        eventsInLayer[item0.Definition.Id] = item0;
+                        if (maxRevision < item.Revision)
+                            maxRevision = item.Revision;
+                        if (maxId < item.Definition.Id)
+                            maxId = item.Definition.Id;
+                        eventsInLayer[item.Definition.Id] = item;
                     }
                 }
 
@@ -1310,19 +1306,18 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
             {
                 foreach (PlanningCalendarEvent item in events_MustBeSortedByStart)
                 {
-                    PlanningCalendarEvent item0 = item;
 
                     // An event counts if its start lies in [from, to] or its end lies in (from,
                     // to].
-                    if (((item0.Definition.Start >= from) && (item0.Definition.Start <= to))
-                        || ((item0.Definition.End > from) && (item0.Definition.End <= to)))
+                    if (((item.Definition.Start >= from) && (item.Definition.Start <= to))
+                        || ((item.Definition.End > from) && (item.Definition.End <= to)))
                     {
                         bool match = false;
 
                         switch (valueType)
                         {
                             case PlanningStatValueType.Index:
-                                if (item0.Definition.Value == value)
+                                if (item.Definition.Value == value)
                                     match = true;
                                 break;
                             case PlanningStatValueType.Value:
@@ -1330,10 +1325,10 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
                                 // Sum layer events carry their source layer in ParentLayer. Other
                                 // events use the queried layer's setup items.
-                                if (item0.Definition.ParentLayer != "")
-                                    setupItem = FindPlanninCalendarSetupItem(this.Layers[item0.Definition.ParentLayer].ItemsList, item0.Definition.Value);
+                                if (item.Definition.ParentLayer != "")
+                                    setupItem = FindPlanninCalendarSetupItem(this.Layers[item.Definition.ParentLayer].ItemsList, item.Definition.Value);
                                 else
-                                    setupItem = FindPlanninCalendarSetupItem(actualLayer.ItemsList, item0.Definition.Value);
+                                    setupItem = FindPlanninCalendarSetupItem(actualLayer.ItemsList, item.Definition.Value);
 
                                 if (setupItem != null && (setupItem.HasValue) && (setupItem.Value.IntValue == value))
                                     match = true;
@@ -1343,13 +1338,13 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
 
                         if (match)
                         {
-                            DateTime dateFrom = item0.Definition.Start;
-                            DateTime dateTo = item0.Definition.End;
+                            DateTime dateFrom = item.Definition.Start;
+                            DateTime dateTo = item.Definition.End;
 
-                            if (item0.Definition.End > to)
+                            if (item.Definition.End > to)
                                 dateTo = to;
 
-                            if (item0.Definition.Start < from)
+                            if (item.Definition.Start < from)
                                 dateFrom = from;
 
                             duration += (dateTo - dateFrom).Ticks;
