@@ -119,7 +119,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                     {
                         Getter = GetPageResolutionDefinition,
                         Setter = OnPageResolutionPropertyChanged,
-                        OptionGenerator = PropertyGridRulesHmiGraphicEditor_Enumerator,
+                        OptionGenerator = GetDefinedResolutions,
                     };
                 if (prop.Equals(HmiGraphicTemplateItemProperties.PageWidth))
                     return new SimplePropertyGridRules<int> { WriteabilityPredicate = PredicateForCustomObjectValue };

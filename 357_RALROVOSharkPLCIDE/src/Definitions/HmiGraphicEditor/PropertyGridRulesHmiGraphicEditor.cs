@@ -2765,7 +2765,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
                 return HmiGraphicTemplateManager.Current.GetDefinedResolution(HmiGraphicTemplateItemProperties.PageResolution.Get(obj));
             }
 
-            private IEnumerable<GraphicEditorPageResolutionDefinition> PropertyGridRulesHmiGraphicEditor_Enumerator(object x)
+            private IEnumerable<GraphicEditorPageResolutionDefinition> GetDefinedResolutions(object x)
             {
                 return HmiGraphicTemplateManager.Current.DefinedResolutions;
             }
