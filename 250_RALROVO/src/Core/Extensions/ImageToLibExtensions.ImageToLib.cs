@@ -6,7 +6,7 @@ using RALROVO.SharkPLC.Compiler.STLib;
 
 namespace RALROVO.Core.Extensions
 {
-    // Moved here from ImageToLibExtensions.cs: only ImageToLib (file.cs) calls it.
+    // Moved here from ImageToLibExtensions.cs: only ImageToLib (ImageToLib.cs) calls it.
     // It reads back the bits 390's backend writes (GetVariableSasmFlags), under 257's names.
     public static partial class ImageToLibExtensions
     {
