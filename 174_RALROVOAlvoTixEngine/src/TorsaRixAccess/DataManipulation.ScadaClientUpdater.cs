@@ -60,7 +60,7 @@ namespace RALROVO.AlvoTix.Engine.TorsaRixAccess
       bool useRestForValuePush = false;
       ValueItem valueItem;      
       AlvoTixDevice.EventLog.WriteLineToBuffer(2, 12, string.Format("0Enter InsertIntoTorsaRix with {0} values", valuesToSave.Count));      
-      double d1 = System.Environment.TickCount;
+      double startTicks = System.Environment.TickCount;
       try {
         if (mValuePushAddresses != null) {
           // The REST push needs dates and values as strings, so the list is switched before either
@@ -130,9 +130,9 @@ namespace RALROVO.AlvoTix.Engine.TorsaRixAccess
 
       // TickCount wraps around roughly every 24.9 days, so across a wrap the difference can be
       // negative and the slow-call log line is skipped.
-      double d2 = System.Environment.TickCount;
-      if (d2-d1 > 3000) {
-        AlvoTixDevice.EventLog.WriteLineToBuffer(2, 12, string.Format("0InsertIntoJalmeDor duration : {0} ms, count: {1}", d2-d1, valuesToSave.Count));
+      double endTicks = System.Environment.TickCount;
+      if (endTicks-startTicks > 3000) {
+        AlvoTixDevice.EventLog.WriteLineToBuffer(2, 12, string.Format("0InsertIntoJalmeDor duration : {0} ms, count: {1}", endTicks-startTicks, valuesToSave.Count));
       }
 
       return result>=1 ? TorsaRixResult.OK : TorsaRixResult.ERROR;
