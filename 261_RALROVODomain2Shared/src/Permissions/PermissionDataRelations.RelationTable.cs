@@ -767,18 +767,18 @@ namespace RALROVO.Domain2.Shared.Permissions
                 cid.AddPermission(ContactInfoData.ContactInfoDataKeys.Guid, PermissionTypes.DELETE_SELF, PermissionKeys.Domain_ManageContact);
             }
 
-            var ai2 = new PermissionDataTypeRelation<AddressInfo, AddressInfo.AddressInfoKeys>();
-            Add(ai2);
+            var adi = new PermissionDataTypeRelation<AddressInfo, AddressInfo.AddressInfoKeys>();
+            Add(adi);
             {
-                ai2.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.CREATE, PermissionKeys.SystemAdmin_ManageAnyDomain);
-                ai2.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.CREATE_SELF, PermissionKeys.Domain_ManageAddress);
-                ai2.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.READ, PermissionKeys.SystemAdmin_ManageAnyDomain);
-                ai2.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.READ, PermissionKeys.SystemAdmin_ReadAnyDomain);
-                ai2.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.READ_SELF, PermissionKeys.Domain_ReadAddress);
-                ai2.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.UPDATE, PermissionKeys.SystemAdmin_ManageAnyDomain);
-                ai2.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.UPDATE_SELF, PermissionKeys.Domain_ManageAddress);
-                ai2.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.DELETE, PermissionKeys.SystemAdmin_ManageAnyDomain);
-                ai2.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.DELETE_SELF, PermissionKeys.Domain_ManageAddress);
+                adi.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.CREATE, PermissionKeys.SystemAdmin_ManageAnyDomain);
+                adi.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.CREATE_SELF, PermissionKeys.Domain_ManageAddress);
+                adi.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.READ, PermissionKeys.SystemAdmin_ManageAnyDomain);
+                adi.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.READ, PermissionKeys.SystemAdmin_ReadAnyDomain);
+                adi.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.READ_SELF, PermissionKeys.Domain_ReadAddress);
+                adi.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.UPDATE, PermissionKeys.SystemAdmin_ManageAnyDomain);
+                adi.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.UPDATE_SELF, PermissionKeys.Domain_ManageAddress);
+                adi.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.DELETE, PermissionKeys.SystemAdmin_ManageAnyDomain);
+                adi.AddPermission(AddressInfo.AddressInfoKeys.Guid, PermissionTypes.DELETE_SELF, PermissionKeys.Domain_ManageAddress);
             }
 
             var dev = new PermissionDataTypeRelation<DeviceInfo, DeviceInfo.DeviceInfoKeys>();
