@@ -1069,7 +1069,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                     {
                         OptionGenerator = o =>
                         {
-                            // The pages of the gadget's template that a link can open (PropertyGridRules.5's PageRules)
+                            // The pages of the gadget's template that a link can open (PropertyGridRules.PageAndStateMappingsRules's PageRules)
                             return new PageRules<GraphicEditorPageBase>().GetSourceValues(o);
                         },
                         Setter = (x, value) =>

@@ -215,7 +215,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             }
         }
         
-#if PROPERTY_GRID_RULES_PIN_CODE // An older generation of the page rules (PinCode, PinType.PinPowerOff/PinVariable, which the page properties and 010 lack); PropertyGridRules.6.cs holds the page rules built
+#if PROPERTY_GRID_RULES_PIN_CODE // An older generation of the page rules (PinCode, PinType.PinPowerOff/PinVariable, which the page properties and 010 lack); PropertyGridRules.GraphicEditorPageRules.cs holds the page rules built
         private partial class GraphicEditorPageRulesGenerator : SimplePropertyGridRulesGenerator
         {
             protected override SimplePropertyGridRules GenerateRulesFor<T>(PropertyDefinitionBase<T> property, object targetSource, object target)
