@@ -64,7 +64,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.HMP64M
 		public void LoadCommunicationParametersFromXML(System.Xml.XmlReader reader)
 		{
 			string data;
-			string[] data3;
+			string[] parts;
 
 			// Every field is parsed as hex from a dash-separated string; fewer than eight parts or
 			// bad digits throw.
@@ -75,15 +75,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.HMP64M
 					case "CommVariableTag":
 					case "DeviceItemTag":
 						data = reader.ReadString();
-						data3 = data.Split(new char[]{'-'});
-						CommunicationType = (CommunicationType)Convert.ToByte(data3[0], 16);
-						VariableType = (VariableType)Convert.ToByte(data3[1], 16);
-						MemoryDestination = (MemoryDestination)Convert.ToByte(data3[2], 16);
-						MemoryAddress = Convert.ToUInt16(data3[3], 16);
-						Offset = Convert.ToByte(data3[4], 16);
-						BitOffset = Convert.ToByte(data3[5], 16);
-						Length = Convert.ToByte(data3[6], 16);
-						BitLength = Convert.ToByte(data3[7], 16);
+						parts = data.Split(new char[]{'-'});
+						CommunicationType = (CommunicationType)Convert.ToByte(parts[0], 16);
+						VariableType = (VariableType)Convert.ToByte(parts[1], 16);
+						MemoryDestination = (MemoryDestination)Convert.ToByte(parts[2], 16);
+						MemoryAddress = Convert.ToUInt16(parts[3], 16);
+						Offset = Convert.ToByte(parts[4], 16);
+						BitOffset = Convert.ToByte(parts[5], 16);
+						Length = Convert.ToByte(parts[6], 16);
+						BitLength = Convert.ToByte(parts[7], 16);
 						break;					
 					default:
 						reader.Read();
