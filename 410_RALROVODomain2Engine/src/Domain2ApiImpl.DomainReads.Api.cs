@@ -7,9 +7,9 @@ using RALROVO.Domain2.Shared.RemoteData;
 namespace RALROVO.Domain2.Engine
 {
     /// <summary>
-    /// The typed domain reads the routes call (Domain2ApiImpl.6.cs), handing each request, as the sibling
-    /// operations do, to its handler on 261's model: GetDomainInfoDetailAsync (Domain2ApiImpl.20.cs), GetDomainDefaultSetting
-    /// and GetDomainDefaultSettingBasedOnLinkCode (Domain2ApiImpl.21.cs).
+    /// The typed domain reads the routes call (Domain2ApiImpl.DomainDeletesAndReadRoutes.cs), handing each request, as the sibling
+    /// operations do, to its handler on 261's model: GetDomainInfoDetailAsync (Domain2ApiImpl.DomainInfoReads.cs), GetDomainDefaultSetting
+    /// and GetDomainDefaultSettingBasedOnLinkCode (Domain2ApiImpl.DomainDefaultSettingReads.cs).
     /// </summary>
     public partial class Domain2ApiImpl
     {

@@ -21,7 +21,7 @@ namespace RALROVO.Domain2.Engine
     // Moved out of Domain2ApiImpl.Domains.cs and left out of the build: two typed permission reads written against another
     // model (UserInfoBase.UserID, GetDomainPermissionUsersAndGroupsRequest.ID/Name, store GetDomainPermissionsAsync/
     // GetDomainPermissionUsersAndGroupsAsync); Domain2ApiImpl.PermissionReads.Api.cs hands the requests to the handlers on 261's
-    // model (.22.cs, Domain2.GetDomainPermissionUsersAndGroups.cs)
+    // model (.DomainUsedPermissionList.cs, Domain2.GetDomainPermissionUsersAndGroups.cs)
     public partial class Domain2ApiImpl
     {
         public async Task<GetDomainUsedPermissionListResponse> GetDomainUsedPermissionListAsync(GetDomainUsedPermissionListRequest getDomainUsedPermissionListRequest, DebugDiagnostic debugDiagnostic)

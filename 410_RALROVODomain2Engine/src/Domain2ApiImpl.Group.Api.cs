@@ -11,7 +11,7 @@ namespace RALROVO.Domain2.Engine
     /// The typed group reads the routes of Domain2ApiImpl.Group.cs call (GetGroupInfoAsync(req, debugDiagnostic),
     /// GetGroupUsersAndGroupsAsync(req, debugDiagnostic)), written as their sibling operations are: BaseResponseCreator
     /// authenticates the caller under the operation's context, and the handler with the caller and the audit context
-    /// (Domain2ApiImpl.24.cs, .25.cs) does the work.
+    /// (Domain2ApiImpl.GroupInfo.cs, .GroupUsersAndAddGroupToDomain.cs) does the work.
     /// </summary>
     public partial class Domain2ApiImpl
     {

@@ -7,8 +7,8 @@ using RALROVO.Domain2.Shared.RemoteData;
 namespace RALROVO.Domain2.Engine
 {
     /// <summary>
-    /// The typed permission reads the routes call (Domain2ApiImpl.7.cs), handing each request, as the sibling
-    /// operations do, to its handler on 261's model: GetDomainUsedPermissionListAsync (Domain2ApiImpl.22.cs) and
+    /// The typed permission reads the routes call (Domain2ApiImpl.DomainRoutes.cs), handing each request, as the sibling
+    /// operations do, to its handler on 261's model: GetDomainUsedPermissionListAsync (Domain2ApiImpl.DomainUsedPermissionList.cs) and
     /// GetDomainPermissionUsersAndGroups (Domain2.GetDomainPermissionUsersAndGroups.cs).
     /// </summary>
     public partial class Domain2ApiImpl

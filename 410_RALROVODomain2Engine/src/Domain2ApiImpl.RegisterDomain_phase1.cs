@@ -18,10 +18,10 @@ namespace RALROVO.Domain2.Engine
 {
     /// <summary>
     /// The first step of the two-step domain registration, written from its callers: the
-    /// route (Domain2ApiImpl.7.cs, "/admin/json/set/registerDomain_phase1"), the second step
-    /// (Domain2ApiImpl.5.cs: it reads the registration link by code, wants the domain in state
+    /// route (Domain2ApiImpl.DomainRoutes.cs, "/admin/json/set/registerDomain_phase1"), the second step
+    /// (Domain2ApiImpl.DomainRegistrationAndSettings.cs: it reads the registration link by code, wants the domain in state
     /// REGISTRATION and its administrator named by the link's User, and activates both) and the
-    /// engine's start-up (Domain2ApiImpl.3.cs reads the mail template with a {RegistrationCode}
+    /// engine's start-up (Domain2ApiImpl.ConstructionAndDevices.cs reads the mail template with a {RegistrationCode}
     /// placeholder). Nothing in the tree held a body for it (23.cs calls a RegisterDomain_phase1_Int
     /// no part declares).
     /// The domain and its one administrator are created as SetDomain creates them (Domain2ApiImpl.domain.cs),

@@ -7,9 +7,9 @@ using RALROVO.Domain2.Shared.RemoteData;
 namespace RALROVO.Domain2.Engine
 {
     /// <summary>
-    /// The typed user reads the routes call (Domain2ApiImpl.6.cs / 406's controllers), handing each request, as
-    /// the sibling operations do, to its handler on 261's model: DoGetUserBaseInfo (Domain2ApiImpl.27.cs), GetUserFullInfo
-    /// (Domain2ApiImpl_User.cs) and GetUserPermissionListForDomainAync (Domain2ApiImpl.28.cs).
+    /// The typed user reads the routes call (Domain2ApiImpl.DomainDeletesAndReadRoutes.cs / 406's controllers), handing each request, as
+    /// the sibling operations do, to its handler on 261's model: DoGetUserBaseInfo (Domain2ApiImpl.UserBaseInfo.cs), GetUserFullInfo
+    /// (Domain2ApiImpl_User.cs) and GetUserPermissionListForDomainAync (Domain2ApiImpl.UserPermissionListForDomain.cs).
     /// </summary>
     public partial class Domain2ApiImpl
     {

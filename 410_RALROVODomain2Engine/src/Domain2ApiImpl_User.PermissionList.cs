@@ -23,7 +23,7 @@ namespace RALROVO.Domain2.Engine
 {
     // Moved out of Domain2ApiImpl_User.cs and left out of the build: a GetUserPermissionListForDomain written against
     // another request model (Filter, Guid, Including..., PermissionInfo.UserRoleGuid, a store AccessTransaction) that nothing calls once
-    // the typed entry point hands the request to Domain2ApiImpl.28.cs's handler, written on 261's request (User, Domain)
+    // the typed entry point hands the request to Domain2ApiImpl.UserPermissionListForDomain.cs's handler, written on 261's request (User, Domain)
     public partial class Domain2ApiImpl
     {
         public async System.Threading.Tasks.Task<GetUserPermissionListForDomainResponse> GetUserPermissionListForDomain(GetUserPermissionListForDomainRequest req, Shared.DataModel.UserInfoBase authUser, System.Boolean authUserChangeAfter1stLogin, Shared.Audit.AuditMessageCtx auditMessageCtx)

@@ -21,9 +21,9 @@ using System.Threading.Tasks;
 
 namespace RALROVO.Domain2.Engine
 {
-    // Moved out of Domain2ApiImpl.21.cs and left out of the build: a GetDomainUsedPermissionList written against another
+    // Moved out of Domain2ApiImpl.DomainDefaultSettingReads.cs and left out of the build: a GetDomainUsedPermissionList written against another
     // model (store GetDomainPermissionRolesAsync, HelperFunctions.ConstructDKeys, response Set_Participant) that nothing calls;
-    // Domain2ApiImpl.22.cs holds the one built
+    // Domain2ApiImpl.DomainUsedPermissionList.cs holds the one built
     public partial class Domain2ApiImpl
     {
 		public async Task<GetDomainUsedPermissionListResponse> GetDomainUsedPermissionList(GetDomainUsedPermissionListRequest req, UserInfoBase authUser, bool authUserChangeAfter1stLogin, AuditMessageCtx auditMessageCtx)

@@ -1,12 +1,13 @@
+using System;
+using System.Threading.Tasks;
 using RALROVO.Domain2.Engine.Extensions;
 using RALROVO.Domain2.Shared.Audit;
 using RALROVO.Domain2.Shared.DataModel;
 using RALROVO.Domain2.Shared.DebugDiagnostic;
+using RALROVO.Domain2.Shared.Exception;
 using RALROVO.Domain2.Shared.Permissions;
 using static RALROVO.Domain2.Shared.Permissions.PermissionDataKeys;
 using RALROVO.Domain2.Shared.RemoteData;
-using System;
-using System.Threading.Tasks;
 
 namespace RALROVO.Domain2.Engine
 {
@@ -14,19 +15,19 @@ namespace RALROVO.Domain2.Engine
     {
         /// <summary>
         /// Runs the shared request handling and permission context of BaseResponseCreator and hands the request to the
-        /// handler in RALROVO.NetCore.Domain2.Engine.Domain2ApiImpl_1.cs.
+        /// handler in Domain2ApiImpl.GroupUsersAndAddGroupToDomain.cs.
         /// </summary>
-        public async Task<ChangeGroupDomainRoleResponse> ChangeGroupDomainRoleAsync(ChangeGroupDomainRoleRequest ChangeGroupDomainRoleRequest, DebugDiagnostic debugDiagnostic)
+        public async Task<AddGroupToDomainResponse> AddGroupToDomainAsync(AddGroupToDomainRequest addGroupToDomainRequest, DebugDiagnostic debugDiagnostic)
         {
-            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.ChangeGroupDomainRole;
+            PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.AddGroupToDomain;
             return await EngineExtensions.BaseResponseCreator(
-                ChangeGroupDomainRoleRequest,
+                addGroupToDomainRequest,
                 Logger,
                 permissionCtx,
                 debugDiagnostic,
                 async (req, authUser, authUserChangeAfter1stLogin, auditMessageCtx) =>
                 {
-                    return await ChangeGroupDomainRole(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
+                    return await AddGroupToDomainAsync(req, authUser, authUserChangeAfter1stLogin, auditMessageCtx);
                 });
         }
     }

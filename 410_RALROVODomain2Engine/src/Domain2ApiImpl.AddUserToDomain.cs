@@ -18,7 +18,7 @@ using static RALROVO.Domain2.Shared.DataModel.DomainInfoRole;
 
 namespace RALROVO.Domain2.Engine
 {
-    // Moved out of Domain2ApiImpl.28.cs and left out of the build: an AddUserToDomainAsync written against another request
+    // Moved out of Domain2ApiImpl.UserPermissionListForDomain.cs and left out of the build: an AddUserToDomainAsync written against another request
     // model (DomainUser, DomainUsers, OverwriteSameIdentityProviderUser, DomainInfoDetail.DomainHighLevel) that nothing calls;
     // Domain2ApiImplAccount_user_domain_mgmt.cs holds the one built
     public partial class Domain2ApiImpl

@@ -24,9 +24,9 @@ using Newtonsoft.Json.Linq;
 
 namespace RALROVO.Domain2.Engine
 {
-    // Moved out of Domain2ApiImpl.3.cs and left out of the build: the typed domain reads written against another model
+    // Moved out of Domain2ApiImpl.ConstructionAndDevices.cs and left out of the build: the typed domain reads written against another model
     // (GetDomainInfoRequest.Domain/OnlyEnable, a store GetDomainInfoAsync/GetDomainDefaultSettingAsync, DomainDefaultSettings lists);
-    // Domain2ApiImpl.DomainReads.Api.cs hands the same requests to the handlers on 261's model (.20.cs, .21.cs)
+    // Domain2ApiImpl.DomainReads.Api.cs hands the same requests to the handlers on 261's model (.DomainInfoReads.cs, .DomainDefaultSettingReads.cs)
     public partial class Domain2ApiImpl
     {
         public async Task<GetDomainInfoResponse> GetDomainInfoAsync(GetDomainInfoRequest getDomainInfoRequest, DebugDiagnostic debugDiagnostic)

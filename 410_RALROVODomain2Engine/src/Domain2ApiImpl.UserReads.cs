@@ -13,7 +13,7 @@ using RALROVO.Domain2.Engine.Extensions;
 
 namespace RALROVO.Domain2.Engine
 {
-    // Moved out of Domain2ApiImpl.14.cs and left out of the build: the typed user reads written against another
+    // Moved out of Domain2ApiImpl.Helpers.cs and left out of the build: the typed user reads written against another
     // data model (request GuidList/FilterNavigationProperties, PermissionInfo.Resource, DomainInfoBase, a store GetUserInfoAsync
     // and GetPermissionInfoAsync no part declares); Domain2ApiImpl.UserReads.Api.cs hands the same requests to the handlers
     // built on 261's model (DoGetUserBaseInfo, GetUserFullInfo, GetUserPermissionListForDomain)

@@ -19,7 +19,7 @@ using Newtonsoft.Json;
 
 namespace RALROVO.Domain2.Engine
 {
-    // Moved out of Domain2ApiImpl.24.cs and left out of the build: a second GetGroupUsersAndGroupsAsync
+    // Moved out of Domain2ApiImpl.GroupInfo.cs and left out of the build: a second GetGroupUsersAndGroupsAsync
     // (LDAP items, a PostgreSQL IN clause, members nothing declares) that nothing calls; 25.cs holds the one
     // the engine runs
     public partial class Domain2ApiImpl : IDisposable

@@ -17,9 +17,9 @@ using PermissionDataKeys = RALROVO.Domain2.Shared.Permissions.PermissionDataKeys
 
 namespace RALROVO.Domain2.Engine
 {
-    // Moved out of Domain2ApiImpl_6.cs and left out of the build: AddUserToDomain and ChangeUserDomainRole written
+    // Moved out of Domain2ApiImpl.UserAdmin.cs and left out of the build: AddUserToDomain and ChangeUserDomainRole written
     // against another role model (PermissionDataKeys.DomainRoleKeys Viewer/Editor/Admin, a store AddOrRemoveUserDomainRoleAsync,
-    // Changes, request members User/Role no part declares); Domain2ApiImpl_6.cs hands both requests to the handlers written on
+    // Changes, request members User/Role no part declares); Domain2ApiImpl.UserAdmin.cs hands both requests to the handlers written on
     // 261's request model
     public partial class Domain2ApiImpl
     {
