@@ -21,7 +21,7 @@ using System.Windows.Input;
 
 namespace RALROVO.SharkPLC.IDE.Definitions
 {
-    // The item export (ExportItemAction from SolutionItemCommandImpl.4.cs, ExportItemImplementation from
+    // The item export (ExportItemAction from SolutionItemCommandImpl.ItemActions.cs, ExportItemImplementation from
     // SolutionItemCommandImpl.cs), moved here and left out of the build (419's csproj, README): nothing calls the
     // action (the export command's implementation field is never set), and the implementation is written on types
     // no part declares (RootItem, PromptNameDialog, ImageProvider, VarChange, MainWindow)

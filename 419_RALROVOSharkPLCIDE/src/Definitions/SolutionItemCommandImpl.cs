@@ -314,7 +314,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         #region AddDataPointCommand
         // (m_DefaultAddDataPointParameter, the names AddDataPoint takes without parameters, is the one
-        // in SolutionItemCommandImpl.3.cs that its callback reads; a second declaration here, read by nothing, was dropped)
+        // in SolutionItemCommandImpl.AddItemCallbacks.cs that its callback reads; a second declaration here, read by nothing, was dropped)
 
         [ItemDefinition]
         [Definition("device")]
