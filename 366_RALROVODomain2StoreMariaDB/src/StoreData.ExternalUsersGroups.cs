@@ -8,7 +8,7 @@ using RALROVO.Domain2.Shared.DataModel;
 namespace RALROVO.Domain2.Store.MariaDB
 {
     // This came in 267's Store.cs with GetDomainExternalGroupsAsync beside Store's own pass-through copy (Store.UserRemovalAndExternalReads.cs).
-    // Both repeat StoreData.12.cs's two methods, on helpers no part declares
+    // Both repeat StoreData.ApiReads.cs's two methods, on helpers no part declares
     // (GetDomainExternalUserGuidsFromUserTableAsync...): kept here, left out of the build.
     internal partial class StoreData
     {

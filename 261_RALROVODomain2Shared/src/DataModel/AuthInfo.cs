@@ -35,7 +35,7 @@ namespace RALROVO.Domain2.Shared.DataModel
 		}
 
 		/// <summary>
-		/// The status per auth type that 366's StoreData.12 policy readers (nothing calls them) return;
+		/// The status per auth type that 366's StoreData.ApiReads policy readers (nothing calls them) return;
 		/// no caller names a member, so the two are chosen.
 		/// </summary>
 		public enum AuthInfoKeys_Status : uint

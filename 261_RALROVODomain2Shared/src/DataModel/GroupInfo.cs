@@ -72,7 +72,7 @@ namespace RALROVO.Domain2.Shared.DataModel
     }
 
     /// <summary>
-    /// A group as 366's StoreData.12 group readers (nothing calls them) build it from a v_group row:
+    /// A group as 366's StoreData.ApiReads group readers (nothing calls them) build it from a v_group row:
     /// detail, owner domain and role-free counts; the parent only by Guid and name; the home domain, its type,
     /// the security type and the include flag have no member here and are not kept.
     /// </summary>

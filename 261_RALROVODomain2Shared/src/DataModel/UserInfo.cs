@@ -3,7 +3,7 @@ using System;
 namespace RALROVO.Domain2.Shared.DataModel
 {
     /// <summary>
-    /// A group member as 366's StoreData.12 reader GetGroupUsers (nothing calls it) builds it, with the
+    /// A group member as 366's StoreData.ApiReads reader GetGroupUsers (nothing calls it) builds it, with the
     /// members its constructor is given.
     /// </summary>
     public class UserInfo

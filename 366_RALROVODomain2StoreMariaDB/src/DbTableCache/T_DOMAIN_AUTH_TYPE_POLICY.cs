@@ -22,7 +22,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 		public AuthInfoKeys_Type AuthType;
 		public AuthTypePolicyInfoKeys_Key Key;
 		public int Value;
-		// Read only by StoreData.12's readers that nothing calls; no column fills it
+		// Read only by StoreData.ApiReads's readers that nothing calls; no column fills it
 		public AuthInfoKeys_Status AuthStatus;
 
 		public TableData_TDomainAuthTypePolicy()

@@ -19,7 +19,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 		public int DomainId;
 		public Guid Domain;
 		public string Value;
-		// The limit as StoreData.12's limitation readers (nothing calls them) read it: Value as a number; IsModifiable has no column
+		// The limit as StoreData.ApiReads's limitation readers (nothing calls them) read it: Value as a number; IsModifiable has no column
 		public int DomainLimit => int.Parse(Value);
 		public bool IsModifiable;
 

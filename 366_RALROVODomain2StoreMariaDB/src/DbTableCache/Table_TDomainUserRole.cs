@@ -24,7 +24,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
         /// Read from an unsigned column and cast without a range check.
         /// </summary>
         public DomainInfoRole.DomainInfoRoleKeys_Role Role;
-        // Read only by StoreData.12's readers that nothing calls; no column fills it
+        // Read only by StoreData.ApiReads's readers that nothing calls; no column fills it
         public Guid Group;
     }
 

@@ -38,7 +38,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 		public uint? LastUpdaterId;
 		public DateTime? LastUpdate;
 		public DateTime? DeleteAfter;
-		// Read only by StoreData.12's readers that nothing calls; no column fills it
+		// Read only by StoreData.ApiReads's readers that nothing calls; no column fills it
 		public bool Disabled;
 		public Guid? LastLoginGroup;
 		public Guid HomeDomain;

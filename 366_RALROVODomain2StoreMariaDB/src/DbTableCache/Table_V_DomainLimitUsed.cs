@@ -21,7 +21,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
         public DomainLimitationsKeys_Key Key;
         public Guid Domain;
         public string Value;
-        // The usage count StoreData.12's limitation readers (nothing calls them) read: Value as a number
+        // The usage count StoreData.ApiReads's limitation readers (nothing calls them) read: Value as a number
         public int Usage => int.Parse(Value);
     }
 

@@ -36,7 +36,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
         public int ChildGroupsCount;
         public DateTime? DeleteAfter;
         public bool IsNameUnique;
-        // Read only by StoreData.12's readers that nothing calls; no column fills it
+        // Read only by StoreData.ApiReads's readers that nothing calls; no column fills it
         public Guid? ParentGuid;
         public string ParentName;
         public Guid HomeDomain;

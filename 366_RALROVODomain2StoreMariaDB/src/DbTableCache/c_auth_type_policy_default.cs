@@ -17,7 +17,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
         public AuthTypePolicyInfo.AuthTypePolicyInfoKeys_Key Key;
         public int Value;
         public string Description;
-        // Read only by StoreData.12's readers that nothing calls; no column fills it
+        // Read only by StoreData.ApiReads's readers that nothing calls; no column fills it
         public AuthInfo.AuthInfoKeys_Status AuthStatus;
     }
 

@@ -6,7 +6,7 @@ using static RALROVO.Domain2.Shared.DataModel.DomainLimitation;
 namespace RALROVO.Domain2.Store.MariaDB.Helpers
 {
     /// <summary>
-    /// Written from StoreData.12's group readers (nothing calls them): a group's stored permission
+    /// Written from StoreData.ApiReads's group readers (nothing calls them): a group's stored permission
     /// override as the data model's PermissionInfo, and the limitation defaults its limitation readers fall back to.
     /// </summary>
     internal static class DataConverter
