@@ -22,34 +22,34 @@ namespace RALROVO.SCADA.Modules.Notifications
             public List<DataPoint> GetDpsThatMeetCriteria(string groupName, List<string> DpName_Positive, List<string> DpName_Negative)
             {
                 List<DataPoint> list = new List<DataPoint>();
-                bool flag = false;
-                bool flag2 = false;
-                bool flag3 = false;
+                bool addOwnDps = false;
+                bool searchChildrenByName = false;
+                bool addAllChildren = false;
                 if (string.IsNullOrEmpty(groupName))
                 {
-                    flag = true;
-                    flag3 = true;
+                    addOwnDps = true;
+                    addAllChildren = true;
                 }
                 else if (CheckRegexp(Name, groupName))
                 {
-                    flag = true;
-                    flag3 = true;
+                    addOwnDps = true;
+                    addAllChildren = true;
                 }
                 else
                 {
-                    flag2 = true;
+                    searchChildrenByName = true;
                 }
-                if (flag)
+                if (addOwnDps)
                 {
                     list.AddRange(FilterDpsByName(DpName_Positive, DpName_Negative));
                 }
                 // A node that does not match adds none of its own points, but its children are
                 // still searched with the same pattern.
-                if (flag2)
+                if (searchChildrenByName)
                 {
                     list.AddRange(ChildPaths.SelectMany((DpsTreePath c) => c.GetDpsThatMeetCriteria(groupName, DpName_Positive, DpName_Negative)));
                 }
-                else if (flag3)
+                else if (addAllChildren)
                 {
                     list.AddRange(ChildPaths.SelectMany((DpsTreePath c) => c.GetDpsThatMeetCriteria(string.Empty, DpName_Positive, DpName_Negative)));
                 }
