@@ -493,13 +493,13 @@ namespace RALROVO.SCADA.Modules.Notifications
                     // credentials.
                     RALROVO.SCADA.Shared.RemoteAccess.ScadaConnectedPrincipalState principalState = await serverEnvironment.GetConnectedPrincipalStateAsync(req.Credentials);
 
-                    var response2 = await serverEnvironment.DomainWrapperClient.Ds2SetDevice(serverEnvironment.ConvertCredentials(req.Credentials), req.DeviceId, req.Platform, req.DeviceName);
+                    var ds2Response = await serverEnvironment.DomainWrapperClient.Ds2SetDevice(serverEnvironment.ConvertCredentials(req.Credentials), req.DeviceId, req.Platform, req.DeviceName);
 
                     SetDeviceResponse response = new SetDeviceResponse();
 
                     // A missing response or a missing result object is treated as an internal
                     // failure and thrown, so TreatRequest reports it to the client.
-                    if (response2 == null || response2.Result == null)
+                    if (ds2Response == null || ds2Response.Result == null)
                     {
                         Exception ex = new Exception(string.Format(@"SetDevice: Internal error: domain wrapper client return NULL result for request {0}/{1}", principalState.Principal.Identity.Name, req.DeviceId));
                         throw ex;
@@ -509,13 +509,13 @@ namespace RALROVO.SCADA.Modules.Notifications
                         // A password-change-required code is logged as a warning but still counts
                         // as success, so the device registration stands. Any code other than
                         // NO_ERR throws.
-                        if (response2.Result.Code == (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.CHANGE_AFTER_1ST_LOGIN)
+                        if (ds2Response.Result.Code == (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.CHANGE_AFTER_1ST_LOGIN)
                         {
                             RALROVO.SCADA.Shared.ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, string.Format(@"SetDevice: Use has to change his password: {0}", principalState.Principal.Identity.Name));
                         }
-                        else if (response2.Result.Code != (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.OK)
+                        else if (ds2Response.Result.Code != (int)RALROVO.Domain2.Shared.Exception.DomainExceptionType.OK)
                         {
-                            Exception ex = new Exception(string.Format(@"SetDevice: Domain wrapper client return error code: {0}", response2.Result));
+                            Exception ex = new Exception(string.Format(@"SetDevice: Domain wrapper client return error code: {0}", ds2Response.Result));
                             throw ex;
                         }
                     }
