@@ -326,15 +326,13 @@ namespace RALROVO.SCADA.Modules.Notifications
 
         private async Task<RALROVO.Core.Access.Client.ServerCredentials> SetRequestToChangeAlarmState(Stream requestStream, Stream responseStream, OperationContext context, IServerEnvironment serverEnvironment)
         {
-            IServerEnvironment serverEnv = serverEnvironment;
-
             return 
-                await TreatRequest<SetRequestToChangeAlarmStateRequest, SetRequestToChangeAlarmStateResponse>(requestStream, responseStream, context, serverEnv, async (req, woc) =>
+                await TreatRequest<SetRequestToChangeAlarmStateRequest, SetRequestToChangeAlarmStateResponse>(requestStream, responseStream, context, serverEnvironment, async (req, woc) =>
                 {
                     // The caller's credentials are resolved to a principal, and the forwarded
                     // request carries that principal's client credentials, so the state change is
                     // made under the caller's identity.
-                    RALROVO.SCADA.Shared.RemoteAccess.ScadaConnectedPrincipalState scadaConnectionPrincipal = await serverEnv.GetConnectedPrincipalStateAsync(req.Credentials);
+                    RALROVO.SCADA.Shared.RemoteAccess.ScadaConnectedPrincipalState scadaConnectionPrincipal = await serverEnvironment.GetConnectedPrincipalStateAsync(req.Credentials);
 
                     RALROVO.SCADA.Shared.RemoteAccess.SetRequestToChangeAlarmStateRequest request = new RALROVO.SCADA.Shared.RemoteAccess.SetRequestToChangeAlarmStateRequest
                     {
@@ -363,7 +361,7 @@ namespace RALROVO.SCADA.Modules.Notifications
                     }
 
                     // The accessor's boolean result goes back to the client unchanged in Result.
-                    bool alarmState = await serverEnv.NotificationAccessor.SetAlarmStateAsync(request);
+                    bool alarmState = await serverEnvironment.NotificationAccessor.SetAlarmStateAsync(request);
 
                     return (new SetRequestToChangeAlarmStateResponse() { Result = alarmState });
                 });
@@ -372,12 +370,10 @@ namespace RALROVO.SCADA.Modules.Notifications
         private async Task<RALROVO.Core.Access.Client.ServerCredentials> GetResolveProjectPathsToAlarmDps(Stream requestStream, Stream responseStream, OperationContext context, IServerEnvironment serverEnvironment)
         {
 
-            IServerEnvironment serverEnv = serverEnvironment;
-
             return 
-                await TreatRequest<ResolveProjectPathsToAlarmDpsRequest, ResolveProjectPathsToAlarmDpsResponse>(requestStream, responseStream, context, serverEnv, async (req, woc) =>
+                await TreatRequest<ResolveProjectPathsToAlarmDpsRequest, ResolveProjectPathsToAlarmDpsResponse>(requestStream, responseStream, context, serverEnvironment, async (req, woc) =>
                 {
-                    var ctxIstScadaConn = await serverEnv.GetConnectedPrincipalStateAsync(req.Credentials) as Ist.ScadaConnectedPrincipalState;
+                    var ctxIstScadaConn = await serverEnvironment.GetConnectedPrincipalStateAsync(req.Credentials) as Ist.ScadaConnectedPrincipalState;
 
                     NotificationModule.DpsTree.DpsTreeCacheItem cachedDps = await NotificationModule.DpsTree.GetDps1TreeAsync(serverEnvironment, ctxIstScadaConn);
                     // A missing tree, or a tree without a data operation context, fails the
@@ -399,10 +395,8 @@ namespace RALROVO.SCADA.Modules.Notifications
 
         private async Task<RALROVO.Core.Access.Client.ServerCredentials> GetSubscription(Stream requestStream, Stream responseStream, OperationContext context, IServerEnvironment serverEnvironment)
         {
-            IServerEnvironment serverEnv = serverEnvironment;
-
             return 
-                await TreatRequest<GetSubscriptionRequest, GetSubscriptionResponse>(requestStream, responseStream, context, serverEnv, async (req, oc) =>
+                await TreatRequest<GetSubscriptionRequest, GetSubscriptionResponse>(requestStream, responseStream, context, serverEnvironment, async (req, oc) =>
                 {
                     // The shared static helper does the work, so the remote endpoint and any other
                     // caller of the helper behave the same way.
@@ -412,10 +406,8 @@ namespace RALROVO.SCADA.Modules.Notifications
 
         private async Task<RALROVO.Core.Access.Client.ServerCredentials> SetSubscription(Stream requestStream, Stream responseStream, OperationContext context, IServerEnvironment serverEnvironment)
         {
-            IServerEnvironment serverEnv = serverEnvironment;
-
             return
-                await TreatRequest<SetSubscriptionRequest, SetSubscriptionResponse>(requestStream, responseStream, context, serverEnv, async (req, oc) =>
+                await TreatRequest<SetSubscriptionRequest, SetSubscriptionResponse>(requestStream, responseStream, context, serverEnvironment, async (req, oc) =>
                 {
                     return (await SetSubscription_InternalShared(req, oc, serverEnvironment));
                 });
@@ -423,10 +415,8 @@ namespace RALROVO.SCADA.Modules.Notifications
 
         private async Task<RALROVO.Core.Access.Client.ServerCredentials> GetAlarmHistory(Stream requestStream, Stream responseStream, OperationContext context, IServerEnvironment serverEnvironment)
         {
-            IServerEnvironment serverEnv = serverEnvironment;
-
             return 
-                await TreatRequest<GetAlarmHistoryRequest, GetAlarmHistoryResponse>(requestStream, responseStream, context, serverEnv, async (req, oc) =>
+                await TreatRequest<GetAlarmHistoryRequest, GetAlarmHistoryResponse>(requestStream, responseStream, context, serverEnvironment, async (req, oc) =>
                 {
                     return (await GetAlarmHistory_InternalShared(req, oc, serverEnvironment));
                 });
@@ -483,10 +473,8 @@ namespace RALROVO.SCADA.Modules.Notifications
 
         private async Task<RALROVO.Core.Access.Client.ServerCredentials> SetDevice(Stream requestStream, Stream responseStream, OperationContext context, IServerEnvironment serverEnvironment)
         {
-            IServerEnvironment serverEnv = serverEnvironment;
-
             return 
-                await TreatRequest<SetDeviceRequest, SetDeviceResponse>(requestStream, responseStream, context, serverEnv, async (req, woc) =>
+                await TreatRequest<SetDeviceRequest, SetDeviceResponse>(requestStream, responseStream, context, serverEnvironment, async (req, woc) =>
                 {
                     // The principal is resolved here only so the error and warning messages below
                     // can name the caller; the device call itself uses the converted request
