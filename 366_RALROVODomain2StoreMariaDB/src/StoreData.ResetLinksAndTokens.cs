@@ -43,12 +43,12 @@ namespace RALROVO.Domain2.Store.MariaDB
                 {
                     // Column and parameter names come from nameof, so renaming the key enum member
                     // also renames the SQL column this statement expects.
-                    string str = "delete from t_registration_link where " + nameof(Domain2.Shared.DataModel.RegistrationLink.RegistrationLinkKeys.Domain) + " = " + "@" + nameof(Domain2.Shared.DataModel.RegistrationLink.RegistrationLinkKeys.Domain);
+                    string commandText = "delete from t_registration_link where " + nameof(Domain2.Shared.DataModel.RegistrationLink.RegistrationLinkKeys.Domain) + " = " + "@" + nameof(Domain2.Shared.DataModel.RegistrationLink.RegistrationLinkKeys.Domain);
 
                     isTransactionSet = this.IsTransactionSet(transactionName);
                     (conn, transaction) = this.GetConn(transactionName);
 
-                    using (MySqlCommand cmd = new MySqlCommand(str, conn, transaction))
+                    using (MySqlCommand cmd = new MySqlCommand(commandText, conn, transaction))
                     {
                         // The Guid is bound as its 16-byte ToByteArray form, so the column must
                         // hold the same byte layout; a string or other Guid byte order would match
@@ -280,12 +280,12 @@ namespace RALROVO.Domain2.Store.MariaDB
                 TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteAllInvalidResetLinks");
                 try
                 {
-                    string str = $"delete from t_reset_link where {nameof(ResetLink.ResetLinkKeys.ValidTo)} <= @utcDate";
+                    string commandText = $"delete from t_reset_link where {nameof(ResetLink.ResetLinkKeys.ValidTo)} <= @utcDate";
 
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
 
-                    using (var cmd = new MySqlCommand(cmdText: str, connection: conn, transaction: transaction))
+                    using (var cmd = new MySqlCommand(cmdText: commandText, connection: conn, transaction: transaction))
                     {
                         // DateTime.UtcNow is bound, so ValidTo is compared as a UTC value; storing
                         // local times in ValidTo would shift the cut-off by the zone offset.
@@ -331,12 +331,12 @@ namespace RALROVO.Domain2.Store.MariaDB
                 TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "StoreMariaDB.DeleteUsersResetLinks");
                 try
                 {
-                    string str = $"delete from t_reset_link where {nameof(ResetLink.ResetLinkKeys.User)} = @{nameof(ResetLink.ResetLinkKeys.User)}";
+                    string commandText = $"delete from t_reset_link where {nameof(ResetLink.ResetLinkKeys.User)} = @{nameof(ResetLink.ResetLinkKeys.User)}";
 
                     isTransactionSet = IsTransactionSet(transactionName);
                     (conn, transaction) = GetConn(transactionName);
 
-                    using (var cmd = new MySqlCommand(cmdText: str, connection: conn, transaction: transaction))
+                    using (var cmd = new MySqlCommand(cmdText: commandText, connection: conn, transaction: transaction))
                     {
                         cmd.Parameters.AddWithValue("@" + nameof(ResetLink.ResetLinkKeys.User), userGuid.ToByteArray());
                         if (await cmd.ExecuteNonQueryAsync().ConfigureAwait(false) > 0)
