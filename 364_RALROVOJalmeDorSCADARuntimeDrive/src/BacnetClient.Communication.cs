@@ -1091,8 +1091,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                 packet[offset++] = BcnPDOpeningTag1; // Opening tag 1
                 do
                 {
-                    int temp = (int)bacnetAddresses[i].PropertyId;
-                    offset = EncodeValueAsContextTag(packet, offset, BacnetValueType.UINT, 0, 1, temp);
+                    int propertyId = (int)bacnetAddresses[i].PropertyId;
+                    offset = EncodeValueAsContextTag(packet, offset, BacnetValueType.UINT, 0, 1, propertyId);
                     if (bacnetAddresses[i].ArrayIndex != -1)
                     {
                         offset = EncodeValueAsContextTag(packet, offset, BacnetValueType.UINT, 1, -1, bacnetAddresses[i].ArrayIndex);
