@@ -1363,14 +1363,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
 
                     case BacnetConfService.GetEventInformation:
                         i = aux_count + 1;
-                        int l2 = 0;
+                        int eventValueLength = 0;
                         Value = new byte[length - i + 20];
                         while (i < length - 1)
                         {
-                            Value[l2++] = packet[i++];
+                            Value[eventValueLength++] = packet[i++];
                         }
                         encontrado = true;
-                        ValueLength = l2;
+                        ValueLength = eventValueLength;
                         m_LastStatus = BacnetLastOperStatus.Ok;
                         break;
                 }
@@ -2354,16 +2354,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                                                 // vndria a continuacin un array de tuplas
                                                 // { property id , value }
                                                 object value = null;
-                                                bool found2 = false;
-                                                for (int i = 0; i < addresses.Count && !found2; i++)
+                                                bool addressFound = false;
+                                                for (int i = 0; i < addresses.Count && !addressFound; i++)
                                                 {
                                                     if (addresses[i].ObjectId == (int)objectIdReceived && (int)addresses[i].PropertyId == (int)propertyIdReceived)
                                                     {
                                                         value = BuildReturnValue(returnedBuffer, ref valuePos, returnedLength, 4, addresses[i].InterpretAs);
-                                                        found2 = true;
+                                                        addressFound = true;
                                                     }
                                                 }
-                                                if (!found2)
+                                                if (!addressFound)
                                                 {
                                                     if ((returnedBuffer[valuePos] & 0x08) == 0)
                                                     {
