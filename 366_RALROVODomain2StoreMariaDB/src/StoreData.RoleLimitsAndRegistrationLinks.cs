@@ -52,9 +52,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                             // or 7.
                             if (appNames != null && appNames.Length > 0)
                             {
-                                var resultDbCPerm1 = await m_Table_CPermission.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => appNames.Contains(x.AppName));
-                                var resultDbCPerm = resultDbCPerm1.Select(x => x.Id).ToList();
-                                resultDbPerm = resultDbPerm.Where(x => resultDbCPerm.Contains(x.PermissionId)).ToList();
+                                var appPermissionRows = await m_Table_CPermission.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => appNames.Contains(x.AppName));
+                                var appPermissionIds = appPermissionRows.Select(x => x.Id).ToList();
+                                resultDbPerm = resultDbPerm.Where(x => appPermissionIds.Contains(x.PermissionId)).ToList();
                             }
 
                             foreach (TableData_TDomainRolePermissionsLimit elem in resultDbPerm)
@@ -82,9 +82,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                         var resultDbPerm = await m_Table_TRolePermissionsLimit.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => x.Role == role);
                         if (appNames != null && appNames.Length > 0)
                         {
-                            var resultDbCPerm1 = await m_Table_CPermission.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => appNames.Contains(x.AppName));
-                            var resultDbCPerm = resultDbCPerm1.Select(x => x.Id).ToList();
-                            resultDbPerm = resultDbPerm.Where(x => resultDbCPerm.Contains(x.PermissionId)).ToList();
+                            var appPermissionRows = await m_Table_CPermission.GetData_TryGetTransaction(transactionName, auditMessageCtx, x => appNames.Contains(x.AppName));
+                            var appPermissionIds = appPermissionRows.Select(x => x.Id).ToList();
+                            resultDbPerm = resultDbPerm.Where(x => appPermissionIds.Contains(x.PermissionId)).ToList();
                         }
 
                         // Global limits carry no domain fields; Domain and DomainName stay at
