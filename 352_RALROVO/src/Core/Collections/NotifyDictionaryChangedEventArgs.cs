@@ -20,7 +20,7 @@ namespace RALROVO.Core.Collections
             this.NewValue = newpresent ? Option.Create(newval) : Option.Create<Tvalue>();
         }
 
-        // The untyped view the abstract class (.2.cs) declares; 312's HMI inheritance info raises its changes
+        // The untyped view the abstract class (.NonGeneric.cs) declares; 312's HMI inheritance info raises its changes
         // as such and its configuration clear reads the removed value through it
         public override object _Key => Key;
         public override bool PreviousValuePresent => PreviousValue.HasValue;
