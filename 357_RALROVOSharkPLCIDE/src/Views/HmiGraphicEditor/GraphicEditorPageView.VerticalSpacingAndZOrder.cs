@@ -351,8 +351,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
                 base.WrappedItem.Gadgets.RemoveRange(targets.Select(t => t.WrappedItem));
                 // Inserting the reversed list at index 0 keeps the targets in their existing
                 // relative order at the back.
-                foreach (var item1 in targets.Select(gadget => gadget.WrappedItem).Reverse())
-                    base.WrappedItem.Gadgets.Insert(0, item1);
+                foreach (var gadgetModel in targets.Select(gadget => gadget.WrappedItem).Reverse())
+                    base.WrappedItem.Gadgets.Insert(0, gadgetModel);
             }
         }
     }
