@@ -75,7 +75,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 		/// returned when there is no resources folder. It uses no image fields, so its place in
 		/// static initialization order does not matter.
 		/// </summary>
-		private static readonly HmiGraphicAlarmStateMappings DefaultWithoutImages = new HmiGraphicAlarmStateMappings(new HmiGraphicStateMapping[] { new HmiGraphicStateMapping(GT._("Normal"), decimal.Zero, null, "Open Sans", 12, false, false, false, true), new HmiGraphicStateMapping(GT._("Active"), ActiveState, null, "Open Sans", 12, false, false, false, true), new HmiGraphicStateMapping(GT._("Active Acknowledged"), ActiveAcknowledgedState, null, "Open Sans", 12, false, false, false, true), new HmiGraphicStateMapping(GT._("Memory_ALARM"), MemoryState, null, "Open Sans", 12, false, false, false, true), new HmiGraphicStateMapping(GT._("Memory Acknowledged"), MemoryAcknowledgedState, null, "Open Sans", 12, false, false, false, true), });
+		private static readonly HmiGraphicAlarmStateMappings DefaultWithoutImages = new HmiGraphicAlarmStateMappings(new HmiGraphicStateMapping[] { new HmiGraphicStateMapping(GT._("Normal"), NormalState, null, "Open Sans", 12, false, false, false, true), new HmiGraphicStateMapping(GT._("Active"), ActiveState, null, "Open Sans", 12, false, false, false, true), new HmiGraphicStateMapping(GT._("Active Acknowledged"), ActiveAcknowledgedState, null, "Open Sans", 12, false, false, false, true), new HmiGraphicStateMapping(GT._("Memory_ALARM"), MemoryState, null, "Open Sans", 12, false, false, false, true), new HmiGraphicStateMapping(GT._("Memory Acknowledged"), MemoryAcknowledgedState, null, "Open Sans", 12, false, false, false, true), });
 
 		[Export]
 		public static readonly HmiDefaultImageResource NormalStateImage = new HmiDefaultImageResource("Alarm-Normal.svg", new Uri("pack://application:,,,/RALROVO.SharkPLC.IDE.HmiGraphicEditor;component/Resources/Images/gadget_alarm_none.svg"), new Guid("9576F1DB-2F7F-423E-8F99-20804252EFE2") );
@@ -115,7 +115,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
 
 				var alarmMappings = new HmiGraphicAlarmStateMappings(new HmiGraphicStateMapping[]
 				{
-					new HmiGraphicStateMapping(GT._("Normal"), 0, HmiResourcesManager.Current.GetCreateDefaultImageItem(NormalStateImage, resourcesFolder), "Open Sans", 12, false, false, false, true),
+					new HmiGraphicStateMapping(GT._("Normal"), HmiGraphicAlarmStateMappings.NormalState, HmiResourcesManager.Current.GetCreateDefaultImageItem(NormalStateImage, resourcesFolder), "Open Sans", 12, false, false, false, true),
 					new HmiGraphicStateMapping(GT._("Active"), HmiGraphicAlarmStateMappings.ActiveState, HmiResourcesManager.Current.GetCreateDefaultImageItem(ActiveStateImage, resourcesFolder), "Open Sans", 12, false, false, false, true),
 					new HmiGraphicStateMapping(GT._("Active Acknowledged"), HmiGraphicAlarmStateMappings.ActiveAcknowledgedState, HmiResourcesManager.Current.GetCreateDefaultImageItem(ActiveAcknowledgedStateImage, resourcesFolder), "Open Sans", 12, false, false, false, true),
 					new HmiGraphicStateMapping(GT._("Memory_ALARM"), HmiGraphicAlarmStateMappings.MemoryState, HmiResourcesManager.Current.GetCreateDefaultImageItem(MemoryStateImage, resourcesFolder), "Open Sans", 12, false, false, false, true),
