@@ -1,7 +1,7 @@
 namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 {
     /// <summary>
-    /// Written from its callers (DeployTask.Check.3's data point bindings and the transformation code
+    /// Written from its callers (DeployTask.Check.Mapping's data point bindings and the transformation code
     /// DeployTask.CodeGen generates from them): the hardware variable of a data point is one ST identifier
     /// made of its channel, device and point names joined by dots, declared in the HW_hidden namespace;
     /// escaped ($...$, as the generated code writes "$" + unescaped name + ".transformation$") or not.

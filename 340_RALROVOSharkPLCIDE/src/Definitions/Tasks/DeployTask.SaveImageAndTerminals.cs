@@ -24,7 +24,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
     public static partial class DeployTask
     {
         // The terminal task names and DeployTerminalSingleCoreBundle stood here as well;
-        // built once, from DeployTask.Check.cs and DeployTask.6.cs (same values, the bundle initialised there).
+        // built once, from DeployTask.Check.cs and DeployTask.BundlesAndExtractors.cs (same values, the bundle initialised there).
 
         [Task("RALROVO.SharkPLC.IDE.Definitions.DeployTask.PostSetupImage", true,
             "RALROVO.SharkPLC.IDE.Definitions.DeployTask.ConfigureImageForPlatform")]
