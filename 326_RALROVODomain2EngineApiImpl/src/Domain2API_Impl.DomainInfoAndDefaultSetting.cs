@@ -55,37 +55,37 @@ namespace RALROVO.Domain2.Engine.ApiImpl
             
             var response = new GetDomainInfoResponse();
 
-            List<DomainInfoFull> list2 = new List<DomainInfoFull>(res.Count);
+            List<DomainInfoFull> fullDomainInfos = new List<DomainInfoFull>(res.Count);
 
             // Assigned only by the permission check below.
             bool prohibitd = false;
 
             foreach (var i in res)
             {
-                var i2 = new DomainInfoFull { DomainInfoDetail = i, OwnerContext_Domain = i.OwnerContext_Domain };
+                var fullDomainInfo = new DomainInfoFull { DomainInfoDetail = i, OwnerContext_Domain = i.OwnerContext_Domain };
 
                 if (req.IncludingAdminInfo == true)
                 {
                     // One admin lookup per domain row. Each admin is expanded into full user info
                     // before it is attached.
-                    i2.AdminInfo = (await Store.Store.GetInstance().GetDomainAdminInfoAsync(i.Guid.Value, null, logCtx: auditMessageCtx)).Select(async x => await this.GetUserInfoFull(authUser, x, auditMessageCtx: auditMessageCtx, markToLog: req.MarkToLog)).Select(x => x.Result).ToList();
+                    fullDomainInfo.AdminInfo = (await Store.Store.GetInstance().GetDomainAdminInfoAsync(i.Guid.Value, null, logCtx: auditMessageCtx)).Select(async x => await this.GetUserInfoFull(authUser, x, auditMessageCtx: auditMessageCtx, markToLog: req.MarkToLog)).Select(x => x.Result).ToList();
                 }
 
                 if (req.IncludingContactInfo == true)
                 {
-                    i2.ContactInfo = await Store.Store.GetInstance().GetContactInfoAsync(i.Guid.Value, null, logCtx: auditMessageCtx);
+                    fullDomainInfo.ContactInfo = await Store.Store.GetInstance().GetContactInfoAsync(i.Guid.Value, null, logCtx: auditMessageCtx);
                 }
 
                 if (req.IncludingAddressInfo == true)
                 {
-                    i2.AddressInfo = await Store.Store.GetInstance().GetAddressInfoAsync(i.Guid.Value, null, logCtx: auditMessageCtx);
+                    fullDomainInfo.AddressInfo = await Store.Store.GetInstance().GetAddressInfoAsync(i.Guid.Value, null, logCtx: auditMessageCtx);
                 }
 
                 if (req.IncludingDomainLimitations == true)
                 {
-                    i2.DomainLimitation_Limit = await Store.Store.GetInstance().GetDomainLimitationsAsync(i.Guid.Value, null, logCtx: auditMessageCtx);
+                    fullDomainInfo.DomainLimitation_Limit = await Store.Store.GetInstance().GetDomainLimitationsAsync(i.Guid.Value, null, logCtx: auditMessageCtx);
                     
-                    i2.DomainLimitation_Used = await Store.Store.GetInstance().GetDomainLimitation_UsedAsync(i.Guid.Value, null, null, logCtx: auditMessageCtx);
+                    fullDomainInfo.DomainLimitation_Used = await Store.Store.GetInstance().GetDomainLimitation_UsedAsync(i.Guid.Value, null, null, logCtx: auditMessageCtx);
                 }
 
                 //Was ist der Unterschied zwischen GetDomainLimitationsAsync und GetDomainLimitation_UsedAsync?
@@ -94,7 +94,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
 
                 if (req.IncludingAuthInfoPolicy == true)
                 {
-                    i2.AuthTypePolicyInfo = (await Store.Store.GetInstance().GetDomainAuthTypePolicyAsync(i.Guid.Value, null, null, logCtx: auditMessageCtx));
+                    fullDomainInfo.AuthTypePolicyInfo = (await Store.Store.GetInstance().GetDomainAuthTypePolicyAsync(i.Guid.Value, null, null, logCtx: auditMessageCtx));
                 }
 
 
@@ -105,7 +105,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                     throw new RALROVO.Domain2.Shared.Exception.DomainException(DomainExceptionType.NotImplemented, "IncludingTrustServerConfig: Not implemented yet");
                 }
 
-                list2.Add(i2);
+                fullDomainInfos.Add(fullDomainInfo);
             }
 
             // OwnerContext_Domain is kept only when the request has no Guid and the caller's
@@ -120,7 +120,7 @@ namespace RALROVO.Domain2.Engine.ApiImpl
 
             // Domains the caller may not see are filtered here. prohibitd reports whether anything
             // was withheld.
-            response.SetDomainInfo_CheckPermission(list2.ToArray(), authUser, permissiontype, out prohibitd, permCtx:this.permissionCtx, immitOwnerContext_Domain: immitOwnerContext_Domain);
+            response.SetDomainInfo_CheckPermission(fullDomainInfos.ToArray(), authUser, permissiontype, out prohibitd, permCtx:this.permissionCtx, immitOwnerContext_Domain: immitOwnerContext_Domain);
 
             // The first-login result takes precedence, so such a caller never sees
             // AccessNotGranted even when the permission check removed entries.
