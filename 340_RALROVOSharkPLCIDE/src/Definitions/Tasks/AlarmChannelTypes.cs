@@ -89,37 +89,37 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     alarmGsmChannelV4p.ParametersMapping.Add(34, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".Databits", OemKeyDataType.SignedInteger32));
                     alarmGsmChannelV4p.ParametersMapping.Add(35, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".Parity", OemKeyDataType.SignedInteger32));
                     alarmGsmChannelV4p.ParametersMapping.Add(36, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".Stopbits", OemKeyDataType.SignedInteger32));
-                    AlarmChannelGsmCommand[] array = AlarmChannelGsmParameters.CommandsProperty.Get(gsmParameters);
+                    AlarmChannelGsmCommand[] commands = AlarmChannelGsmParameters.CommandsProperty.Get(gsmParameters);
                     // ReceiveCall commands are grouped by Order. If there are fewer groups than
                     // commands, at least two share an Order. For example, orders 1, 2, 2 give 2
                     // groups against 3 commands.
-                    IEnumerable<IGrouping<int, AlarmChannelGsmCommand>> source = from x in array
+                    IEnumerable<IGrouping<int, AlarmChannelGsmCommand>> initializationOrderGroups = from x in commands
                         where x.Type == AlarmGsmChannelCommandType.Initialization
                         group x by x.Order;
-                    IEnumerable<AlarmChannelGsmCommand> source2 = array.Where((AlarmChannelGsmCommand x) => x.Type == AlarmGsmChannelCommandType.Initialization);
+                    IEnumerable<AlarmChannelGsmCommand> initializationCommands = commands.Where((AlarmChannelGsmCommand x) => x.Type == AlarmGsmChannelCommandType.Initialization);
                     // The error is reported but the section is still built, so all commands below
                     // are copied even when the order is invalid.
-                    if (source.Count() != source2.Count())
+                    if (initializationOrderGroups.Count() != initializationCommands.Count())
                     {
                         taskParameters.ContainsError = true;
                         DeployTask.EmitError(taskParameters.Controller, null, SH.Format(GT._("Messaging channel '{0}' has invalid order of initialization commands"), definition.Name));
                     }
                     // Commands are copied in array order, all types included, with Type and Order
                     // kept as given.
-                    for (int i = 0; i < array.Length; i++)
+                    for (int i = 0; i < commands.Length; i++)
                     {
                         RALROVO.SharkPLC.ExecutableImage.AlarmChannelGsmCommand alarmChannelGsmCommand = new RALROVO.SharkPLC.ExecutableImage.AlarmChannelGsmCommand();
-                        alarmChannelGsmCommand.Type = array[i].Type;
-                        alarmChannelGsmCommand.Order = array[i].Order;
-                        string text = array[i].Command;
+                        alarmChannelGsmCommand.Type = commands[i].Type;
+                        alarmChannelGsmCommand.Order = commands[i].Order;
+                        string command = commands[i].Command;
                         // The suffix is added only when missing, so a command that already ends
                         // with it is not doubled.
-                        if (!text.EndsWith("\\r\\n"))
+                        if (!command.EndsWith("\\r\\n"))
                         {
-                            text += "\\r\\n";
+                            command += "\\r\\n";
                         }
-                        alarmChannelGsmCommand.Command = text;
-                        alarmChannelGsmCommand.ExpectedResponse = array[i].ExpectedResponse;
+                        alarmChannelGsmCommand.Command = command;
+                        alarmChannelGsmCommand.ExpectedResponse = commands[i].ExpectedResponse;
                         alarmGsmChannelV4p.Commands.Add(alarmChannelGsmCommand);
                     }
                 }
@@ -171,7 +171,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
         public AlarmChannelV4p CreateImageSection(AlarmsSectionV4p parent, AlarmChannelDefinition definition, object deployTaskParameters)
         {
-            DeployTaskParameters deployTaskParameters2 = deployTaskParameters as DeployTaskParameters;
+            DeployTaskParameters taskParameters = deployTaskParameters as DeployTaskParameters;
             AlarmChannelSmtpParameters alarmChannelSmtpParameters = definition.Parameters as AlarmChannelSmtpParameters;
             // Uses the same section format value 4 as the GSM channel.
             AlarmSmtpChannelV4p alarmSmtpChannelV4p = new AlarmSmtpChannelV4p(parent, 4u);
@@ -186,13 +186,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // Keys 144 to 150 map each SMTP setting to a parameter file entry named after the
             // channel. The data type given must match the field: strings for host and credentials,
             // Int32 for the port, Bool for the flags.
-            alarmSmtpChannelV4p.ParametersMapping.Add(144, deployTaskParameters2.GetParameterFileId(deployTaskParameters2.Controller, definition.Name + ".Host", OemKeyDataType.String));
-            alarmSmtpChannelV4p.ParametersMapping.Add(145, deployTaskParameters2.GetParameterFileId(deployTaskParameters2.Controller, definition.Name + ".Port", OemKeyDataType.SignedInteger32));
-            alarmSmtpChannelV4p.ParametersMapping.Add(146, deployTaskParameters2.GetParameterFileId(deployTaskParameters2.Controller, definition.Name + ".UseAuth", OemKeyDataType.Bool));
-            alarmSmtpChannelV4p.ParametersMapping.Add(147, deployTaskParameters2.GetParameterFileId(deployTaskParameters2.Controller, definition.Name + ".Username", OemKeyDataType.String));
-            alarmSmtpChannelV4p.ParametersMapping.Add(148, deployTaskParameters2.GetParameterFileId(deployTaskParameters2.Controller, definition.Name + ".Password", OemKeyDataType.String));
-            alarmSmtpChannelV4p.ParametersMapping.Add(149, deployTaskParameters2.GetParameterFileId(deployTaskParameters2.Controller, definition.Name + ".Ssl", OemKeyDataType.Bool));
-            alarmSmtpChannelV4p.ParametersMapping.Add(150, deployTaskParameters2.GetParameterFileId(deployTaskParameters2.Controller, definition.Name + ".CertificateValidation", OemKeyDataType.Bool));
+            alarmSmtpChannelV4p.ParametersMapping.Add(144, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".Host", OemKeyDataType.String));
+            alarmSmtpChannelV4p.ParametersMapping.Add(145, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".Port", OemKeyDataType.SignedInteger32));
+            alarmSmtpChannelV4p.ParametersMapping.Add(146, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".UseAuth", OemKeyDataType.Bool));
+            alarmSmtpChannelV4p.ParametersMapping.Add(147, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".Username", OemKeyDataType.String));
+            alarmSmtpChannelV4p.ParametersMapping.Add(148, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".Password", OemKeyDataType.String));
+            alarmSmtpChannelV4p.ParametersMapping.Add(149, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".Ssl", OemKeyDataType.Bool));
+            alarmSmtpChannelV4p.ParametersMapping.Add(150, taskParameters.GetParameterFileId(taskParameters.Controller, definition.Name + ".CertificateValidation", OemKeyDataType.Bool));
             return alarmSmtpChannelV4p;
         }
     }
