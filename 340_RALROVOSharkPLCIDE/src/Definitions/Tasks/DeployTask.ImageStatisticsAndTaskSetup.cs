@@ -249,17 +249,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 var modelId = (string)hwCaps.TryGetValue("capabilities.platform.name", "Unknown");
                 foreach (ControllerTaskDefinition task in taskArray)
                 {
-                    RALROVO.SharkPLC.ExecutableImage.Task task2 = null;
+                    RALROVO.SharkPLC.ExecutableImage.Task imageTask = null;
                     if (task.Parameters is TaskFreewheelingParameters)
                     {
                         double sleepRatio = ((TaskFreewheelingParameters)task.Parameters).SleepRatio;
                         // The sleep ratio is truncated to a byte, so values outside 0..255 wrap.
-                        task2 = new FreewheelingTask(param.Image, task.Id, task.Priority, task.Category, (byte)sleepRatio);
+                        imageTask = new FreewheelingTask(param.Image, task.Id, task.Priority, task.Category, (byte)sleepRatio);
                     }
                     else if (task.Parameters is TaskCyclicParameters)
                     {
                         TimeSpan period = ((TaskCyclicParameters)task.Parameters).Period;
-                        task2 = new CyclicTask(param.Image, task.Id, task.Priority, task.Category, period);
+                        imageTask = new CyclicTask(param.Image, task.Id, task.Priority, task.Category, period);
                     }
                     else if (task.Parameters is TaskEventParameters parameters)
                     {
@@ -273,15 +273,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             variables[i].FqName = parameters.Variables[i].FullNameEscaped;
                             variables[i].TriggerCondition = parameters.TriggerCondition;
                         }
-                        task2 = new EventTaskV2(param.Image, task.Id, task.Priority, task.Category, variables);
+                        imageTask = new EventTaskV2(param.Image, task.Id, task.Priority, task.Category, variables);
                     }
                     // Task definitions whose parameters match none of the three known kinds are
                     // skipped without an error.
-                    if (task2 is null)
+                    if (imageTask is null)
                     {
                         continue;
                     }
-                    task2.Execs.AddRange(
+                    imageTask.Execs.AddRange(
                         task.ProgramsToRun
                             .Select(x =>
                             {
@@ -314,10 +314,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // The forward transform runs before the task's programs and the reverse and
                     // init transforms run after them; the format yields names like
                     // "<module>.$HW_hidden$.$f_transform$" for the "f" variant.
-                    task2.Execs.Insert( 0, new ExecInfo( String.Format( transfNameFormat, "f" ), ExecFlags.InputTransformation ) );
-                    task2.Execs.Add( new ExecInfo( String.Format( transfNameFormat, "r" ), ExecFlags.OutputTransformation ) );
-                    task2.Execs.Add( new ExecInfo( String.Format( transfNameFormat, "init" ), ExecFlags.InitTransformation ) );
-                    param.Image.TasksSection.AddTask(task2);
+                    imageTask.Execs.Insert( 0, new ExecInfo( String.Format( transfNameFormat, "f" ), ExecFlags.InputTransformation ) );
+                    imageTask.Execs.Add( new ExecInfo( String.Format( transfNameFormat, "r" ), ExecFlags.OutputTransformation ) );
+                    imageTask.Execs.Add( new ExecInfo( String.Format( transfNameFormat, "init" ), ExecFlags.InitTransformation ) );
+                    param.Image.TasksSection.AddTask(imageTask);
                 }
             }
             catch (Exception ex)
