@@ -261,20 +261,20 @@ namespace RALROVO.SharkPLC.Compiler.Backend
         /// </summary>
         public string GenerateSasmBaseDefs()
         {
-            var k = new StringBuilder();
+            var baseDefs = new StringBuilder();
 
             // One definition is written for each elementary type, followed by the default string
             // type and the enumeration metadata.
-            foreach (var k1 in ElementaryType.ElementaryTypeInstances)
+            foreach (var elementaryType in ElementaryType.ElementaryTypeInstances)
             {
-                k.AppendLine(CGGenerateCode(k1));
+                baseDefs.AppendLine(CGGenerateCode(elementaryType));
             }
 
-            k.AppendLine(CGGenerateCode_(StringType.DefaultStringType));
+            baseDefs.AppendLine(CGGenerateCode_(StringType.DefaultStringType));
 
-            k.AppendLine(CGGenerateCode_(CustomElementaryTypes.EnBool)); //Just to output the "default" enumeration metadata.
+            baseDefs.AppendLine(CGGenerateCode_(CustomElementaryTypes.EnBool)); //Just to output the "default" enumeration metadata.
 
-            return k.ToString();
+            return baseDefs.ToString();
         }
 
         public void AddSasmPart(string sasm)

@@ -647,7 +647,7 @@ namespace RALROVO.SharkPLC.Compiler.Backend
 
         public void GenerateWriteThisAddress(ICallable call)
         {
-            if (call is Method mt2)
+            if (call is Method)
             {
                 AppendInstr("LA", "address(" + GetFullSasmName((LibraryElement)call) + ".this)");
                 AppendInstr("WRA");
