@@ -63,14 +63,14 @@ namespace RALROVO.AlarmServer.Messaging.Definition.RuntimeV2
         /// </summary>
         public static RuntimeDefinition ReadFrom(IReader rdr)
         {
-            RuntimeDefinition Result = rdr.ReadRoot<RuntimeDefinition>(Constants.XML_Namespace_default, "rt");
+            RuntimeDefinition definition = rdr.ReadRoot<RuntimeDefinition>(Constants.XML_Namespace_default, "rt");
 
 
 
-            DefinitionProcessing.FillMapRefs(Result);
-            DefinitionProcessing.ResolveRefs(Result);
-            DefinitionProcessing.Validate(Result);
-            return Result;
+            DefinitionProcessing.FillMapRefs(definition);
+            DefinitionProcessing.ResolveRefs(definition);
+            DefinitionProcessing.Validate(definition);
+            return definition;
         }
 
         public void WriteTo(IWriter rdr)
