@@ -5,7 +5,7 @@ using System.Text.Json;
 using RALROVO.Service.Shared.Rest.V3;
 using RALROVO.Service.Shared.SerializationStj;
 
-// The serializers DS3.Shared.2.cs asks to be generated for its classes ([StjSerializableObject(GenerateDefinitionClass
+// The serializers DS3.Shared.LoginAndUserRequests.cs asks to be generated for its classes ([StjSerializableObject(GenerateDefinitionClass
 // = true)]): no generator runs here, so they are written out in the form of the generated ones beside them (wire names:
 // the property names in camel case).
 namespace RALROVO.DS3.Shared
