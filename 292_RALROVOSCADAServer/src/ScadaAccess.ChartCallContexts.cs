@@ -45,20 +45,20 @@ namespace RALROVO.SCADA.Server
         /// The closure of RemoveAllCharts_Transfer: its request reader (which looks up the caller's
         /// principal and checks the edit-data rights on the project) and the removal itself.
         /// </summary>
-        private sealed partial class br
+        private sealed partial class RemoveAllChartsCallContext
         {
-            public ScadaAccess aas;
+            public ScadaAccess owner;
             public ScadaConnectedPrincipalState principalState;
 
-            public ScadaAccess.DeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest> aat(System.IO.Stream stream)
+            public ScadaAccess.DeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest> Deserialize(System.IO.Stream stream)
             {
                 DataContractJsonSerializer dataContractJsonSerializer = new DataContractJsonSerializer(typeof(RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest));
-                ScadaAccess.DeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest> result = aas.CreateDeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest>((RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest)dataContractJsonSerializer.ReadObject(stream));
+                ScadaAccess.DeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest> result = owner.CreateDeserializerResult<RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest>((RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest)dataContractJsonSerializer.ReadObject(stream));
                 // This blocks until the principal lookup for the request credentials finishes.
-                this.principalState = aas.m_Kernel.GetConnectedPrincipalStateAsync(result.Credentials).Result;
+                this.principalState = owner.m_Kernel.GetConnectedPrincipalStateAsync(result.Credentials).Result;
                 // This call checks edit-data rights on the project named by the request. The
                 // delegate itself does nothing.
-                aas.m_Kernel.SetUpProjectCall(new ProjectCallParams(this.principalState
+                owner.m_Kernel.SetUpProjectCall(new ProjectCallParams(this.principalState
                     , new CheckProjectRightsCallback(ProjectPermissionItem.EditProjectDataRightsCheck)
                     , ((RequestWithProjectId)result.Request).ProjectId
                     , false
@@ -71,9 +71,9 @@ namespace RALROVO.SCADA.Server
             /// <summary>
             /// Removes the charts for the principal the reader found; no error text means success.
             /// </summary>
-            internal async Task<string> aau(RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest request, IWriter responseWriter, Stream resultStream)
+            internal async Task<string> RemoveAllChartsAsync(RALROVO.SCADA.Shared.RemoteAccess.RemoveAllChartsRequest request, IWriter responseWriter, Stream resultStream)
             {
-                return await aas.RemoveAllCharts(request, this.principalState);
+                return await owner.RemoveAllCharts(request, this.principalState);
             }
         }
 

@@ -31,8 +31,8 @@ namespace RALROVO.SCADA.Server
 		#region Data Transfer Implementation
 
 		/// <summary>
-		/// Removes every chart of the project for the principal the request reader (br.aat) found
-		/// and checked.
+		/// Removes every chart of the project for the principal the request reader
+		/// (RemoveAllChartsCallContext.Deserialize) found and checked.
 		/// </summary>
 		private async Task<string> RemoveAllCharts( RemoveAllChartsRequest request, ScadaConnectedPrincipalState principalState )
 		{
@@ -82,12 +82,12 @@ namespace RALROVO.SCADA.Server
 		public async Task<Stream> RemoveAllCharts_Transfer( Stream requestStream, string format )
 		{
 			// The reader looks up the principal and checks its rights; the removal runs for it.
-			var closure = new br { aas = this };
+			var closure = new RemoveAllChartsCallContext { owner = this };
 			return await TreatRequest<RemoveAllChartsRequest>( "api/remove/allCharts", requestStream, format,
-				closure.aat,
+				closure.Deserialize,
 				async ( req, writer, result ) =>
 				{
-					string errorStr = await closure.aau( req, writer, result );
+					string errorStr = await closure.RemoveAllChartsAsync( req, writer, result );
 					if ( errorStr == null )
 					{
 						GlobalResponse<RemoveAllChartsRequest> response = RemoveAllChartsRequest.CreateOkResponse( req );
