@@ -222,15 +222,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 return LibraryElementReference.Create(node.GetFullNameAsIdentifier().AsCompound(), 
                     CompilationProperties.ModuleNameProperty.Get(node.Project)).Element;
             }
-            var variable = propertyGridTarget as VariableModel;
+            var variableModel = propertyGridTarget as VariableModel;
+            if (variableModel != null)
+            {
+                return variableModel.Variable;
+            }
+            var variable = propertyGridTarget as Variable;
             if (variable != null)
             {
-                return variable.Variable;
-            }
-            var variable2 = propertyGridTarget as Variable;
-            if (variable2 != null)
-            {
-                return variable2;
+                return variable;
             }
             return null;
         }
