@@ -78,12 +78,12 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 			{
 				// Devices with a URL that is not absolute get no client; their reads later return
 				// without touching any element.
-				if (!Uri.TryCreate(device.Url, UriKind.Absolute, out Uri result))
+				if (!Uri.TryCreate(device.Url, UriKind.Absolute, out Uri uri))
 				{
 					continue;
 				}
 				// The access name depends only on whether the scheme is "https".
-				TorsaRixClient torsaRixClient = new TorsaRixClient(debugActivity: false, (result.Scheme == "https") ? "TorsaRixHttpsAccess" : "TorsaRixAccess", result);
+				TorsaRixClient torsaRixClient = new TorsaRixClient(debugActivity: false, (uri.Scheme == "https") ? "TorsaRixHttpsAccess" : "TorsaRixAccess", uri);
 				torsaRixClient.Credentials = new Credentials(device.UserName, device.Password);
 				// Two devices with the same URL make Add throw, aborting initialization.
 				m_Clients.Add(device.Url, new DeviceParameters
@@ -94,7 +94,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 				{
 					// Elements are sent in batches of at most 1000 key sets per request; 2500
 					// elements give batches of 1000, 1000 and 500.
-					Dictionary<int, KeyValuePair[]> dictionary = new Dictionary<int, KeyValuePair[]>();
+					Dictionary<int, KeyValuePair[]> batch = new Dictionary<int, KeyValuePair[]>();
 					readGroup.m_PrecalculatedPairs = new List<Dictionary<int, KeyValuePair[]>>();
 					for (int i = 0; i < readGroup.ElementsCount; i++)
 					{
@@ -102,27 +102,27 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 						CymerexDbElementAddr addr = element.Addr;
 						// An element without keys gets an empty lookup table, which KeyMatch
 						// treats as matching any record.
-						int num = addr.Keys?.Length ?? 0;
-						addr.m_KeyValueAccelTable = new Dictionary<string, string>(num);
-						for (int j = 0; j < num; j++)
+						int keyCount = addr.Keys?.Length ?? 0;
+						addr.m_KeyValueAccelTable = new Dictionary<string, string>(keyCount);
+						for (int j = 0; j < keyCount; j++)
 						{
 							addr.m_KeyValueAccelTable.Add(addr.Keys[j].Key, addr.Keys[j].Value);
 						}
 						// Addr is a struct, so the filled copy must be assigned back or the table
 						// is lost.
 						element.Addr = addr;
-						dictionary.Add(i, element.Addr.Keys);
-						if (dictionary.Keys.Count >= 1000)
+						batch.Add(i, element.Addr.Keys);
+						if (batch.Keys.Count >= 1000)
 						{
-							readGroup.m_PrecalculatedPairs.Add(new Dictionary<int, KeyValuePair[]>(dictionary));
-							dictionary.Clear();
+							readGroup.m_PrecalculatedPairs.Add(new Dictionary<int, KeyValuePair[]>(batch));
+							batch.Clear();
 						}
 					}
 					// The final partial batch is added as is, not copied; an empty group adds no
 					// batch.
-					if (dictionary.Count > 0)
+					if (batch.Count > 0)
 					{
-						readGroup.m_PrecalculatedPairs.Add(dictionary);
+						readGroup.m_PrecalculatedPairs.Add(batch);
 					}
 				}
 			}
@@ -147,7 +147,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 				ValueAndTimeEvalContextData valueAndTimeEvalContextData = new ValueAndTimeEvalContextData();
 				valueAndTimeEvalContextData.UtcNow = DateTime.UtcNow;
 				ValueAndTimeEvalContextData contextData = valueAndTimeEvalContextData;
-				if (!m_Clients.TryGetValue(device.Url, out var value))
+				if (!m_Clients.TryGetValue(device.Url, out var deviceParameters))
 				{
 					return;
 				}
@@ -155,18 +155,18 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 				for (int i = 0; i < device.ReadGroupsCount; i++)
 				{
 					CymerexDbReadGroup readGroupByIndex = device.GetReadGroupByIndex(i);
-					foreach (Dictionary<int, KeyValuePair[]> val in readGroupByIndex.m_PrecalculatedPairs)
+					foreach (Dictionary<int, KeyValuePair[]> batch in readGroupByIndex.m_PrecalculatedPairs)
 					{
 						if (!m_Running)
 						{
 							break;
 						}
-						KeyValuePair[][] array = new KeyValuePair[val.Values.Count][];
-						val.Values.CopyTo(array, 0);
+						KeyValuePair[][] keySets = new KeyValuePair[batch.Values.Count][];
+						batch.Values.CopyTo(keySets, 0);
 						// Requests only the last stored value for each key set in this batch.
-						MultipleValueRecord[] array2 = await value.DbClient.GetParticularDataAsync(array, null, ParticularDataSpecification.LastValue);
-						List<MultipleValueRecord> values = new List<MultipleValueRecord>(array2);
-						foreach (int key in val.Keys)
+						MultipleValueRecord[] records = await deviceParameters.DbClient.GetParticularDataAsync(keySets, null, ParticularDataSpecification.LastValue);
+						List<MultipleValueRecord> values = new List<MultipleValueRecord>(records);
+						foreach (int key in batch.Keys)
 						{
 							if (UpdateElement(contextData, device, readGroupByIndex.GetElement(key), values, out var matchingValueRecord))
 							{
@@ -222,18 +222,18 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.CymerexDb
 					// Records with no values are skipped rather than matched.
 					if (multipleValueRecord != null && multipleValueRecord.Keys != null && multipleValueRecord.Values != null && multipleValueRecord.Values.Count > 0)
 					{
-						int num = 0;
+						int matchedKeys = 0;
 						for (int j = 0; j < multipleValueRecord.Keys.Length; j++)
 						{
 							KeyValuePair keyValuePair = multipleValueRecord.Keys[j];
-							if (elemAddr.m_KeyValueAccelTable.TryGetValue(keyValuePair.Key, out var value) && value == keyValuePair.Value)
+							if (elemAddr.m_KeyValueAccelTable.TryGetValue(keyValuePair.Key, out var elementValue) && elementValue == keyValuePair.Value)
 							{
-								num++;
+								matchedKeys++;
 							}
 						}
 						// Counting works because record keys are compared against a dictionary; a
 						// record repeating a matching key could inflate the count.
-						if (num == elemAddr.m_KeyValueAccelTable.Count)
+						if (matchedKeys == elemAddr.m_KeyValueAccelTable.Count)
 						{
 							matchingValue = multipleValueRecord.Values[0];
 							matchingValueRecord = multipleValueRecord;
