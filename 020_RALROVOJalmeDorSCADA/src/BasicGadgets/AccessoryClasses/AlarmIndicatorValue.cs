@@ -294,9 +294,9 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets.AccessoryClasses
         /// Accepts both the saved form ("x", "0", "1") and enum names; anything unrecognised is
         /// treated as DontCare.
         /// </summary>
-        static AlarmState StringToAlarmState(string str)
+        static AlarmState StringToAlarmState(string stateText)
         {
-            switch (str)
+            switch (stateText)
             {
                 case "DontCare":
                 case "x":
