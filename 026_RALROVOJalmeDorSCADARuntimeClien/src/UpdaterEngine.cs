@@ -800,26 +800,26 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.ClientUpdater
 		/// </summary>
 		private string ConvertDataDescToString(TransmittedDataDescription dataDescription, Int64 dataFormat)
 		{
-			string str = "";
+			string record = "";
 			DateTime now = DateTime.Now;
 			string timeStamp =  String.Format("{0:D2}.{1:D2} {2:D2}:{3:D2}:{4:D2}.{5:D3} ",
 				now.Day, now.Month, now.Hour, now.Minute, now.Second, now.Millisecond);
 			if ((dataDescription.Direction != TransmittedDataDirection.Signal) ||
 				(dataDescription.Comment != ""))
 			{
-				str += timeStamp;
+				record += timeStamp;
 			}
 			switch (dataDescription.Direction)
 			{
 				case TransmittedDataDirection.Signal:
 					{
-						str += "** "+dataDescription.Comment;
+						record += "** "+dataDescription.Comment;
 					}
 					break;
 				case TransmittedDataDirection.Read:
 				case TransmittedDataDirection.Write:
 					{
-                        str += (dataDescription.Direction == TransmittedDataDirection.Write) ? "-> Write" : "<- Read";
+                        record += (dataDescription.Direction == TransmittedDataDirection.Write) ? "-> Write" : "<- Read";
 						if (dataDescription.RawData != null)
 						{
 							string hexBuffer = "";
@@ -843,14 +843,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.ClientUpdater
 											break;
 								}
 							}
-							str += " "+hexBuffer;
+							record += " "+hexBuffer;
 						}
-						str += "\n";
+						record += "\n";
 					}
 					break;
 				default: break;
 			}
-			return str;
+			return record;
 		}
 
 		private void WriteOneRecordToLogFile(string line, long maxFileSize)
