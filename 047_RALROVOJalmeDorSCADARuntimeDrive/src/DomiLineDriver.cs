@@ -360,13 +360,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.DomiLine
         public UpdaterItem[] GetItemsToUpdate(UpdaterItem item)
         {
             DomiLineHWAddress hwAddress = item.CommVariable.CommunicationParameters as DomiLineHWAddress;
-            byte flag = hwAddress.UpdateFlag;
+            byte updateFlag = hwAddress.UpdateFlag;
             ArrayList items = new ArrayList();
             for (int i = 0; i < m_RegisteredItems.Count; i++)
             {
                 UpdaterItem curItem = m_RegisteredItems[i];
                 DomiLineHWAddress comparingHWAddress = curItem.CommVariable.CommunicationParameters as DomiLineHWAddress;
-                if (comparingHWAddress.UpdateFlag == flag && comparingHWAddress.MessageType != (byte)DomiLineHWAddress.MessageID.DateTimeRequest)
+                if (comparingHWAddress.UpdateFlag == updateFlag && comparingHWAddress.MessageType != (byte)DomiLineHWAddress.MessageID.DateTimeRequest)
                 {
                     items.Add(curItem);
                     if (items.Count == MaxMessagesPerPacket)
