@@ -147,17 +147,17 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.JC
       byte e = (byte)(((iJctValue & 0xf000) >> 12) & 0x0f);
       byte sign = (byte)(((iJctValue & 0x0800) >> 11) & (char)0x01);
       int m = (iJctValue & 0x7ff);
-      double num = 0;
+      double result = 0;
       double delta = 0.5;
       for(byte i = 0; i < 11; i++)
       {
-        if(((m<<i) & 0x400) > 0) num += delta;
+        if(((m<<i) & 0x400) > 0) result += delta;
         delta = delta / 2.0;
       }
-      if(sign == 1) num = (0 - num);
+      if(sign == 1) result = (0 - result);
       for(int i = 0; i < e; i++)
-        num = num * 2.0;
-      return num;
+        result = result * 2.0;
+      return result;
     }
 
     // zamiana z double do formatu JCT
