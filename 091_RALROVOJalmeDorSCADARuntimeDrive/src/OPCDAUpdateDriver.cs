@@ -296,16 +296,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.OPCDA
 		public UpdaterItem[] GetRelatedItems( UpdaterItem item, ItemRelation relation )
 		{
 			// Returns every registered item no matter which item or relation is passed in.
-			UpdaterItem[] list = new UpdaterItem[this.m_registered_items.Count];
+			UpdaterItem[] related_items = new UpdaterItem[this.m_registered_items.Count];
 			int index = 0;
 			for( int i = 0; i < this.m_registered_items.Count; i++ )
 			{
 				UpdaterItem related_item = this.m_registered_items[i];
 
-				list[index] = related_item;
+				related_items[index] = related_item;
 				index++;
 			}
-			return list;
+			return related_items;
 		}
 
 		public void RegisterData( UpdaterItemsList items_list )
@@ -679,21 +679,21 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.OPCDA
 		{
 			RCTPGWeek tpg_week = new RCTPGWeek();
 
-			foreach ( TPGItem i in val )
+			foreach ( TPGItem tpg_item in val )
 			{
 				// A start outside 0..6 days is clamped onto Sunday or Saturday rather than
 				// rejected. The end day is computed the same way but is never used below.
-				int start_day = ValidateDayIndex( i.Start.Ticks/TimeSpan.TicksPerDay );
-				int end_day = ValidateDayIndex( i.End.Ticks/TimeSpan.TicksPerDay );
+				int start_day = ValidateDayIndex( tpg_item.Start.Ticks/TimeSpan.TicksPerDay );
+				int end_day = ValidateDayIndex( tpg_item.End.Ticks/TimeSpan.TicksPerDay );
 
 				RCTPGDayTransition transition = new RCTPGDayTransition();
 				// Splits the time of day out of the start ticks. For example, 1 day 07:30:15 gives
 				// hour 7, minute 30, second 15.
-				transition.hour = i.Start.Ticks%TimeSpan.TicksPerDay/TimeSpan.TicksPerHour;
-				transition.minute = i.Start.Ticks%TimeSpan.TicksPerDay%TimeSpan.TicksPerHour/TimeSpan.TicksPerMinute;
-				transition.second = i.Start.Ticks%TimeSpan.TicksPerDay%TimeSpan.TicksPerHour%TimeSpan.TicksPerMinute/TimeSpan.TicksPerSecond;
+				transition.hour = tpg_item.Start.Ticks%TimeSpan.TicksPerDay/TimeSpan.TicksPerHour;
+				transition.minute = tpg_item.Start.Ticks%TimeSpan.TicksPerDay%TimeSpan.TicksPerHour/TimeSpan.TicksPerMinute;
+				transition.second = tpg_item.Start.Ticks%TimeSpan.TicksPerDay%TimeSpan.TicksPerHour%TimeSpan.TicksPerMinute/TimeSpan.TicksPerSecond;
 				// Only the low byte of this survives when it is written into the array.
-				transition.function = (uint)i.Int64Value;
+				transition.function = (uint)tpg_item.Int64Value;
 
 				// Transitions are kept in insertion order and are never sorted here, so the slot
 				// order follows the order the TPGValue enumerates.
@@ -740,9 +740,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.OPCDA
 			RCTPGWeek tpg_week = CreateTPGWeek( val );
 			// Fresh zeroed array, so unused slots keep event flag 0 and read back as empty. Its
 			// size must match the 1588 that CreateTPGValueFromRC checks for.
-			byte[] array = new byte[1588];
-			FillRCStructure( tpg_week, array );
-			return array;
+			byte[] rc_tpg = new byte[1588];
+			FillRCStructure( tpg_week, rc_tpg );
+			return rc_tpg;
 		}
 		#endregion
 	}
