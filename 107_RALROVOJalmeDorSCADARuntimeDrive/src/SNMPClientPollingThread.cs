@@ -262,10 +262,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SNMPClient
                 try
                 {
                     //loop over all the corresponding systems
-                    foreach (KeyValuePair<IPEndPoint, UpdaterItem[]> obj in m_ChunkMap)
+                    foreach (KeyValuePair<IPEndPoint, UpdaterItem[]> endPointChunk in m_ChunkMap)
                     {
-                        IPEndPoint receiveEndPoint = obj.Key;
-                        UpdaterItem[] chunk = obj.Value;
+                        IPEndPoint receiveEndPoint = endPointChunk.Key;
+                        UpdaterItem[] chunk = endPointChunk.Value;
                         Int32 lastIndex = 0;
                         while (PrepareNextChunk(chunk, ref lastIndex) > 0)
                         {
