@@ -12,7 +12,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolClient.Editor
     {
         public bool SetCommunicationParameters(CommunicationVariable comm_params, IDataUpdateChannel channel, IDataUpdatingDriver driver)
         {
-            bool flag = false;
+            bool accepted = false;
             // Anything that is not a TelecontrolClientHWAddress, including null, is replaced by a
             // fresh default address, so an address of another driver type is discarded.
             TelecontrolClientHWAddress communicationParameters = comm_params.CommunicationParameters as TelecontrolClientHWAddress;
@@ -30,10 +30,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.TelecontrolClient.Editor
                     // Values are copied back only on OK; a cancelled dialog leaves the address as
                     // it was.
                     form.GetData();
-                    flag = true;
+                    accepted = true;
                 }
             }
-            return flag;
+            return accepted;
         }
 
         public void SetDriverParameter(IDataUpdatingDriver driver, IDataUpdateChannel channel, object evaluation)
