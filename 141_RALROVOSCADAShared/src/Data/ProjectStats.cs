@@ -43,10 +43,10 @@ namespace RALROVO.SCADA.Shared.Data
 		{
 			Guid guid = Guid.Empty;
 			string name = string.Empty;
-			string text = string.Empty;
+			string timezoneId = string.Empty;
 			this.ProjectId = reader.ReadValueAsAttribute<Guid>("http://dev.vendor.example/scada/projects", "id", guid);
 			this.ProjectName = reader.ReadValueAsAttribute<string>("http://dev.vendor.example/scada/projects", "name", name);
-			this.TimezoneId = reader.ReadValueAsAttribute<string>("http://dev.vendor.example/scada/projects", "timezoneId", text);
+			this.TimezoneId = reader.ReadValueAsAttribute<string>("http://dev.vendor.example/scada/projects", "timezoneId", timezoneId);
 		}
 
 		public void WriteTo(IWriter writer)
@@ -88,21 +88,21 @@ namespace RALROVO.SCADA.Shared.Data
 		public void ReadFrom(IReader reader)
 		{
 			this.ServerHash = reader.ReadValueAsAttribute<string>("http://dev.vendor.example/scada/projects", "sh", string.Empty);
-			IList<ProjectListItem> list = reader.ReadListOfObjects<ProjectListItem>("http://dev.vendor.example/scada/projects", "projects", "p", new object[0]);
-			if (list != null)
+			IList<ProjectListItem> projectItems = reader.ReadListOfObjects<ProjectListItem>("http://dev.vendor.example/scada/projects", "projects", "p", new object[0]);
+			if (projectItems != null)
 			{
-				this.Projects = new List<ProjectListItem>(list);
+				this.Projects = new List<ProjectListItem>(projectItems);
 			}
 			else
 			{
 				this.Projects = null;
 			}
-			IList<CollisionItem> list2 = reader.ReadListOfObjects<CollisionItem>("http://dev.vendor.example/scada/projects", "collisions", "c", new object[0]);
+			IList<CollisionItem> collisionItems = reader.ReadListOfObjects<CollisionItem>("http://dev.vendor.example/scada/projects", "collisions", "c", new object[0]);
 			// An empty collisions section is collapsed to null, so after a round trip Collisions
 			// is either null or holds at least one item.
-			if (list2 != null && list2.Count > 0)
+			if (collisionItems != null && collisionItems.Count > 0)
 			{
-				this.Collisions = new List<CollisionItem>(list2);
+				this.Collisions = new List<CollisionItem>(collisionItems);
 				return;
 			}
 			this.Collisions = null;
@@ -281,11 +281,11 @@ namespace RALROVO.SCADA.Shared.Data
 			this.m_ServerState = reader.ReadValueAsAttribute<string>("http://dev.vendor.example/scada/proj-stats", "serverState", (string)null);
 			this.ErrorMessage = reader.ReadValueAsElement<string>("http://dev.vendor.example/scada/proj-stats", "errMsg", (string)null);
 			this.m_DataVersion = reader.ReadValueAsAttribute<string>("http://dev.vendor.example/scada/proj-stats", "dataVersion", string.Empty);
-			IList<ProjectStatsItem> list = reader.ReadListOfObjects<ProjectStatsItem>("http://dev.vendor.example/scada/proj-stats", "projects", "project", new object[0]);
+			IList<ProjectStatsItem> statsItems = reader.ReadListOfObjects<ProjectStatsItem>("http://dev.vendor.example/scada/proj-stats", "projects", "project", new object[0]);
 			// Stats is never null after reading; a missing section yields an empty list.
-			if (list != null)
+			if (statsItems != null)
 			{
-				this.Stats = new List<ProjectStatsItem>(list);
+				this.Stats = new List<ProjectStatsItem>(statsItems);
 				return;
 			}
 			this.Stats = new List<ProjectStatsItem>();
