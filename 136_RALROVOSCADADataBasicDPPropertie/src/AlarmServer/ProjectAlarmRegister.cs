@@ -252,10 +252,10 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
             m_ClientReconnectAlarmStates_ReqAlarmQueueLock.Clear();
             foreach (var alarmDpItem in m_AlrSvrIdToValueProperty_ReqAlarmQueueLock.Values)
             {
-                AlarmRecord lt = CreateAfterReconnectAlarmStateChange(alarmDpItem.LastRecord_ReqAlarmQueueLock);
-                if (lt != null)
+                AlarmRecord reconnectRecord = CreateAfterReconnectAlarmStateChange(alarmDpItem.LastRecord_ReqAlarmQueueLock);
+                if (reconnectRecord != null)
                 {
-                    m_ClientReconnectAlarmStates_ReqAlarmQueueLock.Enqueue(lt);
+                    m_ClientReconnectAlarmStates_ReqAlarmQueueLock.Enqueue(reconnectRecord);
                 }
             }
         }
@@ -541,10 +541,10 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.AlarmServer
             // reconnect snapshot.
             if (alarmRecord == null)
                 return null;
-            AlarmRecord dp = alarmRecord.Clone();
-            dp.ClientChangeTime = DateTime.UtcNow;
-            dp.RecordFlags = RecordFlags.ClientReconnect;
-            return dp;
+            AlarmRecord reconnectRecord = alarmRecord.Clone();
+            reconnectRecord.ClientChangeTime = DateTime.UtcNow;
+            reconnectRecord.RecordFlags = RecordFlags.ClientReconnect;
+            return reconnectRecord;
         }
 
         internal void StartCommunicationWithAlarmServer(ProjectStartingParams startingParams)
