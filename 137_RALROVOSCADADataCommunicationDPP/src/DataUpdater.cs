@@ -42,7 +42,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
             lock (m_OnlineChannels)
             {
                 OnlineChannelDataList onlineChannelDataList;
-                Dictionary<string, OnlineChannelDataList> value2;
+                Dictionary<string, OnlineChannelDataList> projectChannels;
                 IDataUpdateChannel channel = GetChannel(channelConfig);
 
                 IDataUpdatingDriver driver = this.GetDriver(channelConfig, channel);
@@ -56,16 +56,16 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
                 }
 
                 updatesDriver.OnCommunicationError += driver_OnCommunicationError;
-                if (!m_OnlineChannels.TryGetValue(project.Id, out value2))
+                if (!m_OnlineChannels.TryGetValue(project.Id, out projectChannels))
                 {
-                    value2 = new Dictionary<string, OnlineChannelDataList>();
-                    m_OnlineChannels.Add(project.Id, value2);
+                    projectChannels = new Dictionary<string, OnlineChannelDataList>();
+                    m_OnlineChannels.Add(project.Id, projectChannels);
                 }
 
-                if (!value2.TryGetValue(channelConfig.Name, out onlineChannelDataList))
+                if (!projectChannels.TryGetValue(channelConfig.Name, out onlineChannelDataList))
                 {
                     onlineChannelDataList = new OnlineChannelDataList(updatesDriver, $"{project.Name}: {channelConfig.Name}");
-                    value2.Add(channelConfig.Name, onlineChannelDataList);
+                    projectChannels.Add(channelConfig.Name, onlineChannelDataList);
                 }
 
                 UpdaterItemsList updaterItemsList = new UpdaterItemsList();
@@ -167,55 +167,53 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
         {
             lock (m_OnlineChannels)
             {
-                if (m_OnlineChannels.TryGetValue(project.Id, out var value))
+                if (m_OnlineChannels.TryGetValue(project.Id, out var projectChannels))
                 {
                     // This counter limits the wait. The loop runs at most 37 times, sleeping 1
                     // second each pass, plus 1 more second on the last 5 passes, so about 42
                     // seconds in total.
-                    uint num = 35u;
-                    foreach (OnlineChannelDataList value2 in value.Values)
+                    uint passesLeft = 35u;
+                    foreach (OnlineChannelDataList onlineChannelDataList in projectChannels.Values)
                     {
-                        value2.SetStopRequest();
+                        onlineChannelDataList.SetStopRequest();
                     }
 
                     while (true)
                     {
-                        int num2 = 0;
+                        int notStopped = 0;
                         // On the last 5 passes WaitForStop is called with true.
-                        bool flag = num < 5;
-                        foreach (OnlineChannelDataList value3 in value.Values)
+                        bool forceStop = passesLeft < 5;
+                        foreach (OnlineChannelDataList onlineChannelDataList in projectChannels.Values)
                         {
-                            if (!value3.WaitForStop(flag))
+                            if (!onlineChannelDataList.WaitForStop(forceStop))
                             {
-                                num2++;
+                                notStopped++;
                             }
                         }
 
-                        if (num2 == 0)
+                        if (notStopped == 0)
                         {
                             break;
                         }
 
-                        if (flag)
+                        if (forceStop)
                         {
                             Thread.Sleep(1000);
                         }
 
                         Thread.Sleep(1000);
-                        uint num3 = num;
-                        num = num3 - 1;
                         // The check reads the value before the decrement, so the loop does not
                         // wrap around the unsigned counter.
-                        if (num3 <= 0)
+                        if (passesLeft-- <= 0)
                         {
                             break;
                         }
                     }
 
                     // Drivers are stopped even if some lists have not confirmed that they stopped.
-                    foreach (OnlineChannelDataList value4 in value.Values)
+                    foreach (OnlineChannelDataList onlineChannelDataList in projectChannels.Values)
                     {
-                        value4.Driver.StopDriver();
+                        onlineChannelDataList.Driver.StopDriver();
                     }
 
                     m_OnlineChannels.Remove(project.Id);
