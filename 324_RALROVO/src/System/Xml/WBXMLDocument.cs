@@ -89,11 +89,11 @@ namespace System.Xml
         /// </summary>
         private int GetOrCreateStringTableEntry(string value)
         {
-            int num = 0;
+            int offset = 0;
             if (!this.m_TableWithOffset.ContainsKey(value))
             {
-                num = this.m_TableLength;
-                this.m_TableWithOffset.Add(value, num);
+                offset = this.m_TableLength;
+                this.m_TableWithOffset.Add(value, offset);
                 // The delimiter is counted even when it is '\0', because GetBytes always writes a
                 // terminator after each entry. In UTF-16 that terminator is two bytes, which
                 // matches GetByteCount of one char.
@@ -101,9 +101,9 @@ namespace System.Xml
             }
             else
             {
-                num = this.m_TableWithOffset[value];
+                offset = this.m_TableWithOffset[value];
             }
-            return num;
+            return offset;
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ namespace System.Xml
         /// </summary>
         private int GetMultiByteValue(byte[] WBXmlData, ref int offset)
         {
-            int num = 0;
+            int value = 0;
             do
             {
                 if (offset >= WBXmlData.Length)
@@ -360,39 +360,39 @@ namespace System.Xml
                 }
                 // Refuses a further shift once any of the top 7 bits are set, so the 7-bit shift
                 // can never drop bits and results stay within 32 bits.
-                if ((num & unchecked((int)0xFE000000)) != 0)
+                if ((value & unchecked((int)0xFE000000)) != 0)
                 {
                     throw new WBXmlException("Multi-byte value out of range");
                 }
-                num = (num << 7) | (WBXmlData[offset] & 0x7f);
+                value = (value << 7) | (WBXmlData[offset] & 0x7f);
             }
             while ((WBXmlData[offset++] & 0x80) != 0);
-            return num;
+            return value;
         }
 
         /// <summary>
         /// Writes value as five 7-bit groups, most significant first. The first four always carry
-        /// the continuation bit, because num &gt;= 0 holds for them, so the output is always 5
-        /// bytes. For example, 160 becomes 0x80 0x80 0x80 0x81 0x20. The reader accepts the leading
+        /// the continuation bit, because groupIndex &gt;= 0 holds for them, so the output is always
+        /// 5 bytes. For example, 160 becomes 0x80 0x80 0x80 0x81 0x20. The reader accepts the leading
         /// 0x80 bytes as zero groups.
         /// </summary>
         private void WriteMultiByteValue(System.Collections.Generic.List<byte> WBXmlData, int value)
         {
-            int num = 4;
-            bool flag = true;
-            while (num >= 0)
+            int groupIndex = 4;
+            bool leading = true;
+            while (groupIndex >= 0)
             {
-                // num is decremented after the shift, so num >= 0 below means "more groups
-                // follow".
-                byte item = (byte)((value >> (7 * num--)) & 0x7f);
-                if ((((item != 0) || !flag) || (num >= 0)))
+                // groupIndex is decremented after the shift, so groupIndex >= 0 below means "more
+                // groups follow".
+                byte groupByte = (byte)((value >> (7 * groupIndex--)) & 0x7f);
+                if ((((groupByte != 0) || !leading) || (groupIndex >= 0)))
                 {
-                    flag = false;
-                    if (num >= 0)
+                    leading = false;
+                    if (groupIndex >= 0)
                     {
-                        item = (byte)(item | 0x80);
+                        groupByte = (byte)(groupByte | 0x80);
                     }
-                    WBXmlData.Add(item);
+                    WBXmlData.Add(groupByte);
                 }
             }
         }
@@ -407,28 +407,28 @@ namespace System.Xml
         {
             if (!value.StartsWith("#B:"))
             {
-                string text = "";
-                StringDictItem item = null;
+                string inlineText = "";
+                StringDictItem entry = null;
                 if (this.m_ResultStringDict.ContainsKey(value))
                 {
-                    item = this.m_ResultStringDict[value];
-                    for (int i = 0; i < item.Tokens.Count; i++)
+                    entry = this.m_ResultStringDict[value];
+                    for (int i = 0; i < entry.Tokens.Count; i++)
                     {
                         WBXmlData.Add((byte)GlobalToken.STR_T);
-                        this.WriteMultiByteValue(WBXmlData, item.Tokens[i]);
+                        this.WriteMultiByteValue(WBXmlData, entry.Tokens[i]);
                     }
                     // Text in the tree carries XML escapes such as &amp;. They are turned back
                     // into characters before encoding, since the binary form stores raw text.
-                    text = this.DecodeString(item.RemainingPart);
+                    inlineText = this.DecodeString(entry.RemainingPart);
                 }
                 else
                 {
-                    text = this.DecodeString(value);
+                    inlineText = this.DecodeString(value);
                 }
-                if (text != "")
+                if (inlineText != "")
                 {
                     WBXmlData.Add((byte)GlobalToken.STR_I);
-                    WBXmlData.AddRange(this.m_Encoding.GetBytes(text));
+                    WBXmlData.AddRange(this.m_Encoding.GetBytes(inlineText));
                     int encoding = this.FindEncoding(this.m_Encoding);
                     // UTF-16 strings need a two-byte null terminator: one extra zero here plus the
                     // common one below.
@@ -438,12 +438,12 @@ namespace System.Xml
                     }
                     WBXmlData.Add(0);
                 }
-                if (item != null)
+                if (entry != null)
                 {
-                    for (int i = 0; i < item.ReverseTokens.Count; i++)
+                    for (int i = 0; i < entry.ReverseTokens.Count; i++)
                     {
                         WBXmlData.Add((byte)GlobalToken.STR_T);
-                        this.WriteMultiByteValue(WBXmlData, item.ReverseTokens[i]);
+                        this.WriteMultiByteValue(WBXmlData, entry.ReverseTokens[i]);
                     }
                 }
             }
@@ -869,9 +869,9 @@ namespace System.Xml
                     this.AddStringToGraph(this.m_StringGraph, attribute.Value, false);
                 }
             }
-            foreach (XmlNode node2 in node.ChildNodes)
+            foreach (XmlNode child in node.ChildNodes)
             {
-                this.PopulateStringGraph(node2);
+                this.PopulateStringGraph(child);
             }
         }
 
@@ -896,15 +896,15 @@ namespace System.Xml
             this.m_TokenManager.ResetCodePages();
             // Inverse of the version decoding in Load. 1.3 gives 0x03. The setters keep both
             // values within one nibble.
-            byte num = (byte)((((this.m_VersionMajor - 1) << 4) | this.m_VersionMinor));
-            WBXmlData.Add(num);
+            byte version = (byte)((((this.m_VersionMajor - 1) << 4) | this.m_VersionMinor));
+            WBXmlData.Add(version);
             if ((this.m_PublicIdentifier == KnownPublicIdentifiers.DefinedByString))
             {
                 throw new WBXmlPINotSupported("Public identifier defined by string is not supported");
             }
             this.WriteMultiByteValue(WBXmlData, (int)this.m_PublicIdentifier);
-            int num2 = this.FindEncoding(this.m_Encoding);
-            this.WriteMultiByteValue(WBXmlData, num2);
+            int encoding = this.FindEncoding(this.m_Encoding);
+            this.WriteMultiByteValue(WBXmlData, encoding);
             if (this.m_StringTableGeneration == StringTable.Automatic)
             {
                 this.WriteMultiByteValue(WBXmlData, this.m_TableLength);
@@ -916,7 +916,7 @@ namespace System.Xml
                     {
                         WBXmlData.AddRange(this.m_Encoding.GetBytes(pair.Key));
                         WBXmlData.Add(0);
-                        if (num2 >= 0x3f5 && num2 <= 0x3f7)
+                        if (encoding >= 0x3f5 && encoding <= 0x3f7)
                         {
                             WBXmlData.Add(0);
                         }
@@ -950,18 +950,18 @@ namespace System.Xml
         /// </summary>
         private byte[] ConvertNodeToBinary(XmlReader root)
         {
-            System.Collections.Generic.List<byte> list = new System.Collections.Generic.List<byte>();
+            System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>();
             int depth = root.Depth;
             while (root.Read())
             {
                 if (root.EOF)
                 {
-                    return list.ToArray();
+                    return bytes.ToArray();
                 }
                 if (root.IsStartElement())
                 {
                     int newCodePage = 0;
-                    int index = 0;
+                    int attributeCodePage = 0;
                     byte tokenId = 0;
                     // The qualified name is tried first, then the local name, so prefixed and
                     // unprefixed registrations both match.
@@ -969,11 +969,11 @@ namespace System.Xml
                     {
                         throw new WBXmlDefinitionMissing(root.Name, TokenKind.Tag);
                     }
-                    list.AddRange(this.AddCodePageSwitchIfRequired(false, newCodePage));
-                    int item = list.Count;
+                    bytes.AddRange(this.AddCodePageSwitchIfRequired(false, newCodePage));
+                    int tagPosition = bytes.Count;
                     // The content bit is set for any non-empty element. The attribute bit cannot
                     // be known yet.
-                    list.Add((byte)(tokenId + (!root.IsEmptyElement ? 0x40 : 0)));
+                    bytes.Add((byte)(tokenId + (!root.IsEmptyElement ? 0x40 : 0)));
                     if (root.HasAttributes)
                     {
                         while (root.MoveToNextAttribute())
@@ -988,58 +988,58 @@ namespace System.Xml
                             {
                                 continue;
                             }
-                            if (!this.m_TokenManager.ConvertNameToTokenId(TokenKind.Attribute, root.Name, out index, out tokenId) && !this.m_TokenManager.ConvertNameToTokenId(TokenKind.Attribute, root.LocalName, out index, out tokenId))
+                            if (!this.m_TokenManager.ConvertNameToTokenId(TokenKind.Attribute, root.Name, out attributeCodePage, out tokenId) && !this.m_TokenManager.ConvertNameToTokenId(TokenKind.Attribute, root.LocalName, out attributeCodePage, out tokenId))
                             {
                                 throw new WBXmlDefinitionMissing(root.Name, TokenKind.Attribute);
                             }
                             // The attribute flag is set on the tag byte already written, at the
-                            // position saved in item.
-                            list[item] |= 0x80;
-                            list.AddRange(this.AddCodePageSwitchIfRequired(true, index));
-                            list.Add(tokenId);
+                            // position saved in tagPosition.
+                            bytes[tagPosition] |= 0x80;
+                            bytes.AddRange(this.AddCodePageSwitchIfRequired(true, attributeCodePage));
+                            bytes.Add(tokenId);
                             // A value registered as an attribute-value token is written as that
                             // token. Anything else is written as a string.
-                            if (this.m_TokenManager.ConvertNameToTokenId(TokenKind.AttributeValue, root.Value, out index, out tokenId))
+                            if (this.m_TokenManager.ConvertNameToTokenId(TokenKind.AttributeValue, root.Value, out attributeCodePage, out tokenId))
                             {
-                                list.AddRange(this.AddCodePageSwitchIfRequired(true, index));
-                                list.Add(tokenId);
+                                bytes.AddRange(this.AddCodePageSwitchIfRequired(true, attributeCodePage));
+                                bytes.Add(tokenId);
                             }
                             else
                             {
-                                this.WriteString(list, root.Value);
+                                this.WriteString(bytes, root.Value);
                             }
                         }
                         // END (1) closes the attribute list. It is written only if at least one
                         // real attribute was emitted, matching the flag.
-                        if ((list[item] & 0x80) != 0)
+                        if ((bytes[tagPosition] & 0x80) != 0)
                         {
-                            list.Add(1);
+                            bytes.Add(1);
                         }
                     }
                     if ((root.NodeType == XmlNodeType.Text) && (root.ValueType == typeof(string)))
                     {
-                        this.WriteString(list, root.Value);
+                        this.WriteString(bytes, root.Value);
                         continue;
                     }
                     // Deeper nodes are handled by a recursive call that shares the same reader.
                     if (root.Depth > depth)
                     {
-                        list.AddRange(this.ConvertNodeToBinary(root));
+                        bytes.AddRange(this.ConvertNodeToBinary(root));
                     }
                     continue;
                 }
                 if ((root.NodeType == XmlNodeType.Text) && (root.ValueType == typeof(string)))
                 {
-                    this.WriteString(list, root.Value);
+                    this.WriteString(bytes, root.Value);
                     continue;
                 }
                 if (root.NodeType == XmlNodeType.EndElement)
                 {
                     // END closes the element.
-                    list.Add(1);
+                    bytes.Add(1);
                 }
             }
-            return list.ToArray();
+            return bytes.ToArray();
         }
 
         /// <summary>
@@ -1049,8 +1049,8 @@ namespace System.Xml
         /// </summary>
         private byte[] AddCodePageSwitchIfRequired(bool attrib, int codePage)
         {
-            int num = attrib ? this.m_TokenManager.CodePageAttr : this.m_TokenManager.CodePage;
-            if (codePage != num)
+            int currentCodePage = attrib ? this.m_TokenManager.CodePageAttr : this.m_TokenManager.CodePage;
+            if (codePage != currentCodePage)
             {
                 if (attrib)
                 {
@@ -1063,10 +1063,10 @@ namespace System.Xml
                 if (this.m_AllowMoreThan255CodePages)
                 {
                     // Room for the switch byte plus the five-byte multi-byte page number.
-                    System.Collections.Generic.List<byte> list = new System.Collections.Generic.List<byte>(6);
-                    list.Add(0);
-                    this.WriteMultiByteValue(list, codePage);
-                    return list.ToArray();
+                    System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>(6);
+                    bytes.Add(0);
+                    this.WriteMultiByteValue(bytes, codePage);
+                    return bytes.ToArray();
                 }
                 if (codePage < 0x100)
                 {
@@ -1082,13 +1082,13 @@ namespace System.Xml
         /// </summary>
         public string ConvertBytesToString(byte[] bytes)
         {
-            string str = "#B:";
+            string text = "#B:";
             for (int i = 0; i < bytes.Length; i++)
             {
-                str = str + bytes[i]
+                text = text + bytes[i]
                     .ToString() + ((i < (bytes.Length - 1)) ? "," : "");
             }
-            return str;
+            return text;
         }
 
         public bool AllowMoreThan255CodePages
@@ -1527,25 +1527,25 @@ namespace System.Xml
                 newCodePage = (kind == TokenKind.Tag) ? this.CodePage : this.CodePageAttr;
                 if (tokenStorage.ContainsKey(newCodePage) && (tokenStorage[newCodePage].NamespacePrefix == namespacePrefix))
                 {
-                    foreach (byte num2 in tokenStorage[newCodePage].Keys)
+                    foreach (byte candidateId in tokenStorage[newCodePage].Keys)
                     {
-                        if (tokenStorage[newCodePage][num2] == key)
+                        if (tokenStorage[newCodePage][candidateId] == key)
                         {
-                            tokenId = num2;
+                            tokenId = candidateId;
                             return true;
                         }
                     }
                 }
-                foreach (int num3 in tokenStorage.Keys)
+                foreach (int codePage in tokenStorage.Keys)
                 {
-                    if (tokenStorage[num3].NamespacePrefix == namespacePrefix)
+                    if (tokenStorage[codePage].NamespacePrefix == namespacePrefix)
                     {
-                        foreach (byte num2 in tokenStorage[num3].Keys)
+                        foreach (byte candidateId in tokenStorage[codePage].Keys)
                         {
-                            if (tokenStorage[num3][num2] == key)
+                            if (tokenStorage[codePage][candidateId] == key)
                             {
-                                newCodePage = num3;
-                                tokenId = num2;
+                                newCodePage = codePage;
+                                tokenId = candidateId;
                                 return true;
                             }
                         }
@@ -1560,28 +1560,28 @@ namespace System.Xml
                 // Resolves an id against the current page only. Unknown ids get a placeholder name
                 // such as "cp2node5". The NotFoundTokenId callback may replace it. Without a
                 // callback, the result depends on IgnoreUndefinedToken.
-                int num = (kind == TokenKind.Tag) ? this.CodePage : this.CodePageAttr;
+                int codePage = (kind == TokenKind.Tag) ? this.CodePage : this.CodePageAttr;
                 name = "";
-                if (tokenStorage.ContainsKey(num) && tokenStorage[num].ContainsKey(tokenId))
+                if (tokenStorage.ContainsKey(codePage) && tokenStorage[codePage].ContainsKey(tokenId))
                 {
-                    if (tokenStorage[num].NamespacePrefix != "")
+                    if (tokenStorage[codePage].NamespacePrefix != "")
                     {
-                        name = tokenStorage[num].NamespacePrefix + ":" + tokenStorage[num][tokenId];
+                        name = tokenStorage[codePage].NamespacePrefix + ":" + tokenStorage[codePage][tokenId];
                     }
                     else
                     {
-                        name = tokenStorage[num][tokenId];
+                        name = tokenStorage[codePage][tokenId];
                     }
                     return true;
                 }
                 switch (kind)
                 {
                     case TokenKind.Tag:
-                        name = string.Format("cp{0}node{1}", num, tokenId);
+                        name = string.Format("cp{0}node{1}", codePage, tokenId);
                         break;
 
                     case TokenKind.Attribute:
-                        name = string.Format("cp{0}attr{1}", num, tokenId);
+                        name = string.Format("cp{0}attr{1}", codePage, tokenId);
                         break;
                 }
 
@@ -1590,7 +1590,7 @@ namespace System.Xml
                     return this.m_IgnoreUndefinedToken;
                 }
 
-                name = this.m_NotFoundTokenId(null, kind, num, tokenId, name);
+                name = this.m_NotFoundTokenId(null, kind, codePage, tokenId, name);
                 return true;
             }
 
@@ -1600,13 +1600,13 @@ namespace System.Xml
             /// </summary>
             public bool ConvertNameToTokenId(TokenKind kind, string name, out int newCodePage, out byte tokenId)
             {
-                bool flag = this.LookupToken(kind, name, out newCodePage, out tokenId);
-                if (!flag && (this.m_NotFoundNodeName != null))
+                bool found = this.LookupToken(kind, name, out newCodePage, out tokenId);
+                if (!found && (this.m_NotFoundNodeName != null))
                 {
                     this.m_NotFoundNodeName(null, kind, name, out newCodePage, out tokenId);
                     return true;
                 }
-                return flag;
+                return found;
             }
 
             public bool IsGlobalToken(byte tokenId)
