@@ -407,21 +407,21 @@ public static class PropertyGridRulesDataPointMqtt
             // Buffers of up to 128 chars live on the stack and larger ones come from the shared
             // pool. Only the first span chars are used, so the rented array's extra length never
             // reaches the result.
-            Span<char> num = span <= 128 ? stackalloc char[128] : rented = ArrayPool<char>.Shared.Rent(span);
-            num = num.Slice(0, span);
+            Span<char> buffer = span <= 128 ? stackalloc char[128] : rented = ArrayPool<char>.Shared.Rent(span);
+            buffer = buffer.Slice(0, span);
             int idx = 0;
             if (forceSign)
-                num[idx++] = '+';
+                buffer[idx++] = '+';
             for (int i = 0; i < minLength; ++i)
-                num[idx++] = (char)('0' + ((i + 1) % 10));
+                buffer[idx++] = (char)('0' + ((i + 1) % 10));
 
             if (decimalPlaces > 0)
             {
-                num[idx++] = '.';
+                buffer[idx++] = '.';
                 for (int i = 0; i < decimalPlaces; ++i)
-                    num[idx++] = (char)('0' + (i + 1) % 10);
+                    buffer[idx++] = (char)('0' + (i + 1) % 10);
             }
-            var result = num.ToString();
+            var result = buffer.ToString();
             if (rented is not null)
                 ArrayPool<char>.Shared.Return(rented);
             return result;
@@ -435,14 +435,14 @@ public static class PropertyGridRulesDataPointMqtt
             int span = minLength + (forceSign ? 1 : 0);
 
             char[] rented = null;
-            Span<char> num = span <= 128 ? stackalloc char[128] : rented = ArrayPool<char>.Shared.Rent(span);
-            num = num.Slice(0, span);
+            Span<char> buffer = span <= 128 ? stackalloc char[128] : rented = ArrayPool<char>.Shared.Rent(span);
+            buffer = buffer.Slice(0, span);
             int idx = 0;
             if (forceSign)
-                num[idx++] = '+';
+                buffer[idx++] = '+';
             for (int i = 0; i < minLength; ++i)
-                num[idx++] = (char)('0' + (i + 1) % 10);
-            var result = num.ToString();
+                buffer[idx++] = (char)('0' + (i + 1) % 10);
+            var result = buffer.ToString();
             if (rented is not null)
                 ArrayPool<char>.Shared.Return(rented);
 
@@ -458,18 +458,18 @@ public static class PropertyGridRulesDataPointMqtt
             char[] rented = null;
             // Unlike the other preview builders, this span is not trimmed until all chars are
             // written.
-            Span<char> num = span <= 128 ? stackalloc char[128] : rented = ArrayPool<char>.Shared.Rent(span);
+            Span<char> buffer = span <= 128 ? stackalloc char[128] : rented = ArrayPool<char>.Shared.Rent(span);
             int idx = 0;
 
             switch (prefix)
             {
                 case HexadecimalParser.HexPrefix.LowerCase:
-                    num[idx++] = '0';
-                    num[idx++] = 'x';
+                    buffer[idx++] = '0';
+                    buffer[idx++] = 'x';
                     break;
                 case HexadecimalParser.HexPrefix.UpperCase:
-                    num[idx++] = '0';
-                    num[idx++] = 'X';
+                    buffer[idx++] = '0';
+                    buffer[idx++] = 'X';
                     break;
             }
             byte baseChar = (byte)(upperCase ? 'A' : 'a');
@@ -478,14 +478,14 @@ public static class PropertyGridRulesDataPointMqtt
                 // Even positions take letters a..f (or A..F) and odd positions take digits, so the
                 // preview mixes both kinds of hex character. For example minLength 5 in lower case
                 // gives "a0b1c".
-                if ((i & 1) == 0) num[idx++] = (char)(baseChar + ((i >> 1) % 6));
-                else num[idx++] = (char)('0' + ((i >> 1) % 10));
+                if ((i & 1) == 0) buffer[idx++] = (char)(baseChar + ((i >> 1) % 6));
+                else buffer[idx++] = (char)('0' + ((i >> 1) % 10));
             }
 
             // The slice is taken after writing, not before, so an optional two-char "0x"/"0X"
             // prefix shares the span with the digits. idx then equals span.
-            num = num.Slice(0, idx);
-            var hv = num.ToString();
+            buffer = buffer.Slice(0, idx);
+            var hv = buffer.ToString();
 
             if (rented is not null)
                 ArrayPool<char>.Shared.Return(rented);
