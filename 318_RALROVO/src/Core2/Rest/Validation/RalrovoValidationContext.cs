@@ -136,8 +136,8 @@ namespace RALROVO.Core2.Rest.Validation
         /// </summary>
         public void AddInvalidMessage(List<string> path, string item, RALROVO.Core2.Rest.RemoteData.ValidationProblem? problem, string message = null, string loLimit = null, string hiLimit = null)
         {
-            string issue = null;
-            RALROVO.Core2.Rest.RemoteData.ModelItemValidationProblem issue2 = null;
+            string error = null;
+            RALROVO.Core2.Rest.RemoteData.ModelItemValidationProblem itemProblem = null;
 
             StringBuilder sb = new StringBuilder();
 
@@ -158,7 +158,7 @@ namespace RALROVO.Core2.Rest.Validation
 
             if (problem != null)
             {
-                issue2 = new RALROVO.Core2.Rest.RemoteData.ModelItemValidationProblem()
+                itemProblem = new RALROVO.Core2.Rest.RemoteData.ModelItemValidationProblem()
                 {
                     Item = sb.ToString(),
                     Problem = problem.Value,
@@ -171,7 +171,7 @@ namespace RALROVO.Core2.Rest.Validation
             {
                 sb.Append(": ");
                 sb.Append(message);
-                issue = sb.ToString();
+                error = sb.ToString();
             }
 
             if (m_Root.m_ValidationProblems == null)
@@ -183,17 +183,17 @@ namespace RALROVO.Core2.Rest.Validation
 
             var inserted = true;
 
-            if (issue2 != null)
-                inserted = m_Root.m_UniqueProblemsHashes.Add(issue2.GetHashCode());
+            if (itemProblem != null)
+                inserted = m_Root.m_UniqueProblemsHashes.Add(itemProblem.GetHashCode());
             else
-                inserted = m_Root.m_UniqueMessageHashes.Add(issue.GetHashCode());
+                inserted = m_Root.m_UniqueMessageHashes.Add(error.GetHashCode());
 
             if (inserted)
             {
-                if (issue2 != null)
-                    m_Root.m_ValidationProblems.Problems.Add(issue2);
+                if (itemProblem != null)
+                    m_Root.m_ValidationProblems.Problems.Add(itemProblem);
                 else
-                    m_Root.m_ValidationProblems.Errors.Add(issue);
+                    m_Root.m_ValidationProblems.Errors.Add(error);
             }
         }
 
