@@ -398,7 +398,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
 		{
 			ArrayList result = new ArrayList();
 			SSCPHWAddress baseHWaddress = item.CommVariable.CommunicationParameters as SSCPHWAddress;
-			UpdaterItem[] list = new UpdaterItem[0];
+			UpdaterItem[] relatedItems = new UpdaterItem[0];
 
 			if (relation == ItemRelation.AddressCoupled)
 			{
@@ -406,14 +406,14 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
 				{
 					// While logged in, the related items are the ones from the last communication
 					// group.
-					list = new UpdaterItem[m_UpdaterItemGroup.Count];
-					m_UpdaterItemGroup.CopyTo(list);
+					relatedItems = new UpdaterItem[m_UpdaterItemGroup.Count];
+					m_UpdaterItemGroup.CopyTo(relatedItems);
 				}
 				else
 				{
 					// The array is sized for every registered item, so slots past the items with
 					// matching addresses stay null.
-					list = new UpdaterItem[m_RegisteredItems.Count];
+					relatedItems = new UpdaterItem[m_RegisteredItems.Count];
 
 					for (int i = 0; i < m_RegisteredItems.Count; i++)
 					{
@@ -425,11 +425,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
 						}
 					}
 
-					result.CopyTo(list);
+					result.CopyTo(relatedItems);
 				}
 			}
 
-			return list;
+			return relatedItems;
 		}
 
 		/// <summary>
