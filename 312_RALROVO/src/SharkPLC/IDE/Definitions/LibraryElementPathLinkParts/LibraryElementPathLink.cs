@@ -113,7 +113,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts
             }
         }
 
-        private void OnReferencePropertyChanged(LibraryElementReference obj, string propertyName)
+        private void OnReferencePropertyChanged(LibraryElementReference reference, string propertyName)
         {
             // Only an "Element" change can swap the array and so its element type. Every
             // notification is still forwarded unchanged, so listeners on this part see the same
@@ -569,7 +569,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts
         /// Only an "Element" change is forwarded, and it is forwarded as changes of the name, Type
         /// and Target. A superblock part does not raise a name change because its name is fixed.
         /// </summary>
-        private void OnReferencePropertyChanged(LibraryElementReference obj, string propertyName)
+        private void OnReferencePropertyChanged(LibraryElementReference reference, string propertyName)
         {
             if (propertyName.Equals("Element"))
             {
@@ -924,10 +924,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryElementPathLinkParts
             {
                 // The first child that is a variable with an equal name is taken. A non-variable
                 // member with the same name is skipped.
-                var v = current.Children.FirstOrDefault(ch => ch is Variable && arrayName.Equals(ch.NameIdentifier));
-                if (v is Variable)
+                var member = current.Children.FirstOrDefault(ch => ch is Variable && arrayName.Equals(ch.NameIdentifier));
+                if (member is Variable)
                 {
-                    variable = v as Variable;
+                    variable = member as Variable;
                 }
             }
 
