@@ -318,11 +318,11 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 									"DefaultEnumStates",
 									new LibraryModel.StateMappings(
 										LibraryModel.StateMappingType.Value, enm.ValueNames.Select(
-											val => new LibraryModel.StateMapping
+											valueName => new LibraryModel.StateMapping
 											{
 												MappingType = LibraryModel.StateMappingType.Value,
-												Value = val.Val,
-												Text = val.Name
+												Value = valueName.Val,
+												Text = valueName.Name
 											}
 										)
 									)));
@@ -491,13 +491,13 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 
 			if (link is VariableModelLink)
 			{
-				var link2 = link as VariableModelLink;
+				var variableModelLink = link as VariableModelLink;
 
 				// Only a root made entirely of folder wrappers is searched through the program,
 				// global or hardware folders; any other root is left as it is.
 				if (rootVariables.All(v => v is DummyWrapper))
 				{
-					var programRef = link2.ProgramReference;
+					var programRef = variableModelLink.ProgramReference;
 
 					if (programRef != null)
 					{
@@ -564,27 +564,27 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 						}
 					}
 
-					var targetModel = link2.TargetModel;
+					var targetModel = variableModelLink.TargetModel;
 					if (targetModel != null)
 					{
 						return FindVariableModel(rootVariables, targetModel);
 					}
 					else
 					{
-						return FindWithoutVm(rootVariables, link2);
+						return FindWithoutVm(rootVariables, variableModelLink);
 					}
 				}
 			}
 
 			if (link is LibraryElementPathLink)
 			{
-				var link2 = link as LibraryElementPathLink;
+				var pathLink = link as LibraryElementPathLink;
 
-				var sth = rootVariables;
+				var levelItems = rootVariables;
 
 				IDialogItemWrapper lastSrlizedParent = null;
 
-				foreach (var child in link2.Children)
+				foreach (var child in pathLink.Children)
 				{
 					IIdentifier searched = child.NameIdentifier;
 
@@ -599,12 +599,12 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 								&& (child as LibraryElementPathLinkParts.UnresolvedLibraryElementPart).IsSuperBlock))
 						{
 
-							lastSrlizedParent = sth.OfType<LibraryElementFbWrapper>()
+							lastSrlizedParent = levelItems.OfType<LibraryElementFbWrapper>()
 								.FirstOrDefault(w => w.IsSuperBlock);
 						}
 						else
 						{
-							lastSrlizedParent = sth.OfType<LibraryElementWrapper>()
+							lastSrlizedParent = levelItems.OfType<LibraryElementWrapper>()
 								.FirstOrDefault(w =>
 								{
 									var elementRef = w.ElementReference;
@@ -634,7 +634,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 							? (child as LibraryElementPathLinkParts.ArrayIndexPart).ArrayName
 							: (child as LibraryElementPathLinkParts.UnresolvedArrayIndexPart).ArrayName;
 
-						var element = sth.OfType<LibraryElementWrapper>()
+						var element = levelItems.OfType<LibraryElementWrapper>()
 							.FirstOrDefault(w =>
 							{
 								var elementRef = w.ElementReference;
@@ -673,9 +673,9 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 					secondaryResult = lastSrlizedParent;
 					// A wrapper without children leaves no level to search, so a further path part
 					// then finds nothing and returns null.
-					sth = null;
+					levelItems = null;
 					if (lastSrlizedParent is IDialogItemWrapperWithChildren)
-					{ sth = (lastSrlizedParent as IDialogItemWrapperWithChildren).Children; }
+					{ levelItems = (lastSrlizedParent as IDialogItemWrapperWithChildren).Children; }
 				}
 
 				return lastSrlizedParent;
@@ -748,11 +748,11 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 
 			if (link is ExternalVariableLink)
 			{
-				var link2 = link as ExternalVariableLink;
+				var externalLink = link as ExternalVariableLink;
 
 				if (rootVariables.All(v => v is DummyWrapper))
 				{
-					var programName = link2.ProgramName;
+					var programName = externalLink.ProgramName;
 					if (programName != null)
 					{
 						var programFolder = rootVariables.FirstOrDefault(
@@ -807,7 +807,7 @@ namespace RALROVO.SharkPLC.IDE.Hmi.Base.Views.Dialog
 						}
 					}
 
-					return FindDsVar(rootVariables, link2.SharkVarId, link2.FieldPath, link2.ModuleName);
+					return FindDsVar(rootVariables, externalLink.SharkVarId, externalLink.FieldPath, externalLink.ModuleName);
 				}
 			}
 
