@@ -55,14 +55,12 @@ namespace RALROVO.SCADA.Shared.Persistence.Storage
     {
       bool err = false;
       T result = default (T);
-      ScadaStorage scadaStorage = this;
       // The read and the increment are separate steps, so concurrent callers can get the same call
       // number; it only pairs begin and end lines in the trace.
-      int num1 = m_CallNumber;
-      scadaStorage.m_CallNumber = num1 + 1;
-      int callNumber = num1;
+      int callNumber = m_CallNumber;
+      m_CallNumber = callNumber + 1;
       if (m_LogProjectStorageOperations && logBegin != null)
-        ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Verbose, 0, "PersistentStorage(call #{0} begin): {1}", callNumber, (object) logBegin());
+        ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Verbose, 0, "PersistentStorage(call #{0} begin): {1}", callNumber, logBegin());
       try
       {
         if (m_PersistentStorage.IsThreadSafe)
@@ -99,8 +97,8 @@ namespace RALROVO.SCADA.Shared.Persistence.Storage
       {
         if (m_LogProjectStorageOperations && logBegin != null)
         {
-          string text = (err || logEnd == null ? string.Empty : string.Format(": {0}", logEnd(result)));
-          ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Verbose, 0, "PersistentStorage(call #{0} {1}){2}", callNumber, err ? "failed" : "end", text);
+          string resultText = (err || logEnd == null ? string.Empty : string.Format(": {0}", logEnd(result)));
+          ScadaServerTraceSource.Engine.TraceEvent(TraceEventType.Verbose, 0, "PersistentStorage(call #{0} {1}){2}", callNumber, err ? "failed" : "end", resultText);
         }
       }
       return result;
