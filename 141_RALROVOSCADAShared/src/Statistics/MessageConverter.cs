@@ -16,7 +16,7 @@ namespace RALROVO.SCADA.Shared.Statistics
 		{
 			// Array keys compare by reference, which is why keys are matched by the loop below and
 			// not by lookup.
-			Dictionary<StatisticContext[], Message> dictionary = new Dictionary<StatisticContext[], Message>();
+			Dictionary<StatisticContext[], Message> messagesByContext = new Dictionary<StatisticContext[], Message>();
 			// Single null element that stands for records without context; such messages get no
 			// ContextData.
 			StatisticContext[] defaultContext = new StatisticContext[1];
@@ -25,41 +25,41 @@ namespace RALROVO.SCADA.Shared.Statistics
 				StatisticRecord[] data = clientMessage.Data;
 				foreach (StatisticRecord statisticRecord in data)
 				{
-					bool flag = false;
-					StatisticContext[] array = null;
-					StatisticContext[] array2 = statisticRecord.Context;
-					if (array2 == null || array2.Length == 0)
+					bool found = false;
+					StatisticContext[] groupKey = null;
+					StatisticContext[] context = statisticRecord.Context;
+					if (context == null || context.Length == 0)
 					{
-						array2 = defaultContext;
+						context = defaultContext;
 					}
 					// Each record scans all keys, so cost grows with records times distinct
 					// context sets.
-					foreach (StatisticContext[] key in dictionary.Keys)
+					foreach (StatisticContext[] key in messagesByContext.Keys)
 					{
 						// Sorting both sides by ToString makes [a, b] and [b, a] the same group.
-						IOrderedEnumerable<StatisticContext> orderedEnumerable = from x in key
+						IOrderedEnumerable<StatisticContext> sortedKey = from x in key
 							orderby x.ToString()
 							select x;
-						IOrderedEnumerable<StatisticContext> orderedEnumerable2 = from x in array2
+						IOrderedEnumerable<StatisticContext> sortedContext = from x in context
 							orderby x.ToString()
 							select x;
-						if (orderedEnumerable.SequenceEqual(orderedEnumerable2))
+						if (sortedKey.SequenceEqual(sortedContext))
 						{
-							flag = true;
-							array = key;
+							found = true;
+							groupKey = key;
 							break;
 						}
 					}
-					if (!flag)
+					if (!found)
 					{
-						dictionary.Add(array2, new Message(serverId, dataSource));
-						array = array2;
-						if (array2 != defaultContext)
+						messagesByContext.Add(context, new Message(serverId, dataSource));
+						groupKey = context;
+						if (context != defaultContext)
 						{
-							dictionary[array].ContextData.AddRange(array2.Select((StatisticContext ctx) => new ContextData(ctx.Key, ctx.Value, ctx.IsKey)));
+							messagesByContext[groupKey].ContextData.AddRange(context.Select((StatisticContext ctx) => new ContextData(ctx.Key, ctx.Value, ctx.IsKey)));
 						}
 					}
-					dictionary[array].MessageData.Add(new MessageData(statisticRecord.Id, statisticRecord.Value, statisticRecord.Weight, statisticRecord.Operation));
+					messagesByContext[groupKey].MessageData.Add(new MessageData(statisticRecord.Id, statisticRecord.Value, statisticRecord.Weight, statisticRecord.Operation));
 				}
 			}
 			// The order of the returned messages is not guaranteed; an empty or null Data gives an
