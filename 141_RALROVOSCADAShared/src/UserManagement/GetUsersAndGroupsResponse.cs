@@ -74,19 +74,19 @@ namespace RALROVO.SCADA.Shared.UserManagement
 		/// </summary>
 		public void ReadFrom(IReader reader)
 		{
-			IList<DomainWrapperClient.User> list = reader.ReadListOfObjects<DomainWrapperClient.User>(DomainWrapperClientXmlNamespace, "users", "user", new object[0]);
-			if (list != null)
+			IList<DomainWrapperClient.User> users = reader.ReadListOfObjects<DomainWrapperClient.User>(DomainWrapperClientXmlNamespace, "users", "user", new object[0]);
+			if (users != null)
 			{
-				Users = list.ToArray();
+				Users = users.ToArray();
 			}
 			else
 			{
 				Users = new DomainWrapperClient.User[0];
 			}
-			IList<DomainWrapperClient.Group> list2 = reader.ReadListOfObjects<DomainWrapperClient.Group>(DomainWrapperClientXmlNamespace, "groups", "group", new object[0]);
-			if (list2 != null)
+			IList<DomainWrapperClient.Group> groups = reader.ReadListOfObjects<DomainWrapperClient.Group>(DomainWrapperClientXmlNamespace, "groups", "group", new object[0]);
+			if (groups != null)
 			{
-				Groups = list2.ToArray();
+				Groups = groups.ToArray();
 			}
 			else
 			{
