@@ -54,11 +54,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 if (items.Count == 0) return;
 
                 //Check if the item to be removed is a template or not
-                var list = items.Where(item => item != null && item.TypeId == "dp_table_template")
+                var deletedTemplates = items.Where(item => item != null && item.TypeId == "dp_table_template")
                                 .Select(item => item.GetDocument())
                                 .OfType<DpTableTemplateModel.DpTableTemplate>()
                                 .ToList();
-                if (list.Count == 0) return;
+                if (deletedTemplates.Count == 0) return;
 
                 //================================== TerminalsKey ====================================
                 var usedTerminals = GlobalContext.LookupManager.GlobalLookup["solution_items"].WhereIsItem("terminal").OfType<Item>()
@@ -78,7 +78,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 // Only the groups whose template is being deleted are kept; each one records its
                 // terminal names under the same composite id for confirmation.
                 foreach (var usedTerminal in from usedTerminal in usedTerminals
-                                             where list.Contains(usedTerminal.Key)
+                                             where deletedTemplates.Contains(usedTerminal.Key)
                                              select usedTerminal)
                 {
                     rightOperation = true;
