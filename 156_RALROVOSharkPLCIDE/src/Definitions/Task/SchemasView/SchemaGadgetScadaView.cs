@@ -263,11 +263,11 @@ public abstract class SchemaGadgetScadaView : ViewModelBase, IGraphicGadgetView
 		{
 			// A radius above half the smaller side is cut down to it. Example: 60x20 with radius
 			// 15 yields 10. Integer division rounds odd sizes down, so 21 also yields 10.
-			int num = Math.Min(Width, Height);
+			int smallerSide = Math.Min(Width, Height);
 			int cornerRadius = CornerRadius;
-			if (cornerRadius > num / 2)
+			if (cornerRadius > smallerSide / 2)
 			{
-				cornerRadius = num / 2;
+				cornerRadius = smallerSide / 2;
 			}
 			return cornerRadius;
 		}
@@ -627,9 +627,9 @@ public abstract class SchemaGadgetScadaView : ViewModelBase, IGraphicGadgetView
 		image.Rotation = (int)rotation;
 		image.Mirror = mirror;
 		// The helper returns width at index 0 and height at index 1.
-		int[] array = GadgetImageStretchHelpers.CalculateSizeForStretch(stretch, width, height, imageResource, rotation);
-		image.Width = array[0];
-		image.Height = array[1];
+		int[] imageSize = GadgetImageStretchHelpers.CalculateSizeForStretch(stretch, width, height, imageResource, rotation);
+		image.Width = imageSize[0];
+		image.Height = imageSize[1];
 		return image;
 	}
 
