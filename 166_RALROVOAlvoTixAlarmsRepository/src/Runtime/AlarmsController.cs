@@ -257,7 +257,7 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime {
 		/// </summary>
 		public int GetAlarmsCount(bool active, bool acknowledged, bool memory, bool dont_care_active, bool dont_care_acknowledged, bool dont_care_memory)
 		{
-			int ret_val = 0;
+			int count = 0;
 			// Iterates the shared table without taking the sync root.
 			foreach(DictionaryEntry entry in m_alarms_to_check)
 			{
@@ -276,13 +276,13 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime {
 						{
 							if((i_memory == memory) || (dont_care_memory))
 							{
-								ret_val++;
+								count++;
 							}
 						}
 					}
 				}
 			}
-			return ret_val;
+			return count;
 		}
 		#endregion
 		#region alarm events handling
@@ -290,8 +290,8 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime {
 		/// Matches on the engine variable GUID, not the access GUID used as the table key.
 		/// </summary>
 		public AlarmItem GetAlarmItem(Guid guid) {
-            foreach (DictionaryEntry item in m_alarms_to_check) {
-                AlarmItem alarmItem = item.Value as AlarmItem;
+            foreach (DictionaryEntry entry in m_alarms_to_check) {
+                AlarmItem alarmItem = entry.Value as AlarmItem;
                 if (alarmItem.Variable.GUID == guid) return alarmItem;
             }
 
@@ -308,7 +308,7 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime {
 			
 			SMSSettings sms_settings = GetAppropriateSMSSettings(item);
 			
-			SoundSettings old_sound_settings = GetAppropriateSoundSettings(item);
+			SoundSettings sound_settings = GetAppropriateSoundSettings(item);
 						
 			if(mail_settings != null) {
 				MailInfo newMailInfo = new MailInfo();
@@ -334,9 +334,9 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime {
 
 				mMessagingThread.AddSmsToQueue(smsInfo);
 			}
-			if(old_sound_settings != null)
+			if(sound_settings != null)
 			{
-				m_sound_player.AddSoundToQueue(item, old_sound_settings);
+				m_sound_player.AddSoundToQueue(item, sound_settings);
 				// The queue is refreshed straight away so the new sound can start without waiting
 				// for the next periodic refresh.
 				m_sound_player.RefreshSoundQueue();
@@ -376,9 +376,9 @@ namespace RALROVO.AlvoTix.AlarmsRepository.Runtime {
 		/// The reply ID is released after listeners run, so handlers can still look it up.
 		/// </summary>
 		internal void AlarmAcknowledged(AlarmItem item) {			
-			SoundSettings old_sound_settings = GetAppropriateSoundSettings(item);
+			SoundSettings sound_settings = GetAppropriateSoundSettings(item);
 			
-			if(old_sound_settings != null)
+			if(sound_settings != null)
 			{
 				m_sound_player.RemoveSoundFromQueue(item, true);
 			}
