@@ -93,7 +93,7 @@ namespace RALROVO.AlvoTix.DataAccess.Client
             {
                 string fname = (executed_on_runtime ? fo.RemoteDirectory : fo.LocalDirectory) + fo.FileName;
                 string tempfname = fname + ".tmp";
-                short num;
+                short chunk_length;
                 double readed_bytes = 0;
                 double total_bytes;
                 
@@ -107,21 +107,21 @@ namespace RALROVO.AlvoTix.DataAccess.Client
                 {
                     do
                     {
-                        num = reader.ReadInt16();
-                        readed_bytes += num;
+                        chunk_length = reader.ReadInt16();
+                        readed_bytes += chunk_length;
 
-                        if (num > 0)
+                        if (chunk_length > 0)
                         {
-                            byte[] buf = reader.ReadBytes(num);
-                            fs.Write(buf, 0, num);
+                            byte[] buf = reader.ReadBytes(chunk_length);
+                            fs.Write(buf, 0, chunk_length);
                         }
 
                         if (cancel_file_transfer != null
                             && cancel_file_transfer(100 * readed_bytes / total_bytes))
                         {
                             // Cancel file upload
-                            num = -1;
-                            send_data(num);
+                            chunk_length = -1;
+                            send_data(chunk_length);
                             byte[] pattern_bytes = new byte[50];
                             Random rnd = new Random();
 
@@ -171,10 +171,10 @@ namespace RALROVO.AlvoTix.DataAccess.Client
                             break;
 
                         }
-                    } while (num == 16384);
+                    } while (chunk_length == 16384);
                 }
 
-                if (num > -1)   // Not canceled
+                if (chunk_length > -1)   // Not canceled
                 {
                     if (File.Exists(fname))
                         File.Delete(fname);
@@ -210,7 +210,7 @@ namespace RALROVO.AlvoTix.DataAccess.Client
                 using (FileStream fs = new FileStream((executed_on_runtime ? fo.RemoteDirectory : fo.LocalDirectory) + fo.FileName, FileMode.Open, FileAccess.Read))
                 {
                     byte[] buf = new byte[16384];
-                    short num;
+                    short chunk_length;
                     do
                     {
                         if (cancel_file_transfer != null && cancel_file_transfer(100.0 * fs.Position / Math.Max(fs.Length, 1)))
@@ -218,10 +218,10 @@ namespace RALROVO.AlvoTix.DataAccess.Client
                             writer.Write((short)-1);
                             throw new ApplicationException("File transfer interrupted");
                         }
-                        num = (short)fs.Read(buf, 0, buf.Length);
-                        writer.Write(num);
-                        writer.Write(buf, 0, num);
-                    } while (num == 16384);
+                        chunk_length = (short)fs.Read(buf, 0, buf.Length);
+                        writer.Write(chunk_length);
+                        writer.Write(buf, 0, chunk_length);
+                    } while (chunk_length == 16384);
                 }
             }
             catch (Exception exc)
