@@ -429,14 +429,14 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
                             //Zapisi vsechny parametry PID
                             var tank_parameters = Enum.GetNames(typeof(TORRIRENTankPIDParams));
                             WriteLogMessage(DateTime.Now.ToString() + "    ---- PID params transmisson:");
-                            foreach (var item in tank_parameters)
+                            foreach (var parameter_name in tank_parameters)
                             {
                                 // The parameter names come from the TORRIRENTankPIDParams enum
                                 // names. Each name must have a matching input "tank_<name>_<1..3>"
                                 // and output "tank_<name>_out", or the terminal lookup fails. For
                                 // example, KP with tank 2 reads tank_KP_2 and writes tank_KP_out.
-                                var varname = string.Format("tank_{0}_{1}", item, active_input); //tank_TIxx_y
-                                var outvarname = string.Format("tank_{0}_out", item); //tank_TIxx_out
+                                var varname = string.Format("tank_{0}_{1}", parameter_name, active_input); //tank_TIxx_y
+                                var outvarname = string.Format("tank_{0}_out", parameter_name); //tank_TIxx_out
                                 Outputs[outvarname].Variable.SetDoubleValue(Inputs[varname].Variable.GetDoubleValue(), ValueAttributes.NowAndGood);
                                 WriteLogMessage("\t\t" + outvarname + " = " + Inputs[varname].Variable.GetDoubleValue());
                             }
