@@ -227,79 +227,79 @@ namespace RALROVO.AlvoTix.FBDHVAC
             double wcrashu = Parameters["wcrashmax"].Variable.GetDoubleValue();
             // If x is NaN, every comparison below is false, so all four flags keep their previous
             // state.
-            double w = Inputs["x"].Variable.GetDoubleValue();
+            double x = Inputs["x"].Variable.GetDoubleValue();
             // With the defaults wmin 120 and Xpmin 20, bmin sets at x <= 120 and clears at x >
             // 140. Between those two points it keeps its state, so a start at 130 stays false.
-            bool b = Outputs["bmin"].Variable.GetBoolValue();
+            bool latched = Outputs["bmin"].Variable.GetBoolValue();
 
-            if (w <= wl)
+            if (x <= wl)
             {
-                b = true;
+                latched = true;
             }
 
             // The clear test comes after the set test. If a future change lets the two ranges
             // overlap, the clear wins.
-            if (w > wl + Xpl)
+            if (x > wl + Xpl)
             {
-                b = false;
+                latched = false;
             }
 
-            Outputs["bmin"].Variable.SetBoolValue(b, ValueAttributes.NowAndGood);
+            Outputs["bmin"].Variable.SetBoolValue(latched, ValueAttributes.NowAndGood);
             // The inverse is always written together with its flag. Neither is ever computed on
             // its own, so the pair stays complementary after each evaluation.
-            Outputs["bminn"].Variable.SetBoolValue(!b, ValueAttributes.NowAndGood);
+            Outputs["bminn"].Variable.SetBoolValue(!latched, ValueAttributes.NowAndGood);
 
             // The upper limit is mirrored: the band lies below wmax. With the defaults 180 and 20,
             // bmax clears at x <= 160 and sets at x > 180.
-            b = Outputs["bmax"].Variable.GetBoolValue();
+            latched = Outputs["bmax"].Variable.GetBoolValue();
 
-            if (w <= (wu - Xpu))
+            if (x <= (wu - Xpu))
             {
-                b = false;
+                latched = false;
             }
 
             // The set test comes last here, so it wins if the ranges ever overlap.
-            if (w > wu)
+            if (x > wu)
             {
-                b = true;
+                latched = true;
             }
 
-            Outputs["bmax"].Variable.SetBoolValue(b, ValueAttributes.NowAndGood);
-            Outputs["bmaxn"].Variable.SetBoolValue(!b, ValueAttributes.NowAndGood);
+            Outputs["bmax"].Variable.SetBoolValue(latched, ValueAttributes.NowAndGood);
+            Outputs["bmaxn"].Variable.SetBoolValue(!latched, ValueAttributes.NowAndGood);
 
             // This uses the same rule as bmin, with the defaults 80 and 20. The flag sets at x <=
             // 80 and clears at x > 100.
-            b = Outputs["bcrashmin"].Variable.GetBoolValue();
+            latched = Outputs["bcrashmin"].Variable.GetBoolValue();
 
-            if (w <= wcrashl)
+            if (x <= wcrashl)
             {
-                b = true;
+                latched = true;
             }
 
-            if (w > wcrashl + Xpcrashl)
+            if (x > wcrashl + Xpcrashl)
             {
-                b = false;
+                latched = false;
             }
 
-            Outputs["bcrashmin"].Variable.SetBoolValue(b, ValueAttributes.NowAndGood);
-            Outputs["bcrashminn"].Variable.SetBoolValue(!b, ValueAttributes.NowAndGood);
+            Outputs["bcrashmin"].Variable.SetBoolValue(latched, ValueAttributes.NowAndGood);
+            Outputs["bcrashminn"].Variable.SetBoolValue(!latched, ValueAttributes.NowAndGood);
 
             // This uses the same rule as bmax, with the defaults 220 and 20. The flag clears at x
             // <= 200 and sets at x > 220.
-            b = Outputs["bcrashmax"].Variable.GetBoolValue();
+            latched = Outputs["bcrashmax"].Variable.GetBoolValue();
 
-            if (w <= (wcrashu - Xpcrashu))
+            if (x <= (wcrashu - Xpcrashu))
             {
-                b = false;
+                latched = false;
             }
 
-            if (w > wcrashu)
+            if (x > wcrashu)
             {
-                b = true;
+                latched = true;
             }
 
-            Outputs["bcrashmax"].Variable.SetBoolValue(b, ValueAttributes.NowAndGood);
-            Outputs["bcrashmaxn"].Variable.SetBoolValue(!b, ValueAttributes.NowAndGood);
+            Outputs["bcrashmax"].Variable.SetBoolValue(latched, ValueAttributes.NowAndGood);
+            Outputs["bcrashmaxn"].Variable.SetBoolValue(!latched, ValueAttributes.NowAndGood);
 
 
         }
