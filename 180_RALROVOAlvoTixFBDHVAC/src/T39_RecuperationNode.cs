@@ -177,11 +177,11 @@ namespace RALROVO.AlvoTix.FBDHVAC
         /// The argument order is cool, heat, recup, which differs from the order in which the
         /// outputs are declared. All three outputs are written on every evaluation.
         /// </summary>
-        private void Set(double m_cool, double m_heat, double m_recup)
+        private void Set(double cool, double heat, double recup)
         {
-            ((DoubleVariable)(Outputs["heat"].Variable)).SetDoubleValue(m_heat, ValueAttributes.NowAndGood);
-            ((DoubleVariable)(Outputs["cool"].Variable)).SetDoubleValue(m_cool, ValueAttributes.NowAndGood);
-            ((DoubleVariable)(Outputs["recup"].Variable)).SetDoubleValue(m_recup, ValueAttributes.NowAndGood);
+            ((DoubleVariable)(Outputs["heat"].Variable)).SetDoubleValue(heat, ValueAttributes.NowAndGood);
+            ((DoubleVariable)(Outputs["cool"].Variable)).SetDoubleValue(cool, ValueAttributes.NowAndGood);
+            ((DoubleVariable)(Outputs["recup"].Variable)).SetDoubleValue(recup, ValueAttributes.NowAndGood);
         }
         #endregion Evaluated
         #region Copy
