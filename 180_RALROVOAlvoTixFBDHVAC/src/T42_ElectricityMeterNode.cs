@@ -300,9 +300,9 @@ namespace RALROVO.AlvoTix.FBDHVAC
             m_HW_LastQuarterStamp = DateTime.MinValue;
             m_HW_CurrentQuarterStamp = DateTime.MinValue;
 
-            bool temp;
+            bool converted;
             DateTime localTime = environment.TimeTransformations.GetLocalTime(
-            environment.CurrentUtcTime, out temp);
+            environment.CurrentUtcTime, out converted);
 
             // The stored quarter timing is reused only if the last quarter started less than 900 s
             // ago and no sync error was flagged. Otherwise time_diff becomes 0 and sync_err stays
@@ -348,9 +348,9 @@ namespace RALROVO.AlvoTix.FBDHVAC
             //--- setup env ---
 
             m_environment = environment;
-            bool temp;
+            bool converted;
             DateTime currentTime = environment.TimeTransformations.GetLocalTime(
-            environment.CurrentUtcTime, out temp
+            environment.CurrentUtcTime, out converted
             );
             //--- update counters ---
             UpdateCounter(m_mem_x_act, m_mem_x_act_rst, CounterKind.ACT);
