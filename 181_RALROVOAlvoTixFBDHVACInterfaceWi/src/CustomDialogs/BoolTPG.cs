@@ -453,8 +453,8 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
             // fill in xml from FunctionNode
             try
             {
-                string s = m_node.Parameters["inner_string"].DefaultValue.GetStringValue(null);
-                m_tpgsetup = TPGSetupToXMLStringConversions.LoadTPGSetupItems(s);
+                string setup_xml = m_node.Parameters["inner_string"].DefaultValue.GetStringValue(null);
+                m_tpgsetup = TPGSetupToXMLStringConversions.LoadTPGSetupItems(setup_xml);
             }
             catch(System.Exception ex)
             {
@@ -468,10 +468,10 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
             for (int i = 0; i < 2 && i < m_tpgsetup.SelectorItems.Count; ++i)
             {
                 TPGSetup.SelectorItem si = m_tpgsetup.SelectorItems[i] as TPGSetup.SelectorItem;
-                object val = si.Value;
-                string s = val.ToString();
+                object selector_value = si.Value;
+                string value_text = selector_value.ToString();
                 
-                if (s.ToUpper() == "FALSE")
+                if (value_text.ToUpper() == "FALSE")
                 {
                     textBoxFALSE.Text = si.Label;
                     // ColorARGB is the int from Color.ToArgb, so it round-trips. For example, Blue
@@ -480,7 +480,7 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
                     continue;
                 }
 
-                if (s.ToUpper() == "TRUE")
+                if (value_text.ToUpper() == "TRUE")
                 {
                     textBoxTRUE.Text = si.Label;
                     this.uiColorButtonTRUE.SelectedColor = Color.FromArgb(si.ColorARGB);
@@ -496,11 +496,11 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
                 // Without an evaluator, the runtime controls keep their designer defaults.
                 if (m_node != null && m_params.Eval != null)
                 {
-                    IVariable var = m_node.Parameters["TPG"].DefaultValue;
-                    VariableItem item = m_params.Eval.Variables[var.GUID];
-                    if(item != null)
+                    IVariable tpg_var = m_node.Parameters["TPG"].DefaultValue;
+                    VariableItem tpg_item = m_params.Eval.Variables[tpg_var.GUID];
+                    if(tpg_item != null)
                     {
-                        chkTPGOPCVisible.Checked = item.OPCVisible;
+                        chkTPGOPCVisible.Checked = tpg_item.OPCVisible;
                     }
                     cbForcedTimeVis.Checked = m_node.Inputs["f_time"].Status == TerminalStatus.Visible ? true : false;
                     SetOutputControls("by", chkbyOutside, chkbyManual, cmbbyManualValue, chkbyOPCVisible);
@@ -549,15 +549,15 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
             {
                 if (m_node != null && m_params.Eval != null)
                 {
-                    IVariable var = m_node.Parameters["TPG"].DefaultValue;
-                    VariableItem item = m_params.Eval.Variables[var.GUID];
+                    IVariable tpg_var = m_node.Parameters["TPG"].DefaultValue;
+                    VariableItem tpg_item = m_params.Eval.Variables[tpg_var.GUID];
 
                     IVariable inner_var = m_node.Parameters["inner_string"].DefaultValue;
                     VariableItem inner_item = m_params.Eval.Variables[inner_var.GUID];
 
-                    if (item != null)
+                    if (tpg_item != null)
                     {
-                        item.OPCVisible = chkTPGOPCVisible.Checked;
+                        tpg_item.OPCVisible = chkTPGOPCVisible.Checked;
                         // The "inner_string" variable's OPC visibility follows the TPG variable's,
                         // and it is set only when the TPG variable has an item.
                         inner_item.OPCVisible = chkTPGOPCVisible.Checked;
@@ -582,7 +582,7 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
             {
                 term.Status = visibility_check_box.Checked ? TerminalStatus.Visible : TerminalStatus.Hidden;
                 m_params.SetValue(term.OutputMode, manual_mode.Checked ? 1 : 0, false);
-                m_params.SetValue(term.DefaultValue, (bool)(manual_value.SelectedIndex == 0 ? false : true), false);
+                m_params.SetValue(term.DefaultValue, manual_value.SelectedIndex == 0 ? false : true, false);
                 VariableItem mode_item = m_params.Eval.Variables[term.OutputMode.GUID];
                 VariableItem value_item = m_params.Eval.Variables[term.DefaultValue.GUID];
                 if(mode_item != null)
@@ -611,20 +611,20 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
                 return "";
             }
 
-            string s = TPGSetupToXMLStringConversions.SaveTPGSetupItems(m_tpgsetup);
-            m_params.SetValue(m_node.Parameters["inner_string"].DefaultValue, s, false);
+            string setup_xml = TPGSetupToXMLStringConversions.SaveTPGSetupItems(m_tpgsetup);
+            m_params.SetValue(m_node.Parameters["inner_string"].DefaultValue, setup_xml, false);
 
-            return s;
+            return setup_xml;
         }
 
         private void TPGButton_Click(object sender, System.EventArgs e)
         {
             //store current xml
-            string s = SaveXMLString();
+            string setup_xml = SaveXMLString();
 
             // The editor receives the label/colour XML that was just saved, so it shows the
             // current state names. The TPG value is written back only when the editor returns OK.
-            TPGEditor tpg_ed = new TPGEditor((m_node.Parameters["TPG"].DefaultValue as TPGVariable).GetTPGValue(), s);
+            TPGEditor tpg_ed = new TPGEditor((m_node.Parameters["TPG"].DefaultValue as TPGVariable).GetTPGValue(), setup_xml);
             if (tpg_ed.ShowDialog() == DialogResult.OK)
             {
                 m_params.SetValue(m_node.Parameters["TPG"].DefaultValue, tpg_ed.EditedTPGValue, false);
