@@ -112,25 +112,22 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Delta
 			this.label2.TabIndex = 18;
 			this.label2.Text = "End address";
 			this.udStartAddress.Location = new System.Drawing.Point(87, 12);
-			System.Windows.Forms.NumericUpDown obj = this.udStartAddress;
-			int[] bits = new int[4];
-			bits[0] = 255;
-			obj.Maximum = new decimal(bits);
+			int[] startMaximumBits = new int[4];
+			startMaximumBits[0] = 255;
+			this.udStartAddress.Maximum = new decimal(startMaximumBits);
 			this.udStartAddress.Name = "udStartAddress";
 			this.udStartAddress.Size = new System.Drawing.Size(47, 20);
 			this.udStartAddress.TabIndex = 19;
 			this.udEndAddress.Location = new System.Drawing.Point(212, 12);
-			System.Windows.Forms.NumericUpDown obj2 = this.udEndAddress;
-			int[] bits2 = new int[4];
-			bits2[0] = 255;
-			obj2.Maximum = new decimal(bits2);
+			int[] endMaximumBits = new int[4];
+			endMaximumBits[0] = 255;
+			this.udEndAddress.Maximum = new decimal(endMaximumBits);
 			this.udEndAddress.Name = "udEndAddress";
 			this.udEndAddress.Size = new System.Drawing.Size(47, 20);
 			this.udEndAddress.TabIndex = 20;
-			System.Windows.Forms.NumericUpDown obj3 = this.udEndAddress;
-			int[] bits3 = new int[4];
-			bits3[0] = 255;
-			obj3.Value = new decimal(bits3);
+			int[] endValueBits = new int[4];
+			endValueBits[0] = 255;
+			this.udEndAddress.Value = new decimal(endValueBits);
 			base.AcceptButton = this.btCancel;
 			base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
 			base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -205,46 +202,46 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Delta
 		/// </summary>
 		private DetectedDevice DoDetection(byte address)
 		{
-			string text = null;
-			byte[] array = new byte[3];
+			string name = null;
+			byte[] version = new byte[3];
 			byte variant = 0;
 			byte type = 0;
-			int num = 0;
-			ushort commandCode = DeltaProtocolLayer.ConvertRequestTypeToCommandCode(RequestType.Identification);
-			int telegram_length = this.m_ProtocolLayer.SendRequestAndWaitForResponse(address, commandCode);
+			int dataLength = 0;
+			ushort identificationCommandCode = DeltaProtocolLayer.ConvertRequestTypeToCommandCode(RequestType.Identification);
+			int telegram_length = this.m_ProtocolLayer.SendRequestAndWaitForResponse(address, identificationCommandCode);
 			// A missing or invalid identification reply means no device at this address. The later
 			// requests are optional and keep their defaults on failure.
-			if (telegram_length == 0 || !this.m_ProtocolLayer.CheckResponse(address, telegram_length, commandCode))
+			if (telegram_length == 0 || !this.m_ProtocolLayer.CheckResponse(address, telegram_length, identificationCommandCode))
 			{
 				return null;
 			}
-			if (!this.m_ProtocolLayer.ParseIdentificationTelegram(out variant, out type, out text))
+			if (!this.m_ProtocolLayer.ParseIdentificationTelegram(out variant, out type, out name))
 			{
 				return null;
 			}
-			ushort commandCode2 = DeltaProtocolLayer.ConvertRequestTypeToCommandCode(RequestType.SWVersionInformation);
-			telegram_length = this.m_ProtocolLayer.SendRequestAndWaitForResponse(address, commandCode2);
-			if (telegram_length != 0 && this.m_ProtocolLayer.CheckResponse(address, telegram_length, commandCode2))
+			ushort versionCommandCode = DeltaProtocolLayer.ConvertRequestTypeToCommandCode(RequestType.SWVersionInformation);
+			telegram_length = this.m_ProtocolLayer.SendRequestAndWaitForResponse(address, versionCommandCode);
+			if (telegram_length != 0 && this.m_ProtocolLayer.CheckResponse(address, telegram_length, versionCommandCode))
 			{
 				// The version stays three zero bytes when this reply is missing.
-				array = this.m_ProtocolLayer.ParseSWVersionTelegram();
+				version = this.m_ProtocolLayer.ParseSWVersionTelegram();
 			}
-			ushort commandCode3 = DeltaProtocolLayer.ConvertRequestTypeToCommandCode(RequestType.Capabilities);
-			telegram_length = this.m_ProtocolLayer.SendRequestAndWaitForResponse(address, commandCode3);
-			if (telegram_length != 0 && this.m_ProtocolLayer.CheckResponse(address, telegram_length, commandCode3))
+			ushort capabilitiesCommandCode = DeltaProtocolLayer.ConvertRequestTypeToCommandCode(RequestType.Capabilities);
+			telegram_length = this.m_ProtocolLayer.SendRequestAndWaitForResponse(address, capabilitiesCommandCode);
+			if (telegram_length != 0 && this.m_ProtocolLayer.CheckResponse(address, telegram_length, capabilitiesCommandCode))
 			{
 				// The data length is the capabilities reply length minus 9 bytes, so a 25-byte
 				// reply gives 16. It stays 0 if that reply is missing or fails the check.
-				num = telegram_length - 9;
+				dataLength = telegram_length - 9;
 			}
 			return new DetectedDevice
 			{
 				Address = address,
-				Name = text,
+				Name = name,
 				Variant = variant,
 				Type = type,
-				Version = array,
-				DataLength = num
+				Version = version,
+				DataLength = dataLength
 			};
 		}
 
@@ -255,12 +252,12 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Delta
 		private System.Collections.Generic.List<DetectedDevice> DetectDevices()
 		{
 			this.PrepareDeltaCommunicationLayer();
-			System.Collections.Generic.List<DetectedDevice> list = new System.Collections.Generic.List<DetectedDevice>();
+			System.Collections.Generic.List<DetectedDevice> detectedDevices = new System.Collections.Generic.List<DetectedDevice>();
 			try
 			{
-				int num = (int)this.udStartAddress.Value;
-				int num2 = (int)this.udEndAddress.Value;
-				using (ProgressDetectionForm progressDetectionForm = new ProgressDetectionForm(num, num2))
+				int startAddress = (int)this.udStartAddress.Value;
+				int endAddress = (int)this.udEndAddress.Value;
+				using (ProgressDetectionForm progressDetectionForm = new ProgressDetectionForm(startAddress, endAddress))
 				{
 					progressDetectionForm.Show();
 					progressDetectionForm.lbCount.Text = "0";
@@ -268,7 +265,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Delta
 					{
 						// Both bounds are inclusive. A start above the end scans nothing, and the
 						// 255 maximum keeps the byte cast lossless.
-						for (int i = num; i <= num2; i++)
+						for (int address = startAddress; address <= endAddress; address++)
 						{
 							// Pumping messages here lets the progress form register its Cancel
 							// click and lets both forms repaint during the blocking requests.
@@ -277,8 +274,8 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Delta
 							{
 								break;
 							}
-							progressDetectionForm.SetStatusValue(i);
-							DetectedDevice detectedDevice = this.DoDetection((byte)i);
+							progressDetectionForm.SetStatusValue(address);
+							DetectedDevice detectedDevice = this.DoDetection((byte)address);
 							// A channel error with no device found ends the whole scan. The error
 							// field is cleared only when the scan starts, so after one error any
 							// later empty address also stops the scan.
@@ -289,9 +286,9 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Delta
 							}
 							if (detectedDevice != null)
 							{
-								list.Add(detectedDevice);
+								detectedDevices.Add(detectedDevice);
 								progressDetectionForm.lbLastFound.Text = $"[{detectedDevice.Address}] {detectedDevice.Name}";
-								progressDetectionForm.lbCount.Text = list.Count.ToString();
+								progressDetectionForm.lbCount.Text = detectedDevices.Count.ToString();
 							}
 						}
 					}
@@ -307,7 +304,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Delta
 				// repeated scans would stack handlers.
 				this.m_ProtocolLayer.ClientChannel.OnError -= this.Channel_OnError;
 			}
-			return list;
+			return detectedDevices;
 		}
 
 		private void Channel_OnError(IDataUpdateChannel channel, Exception exception)
