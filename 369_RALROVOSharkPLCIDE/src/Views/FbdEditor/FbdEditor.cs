@@ -121,28 +121,28 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 
 		private void RefreshCurrentDebugState()
 		{
-			foreach (FbdNode item in base.WrappedItem.Nodes)
+			foreach (FbdNode node in base.WrappedItem.Nodes)
 			{
-				item.Set(FbdModelProperties.IsCurrentDebugNode, false);
+				node.Set(FbdModelProperties.IsCurrentDebugNode, false);
 			}
 			if (EditingModes.RemoteDebug.IsCurrent() && base.WrappedItem.GetDebugScope().GetIsValid())
 			{
-				Tuple<int[], WeakReferenceKey<FbdNode>[]> tuple = base.WrappedItem.Get(FbdModelProperties.CodeExtent2NodeMap);
+				Tuple<int[], WeakReferenceKey<FbdNode>[]> nodeMap = base.WrappedItem.Get(FbdModelProperties.CodeExtent2NodeMap);
 				FbdNode fbdNode = null;
-				if (tuple != null)
+				if (nodeMap != null)
 				{
-					// The map is sorted by code line; an exact hit uses that node, otherwise ~num
+					// The map is sorted by code line; an exact hit uses that node, otherwise ~index
 					// is the insertion point and the entry just before it owns the line. Example:
-					// keys {0,10,25}, line 12 gives ~num = 2, so the node at index 1 is chosen. A
+					// keys {0,10,25}, line 12 gives ~index = 2, so the node at index 1 is chosen. A
 					// line before the first key leaves no node marked.
-					int num = Array.BinarySearch(tuple.Item1, base.WrappedItem.GetDebugScope().Line);
-					if (num >= 0)
+					int index = Array.BinarySearch(nodeMap.Item1, base.WrappedItem.GetDebugScope().Line);
+					if (index >= 0)
 					{
-						fbdNode = tuple.Item2[num].Target;
+						fbdNode = nodeMap.Item2[index].Target;
 					}
-					else if (num < 0 && ~num >= 1)
+					else if (index < 0 && ~index >= 1)
 					{
-						fbdNode = tuple.Item2[~num - 1].Target;
+						fbdNode = nodeMap.Item2[~index - 1].Target;
 					}
 				}
 				if (fbdNode != null)
@@ -154,18 +154,17 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 
 		private void RefreshBreakpoints()
 		{
-			foreach (FbdNode item in base.WrappedItem.Nodes)
+			foreach (FbdNode node in base.WrappedItem.Nodes)
 			{
-				item.Set(FbdModelProperties.IsBreakpointNode, false);
+				node.Set(FbdModelProperties.IsBreakpointNode, false);
 			}
 			IGrouping<int, Breakpoint>[] breakpoints = CurrentBreakpoints.GroupBy((Breakpoint _b) => _b.Line).ToArray();
-			Tuple<int[], WeakReferenceKey<FbdNode>[]> tuple = base.WrappedItem.Get(FbdModelProperties.CodeExtent2NodeMap);
-			if (tuple == null)
+			Tuple<int[], WeakReferenceKey<FbdNode>[]> nodeMap = base.WrappedItem.Get(FbdModelProperties.CodeExtent2NodeMap);
+			if (nodeMap == null)
 			{
 				return;
 			}
-			IGrouping<int, Breakpoint>[] array = breakpoints;
-			foreach (IGrouping<int, Breakpoint> grouping in array)
+			foreach (IGrouping<int, Breakpoint> grouping in breakpoints)
 			{
 				grouping.ToArray();
 				int key = grouping.Key;
@@ -173,14 +172,14 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 				// Breakpoint lines are looked up one lower than debug scope lines, so a breakpoint
 				// on line 11 is searched as 10 in the same map; lines below the first key mark
 				// nothing.
-				int num = Array.BinarySearch(tuple.Item1, key - 1);
-				if (num >= 0)
+				int index = Array.BinarySearch(nodeMap.Item1, key - 1);
+				if (index >= 0)
 				{
-					fbdNode = tuple.Item2[num].Target;
+					fbdNode = nodeMap.Item2[index].Target;
 				}
-				else if (num < 0 && ~num >= 1)
+				else if (index < 0 && ~index >= 1)
 				{
-					fbdNode = tuple.Item2[~num - 1].Target;
+					fbdNode = nodeMap.Item2[~index - 1].Target;
 				}
 				if (fbdNode != null)
 				{
@@ -433,10 +432,10 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 				if (variableModel != null)
 				{
 					SectionMapKey sectionMapKey = variableModel.GetSectionMapKey();
-					VariableValueNode value2;
-					if (variables.TryGetValue(sectionMapKey, out value2))
+					VariableValueNode valueNode;
+					if (variables.TryGetValue(sectionMapKey, out valueNode))
 					{
-						portView.UpdateVariableRuntimeInfo(controller, variableModel, value2);
+						portView.UpdateVariableRuntimeInfo(controller, variableModel, valueNode);
 					}
 				}
 			}
@@ -447,8 +446,8 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 				if (variableModel2 != null)
 				{
 					SectionMapKey sectionMapKey2 = variableModel2.GetSectionMapKey();
-					VariableValueNode value4;
-					if (variables.TryGetValue(sectionMapKey2, out value4))
+					VariableValueNode valueNode;
+					if (variables.TryGetValue(sectionMapKey2, out valueNode))
 					{
 						nodeView.UpdateVariableModel(false);
 					}
@@ -508,73 +507,71 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 		{
 			// The slot range starts at 0..0, so the minimal bounds always include slot 0 even when
 			// every element lies further down.
-			int num = 0;
-			int num2 = 0;
-			double num3 = double.PositiveInfinity;
-			double num4 = double.NegativeInfinity;
-			foreach (GraphicalNode item in m_GraphLayer.Children.OfType<GraphicalNode>())
+			int minSlot = 0;
+			int maxSlot = 0;
+			double left = double.PositiveInfinity;
+			double right = double.NegativeInfinity;
+			foreach (GraphicalNode graphicalNode in m_GraphLayer.Children.OfType<GraphicalNode>())
 			{
 				// Nodes attached to a rail are placed by their LadderOrder slot, not by their
 				// pixel bounds, and they do not widen the horizontal extent.
-				if (FbdEditorProperties.Ladder.Get(item.WrappedModel) != 0)
+				if (FbdEditorProperties.Ladder.Get(graphicalNode.WrappedModel) != 0)
 				{
-					num2 = Math.Max(FbdEditorProperties.LadderOrder.Get(item.WrappedModel), num2);
-					num = Math.Min(FbdEditorProperties.LadderOrder.Get(item.WrappedModel), num);
+					maxSlot = Math.Max(FbdEditorProperties.LadderOrder.Get(graphicalNode.WrappedModel), maxSlot);
+					minSlot = Math.Min(FbdEditorProperties.LadderOrder.Get(graphicalNode.WrappedModel), minSlot);
 					continue;
 				}
-				Rect bounds = item.Bounds;
+				Rect bounds = graphicalNode.Bounds;
 				// Node rows are counted in 20-unit grid slots, with two extra slots above the
 				// topmost node. Example: Top 95 gives 95/20 - 2 = 2, Bottom 130 gives Ceiling(6.5)
 				// = 7.
-				int val3 = (int)bounds.Top / 20 - 2;
-				num2 = Math.Max((int)Math.Ceiling(bounds.Bottom / 20.0), num2);
-				num = Math.Min(val3, num);
-				if (item.GetIsCall())
+				int topSlot = (int)bounds.Top / 20 - 2;
+				maxSlot = Math.Max((int)Math.Ceiling(bounds.Bottom / 20.0), maxSlot);
+				minSlot = Math.Min(topSlot, minSlot);
+				if (graphicalNode.GetIsCall())
 				{
 					// Call nodes reserve a rail width (80) on each side, so Left 200 and Right 300
 					// widen the extent to 120..380.
-					num3 = Math.Min(num3, bounds.Left - 80.0);
-					num4 = Math.Max(num4, bounds.Right + 80.0);
+					left = Math.Min(left, bounds.Left - 80.0);
+					right = Math.Max(right, bounds.Right + 80.0);
 				}
 				else
 				{
-					num3 = Math.Min(num3, bounds.Left);
-					num4 = Math.Max(num4, bounds.Right);
+					left = Math.Min(left, bounds.Left);
+					right = Math.Max(right, bounds.Right);
 				}
 			}
-			foreach (GraphicalObject item2 in m_GraphLayer.Children.OfType<GraphicalObject>())
+			foreach (GraphicalObject graphicalObject in m_GraphLayer.Children.OfType<GraphicalObject>())
 			{
-				Rect bounds2 = item2.Bounds;
-				int val2 = (int)bounds2.Top / 20;
-				num2 = Math.Max((int)Math.Ceiling(bounds2.Bottom / 20.0) - 1, num2);
-				num = Math.Min(val2, num);
-				num3 = Math.Min(num3, bounds2.Left);
-				num4 = Math.Max(num4, bounds2.Right);
+				Rect bounds = graphicalObject.Bounds;
+				int topSlot = (int)bounds.Top / 20;
+				maxSlot = Math.Max((int)Math.Ceiling(bounds.Bottom / 20.0) - 1, maxSlot);
+				minSlot = Math.Min(topSlot, minSlot);
+				left = Math.Min(left, bounds.Left);
+				right = Math.Max(right, bounds.Right);
 			}
-			Rect value = new Rect
+			Rect minimalBounds = new Rect
 			{
-				Y = num * 20,
-				X = ((!(num3 > num4)) ? num3 : 0.0),
-				Height = Math.Max((num2 - num + 1) * 20, FBD_SCHEMA_MINHEIGHT),
-				Width = Math.Max(num4 - num3, FBD_SCHEMA_MINWIDTH)
+				Y = minSlot * 20,
+				X = ((!(left > right)) ? left : 0.0),
+				Height = Math.Max((maxSlot - minSlot + 1) * 20, FBD_SCHEMA_MINHEIGHT),
+				Width = Math.Max(right - left, FBD_SCHEMA_MINWIDTH)
 			};
-			FbdEditorProperties.MinimalBounds.Set(base.WrappedItem, value);
+			FbdEditorProperties.MinimalBounds.Set(base.WrappedItem, minimalBounds);
 			Rect rect = FbdEditorProperties.Bounds.Get(base.WrappedItem);
 			// Rails follow the stored Bounds, not MinimalBounds; Bounds is snapped to whole slots,
 			// e.g. Top 45 and Bottom 205 give slots 2..9, Y 40, Height 160.
-			int num5 = (int)rect.Bottom / 20 - 1;
-			int num6 = (int)rect.Top / 20;
-			num2 = num5;
-			num = num6;
-			rect.Y = num * 20;
-			rect.Height = (num2 - num + 1) * 20;
+			maxSlot = (int)rect.Bottom / 20 - 1;
+			minSlot = (int)rect.Top / 20;
+			rect.Y = minSlot * 20;
+			rect.Height = (maxSlot - minSlot + 1) * 20;
 			rect.Width = Math.Max(rect.Width, FBD_SCHEMA_MINHEIGHT);
 			FbdEditorProperties.ProperBounds.Set(base.WrappedItem, rect);
-			foreach (Ladder item3 in m_LadderLayer.Children.OfType<Ladder>())
+			foreach (Ladder ladder in m_LadderLayer.Children.OfType<Ladder>())
 			{
-				item3.MinSlot = num;
-				item3.MaxSlot = num2;
-				item3.UpdateTransform();
+				ladder.MinSlot = minSlot;
+				ladder.MaxSlot = maxSlot;
+				ladder.UpdateTransform();
 			}
 			// The flag is cleared only after the work runs, so changes arriving before then are
 			// folded into this single pass.
@@ -667,16 +664,16 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 				Graph graph = Graph.GetGraph(dgMain);
 				// Ports and nodes are refreshed in batches of 50 at Background priority so large
 				// diagrams do not block input.
-				int num = (EditingModes.RemoteDebug.IsCurrent() ? 50 : 50);
-				for (int i = 0; i < graph.UnderlayGraph.Ports.Count; i += num)
+				int batchSize = (EditingModes.RemoteDebug.IsCurrent() ? 50 : 50);
+				for (int i = 0; i < graph.UnderlayGraph.Ports.Count; i += batchSize)
 				{
-					int to = Math.Min(i + num, graph.UnderlayGraph.Ports.Count);
+					int to = Math.Min(i + batchSize, graph.UnderlayGraph.Ports.Count);
 					dgMain.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action<int, int, Graph>(DeferredRefreshAfterModeChanged_Ports), i, to, graph);
 				}
-				for (int j = 0; j < graph.UnderlayGraph.Nodes.Count; j += num)
+				for (int j = 0; j < graph.UnderlayGraph.Nodes.Count; j += batchSize)
 				{
-					int to2 = Math.Min(j + num, graph.UnderlayGraph.Nodes.Count);
-					dgMain.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action<int, int, Graph>(DeferredRefreshAfterModeChanged_Nodes), j, to2, graph);
+					int to = Math.Min(j + batchSize, graph.UnderlayGraph.Nodes.Count);
+					dgMain.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action<int, int, Graph>(DeferredRefreshAfterModeChanged_Nodes), j, to, graph);
 				}
 				m_RefreshAfterModeChangedIssued = false;
 			}
@@ -703,9 +700,9 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
 			{
 				if (nodes.Count > k)
 				{
-					GraphicalNode viewFor = graph.GetViewFor(nodes[k]);
-					(viewFor.AbstractView as NodeView).UpdateVariableModel(false);
-					(viewFor.AbstractView as NodeView).UpdateCommands(false);
+					GraphicalNode graphicalNode = graph.GetViewFor(nodes[k]);
+					(graphicalNode.AbstractView as NodeView).UpdateVariableModel(false);
+					(graphicalNode.AbstractView as NodeView).UpdateCommands(false);
 				}
 			}
 		}
