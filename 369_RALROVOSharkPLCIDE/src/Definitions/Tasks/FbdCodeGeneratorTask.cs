@@ -1106,21 +1106,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
           t.node = node;
 
-          object value;
+          object instance;
           if (node.VariableRef != null)
           {
-            value = node.VariableRef;
+            instance = node.VariableRef;
           }
           else if (node.FieldDef != null)
           {
-            value = node.FieldDef;
+            instance = node.FieldDef;
           }
           else
           {
-            value = declareConstantTemp(node.GetDynamicInputArrayPort());
+            instance = declareConstantTemp(node.GetDynamicInputArrayPort());
           }
 
-          t.instance = value;
+          t.instance = instance;
 
           t.isretvalinstance = node.GetIsRetVal();
 
