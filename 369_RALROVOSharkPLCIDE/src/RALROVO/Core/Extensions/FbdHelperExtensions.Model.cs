@@ -170,8 +170,8 @@ namespace RALROVO.Core.Extensions
 			var prototype = callable.Prototype;
 			if (prototype.MaxDynamicCount > 0)
 				return prototype.MaxDynamicCount;
-			if (prototype.TryGetIndexOfParam(arrayName, out var index) && prototype.Variables[index].Type.GetTypeBaseType() is ArrayType array)
-				return array.OverallElementCount;
+			if (prototype.TryGetIndexOfParam(arrayName, out var index) && prototype.Variables[index].Type.GetTypeBaseType() is ArrayType arrayType)
+				return arrayType.OverallElementCount;
 			return 0;
 		}
 
