@@ -131,12 +131,12 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
     {
       var bounds = FbdEditorProperties.ProperBounds.Get(ParentGraph.UnderlayGraph);
 
-      var num = MaxSlot - MinSlot + 1;
+      var slotCount = MaxSlot - MinSlot + 1;
       // Slot MinSlot sits at y = MinSlot*20, so slot 0 falls at y = 0.
       var numY = (MinSlot * 20);
 
       // An inverted range (MaxSlot < MinSlot) yields zero height instead of a negative one.
-      Height = num > 0 ? (num * 20) : 0;
+      Height = slotCount > 0 ? (slotCount * 20) : 0;
 
       if (Type == LadderType.Left)
       {
@@ -173,10 +173,10 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
     private void UpdateLadderElements()
     {
       // Cell count must equal the inclusive slot count, the same as in MeasureOverride.
-      var num = MaxSlot - MinSlot + 1;
+      var slotCount = MaxSlot - MinSlot + 1;
 
       // short them if necessary
-      while (m_Group.Count > num)
+      while (m_Group.Count > slotCount)
       {
         // Removed from the layer and the group together so both stay in step.
         Layer.RemoveElement(((LadderElement)m_Group[m_Group.Count - 1]));
@@ -184,7 +184,7 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
       }
 
       // grow them if necessary
-      for (var i = m_Group.Count; i < num; i++)
+      for (var i = m_Group.Count; i < slotCount; i++)
       {
         var el = new LadderElement(ViewFactory, Type)
         {
