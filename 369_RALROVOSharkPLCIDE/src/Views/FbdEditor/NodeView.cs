@@ -253,9 +253,9 @@ namespace RALROVO.SharkPLC.IDE.Views.FbdEditor
                 },
                 ThreadOption.UIThread, state =>
                 {
-                    var obj = state.Item1;
+                    var mode = state.Item1;
 
-                    return obj == DebugMode.Start;
+                    return mode == DebugMode.Start;
                 });
         }
 
