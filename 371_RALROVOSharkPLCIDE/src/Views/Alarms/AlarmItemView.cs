@@ -113,8 +113,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
 		{
 			get
 			{
-				if (ParentInfo.Parent is AlarmItemView a)
-					return a.Depth + 15;
+				if (ParentInfo.Parent is AlarmItemView parentView)
+					return parentView.Depth + 15;
 
 				return 0;
 			}
@@ -397,7 +397,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
 				);
 		}
 
-        void OnChildStatesPropertyChanged(AlarmItemView obj, string propertyName)
+        void OnChildStatesPropertyChanged(AlarmItemView child, string propertyName)
         {
             ChildStates = GetUpdatedChildrenStates();
         }
@@ -438,11 +438,11 @@ namespace RALROVO.SharkPLC.IDE.Views.Alarms
 		{
 			m_ChildrenSource = null;
 
-			if (this.WrappedItem is AlarmsModel a)
-				m_ChildrenSource = a.Alarms;
+			if (this.WrappedItem is AlarmsModel alarmsModel)
+				m_ChildrenSource = alarmsModel.Alarms;
 
-			if (this.WrappedItem is IAlarmInfoItem aa)
-				m_ChildrenSource = aa.Children;
+			if (this.WrappedItem is IAlarmInfoItem infoItem)
+				m_ChildrenSource = infoItem.Children;
 
 			ChildrenSource = () => m_ChildrenSource;
 		}
