@@ -33,12 +33,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
         {
             // The cast to VariableModel runs before the VariableModel check below, so a target of
             // another type would throw here rather than be filtered out.
-            var firstCond = target.All(t => BackendHelpers.GetTypeBaseType((Type)((VariableModel)t).Type) is ElementaryType);
-            if (firstCond)
+            var allElementary = target.All(t => BackendHelpers.GetTypeBaseType((Type)((VariableModel)t).Type) is ElementaryType);
+            if (allElementary)
             {
-                var secCond = target.All(t => t is VariableModel);
+                var allVariables = target.All(t => t is VariableModel);
                 // Entries are offered only in the default editing mode.
-                if (secCond && EditingModes.Default.IsCurrent())
+                if (allVariables && EditingModes.Default.IsCurrent())
                 {
                     // One IncludePlcInOpcExport entry per controller in the global lookup,
                     // followed by the writable flag; with no controllers only the writable entry
@@ -151,15 +151,15 @@ namespace RALROVO.SharkPLC.IDE.Definitions.View
                             {
                                 // The controller reference travels in the property's Metadata;
                                 // without one the existence check cannot run.
-                                var initItem = prop.Metadata is ItemReference r ? r.Element : null;
-                                bool result = false;
+                                var initItem = prop.Metadata is ItemReference controllerRef ? controllerRef.Element : null;
+                                bool exists = false;
                                 // A failed or impossible lookup gives a warning, while a confirmed
                                 // absence gives an error below.
-                                if (initItem == null || !variable.TryCheckIfExistsOnController(initItem, out result))
+                                if (initItem == null || !variable.TryCheckIfExistsOnController(initItem, out exists))
                                 {
                                     return new WarningException(Core.Gettext.GT._("Unable to check if variable exists"));
                                 }
-                                else if (!result)
+                                else if (!exists)
                                 {
                                     return new System.Exception(Core.Gettext.GT._("Variable doesn't exist on this PLC"));
                                 }
