@@ -139,7 +139,7 @@ namespace RALROVO.Domain2.Store.Rules
         {
             // Indexing [0] throws ArgumentOutOfRangeException when no domain with this Guid
             // exists. A missing domain therefore fails instead of returning false.
-            DomainInfoDetail di = (await StoreProvider.GetProvider().GetStore().GetDomainInfoDetailAsync(
+            DomainInfoDetail domainDetail = (await StoreProvider.GetProvider().GetStore().GetDomainInfoDetailAsync(
                 filterMainKey: domainGuid,
                 filter: null, sortOrder: null, collectionLimit: null, offset: null,
                 transactionName: transactionName,
@@ -147,7 +147,7 @@ namespace RALROVO.Domain2.Store.Rules
 
             // True means the domain is already marked for removal. The hourly cleanup deletes it
             // for good.
-            if (di.State == DomainInfoDetail.DomainInfoDetailKeys_State.Deleting || di.State == DomainInfoDetail.DomainInfoDetailKeys_State.Deleted)
+            if (domainDetail.State == DomainInfoDetail.DomainInfoDetailKeys_State.Deleting || domainDetail.State == DomainInfoDetail.DomainInfoDetailKeys_State.Deleted)
                 return true;
             else
                 return false;
@@ -950,14 +950,14 @@ namespace RALROVO.Domain2.Store.Rules
         /// </summary>
         public static async Task<bool> CanDeleteGroup(Guid groupGuid, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            GroupInfo gi = (await StoreProvider.GetProvider().GetStore().GetGroupInfoAsync(
+            GroupInfo groupInfo = (await StoreProvider.GetProvider().GetStore().GetGroupInfoAsync(
                 null,
                 groupGuid, null, null, null, null,
                 false, false, false, false,
                 transactionName,
                 null))[0];
 
-            if (gi.GroupDetail.IsGeneric == true)
+            if (groupInfo.GroupDetail.IsGeneric == true)
                 return false;
             else
                 return true;
@@ -969,14 +969,14 @@ namespace RALROVO.Domain2.Store.Rules
         /// </summary>
         public static async Task<bool> PermanentlyDeleteGroupOrUpdateStateOnly(Guid groupGuid, string transactionName, AuditMessageCtx auditMessageCtx)
         {
-            GroupInfo gi = (await StoreProvider.GetProvider().GetStore().GetGroupInfoAsync(
+            GroupInfo groupInfo = (await StoreProvider.GetProvider().GetStore().GetGroupInfoAsync(
                 null,
                 groupGuid, null, null, null, null,
                 false, false, false, false,
                 transactionName,
                 null))[0];
 
-            if (gi.GroupDetail.State == GroupDetail.GroupDetailKeys_State.DeleteLater)
+            if (groupInfo.GroupDetail.State == GroupDetail.GroupDetailKeys_State.DeleteLater)
                 return true;
             else
                 return false;
