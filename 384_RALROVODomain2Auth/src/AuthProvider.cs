@@ -90,10 +90,10 @@ namespace RALROVO.Domain2.Auth
                 }
                 else
                 {
-                    var ass = System.Reflection.Assembly.GetExecutingAssembly().Location;
+                    var assemblyPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
                     // A relative ContentFile path is resolved against the assembly's folder, not
                     // against the working directory.
-                    string full_path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(ass), contentFile);
+                    string full_path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(assemblyPath), contentFile);
                     FileInfo fileInfoContentFile = new FileInfo(full_path);
                     if (!fileInfoContentFile.Exists)
                     {
@@ -133,9 +133,9 @@ namespace RALROVO.Domain2.Auth
                 //defaultDomain=NOT_USED
                 m_AuthLibs.Add(RfidSimple.AuthRfidSimple.GetInstance().GetAuthType(), RfidSimple.AuthRfidSimple.GetInstance());
             }
-            catch (DomainException ddd)
+            catch (DomainException ex)
             {
-                throw ddd;
+                throw ex;
             }
             catch (System.Exception ex)
             {
