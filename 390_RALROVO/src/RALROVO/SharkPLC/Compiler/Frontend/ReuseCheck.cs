@@ -53,17 +53,17 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 		{
 			// GetPassMetadata creates each buffer on first use, so reset works before any check
 			// has run.
-			Dictionary<LibraryElement, STNode> passMetadata = results.GetPassMetadata<Dictionary<LibraryElement, STNode>>("reusecheck.defmap", delegate
+			Dictionary<LibraryElement, STNode> definitionMap = results.GetPassMetadata<Dictionary<LibraryElement, STNode>>("reusecheck.defmap", delegate
 			{
 				return new Dictionary<LibraryElement, STNode>();
 			});
-			Dictionary<LibraryElement, List<STNode>> passMetadata2 = results.GetPassMetadata<Dictionary<LibraryElement, List<STNode>>>("reusecheck.pendingdependencies", delegate
+			Dictionary<LibraryElement, List<STNode>> pendingDependencies = results.GetPassMetadata<Dictionary<LibraryElement, List<STNode>>>("reusecheck.pendingdependencies", delegate
 			{
 				return new Dictionary<LibraryElement, List<STNode>>();
 			});
 			results.GetPassMetadata<DependencyGraph2<STNode>>("reusecheck.dependencies", () => new DependencyGraph2<STNode>()).Reset();
-			passMetadata.Clear();
-			passMetadata2.Clear();
+			definitionMap.Clear();
+			pendingDependencies.Clear();
 		}
 
 		protected ReuseCheck(CompilationResults results, CompilationUnitNode root)
@@ -83,130 +83,130 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 
 		public override void OnVisited(object o)
 		{
-			IterStatementNode node;
-			if ((node = (o as IterStatementNode)) != null)
+			IterStatementNode iterStatementNode;
+			if ((iterStatementNode = (o as IterStatementNode)) != null)
 			{
-				this.OnVisited(node);
+				this.OnVisited(iterStatementNode);
 				return;
 			}
-			FunctionBlockLED node2;
-			if ((node2 = (o as FunctionBlockLED)) != null)
+			FunctionBlockLED functionBlockLED;
+			if ((functionBlockLED = (o as FunctionBlockLED)) != null)
 			{
-				this.OnVisited(node2);
+				this.OnVisited(functionBlockLED);
 				return;
 			}
-			InterfaceLED node3;
-			if ((node3 = (o as InterfaceLED)) != null)
+			InterfaceLED interfaceLED;
+			if ((interfaceLED = (o as InterfaceLED)) != null)
 			{
-				this.OnVisited(node3);
+				this.OnVisited(interfaceLED);
 				return;
 			}
-			MethodNode node4;
-			if ((node4 = (o as MethodNode)) != null)
+			MethodNode methodNode;
+			if ((methodNode = (o as MethodNode)) != null)
 			{
-				this.OnVisited(node4);
+				this.OnVisited(methodNode);
 				return;
 			}
-			DerivedTypeSpecNode node5;
-			if ((node5 = (o as DerivedTypeSpecNode)) != null)
+			DerivedTypeSpecNode derivedTypeSpecNode;
+			if ((derivedTypeSpecNode = (o as DerivedTypeSpecNode)) != null)
 			{
-				this.OnVisited(node5);
+				this.OnVisited(derivedTypeSpecNode);
 				return;
 			}
-			ArrayTypeSpecNode node6;
-			if ((node6 = (o as ArrayTypeSpecNode)) != null)
+			ArrayTypeSpecNode arrayTypeSpecNode;
+			if ((arrayTypeSpecNode = (o as ArrayTypeSpecNode)) != null)
 			{
-				this.OnVisited(node6);
+				this.OnVisited(arrayTypeSpecNode);
 				return;
 			}
-			SubrangeTypeSpecNode node7;
-			if ((node7 = (o as SubrangeTypeSpecNode)) != null)
+			SubrangeTypeSpecNode subrangeTypeSpecNode;
+			if ((subrangeTypeSpecNode = (o as SubrangeTypeSpecNode)) != null)
 			{
-				this.OnVisited(node7);
+				this.OnVisited(subrangeTypeSpecNode);
 				return;
 			}
-			PointerTypeSpecNode node8;
-			if ((node8 = (o as PointerTypeSpecNode)) != null)
+			PointerTypeSpecNode pointerTypeSpecNode;
+			if ((pointerTypeSpecNode = (o as PointerTypeSpecNode)) != null)
 			{
-				this.OnVisited(node8);
+				this.OnVisited(pointerTypeSpecNode);
 				return;
 			}
-			ReferenceTypeSpecNode node9;
-			if ((node9 = (o as ReferenceTypeSpecNode)) != null)
+			ReferenceTypeSpecNode referenceTypeSpecNode;
+			if ((referenceTypeSpecNode = (o as ReferenceTypeSpecNode)) != null)
 			{
-				this.OnVisited(node9);
+				this.OnVisited(referenceTypeSpecNode);
 				return;
 			}
-			StructureTypeSpecNode node10;
-			if ((node10 = (o as StructureTypeSpecNode)) != null)
+			StructureTypeSpecNode structureTypeSpecNode;
+			if ((structureTypeSpecNode = (o as StructureTypeSpecNode)) != null)
 			{
-				this.OnVisited(node10);
+				this.OnVisited(structureTypeSpecNode);
 				return;
 			}
-			ConstantNode node11;
-			if ((node11 = (o as ConstantNode)) != null)
+			ConstantNode constantNode;
+			if ((constantNode = (o as ConstantNode)) != null)
 			{
-				this.OnVisited(node11);
+				this.OnVisited(constantNode);
 				return;
 			}
-			UsingNode node12;
-			if ((node12 = (o as UsingNode)) != null)
+			UsingNode usingNode;
+			if ((usingNode = (o as UsingNode)) != null)
 			{
-				this.OnVisited(node12);
+				this.OnVisited(usingNode);
 				return;
 			}
-			NamespaceNode node13;
-			if ((node13 = (o as NamespaceNode)) != null)
+			NamespaceNode namespaceNode;
+			if ((namespaceNode = (o as NamespaceNode)) != null)
 			{
-				this.OnVisited(node13);
+				this.OnVisited(namespaceNode);
 				return;
 			}
-			ExecutableBlockNode node14;
-			if ((node14 = (o as ExecutableBlockNode)) != null)
+			ExecutableBlockNode executableBlockNode;
+			if ((executableBlockNode = (o as ExecutableBlockNode)) != null)
 			{
-				this.OnVisited(node14);
+				this.OnVisited(executableBlockNode);
 				return;
 			}
-			TypeSpecNode node15;
-			if ((node15 = (o as TypeSpecNode)) != null)
+			TypeSpecNode typeSpecNode;
+			if ((typeSpecNode = (o as TypeSpecNode)) != null)
 			{
-				this.OnVisited(node15);
+				this.OnVisited(typeSpecNode);
 				return;
 			}
-			StructureFieldSpecNode node16;
-			if ((node16 = (o as StructureFieldSpecNode)) != null)
+			StructureFieldSpecNode structureFieldSpecNode;
+			if ((structureFieldSpecNode = (o as StructureFieldSpecNode)) != null)
 			{
-				this.OnVisited(node16);
+				this.OnVisited(structureFieldSpecNode);
 				return;
 			}
-			StructureFieldInitialValueNode node17;
-			if ((node17 = (o as StructureFieldInitialValueNode)) != null)
+			StructureFieldInitialValueNode structureFieldInitialValueNode;
+			if ((structureFieldInitialValueNode = (o as StructureFieldInitialValueNode)) != null)
 			{
-				this.OnVisited(node17);
+				this.OnVisited(structureFieldInitialValueNode);
 				return;
 			}
-			VarDeclNode node18;
-			if ((node18 = (o as VarDeclNode)) != null)
+			VarDeclNode varDeclNode;
+			if ((varDeclNode = (o as VarDeclNode)) != null)
 			{
-				this.OnVisited(node18);
+				this.OnVisited(varDeclNode);
 				return;
 			}
-			VarDeclGroupNode node19;
-			if ((node19 = (o as VarDeclGroupNode)) != null)
+			VarDeclGroupNode varDeclGroupNode;
+			if ((varDeclGroupNode = (o as VarDeclGroupNode)) != null)
 			{
-				this.OnVisited(node19);
+				this.OnVisited(varDeclGroupNode);
 				return;
 			}
-			ExpressionNode node20;
-			if ((node20 = (o as ExpressionNode)) != null)
+			ExpressionNode expressionNode;
+			if ((expressionNode = (o as ExpressionNode)) != null)
 			{
-				this.OnVisited(node20);
+				this.OnVisited(expressionNode);
 				return;
 			}
-			StatementNode node21;
-			if ((node21 = (o as StatementNode)) != null)
+			StatementNode statementNode;
+			if ((statementNode = (o as StatementNode)) != null)
 			{
-				this.OnVisited(node21);
+				this.OnVisited(statementNode);
 			}
 		}
 
@@ -235,22 +235,22 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 			// them from.
 			if (oldCompilationUnit != null && oldCompilationUnit.AstRoot != null)
 			{
-				foreach (KeyValuePair<STNode, STNode> keyValuePair in metadataReuseMap)
+				foreach (KeyValuePair<STNode, STNode> entry in metadataReuseMap)
 				{
 					// Runs only after the visitor pass, once every reused pair is known.
-					keyValuePair.Key.CopyUpMetadata();
+					entry.Key.CopyUpMetadata();
 				}
-				Dictionary<object, object> metadataDictionary = results.GetOldCompilationUnit(root.CompilationUnit).AstRoot.CompilationUnitNode.MetadataDictionary;
-				Dictionary<object, object> metadataDictionary2 = root.MetadataDictionary;
-				foreach (KeyValuePair<object, object> keyValuePair2 in metadataDictionary)
+				Dictionary<object, object> oldMetadataDictionary = results.GetOldCompilationUnit(root.CompilationUnit).AstRoot.CompilationUnitNode.MetadataDictionary;
+				Dictionary<object, object> newMetadataDictionary = root.MetadataDictionary;
+				foreach (KeyValuePair<object, object> entry in oldMetadataDictionary)
 				{
-					object value;
+					object newKey;
 					// Keys from the old unit's dictionary are translated through the reuse map,
 					// and entries the new root already holds are kept. Keys that cannot be
 					// translated are dropped.
-					if (STNode.TryGenerateNewKey(metadataReuseMap, keyValuePair2.Key, out value) && !metadataDictionary2.ContainsKey(value))
+					if (STNode.TryGenerateNewKey(metadataReuseMap, entry.Key, out newKey) && !newMetadataDictionary.ContainsKey(newKey))
 					{
-						metadataDictionary2[value] = keyValuePair2.Value;
+						newMetadataDictionary[newKey] = entry.Value;
 					}
 				}
 			}
@@ -290,13 +290,13 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 			{
 				this.MetadataReuseMap.Add(reuseInfo.OldNode, node);
 				object metadata = node.Metadata;
-				object metadata2;
-				if ((metadata2 = metadata) == null)
+				object keptMetadata;
+				if ((keptMetadata = metadata) == null)
 				{
 					STNode oldNode = reuseInfo.OldNode;
-					metadata2 = ((oldNode != null) ? oldNode.Metadata : null);
+					keptMetadata = ((oldNode != null) ? oldNode.Metadata : null);
 				}
-				node.Metadata = metadata2;
+				node.Metadata = keptMetadata;
 				reuseInfo.OldNode.Metadata = null;
 			}
 		}
@@ -309,16 +309,16 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 			// Statement children are not needed for the declaration to be reusable. Only the
 			// non-statement children, which make up the signature and variables, must all be
 			// reused.
-			bool flag = reuseInfo.Reuse || reuseInfo.ChildrenReused.Value || node.Children.All((STNode c) => c is StatementNode || c.GetReuseInfo().Reuse);
+			bool declarationReusable = reuseInfo.Reuse || reuseInfo.ChildrenReused.Value || node.Children.All((STNode c) => c is StatementNode || c.GetReuseInfo().Reuse);
 			// The old block must have the same name, the same presence of a return type, and a
 			// structurally equal return type.
-			bool flag2 = executableBlockNode == node || (executableBlockNode != null && executableBlockNode.Name == node.Name && executableBlockNode.HasReturnType == node.HasReturnType && structuralEqualityComparer.Equals(executableBlockNode.ReturnType, node.ReturnType));
+			bool sameSignature = executableBlockNode == node || (executableBlockNode != null && executableBlockNode.Name == node.Name && executableBlockNode.HasReturnType == node.HasReturnType && structuralEqualityComparer.Equals(executableBlockNode.ReturnType, node.ReturnType));
 			// An old block whose type failed to resolve is never reused, so its errors get
 			// reported again.
-			bool flag3 = executableBlockNode != null && executableBlockNode.Metadata != null && !(executableBlockNode.Metadata is InvalidType) && !(executableBlockNode.Metadata is UnresolvedType);
-			if (flag2 && flag3)
+			bool oldTypeResolved = executableBlockNode != null && executableBlockNode.Metadata != null && !(executableBlockNode.Metadata is InvalidType) && !(executableBlockNode.Metadata is UnresolvedType);
+			if (sameSignature && oldTypeResolved)
 			{
-				reuseInfo.Reuse = flag;
+				reuseInfo.Reuse = declarationReusable;
 				this.OnVisitedDeclaration(node);
 				return;
 			}
@@ -627,15 +627,15 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 					// may be claimed by only one new node per check.
 					this.MetadataReuseMap.Add(reuseInfo.OldNode, node);
 					object metadata = node.Metadata;
-					object metadata2;
-					if ((metadata2 = metadata) == null)
+					object keptMetadata;
+					if ((keptMetadata = metadata) == null)
 					{
 						STNode oldNode = reuseInfo.OldNode;
-						metadata2 = ((oldNode != null) ? oldNode.Metadata : null);
+						keptMetadata = ((oldNode != null) ? oldNode.Metadata : null);
 					}
 					// Existing metadata on the new node wins. The old node's metadata is used only
 					// when the new node has none.
-					node.Metadata = metadata2;
+					node.Metadata = keptMetadata;
 					// Nulling the old node's metadata keeps DiscardOldMetadata from removing
 					// library elements that the new node now owns.
 					reuseInfo.OldNode.Metadata = null;
@@ -677,10 +677,10 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 					// This copies only the ExpressionMetadata. It takes the old value, which may
 					// be null and is caught just below.
 					node.SetMetadata(reuseInfo.OldNode.TryGetMetadata<ExpressionMetadata>());
-					IEnumerable<STNode> enumerable = reuseInfo.OldNode.TryGetGeneratedList();
-					if (enumerable != null)
+					IEnumerable<STNode> oldGeneratedList = reuseInfo.OldNode.TryGetGeneratedList();
+					if (oldGeneratedList != null)
 					{
-						node.SetGeneratedList(enumerable);
+						node.SetGeneratedList(oldGeneratedList);
 					}
 				}
 				if (node.TryGetMetadata<ExpressionMetadata>() == null)
@@ -692,14 +692,14 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 					return;
 				}
 				node.SetIgnoreIn(CompilationPhases.Analysis | CompilationPhases.Declarations);
-				IEnumerable<STNode> enumerable2 = node.TryGetGeneratedList();
-				if (enumerable2 != null)
+				IEnumerable<STNode> generatedList = node.TryGetGeneratedList();
+				if (generatedList != null)
 				{
-					foreach (STNode stnode in enumerable2)
+					foreach (STNode generatedNode in generatedList)
 					{
 						// Nodes generated for this expression are skipped along with it. The extra
 						// argument true passes the ignore flags down to them.
-						stnode.SetIgnoreIn(CompilationPhases.Analysis | CompilationPhases.Declarations, true);
+						generatedNode.SetIgnoreIn(CompilationPhases.Analysis | CompilationPhases.Declarations, true);
 					}
 					return;
 				}
@@ -750,13 +750,13 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 				ReuseInfo reuseInfo = compilationUnitNode.GetReuseInfo();
 				if (reuseInfo != null && reuseInfo.Reuse)
 				{
-					CompilationUnitNode compilationUnitNode2 = (CompilationUnitNode)reuseInfo.OldNode;
+					CompilationUnitNode oldCompilationUnitNode = (CompilationUnitNode)reuseInfo.OldNode;
 					// Looks first under the new root and then under the old one, matching the two
 					// places StoreErrors may have used.
-					List<SemanticMessage> list = results.GetPassMetadata<List<SemanticMessage>>("reusecheck_olderrors", compilationUnitNode) ?? results.GetPassMetadata<List<SemanticMessage>>("reusecheck_olderrors", compilationUnitNode2);
-					if (list != null)
+					List<SemanticMessage> oldErrors = results.GetPassMetadata<List<SemanticMessage>>("reusecheck_olderrors", compilationUnitNode) ?? results.GetPassMetadata<List<SemanticMessage>>("reusecheck_olderrors", oldCompilationUnitNode);
+					if (oldErrors != null)
 					{
-						foreach (SemanticMessage semanticMessage in list)
+						foreach (SemanticMessage semanticMessage in oldErrors)
 						{
 							STNode newNode = semanticMessage.AstNode.TryGetMetadata<STNode>("newnode");
 							// Only messages on nodes that were matched and are still reused are
@@ -828,57 +828,56 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 			// The old nodes exclude those ignored by ReuseCheck and the direct children of such
 			// nodes. The new list is unfiltered, so matching by index assumes both walks visit
 			// comparable nodes in the same preorder.
-			List<STNode> list = old.DescendantsAndSelf().Where((STNode c) => !c.IsIgnored(CompilationPhases.ReuseCheck) && (c.Parent == null || !((STNode)c.Parent).IsIgnored(CompilationPhases.ReuseCheck))).ToList<STNode>();
-			List<STNode> list2 = @new.DescendantsAndSelf().ToList<STNode>();
-			int num = 0;
+			List<STNode> oldNodes = old.DescendantsAndSelf().Where((STNode c) => !c.IsIgnored(CompilationPhases.ReuseCheck) && (c.Parent == null || !((STNode)c.Parent).IsIgnored(CompilationPhases.ReuseCheck))).ToList<STNode>();
+			List<STNode> newNodes = @new.DescendantsAndSelf().ToList<STNode>();
+			int oldIndex = 0;
 			// The forward pass pairs nodes from the start of both lists and stops at the first
 			// mismatch. Nodes after that point get ReuseInfo only from the backward pass.
-			for (int i = 0; i < list2.Count; i++)
+			for (int i = 0; i < newNodes.Count; i++)
 			{
-				if (num >= list.Count)
+				if (oldIndex >= oldNodes.Count)
 				{
 					break;
 				}
-				STNode stnode = list2[i];
-				STNode stnode2 = list[num];
-				if (!ReuseCheck.HasMatch(change, stnode2, stnode))
+				STNode newNode = newNodes[i];
+				STNode oldNode = oldNodes[oldIndex];
+				if (!ReuseCheck.HasMatch(change, oldNode, newNode))
 				{
 					break;
 				}
-				stnode.SetMetadata<ReuseInfo>(new ReuseInfo
+				newNode.SetMetadata<ReuseInfo>(new ReuseInfo
 				{
-					OldNode = stnode2,
+					OldNode = oldNode,
 					Reuse = true
 				});
 				// The "newnode" link on the old node is later read to retarget invocation
 				// descriptors and to move stored error messages to the new tree.
-				stnode2.SetMetadata<STNode>("newnode", stnode);
-				int num2 = num;
-				num = num2 + 1;
+				oldNode.SetMetadata<STNode>("newnode", newNode);
+				oldIndex++;
 			}
-			num = list.Count - 1;
+			oldIndex = oldNodes.Count - 1;
 			// The backward pass pairs nodes from the ends of both lists, for the part after the
 			// edit. If the lists overlap, it can assign ReuseInfo again to nodes the forward pass
 			// already matched. New nodes that neither pass reaches get no ReuseInfo here.
-			for (int j = list2.Count - 1; j >= 0; j--)
+			for (int j = newNodes.Count - 1; j >= 0; j--)
 			{
-				if (num < 0)
+				if (oldIndex < 0)
 				{
 					return;
 				}
-				STNode stnode3 = list2[j];
-				STNode stnode4 = list[num];
-				if (!ReuseCheck.HasMatch(change, stnode4, stnode3))
+				STNode newNode = newNodes[j];
+				STNode oldNode = oldNodes[oldIndex];
+				if (!ReuseCheck.HasMatch(change, oldNode, newNode))
 				{
 					break;
 				}
-				stnode3.SetMetadata<ReuseInfo>(new ReuseInfo
+				newNode.SetMetadata<ReuseInfo>(new ReuseInfo
 				{
-					OldNode = stnode4,
+					OldNode = oldNode,
 					Reuse = true
 				});
-				stnode4.SetMetadata<STNode>("newnode", stnode3);
-				num--;
+				oldNode.SetMetadata<STNode>("newnode", newNode);
+				oldIndex--;
 			}
 		}
 
@@ -890,8 +889,8 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 			// Start=100, End=120 and Delta=5, an old node at 50 (ending at 80) expects 50, and an
 			// old node at 130 expects 135. A node starting inside the changed range gets -1, so it
 			// matches only a new node whose start offset is -1.
-			int num = (old.EndOffset < c.Start) ? old.StartOffset : ((old.StartOffset > c.End) ? (old.StartOffset + c.Delta) : ((old.StartOffset < c.Start) ? old.StartOffset : -1));
-			return old.GetType() == @new.GetType() && @new.StartOffset == num;
+			int expectedOffset = (old.EndOffset < c.Start) ? old.StartOffset : ((old.StartOffset > c.End) ? (old.StartOffset + c.Delta) : ((old.StartOffset < c.Start) ? old.StartOffset : -1));
+			return old.GetType() == @new.GetType() && @new.StartOffset == expectedOffset;
 		}
 
 		private class DisconnectReusableMetadataVisitor : VisitorBase
@@ -944,10 +943,10 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 				}
 				else
 				{
-					IEnumerable<LibraryElement> enumerable = metadata as IEnumerable<LibraryElement>;
-					if (enumerable != null)
+					IEnumerable<LibraryElement> libraryElements = metadata as IEnumerable<LibraryElement>;
+					if (libraryElements != null)
 					{
-						LibraryElement.OrphanElements(enumerable);
+						LibraryElement.OrphanElements(libraryElements);
 					}
 				}
 				return !reuseInfo.Reuse;
@@ -1022,10 +1021,10 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 				}
 				else
 				{
-					IEnumerable<LibraryElement> enumerable = metadata as IEnumerable<LibraryElement>;
-					if (enumerable != null)
+					IEnumerable<LibraryElement> libraryElements = metadata as IEnumerable<LibraryElement>;
+					if (libraryElements != null)
 					{
-						LibraryElement.OrphanElements(enumerable);
+						LibraryElement.OrphanElements(libraryElements);
 					}
 				}
 				node.IgnoreIn &= ~(CompilationPhases.Analysis | CompilationPhases.Declarations);
@@ -1035,10 +1034,10 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 				{
 					reuseInfo.Reuse = false;
 				}
-				IEnumerable<STNode> enumerable2 = node.TryGetGeneratedList();
-				if (enumerable2 != null)
+				IEnumerable<STNode> generatedList = node.TryGetGeneratedList();
+				if (generatedList != null)
 				{
-					this.m_GeneratedLists.Add(enumerable2);
+					this.m_GeneratedLists.Add(generatedList);
 					node.ResetGeneratedList();
 				}
 				return true;
@@ -1093,9 +1092,9 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 			/// </summary>
 			public void DiscardGenerated()
 			{
-				foreach (STNode stnode in this.m_GeneratedLists.SelectMany((IEnumerable<STNode> n) => n))
+				foreach (STNode generatedNode in this.m_GeneratedLists.SelectMany((IEnumerable<STNode> n) => n))
 				{
-					stnode.Parent.DeleteChild(stnode.ChildIndex);
+					generatedNode.Parent.DeleteChild(generatedNode.ChildIndex);
 				}
 			}
 
@@ -1166,10 +1165,10 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 				reuseInfo.Reuse = false;
 				reuseInfo.OldNode = node;
 				reuseInfo.ChildrenReused = new bool?(false);
-				IEnumerable<STNode> enumerable = node.TryGetGeneratedList();
-				if (enumerable != null)
+				IEnumerable<STNode> generatedList = node.TryGetGeneratedList();
+				if (generatedList != null)
 				{
-					this.m_GeneratedLists.Add(enumerable);
+					this.m_GeneratedLists.Add(generatedList);
 					node.ResetGeneratedList();
 				}
 				node.IgnoreIn &= ~(CompilationPhases.Analysis | CompilationPhases.Declarations);
@@ -1186,9 +1185,9 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 
 			public void DiscardGenerated()
 			{
-				foreach (STNode stnode in this.m_GeneratedLists.SelectMany((IEnumerable<STNode> n) => n))
+				foreach (STNode generatedNode in this.m_GeneratedLists.SelectMany((IEnumerable<STNode> n) => n))
 				{
-					stnode.Parent.DeleteChild(stnode.ChildIndex);
+					generatedNode.Parent.DeleteChild(generatedNode.ChildIndex);
 				}
 			}
 
