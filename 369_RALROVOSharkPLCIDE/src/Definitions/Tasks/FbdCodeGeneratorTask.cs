@@ -907,8 +907,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         {
           var t = new LastValsStructure();
 
-          var tmp = Tuple.Create(p, node);
-          var inst = constantDecls.GetOrDefault(tmp, null);
+          var argKey = Tuple.Create(p, node);
+          var inst = constantDecls.GetOrDefault(argKey, null);
 
           t.attinst = attinst;
 
