@@ -955,13 +955,13 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
 							{
 								intrvl_range_max = currEntry.max;
 							}
-							IList list1 = (IList)nodes[states[new Index2D(i,j)]];
-							IList list2 = (IList)nodes[states[new Index2D(i+1,a)]];
+							IList currLinks = (IList)nodes[states[new Index2D(i,j)]];
+							IList nextLinks = (IList)nodes[states[new Index2D(i+1,a)]];
 
 							// Each link is stored in both directions, so the graph is undirected
 							// and every node lists the same transition toward each neighbour.
-							list1.Add(new DictionaryEntry(new Index2D(i+1,a), new Interval1D(intrvl_range_min, intrvl_range_max)));
-							list2.Add(new DictionaryEntry(new Index2D(i,j), new Interval1D(intrvl_range_min, intrvl_range_max)));
+							currLinks.Add(new DictionaryEntry(new Index2D(i+1,a), new Interval1D(intrvl_range_min, intrvl_range_max)));
+							nextLinks.Add(new DictionaryEntry(new Index2D(i,j), new Interval1D(intrvl_range_min, intrvl_range_max)));
 							inIntersection = true;
 						}
 						else if (inIntersection)
