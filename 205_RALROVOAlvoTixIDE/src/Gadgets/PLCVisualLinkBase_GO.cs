@@ -46,8 +46,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                     {
                         for (int pI = 0; pI < this.Curve.ControlSegmentsCount; pI++)
                         {
-                            CurveOrthoDefFlag flag = this.Curve.GetSegmentFlags(pI);
-                            if (flag.Moved)
+                            CurveOrthoDefFlag segmentFlags = this.Curve.GetSegmentFlags(pI);
+                            if (segmentFlags.Moved)
                             {
                                 result = pI;
                                 break;
@@ -72,8 +72,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                         // moved segment at 3, both searches return 3.
                         for (int pI = this.Curve.ControlSegmentsCount - 1; pI >= 0; pI--)
                         {
-                            CurveOrthoDefFlag flag = this.Curve.GetSegmentFlags(pI);
-                            if (flag.Moved)
+                            CurveOrthoDefFlag segmentFlags = this.Curve.GetSegmentFlags(pI);
+                            if (segmentFlags.Moved)
                             {
                                 result = pI;
                                 break;
@@ -111,8 +111,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                 {
                     for (int pI = 0; pI < Curve.ControlSegmentsCount; pI++)
                     {
-                        CurveOrthoDefFlag flag = Curve.GetSegmentFlags(pI);
-                        if (flag.Moved)
+                        CurveOrthoDefFlag segmentFlags = Curve.GetSegmentFlags(pI);
+                        if (segmentFlags.Moved)
                         {
                             result = true;
                             break;
@@ -198,14 +198,14 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
 
             public object Clone()
             {
-                LinkGeometry obj =
+                LinkGeometry clone =
                     (LinkGeometry)this.MemberwiseClone();
 
                 // MemberwiseClone shares the curve reference, so the curve is cloned again here.
-                obj.m_Curve = // Cloning the reference field separately
+                clone.m_Curve = // Cloning the reference field separately
                     m_Curve.Clone() as CurveOrthoDef;
 
-                return obj;
+                return clone;
             }
             #endregion
         }
