@@ -98,11 +98,11 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                 this.m_stroke.Visible = true;
                 this.m_stroke.SetPoint(0, this.m_WrapperBody.Center);
                 SizeF factor = VectorMath.Sub(this.m_Port.Center, this.m_WrapperBody.Center);
-                SizeF size2 = VectorMath.Mul(factor, 0.25f);
+                SizeF quarter = VectorMath.Mul(factor, 0.25f);
                 factor = VectorMath.Mul(factor, 0.1f);
                 factor = new SizeF(-factor.Height, factor.Width);
-                this.m_stroke.SetPoint(1, VectorMath.Add(this.m_WrapperBody.Center, VectorMath.Add(size2, factor)));
-                this.m_stroke.SetPoint(2, VectorMath.Sub(this.m_Port.Center, VectorMath.Sub(size2, factor)));
+                this.m_stroke.SetPoint(1, VectorMath.Add(this.m_WrapperBody.Center, VectorMath.Add(quarter, factor)));
+                this.m_stroke.SetPoint(2, VectorMath.Sub(this.m_Port.Center, VectorMath.Sub(quarter, factor)));
                 this.m_stroke.SetPoint(3, this.m_Port.Center);
                 return;
             }
@@ -177,14 +177,14 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                     parentSchemaDocument.StartBaseTransaction();
                     // Links are copied first because removing them changes the port's link
                     // collection while it is being enumerated.
-                    List<PLCVisualLink> list = new List<PLCVisualLink>();
+                    List<PLCVisualLink> links = new List<PLCVisualLink>();
                     foreach (PLCVisualLink link in this.Links)
                     {
-                        list.Add(link);
+                        links.Add(link);
                     }
-                    foreach (PLCVisualLink link2 in list)
+                    foreach (PLCVisualLink link in links)
                     {
-                        link2.RemoveFromDocument();
+                        link.RemoveFromDocument();
                     }
                     if (this.m_Port is PLCJunctionPort)
                     {
@@ -465,10 +465,10 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
                     g.FillEllipse(m_DeactivatedBrush, this.Bounds);
                 }
                 // 2x2 black dot marking the exact centre point.
-                RectangleF ef = RectangleF.Empty;
-                ef.Size = new SizeF(2f, 2f);
-                ef.Location = VectorMath.Sub(base.Center, new SizeF(1f, 1f));
-                g.FillEllipse(new SolidBrush(Color.Black), ef);
+                RectangleF dot = RectangleF.Empty;
+                dot.Size = new SizeF(2f, 2f);
+                dot.Location = VectorMath.Sub(base.Center, new SizeF(1f, 1f));
+                g.FillEllipse(new SolidBrush(Color.Black), dot);
             }
 
             /// <summary>
@@ -479,36 +479,36 @@ namespace RALROVO.AlvoTix.IDE.Gadgets
             public virtual IPLCVisualBase ResolveInputTarget(GoView view, GoInputEventArgs args)
             {
                 double euklideanDistance = VectorMath.GetEuklideanDistance(base.Center, args.DocPoint);
-                IPLCVisualBase obj = this;
+                IPLCVisualBase target = this;
                 // Assumes every object in the parent layer is a PLCWrapperNode; the cast throws
                 // otherwise.
                 foreach (PLCWrapperNode node in base.Parent.Layer)
                 {
-                    double num2 = VectorMath.GetEuklideanDistance(node.Center, args.DocPoint);
-                    if (num2 >= euklideanDistance)
+                    double distance = VectorMath.GetEuklideanDistance(node.Center, args.DocPoint);
+                    if (distance >= euklideanDistance)
                     {
                         continue;
                     }
-                    euklideanDistance = num2;
-                    obj = node.m_WrapperBody;
+                    euklideanDistance = distance;
+                    target = node.m_WrapperBody;
                 }
-                PLCWrapperNode parent = ((GoObject) obj).Parent as PLCWrapperNode;
+                PLCWrapperNode parent = ((GoObject) target).Parent as PLCWrapperNode;
                 foreach (IPLCVisualLinkBase linkBase in parent.Port.Links)
                 {
-                    float num3 = float.MaxValue;
-                    linkBase.Geometry.FindNearestPoint(args.DocPoint, out num3);
-                    if (num3 >= 2f)
+                    float linkDistance = float.MaxValue;
+                    linkBase.Geometry.FindNearestPoint(args.DocPoint, out linkDistance);
+                    if (linkDistance >= 2f)
                     {
                         continue;
                     }
-                    obj = linkBase;
+                    target = linkBase;
                     break;
                 }
                 if (parent.Port.Bounds.Contains(args.DocPoint))
                 {
-                    obj = parent.Port;
+                    target = parent.Port;
                 }
-                return obj;
+                return target;
             }
 
             // Properties
