@@ -225,20 +225,19 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
 						{
 							PropertyName = propertyName
 						};
-						List<StandardProperties> standardProperties1 = standardProperties;
 						standardProperty.Properties = new List<IStandardVisualProperties>()
 						{
 							new AnalogVisualProperties(member.Decimals)
 						}.ToArray();
-						standardProperties1.Add(standardProperty);
+						standardProperties.Add(standardProperty);
 						value.Properties = standardProperties.ToArray();
 					}
 					else
 					{
 						// The array is copied into a list, extended and written back, so existing
 						// entries keep their order and the new entry is last.
-						List<StandardProperties> standardProperties2 = new List<StandardProperties>((IEnumerable<StandardProperties>)value.Properties);
-						standardProperties2.Add(new StandardProperties()
+						List<StandardProperties> standardProperties = new List<StandardProperties>((IEnumerable<StandardProperties>)value.Properties);
+						standardProperties.Add(new StandardProperties()
 						{
 							PropertyName = propertyName,
 							Properties = new List<IStandardVisualProperties>()
@@ -246,7 +245,7 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
 								new AnalogVisualProperties(member.Decimals)
 							}.ToArray()
 						});
-						value.Properties = standardProperties2.ToArray();
+						value.Properties = standardProperties.ToArray();
 					}
 					visualValue.SetValue(value);
 				}
@@ -287,25 +286,24 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
 					{
 						List<StandardProperties> standardProperties = new List<StandardProperties>();
 						StandardProperties standardProperty = new StandardProperties();
-						List<StandardProperties> standardProperties1 = standardProperties;
 						standardProperty.Properties = new List<IStandardVisualProperties>()
 						{
 							new AlarmProperties(this.m_CurrentOldDataPoint.Alarm.SmsMessageOn)
 						}.ToArray();
-						standardProperties1.Add(standardProperty);
+						standardProperties.Add(standardProperty);
 						value.Properties = standardProperties.ToArray();
 					}
 					else
 					{
-						List<StandardProperties> standardProperties2 = new List<StandardProperties>((IEnumerable<StandardProperties>)value.Properties);
-						standardProperties2.Add(new StandardProperties()
+						List<StandardProperties> standardProperties = new List<StandardProperties>((IEnumerable<StandardProperties>)value.Properties);
+						standardProperties.Add(new StandardProperties()
 						{
 							Properties = new List<IStandardVisualProperties>()
 							{
 								new AlarmProperties(this.m_CurrentOldDataPoint.Alarm.SmsMessageOn)
 							}.ToArray()
 						});
-						value.Properties = standardProperties2.ToArray();
+						value.Properties = standardProperties.ToArray();
 					}
 					visualValue.SetValue(value);
 				}
@@ -335,24 +333,24 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
 
 		private static bool HasNoInputTransformation(DataPoint dp)
 		{
-			bool flag;
+			bool noTransformation;
 			try
 			{
-				DpAnalogInterface interfaceNr = dp.GetInterfaceNr(1) as DpAnalogInterface;
-				DpAnalogInterface dpAnalogInterface = dp.GetInterfaceNr(2) as DpAnalogInterface;
-				DpAnalogInterface interfaceNr1 = dp.GetInterfaceNr(3) as DpAnalogInterface;
-				DpAnalogInterface dpAnalogInterface1 = dp.GetInterfaceNr(4) as DpAnalogInterface;
+				DpAnalogInterface lowMeasured = dp.GetInterfaceNr(1) as DpAnalogInterface;
+				DpAnalogInterface highMeasured = dp.GetInterfaceNr(2) as DpAnalogInterface;
+				DpAnalogInterface lowReal = dp.GetInterfaceNr(3) as DpAnalogInterface;
+				DpAnalogInterface highReal = dp.GetInterfaceNr(4) as DpAnalogInterface;
 				// Transformation is unneeded only when all four scaling interfaces are analog and
 				// low measured equals low real and high measured equals high real, e.g. 0..100
 				// mapped to 0..100. Any missing or non-analog interface means a linear core is
 				// used.
-				flag = (interfaceNr == null || dpAnalogInterface == null || interfaceNr1 == null || dpAnalogInterface1 == null ? false : interfaceNr.Value == interfaceNr1.Value && dpAnalogInterface.Value == dpAnalogInterface1.Value);
+				noTransformation = (lowMeasured == null || highMeasured == null || lowReal == null || highReal == null ? false : lowMeasured.Value == lowReal.Value && highMeasured.Value == highReal.Value);
 			}
 			catch
 			{
-				flag = false;
+				noTransformation = false;
 			}
-			return flag;
+			return noTransformation;
 		}
 
 		private void CheckAndSetEnergisExport(bool onlyWithEnergisNodeId)
@@ -507,8 +505,8 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
 						}
 					case DpButtonAction.BUTTON_ACTION.USER:
 						{
-							DpUserButtonAction action2 = dpButtonInterface.ButtonAction as DpUserButtonAction;
-							actionProperty = new UserScriptActionProperty(dpButtonInterface.Title, action2.Source, this.m_CurrentNewDataPoint);
+							DpUserButtonAction userAction = dpButtonInterface.ButtonAction as DpUserButtonAction;
+							actionProperty = new UserScriptActionProperty(dpButtonInterface.Title, userAction.Source, this.m_CurrentNewDataPoint);
 							break;
 						}
 				}
@@ -550,8 +548,8 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
 			string[] files = Directory.GetFiles(@"c:\help\rc_export\", @"*.chart");
 			for (int i = 0; i < files.Length; i++)
 			{
-				string str = files[i];
-				ChartTemplate chartTemplate = new RalrovoXmlSerializer(str, null).ReadRoot<ChartTemplate>("http://dev.jalmedor.eu/scada/charts", "chartTemplate", null);
+				string file = files[i];
+				ChartTemplate chartTemplate = new RalrovoXmlSerializer(file, null).ReadRoot<ChartTemplate>("http://dev.jalmedor.eu/scada/charts", "chartTemplate", null);
 				SerializationParameters serializationParameter = new SerializationParameters();
 				// These serialization parameters are set but not passed to any call below.
 				serializationParameter.SetData("SerializeSchemaGadgets", true);
