@@ -386,10 +386,10 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
                 case SchemaButtonGadget.ButtonGadgetStyle.InfraButton:
                     // InfraButton content is tagged "[invisible]" and is forced transparent,
                     // borderless, unsized and not visible.
-                    RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.Text text2 = new RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.Text(buttonGadget.Data.Text + "[invisible]");
-                    CopyCommonProperties(buttonGadget, text2, true, true, true, 1);
-                    text2.CommonProperties = ReplicateCommonProperties(text2.CommonProperties, true, true, true, true, true);
-                    return text2;
+                    RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.Text invisibleText = new RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Controls.Text(buttonGadget.Data.Text + "[invisible]");
+                    CopyCommonProperties(buttonGadget, invisibleText, true, true, true, 1);
+                    invisibleText.CommonProperties = ReplicateCommonProperties(invisibleText.CommonProperties, true, true, true, true, true);
+                    return invisibleText;
                 default:
                     return null;
             }
