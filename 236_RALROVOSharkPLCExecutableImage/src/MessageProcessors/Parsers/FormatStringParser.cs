@@ -394,10 +394,10 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
                     int allDays2 = AbsoluteDays(year2, month2, day2);
                     if (isLongType)
                         allDays2 -= DaysFromADTo1970;
-                    long value = ComposeTimeSpan(allDays2, 0, 0, 0, 0);
+                    long date = ComposeTimeSpan(allDays2, 0, 0, 0, 0);
                     if (isLongType)
-                        value *= NanoSecondsPerTick;
-                    outValue = value;
+                        date *= NanoSecondsPerTick;
+                    outValue = date;
                     break;
                 case ParserType.Time:
                     int fractionTime = ParseFraction(fractionRecord, isLongType);
@@ -406,11 +406,11 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors.Parsers
                     int hours2 = PartOrDefault(intParts, partOrder[1], 0);
                     int minutes2 = PartOrDefault(intParts, partOrder[2], 0);
                     int seconds2 = PartOrDefault(intParts, partOrder[3], 0);
-                    long value2 = ComposeTimeSpan(days2, hours2, minutes2, seconds2, 0);
+                    long duration = ComposeTimeSpan(days2, hours2, minutes2, seconds2, 0);
                     if (isLongType)
-                        value2 *= NanoSecondsPerTick;
-                    value2 += fractionTime;
-                    outValue = value2;
+                        duration *= NanoSecondsPerTick;
+                    duration += fractionTime;
+                    outValue = duration;
                     break;
                 default:
                     return false;
