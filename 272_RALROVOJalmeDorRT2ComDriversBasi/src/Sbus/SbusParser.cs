@@ -398,14 +398,14 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Sbus
 							// 16) + 1800. Items are read in pairs, so a trailing unpaired item is
 							// skipped.
 							Int32 indexX = offset + (4 * 4 * items[i].StartTime.Days + 4 * indexInDay[items[i].StartTime.Days]);
-							Int32 value3 = items[i].StartTime.Hours * 100 + items[i].StartTime.Minutes;
-							value3 <<= 16;
-							value3 += (items[i + 1].StartTime.Hours * 100 + items[i + 1].StartTime.Minutes);
+							Int32 slot = items[i].StartTime.Hours * 100 + items[i].StartTime.Minutes;
+							slot <<= 16;
+							slot += (items[i + 1].StartTime.Hours * 100 + items[i + 1].StartTime.Minutes);
 
-							buffer[indexX] = (Byte)((Int32)(value3 & 0xFF000000) >> 24);
-							buffer[indexX + 1] = (Byte)((Int32)(value3 & 0xFF0000) >> 16);
-							buffer[indexX + 2] = (Byte)((Int32)(value3 & 0xFF00) >> 8);
-							buffer[indexX + 3] = (Byte)(value3 & 0xFF);
+							buffer[indexX] = (Byte)((Int32)(slot & 0xFF000000) >> 24);
+							buffer[indexX + 1] = (Byte)((Int32)(slot & 0xFF0000) >> 16);
+							buffer[indexX + 2] = (Byte)((Int32)(slot & 0xFF00) >> 8);
+							buffer[indexX + 3] = (Byte)(slot & 0xFF);
 
 							indexInDay[items[i].StartTime.Days]++;
 							i++;
