@@ -49,15 +49,15 @@ namespace RALROVO.SharkPLC.ImageParser
         typeValue = null;
         return false;
       }
-      var num = (ulong)truncated;
-      typeValue = num;
+      var address = (ulong)truncated;
+      typeValue = address;
       return true;
     }
 
     bool INumericType.TryToDecimal(object typeValue, out decimal decimalValue)
     {
-      var num = (ulong)typeValue;
-      decimalValue = num;
+      var address = (ulong)typeValue;
+      decimalValue = address;
       return true;
     }
 
