@@ -495,16 +495,16 @@ namespace RALROVO.SharkPLC.ImageParser
     public override void EncodeData(Endianness kind, Span<byte> buffer, Value value)
     {
       var size = Count;
-      var str = value.Data as string;
+      var text = value.Data as string;
 
       // Each character is written as one byte at i when the character element is one byte wide,
       // otherwise as a 16-bit unit at i*2, and at most Count-2 characters are written.
-      var n = (int)Math.Min(str.Length, size - 2);
+      var n = (int)Math.Min(text.Length, size - 2);
       var elementSize = Type.Size;
       for (var i = 0; i < n; i++)
       {
-        if (elementSize == 1) buffer[i] = (byte)str[i];
-        else GenericBitConverter.WriteUInt16(kind, buffer.Slice(i * 2), str[i]);
+        if (elementSize == 1) buffer[i] = (byte)text[i];
+        else GenericBitConverter.WriteUInt16(kind, buffer.Slice(i * 2), text[i]);
       }
     }
 
