@@ -1222,9 +1222,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
                     foreach (var ch in children)
                     {
                         yield return ch;
-                        foreach (var ch2 in ch.FlatChildren)
+                        foreach (var descendant in ch.FlatChildren)
                         {
-                            yield return ch2;
+                            yield return descendant;
                         }
                     }
                 }
@@ -1585,9 +1585,9 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
         /// <summary>
         /// Reading Children here builds the collection if it does not exist yet.
         /// </summary>
-        private void AddSelfAndVisibleChildrenToCollection(List<HmiTextMenuEntryView> list)
+        private void AddSelfAndVisibleChildrenToCollection(List<HmiTextMenuEntryView> collection)
         {
-            list.Add(this);
+            collection.Add(this);
             if (!IsExpanded)
             {
                 return;
@@ -1595,7 +1595,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
 
             foreach (var ch in Children.OfType<HmiTextMenuEntryView>())
             {
-                ch.AddSelfAndVisibleChildrenToCollection(list);
+                ch.AddSelfAndVisibleChildrenToCollection(collection);
             }
         }
 
