@@ -552,7 +552,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
 
             for (int day = 0; day < 7; ++day)
             {
-                int arr = 0;
+                int validCount = 0;
 
                 for (int i = 0; i < 8; ++i)
                 {
@@ -560,7 +560,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
                     
                     if (IsValidTpgEvent(buffer, baseOffset))
                     {
-                        arr++;
+                        validCount++;
                     }
                 }
 
