@@ -129,10 +129,10 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                     {
                         // firstPointId is set inside the inner lambda, so after a match it holds
                         // the id that was being compared at that moment.
-                        if (AlarmPointCustomLst.Any(ap1 => data.FirstOrDefault(ap2 =>
+                        if (AlarmPointCustomLst.Any(existingPoint => data.FirstOrDefault(givenPoint =>
                         {
-                            firstPointId = ap2.GetId();
-                            return ap2.GetId() == ap1.GetId();
+                            firstPointId = givenPoint.GetId();
+                            return givenPoint.GetId() == existingPoint.GetId();
                         }) != null))
                         {
                             return new Result(ResultCodeType.AlreadyExists, "PointId already exists in current set: " + firstPointId);
@@ -145,34 +145,34 @@ namespace RALROVO.NotificationLibrary.Alarm.Data
                         // Ids not yet present are added. Existing points with the same ids are
                         // removed and replaced by the given points.
                         listAddRange.AddRange(data);
-                        listRemove.AddRange(AlarmPointCustomLst.Where(ap2 => data.FirstOrDefault(ap1 => ap1.GetId() == ap2.GetId()) != null));
+                        listRemove.AddRange(AlarmPointCustomLst.Where(existingPoint => data.FirstOrDefault(givenPoint => givenPoint.GetId() == existingPoint.GetId()) != null));
                         break;
                     }
                     case ChangeContextDataType.RemoveData:
                     {
-                        if (data.Any(ap1 =>
+                        if (data.Any(givenPoint =>
                         {
-                            firstPointId = ap1.GetId();
-                            return AlarmPointCustomLst.FirstOrDefault(ap2 => ap2.GetId() == ap1.GetId()) == null;
+                            firstPointId = givenPoint.GetId();
+                            return AlarmPointCustomLst.FirstOrDefault(existingPoint => existingPoint.GetId() == givenPoint.GetId()) == null;
                         }))
                         {
                             return new Result(ResultCodeType.NotExists, "PointId does not exist in current set: " + firstPointId);
                         }
-                        listRemove.AddRange(AlarmPointCustomLst.Where(ap2 => data.FirstOrDefault(ap1 => ap1.GetId() == ap2.GetId()) != null));
+                        listRemove.AddRange(AlarmPointCustomLst.Where(existingPoint => data.FirstOrDefault(givenPoint => givenPoint.GetId() == existingPoint.GetId()) != null));
                         break;
                     }
                     case ChangeContextDataType.ReplaceData:
                     {
-                        if (data.Any(ap1 =>
+                        if (data.Any(givenPoint =>
                         {
-                            firstPointId = ap1.GetId();
-                            return AlarmPointCustomLst.FirstOrDefault(ap2 => ap2.GetId() == ap1.GetId()) == null;
+                            firstPointId = givenPoint.GetId();
+                            return AlarmPointCustomLst.FirstOrDefault(existingPoint => existingPoint.GetId() == givenPoint.GetId()) == null;
                         }))
                         {
                             return new Result(ResultCodeType.NotExists, "PointId does not exist in current set: " + firstPointId);
                         }
                         // Edit removes the existing points with the same ids and adds the given ones.
-                        listRemove.AddRange(AlarmPointCustomLst.Where(ap2 => data.FirstOrDefault(ap1 => ap1.GetId() == ap2.GetId()) != null));
+                        listRemove.AddRange(AlarmPointCustomLst.Where(existingPoint => data.FirstOrDefault(givenPoint => givenPoint.GetId() == existingPoint.GetId()) != null));
                         listAddRange.AddRange(data);
                         break;
                     }
