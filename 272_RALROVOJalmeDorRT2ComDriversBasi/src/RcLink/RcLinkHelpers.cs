@@ -564,7 +564,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.RcLink
                     }
                 }
 
-                result[day] = new BasicTpgValueItem[arr];
+                result[day] = new BasicTpgValueItem[validCount];
             }
 
             for (int day = 0; day < 7; ++day)
