@@ -43,10 +43,10 @@ namespace RALROVO.Domain2.Engine.ApiImpl
 
                     // Writes the whole request as JSON to the console on every call.
                     Console.WriteLine("req - " + JsonConvert.SerializeObject(req));
-                    var param = await Store.Store.GetInstance().GetDomainInfoDetailAsync(req.Domain, filterDomain, filterAssets, req.Paging?.PageIndex, req.Paging?.PageSize, null, auditMessageCtx);
+                    var domainDetails = await Store.Store.GetInstance().GetDomainInfoDetailAsync(req.Domain, filterDomain, filterAssets, req.Paging?.PageIndex, req.Paging?.PageSize, null, auditMessageCtx);
                     var resp = new GetDomainInfoResponse();
                     // Only the first returned detail is used.
-                    resp.Domain = param[0];
+                    resp.Domain = domainDetails[0];
 
 
                     // When the flag is absent, the default is true, so the parent domain is
@@ -54,8 +54,8 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                     if (getDomainInfoRequest.IncludeParentDomainInfo ?? true)
                     {
                         // The parent domain is the owner of the requested domain.
-                        var param1 = await Store.Store.GetInstance().GetDomainInfoDetailAsync(resp.Domain.OwnerContext_Domain, null, null, null, null, null, auditMessageCtx);
-                        resp.ParentDomain = param1[0];
+                        var parentDomainDetails = await Store.Store.GetInstance().GetDomainInfoDetailAsync(resp.Domain.OwnerContext_Domain, null, null, null, null, null, auditMessageCtx);
+                        resp.ParentDomain = parentDomainDetails[0];
                     }
 
                     // When either the option object or its flag is absent, the users are left out.
@@ -223,8 +223,8 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         {
                             // Detail and permission info are loaded only when the request sets
                             // them to true explicitly. Null counts as false.
-                            var param1 = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, kvp.Key, null, null, null, null, true, true, req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true, transactionName, auditMessageCtx);
-                            externalUsersData_FromDomainRole.Add(kvp.Key, param1[0]);
+                            var userInfos = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, kvp.Key, null, null, null, null, true, true, req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true, transactionName, auditMessageCtx);
+                            externalUsersData_FromDomainRole.Add(kvp.Key, userInfos[0]);
                         }
 
                         resp.SetExtUsersFromDomainRole(
@@ -236,18 +236,18 @@ namespace RALROVO.Domain2.Engine.ApiImpl
                         #region Users from DomainGroup
 
                         var externalUsersData_FromDomainGroup = new Dictionary<Guid, UserInfoBase>();
-                        foreach (var kvp in externalUsers.Item2.Keys)
+                        foreach (var userGuid in externalUsers.Item2.Keys)
                         {
                             // A user who holds both a direct role and a group role is loaded again,
                             // so each list holds its own object.
-                            if (externalUsersData_FromDomainRole.ContainsKey(kvp))
+                            if (externalUsersData_FromDomainRole.ContainsKey(userGuid))
                             {
-                                var param1Own = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, kvp, null, null, null, null, true, true, req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true, transactionName, auditMessageCtx);
-                                externalUsersData_FromDomainGroup.Add(kvp, param1Own[0]); // separate object from the one read in case #1
+                                var separateUserInfos = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, userGuid, null, null, null, null, true, true, req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true, transactionName, auditMessageCtx);
+                                externalUsersData_FromDomainGroup.Add(userGuid, separateUserInfos[0]); // separate object from the one read in case #1
                             } else
                             {
-                                var param1 = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, kvp, null, null, null, null, true, true, req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true, transactionName, auditMessageCtx);
-                                externalUsersData_FromDomainGroup.Add(kvp, param1[0]);
+                                var userInfos = await Store.Store.GetInstance().GetUserInfoBaseAsync(null, userGuid, null, null, null, null, true, true, req.IncludingUserInfoDetail == true, req.IncludingPermissionInfoForDomain == true, transactionName, auditMessageCtx);
+                                externalUsersData_FromDomainGroup.Add(userGuid, userInfos[0]);
                             }                            
                         }
 
