@@ -62,25 +62,25 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data {
 			// candidate whose values all equal the last accepted item is passed over, so the
 			// result is strictly ascending with no two neighbours alike. Of several items with the
 			// same Start, only the first in input order can be taken.
-			TPGItem[] temp=new TPGItem[items.Length];
-			TPGItem x=TPGItem.Zero;
-			x.Start=TimeSpan.FromSeconds(-1);
+			TPGItem[] selectedItems=new TPGItem[items.Length];
+			TPGItem lastAccepted=TPGItem.Zero;
+			lastAccepted.Start=TimeSpan.FromSeconds(-1);
 			int count=0;
 			for(int i=0;i<items.Length;i++) {
-				int icount=-(1);
+				int lowestIndex=-(1);
 				TimeSpan lowest=SECONDS_IN_WEEK;
 				for(int j=0;j<items.Length;j++) {
-					TPGItem tx=items[j];
-					if(tx.Start.Ticks>=0&&(lowest>tx.Start)&&(x.Start<tx.Start)) {
-						if(count==0||(x.BoolValue!=tx.BoolValue)||(x.Int64Value!=tx.Int64Value)||(x.DoubleValue!=tx.DoubleValue)||(x.StringValue!=tx.StringValue)) {
-							icount=j;
-							lowest=tx.Start;
+					TPGItem candidate=items[j];
+					if(candidate.Start.Ticks>=0&&(lowest>candidate.Start)&&(lastAccepted.Start<candidate.Start)) {
+						if(count==0||(lastAccepted.BoolValue!=candidate.BoolValue)||(lastAccepted.Int64Value!=candidate.Int64Value)||(lastAccepted.DoubleValue!=candidate.DoubleValue)||(lastAccepted.StringValue!=candidate.StringValue)) {
+							lowestIndex=j;
+							lowest=candidate.Start;
 						}
 					}
 				}
-				if(icount>(-(1))) {
-					temp[count]=items[icount];
-					x=items[icount];
+				if(lowestIndex>(-(1))) {
+					selectedItems[count]=items[lowestIndex];
+					lastAccepted=items[lowestIndex];
 					count=(count + 1);
 				}
 			}
@@ -88,9 +88,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data {
 
 			// check if we have to skip the first interval...
 			if(count>1) {
-				TPGItem item1=temp[0];
-				TPGItem item2=temp[(count - 1)];
-				if((item1.BoolValue==item2.BoolValue)&&(item1.Int64Value==item2.Int64Value)&&(item1.DoubleValue==item2.DoubleValue)&&(item1.StringValue==item2.StringValue)) {
+				TPGItem firstItem=selectedItems[0];
+				TPGItem lastItem=selectedItems[(count - 1)];
+				if((firstItem.BoolValue==lastItem.BoolValue)&&(firstItem.Int64Value==lastItem.Int64Value)&&(firstItem.DoubleValue==lastItem.DoubleValue)&&(firstItem.StringValue==lastItem.StringValue)) {
 					start=1;
 				}
 			}
@@ -107,7 +107,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data {
 			int num_items_to_copy=result.Items.Length;
 			int pos=start;
 			for(int i=0;i<num_items_to_copy;i++) {
-				result.Items[i]=temp[pos];
+				result.Items[i]=selectedItems[pos];
 				pos=pos + 1;
 			}
 			return result;
@@ -118,12 +118,12 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data {
 		/// with src.
 		/// </summary>
 		public static void Assign(ref TPGValue dst, TPGValue src) {
-			TPGValue tmp=TPGValue.CreateWellDefined(src.Items,src.CurrentValues);
+			TPGValue copy=TPGValue.CreateWellDefined(src.Items,src.CurrentValues);
 			if(src.SpecialEvents!=null) {
-				tmp.SpecialEvents=new TPGItem[src.SpecialEvents.Length];
-				src.SpecialEvents.CopyTo(tmp.SpecialEvents,0);
+				copy.SpecialEvents=new TPGItem[src.SpecialEvents.Length];
+				src.SpecialEvents.CopyTo(copy.SpecialEvents,0);
 			}
-			dst=tmp;
+			dst=copy;
 		}
 
 		public TPGItem[] GetItemsCopy() {
@@ -591,8 +591,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Shared.Data {
 		/// </summary>
 		public override bool Equals(object obj) {
 			if(obj!=null && obj.GetType()==typeof(TPGValue)) {
-				TPGValue val=(TPGValue)(obj);
-				if(CompareItems(this.Items,val.Items,false) && CompareItems(this.SpecialEvents,val.SpecialEvents,true)) {
+				TPGValue other=(TPGValue)(obj);
+				if(CompareItems(this.Items,other.Items,false) && CompareItems(this.SpecialEvents,other.SpecialEvents,true)) {
 					return true;
 				}
 			}
