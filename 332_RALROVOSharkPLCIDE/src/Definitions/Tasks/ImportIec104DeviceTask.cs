@@ -384,27 +384,27 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         }
                     }
                     
-                    List<Iec104Prototype> localNewPrototypes2 = new List<Iec104Prototype>();
-                    List<Iec104Prototype> localUpdatedPrototypes2 = new List<Iec104Prototype>();
-                    List<Item> localUpdatedDataPoints2 = new List<Item>();
+                    List<Iec104Prototype> newPrototypesByVariable = new List<Iec104Prototype>();
+                    List<Iec104Prototype> updatedPrototypesByVariable = new List<Iec104Prototype>();
+                    List<Item> updatedDataPointsByVariable = new List<Item>();
                     for (int i = 0; i < prototypes.Length; i++)
                     {
                         if (variableMapping.TryGetValue((prototypes[i].MappedVariable.Reference, prototypes[i].Type), out var queue) &&
                             queue.Count > 0)
                         {
-                            localUpdatedDataPoints2.Add(queue.Dequeue());
-                            localUpdatedPrototypes2.Add(prototypes[i]);
+                            updatedDataPointsByVariable.Add(queue.Dequeue());
+                            updatedPrototypesByVariable.Add(prototypes[i]);
                         }
                         else
                         {
-                            localNewPrototypes2.Add(prototypes[i]);
+                            newPrototypesByVariable.Add(prototypes[i]);
                         }
                     }
 
-                    newPrototypes = localNewPrototypes2.ToArray();
+                    newPrototypes = newPrototypesByVariable.ToArray();
                     newDataPoints = new Item[newPrototypes.Length];
-                    updatedDataPoints = localUpdatedDataPoints2.ToArray();
-                    updatedPrototypes = localUpdatedPrototypes2.ToArray();
+                    updatedDataPoints = updatedDataPointsByVariable.ToArray();
+                    updatedPrototypes = updatedPrototypesByVariable.ToArray();
                     break;
                 // Any other mode adds every prototype as a new data point and updates none.
                 default:
