@@ -208,8 +208,8 @@ namespace RALROVO.Controls.Wpf.Adapters
             }
             DocumentLine startLine = doc.GetLineByOffset(startOffset);
             DocumentLine endLine = doc.GetLineByOffset(endOffset);
-            int num = endLine.LineNumber - startLine.LineNumber + 1;
-            if (num == 1)
+            int lineCount = endLine.LineNumber - startLine.LineNumber + 1;
+            if (lineCount == 1)
             {
                 int startOfTextOnTheLine = FindTextStart(doc, startLine);
                 if (startOfTextOnTheLine == -1)
@@ -247,7 +247,7 @@ namespace RALROVO.Controls.Wpf.Adapters
             DocumentLine localLine = null;
             try
             {
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < lineCount; i++)
                 {
                     DocumentLine lineWithTextOnIt = doc.GetLineByNumber(startLine.LineNumber + i);
                     int offsetOfaTextOnTheLine = FindTextStart(doc, lineWithTextOnIt);
@@ -304,11 +304,11 @@ namespace RALROVO.Controls.Wpf.Adapters
 
             // First it searches for a block comment that starts inside the selection; if none is
             // found, it searches backwards from the selection start.
-            Tuple<int, int> val = FindMultiComment(doc, startOffset, endOffset) ?? FindMultiComment(doc, startOffset);
-            if (val == null)
+            Tuple<int, int> blockComment = FindMultiComment(doc, startOffset, endOffset) ?? FindMultiComment(doc, startOffset);
+            if (blockComment == null)
                 return;
-            int finalOffset = val.Item1;
-            int endOf = val.Item2;
+            int finalOffset = blockComment.Item1;
+            int endOf = blockComment.Item2;
             // A block comment is removed only if it fully contains the selection, or lies fully
             // inside it. A block that only partly overlaps the selection is left alone.
             if (!(finalOffset <= startOffset && endOf >= endOffset) &&
@@ -318,11 +318,11 @@ namespace RALROVO.Controls.Wpf.Adapters
             doc.BeginUpdate();
             try
             {
-                doc.Remove(val.Item1, CommentStart.Length);
-                doc.Remove(val.Item2 - CommentStart.Length, CommentEnd.Length);
+                doc.Remove(blockComment.Item1, CommentStart.Length);
+                doc.Remove(blockComment.Item2 - CommentStart.Length, CommentEnd.Length);
 
-                textArea.Selection = Selection.Create(textArea, val.Item1, val.Item2 - CommentStart.Length);
-                textArea.Caret.Offset = val.Item2 - CommentStart.Length;
+                textArea.Selection = Selection.Create(textArea, blockComment.Item1, blockComment.Item2 - CommentStart.Length);
+                textArea.Caret.Offset = blockComment.Item2 - CommentStart.Length;
             }
             finally
             {
@@ -514,8 +514,8 @@ namespace RALROVO.Controls.Wpf.Adapters
             }
             DocumentLine startLine = doc.GetLineByOffset(startOffset);
             DocumentLine endLine = doc.GetLineByOffset(endOffset);
-            int num = endLine.LineNumber - startLine.LineNumber + 1;
-            if (num == 1)
+            int lineCount = endLine.LineNumber - startLine.LineNumber + 1;
+            if (lineCount == 1)
             {
                 int startOfTextOnTheLine = FindTextStart(doc, startLine);
                 if (startOfTextOnTheLine == -1)
@@ -556,7 +556,7 @@ namespace RALROVO.Controls.Wpf.Adapters
             DocumentLine localLine = null;
             try
             {
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < lineCount; i++)
                 {
                     DocumentLine lineWithTextOnIt = doc.GetLineByNumber(startLine.LineNumber + i);
                     int offsetOfaTextOnTheLine = FindTextStart(doc, lineWithTextOnIt);

@@ -137,12 +137,12 @@ namespace RALROVO.Controls.Wpf.Adapters
                 // unit is not locked. The two handlers subscribed below apply the same rule again.
                 editor.IsReadOnly = !EditingModes.Default.IsCurrent() || lockingObject.IsLocked;
 
-                var flag = StEditorSettingsProperties.ShowWhiteSpace.Get(SettingsService.Current.Settings);
-                editor.Options.ShowSpaces = flag;
-                editor.Options.ShowTabs = flag;
-                var flag2 = StEditorSettingsProperties.EnableHyperlinks.Get(SettingsService.Current.Settings);
-                editor.Options.EnableHyperlinks = flag2;
-                editor.Options.EnableEmailHyperlinks = flag2;
+                var showWhiteSpace = StEditorSettingsProperties.ShowWhiteSpace.Get(SettingsService.Current.Settings);
+                editor.Options.ShowSpaces = showWhiteSpace;
+                editor.Options.ShowTabs = showWhiteSpace;
+                var enableHyperlinks = StEditorSettingsProperties.EnableHyperlinks.Get(SettingsService.Current.Settings);
+                editor.Options.EnableHyperlinks = enableHyperlinks;
+                editor.Options.EnableEmailHyperlinks = enableHyperlinks;
                 FoldingManager foldingManager = null;
                 StLanguageFoldingStrategy foldingStrategy = null;
                 if (StEditorSettingsProperties.EnableFolding.Get(SettingsService.Current.Settings))
@@ -161,17 +161,17 @@ namespace RALROVO.Controls.Wpf.Adapters
 
                 Action<CodeEditorView> updateBookmarks = d =>
                 {
-                    List<IBookmark> list = new List<IBookmark>();
+                    List<IBookmark> bookmarks = new List<IBookmark>();
                     // Breakpoints are grouped by line, so a line holding several breakpoints still
                     // shows one bookmark.
-                    list.AddRange(d.CurrentBreakpoints.GroupBy(bp => bp.Line)
+                    bookmarks.AddRange(d.CurrentBreakpoints.GroupBy(bp => bp.Line)
                         .Select(bp => new BreakpointBookmark(bp)));
                     if (EditingModes.RemoteDebug.IsCurrent())
                     {
                         if (d.CurrentDebugLine.HasValue)
-                            list.Add(new CurrentPositionBookmark(d.CurrentDebugLine.Value));
+                            bookmarks.Add(new CurrentPositionBookmark(d.CurrentDebugLine.Value));
                     }
-                    bookmarkMargin.Bookmarks = list;
+                    bookmarkMargin.Bookmarks = bookmarks;
                 };
                 var bookmarksSubscription = new CompoundDisposable<IDisposable>(new IDisposable[]
                 {
