@@ -28,25 +28,25 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             bool isAllocatedPointsSupported = ControllerProperties.IgnorePoints.Get(controller);
             // Reads the summed count under the resources lock, since other deploy tasks may add
             // usage concurrently.
-            double num = ControllerProperties.HwResources.Get(controller).GetResourcesUnderLock(HwResourceType.SystemResources, "hwAllocationPointsCount", (HwResource res) => res.Count);
+            double allocatedPoints = ControllerProperties.HwResources.Get(controller).GetResourcesUnderLock(HwResourceType.SystemResources, "hwAllocationPointsCount", (HwResource res) => res.Count);
             // Rounded to the nearest percent, e.g. 81 of 100 points gives 81 and 995 of 1000 gives
             // 100.
-            int percents = (int)Math.Round(100.0 * num / hwCapabilitiesTotalPoints);
+            int percents = (int)Math.Round(100.0 * allocatedPoints / hwCapabilitiesTotalPoints);
             string message;
             string errorMessage;
             string reachedMessage;
             // Compares raw points, not the rounded percentage, so 1001 of 1000 is over even though
             // it shows 100%.
-            if (num > hwCapabilitiesTotalPoints)
+            if (allocatedPoints > hwCapabilitiesTotalPoints)
             {
                 if (isAllocatedPointsSupported)
                 {
-                    message = gt_sh.Format(_("You are over Hardware maximum allocated points - {0}% ({1} / {2})"), percents, num, hwCapabilitiesTotalPoints);
+                    message = gt_sh.Format(_("You are over Hardware maximum allocated points - {0}% ({1} / {2})"), percents, allocatedPoints, hwCapabilitiesTotalPoints);
                     DeployTask.EmitWarning(controller, null, message);
                     hwResources.AddMessage(HwResourceType.SystemResources, "hwAllocationPointsMessage", message);
                     return;
                 }
-                errorMessage = gt_sh.Format(_("You are over Hardware maximum allocated points - {0}% ({1} / {2})"), percents, num, hwCapabilitiesTotalPoints);
+                errorMessage = gt_sh.Format(_("You are over Hardware maximum allocated points - {0}% ({1} / {2})"), percents, allocatedPoints, hwCapabilitiesTotalPoints);
                 DeployTask.EmitError(controller, null, errorMessage);
                 hwResources.AddMessage(HwResourceType.SystemResources, "hwAllocationPointsMessage", errorMessage);
                 // Marks the deploy as failed; only this branch sets the flag.
@@ -54,17 +54,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             else if (percents == 100)
             {
-                reachedMessage = gt_sh.Format(_("You have reached maximum allocated points - {0}% ({1} / {2})"), percents, num, hwCapabilitiesTotalPoints);
+                reachedMessage = gt_sh.Format(_("You have reached maximum allocated points - {0}% ({1} / {2})"), percents, allocatedPoints, hwCapabilitiesTotalPoints);
                 hwResources.AddMessage(HwResourceType.SystemResources, "hwAllocationPointsMessage", reachedMessage);
             }
             else if (percents > 80 && percents < 100)
             {
-                string nearMessage = gt_sh.Format(_("You are near to maximal allocation points - {0}% ({1} / {2})"), percents, num, hwCapabilitiesTotalPoints);
+                string nearMessage = gt_sh.Format(_("You are near to maximal allocation points - {0}% ({1} / {2})"), percents, allocatedPoints, hwCapabilitiesTotalPoints);
                 hwResources.AddMessage(HwResourceType.SystemResources, "hwAllocationPointsMessage", nearMessage);
             }
             else
             {
-                string okMessage = gt_sh.Format(_("Hardware allocated points OK - {0}% ({1} / {2})"), percents, num, hwCapabilitiesTotalPoints);
+                string okMessage = gt_sh.Format(_("Hardware allocated points OK - {0}% ({1} / {2})"), percents, allocatedPoints, hwCapabilitiesTotalPoints);
                 hwResources.AddMessage(HwResourceType.SystemResources, "hwAllocationPointsMessage", okMessage);
             }
         }
