@@ -167,8 +167,8 @@ namespace RALROVO.NotificationLibrary.Base
       // silently filtered out.
       m_ResolverItemPathToItems = async (itemPath) =>
       {
-        var ret1 = await resolverItemPathToItems(itemPath.OfType<TItemPath>());
-        return ret1.OfType<IConditionEvalCtxDataItem>();
+        var resolvedItems = await resolverItemPathToItems(itemPath.OfType<TItemPath>());
+        return resolvedItems.OfType<IConditionEvalCtxDataItem>();
       };
 
       InitializeRatingsStore(statServerClient, statServerId, statServerContextData, statServerDataSource, statServerPassiveDataInterval);
@@ -1278,9 +1278,9 @@ namespace RALROVO.NotificationLibrary.Base
                 }
               }
 
-              Result r1 = new Result(returnResult ? ResultCodeType.Ok : ResultCodeType.Error, errorResult);
-              m_Logger.LogTrace($"ProcessAllGraphs ({GetLibraryType()})/{groupId}: {r1.ToString()}");
-              return r1;
+              Result processResult = new Result(returnResult ? ResultCodeType.Ok : ResultCodeType.Error, errorResult);
+              m_Logger.LogTrace($"ProcessAllGraphs ({GetLibraryType()})/{groupId}: {processResult.ToString()}");
+              return processResult;
             });
             if (groupProcessResult.ResultCodeType != ResultCodeType.Ok)
             {
