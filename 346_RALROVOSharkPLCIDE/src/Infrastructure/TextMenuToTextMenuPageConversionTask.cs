@@ -311,15 +311,15 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                     }
                 }
             }
-            foreach (var item in savedFiles)
+            foreach (var savedFile in savedFiles)
             {
                 // FileMode.Create truncates existing files, so each document is written in full. A
                 // null stream skips the write without any error.
-                item.Item1.PerformActionSafe(fs =>
+                savedFile.Item1.PerformActionSafe(fs =>
                 {
                     if (fs != null)
                     {
-                        item.Item2.Save(fs);
+                        savedFile.Item2.Save(fs);
                     }
                 }, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
             }
@@ -427,9 +427,9 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                     {
                         if (att.Name == nameRef)
                         {
-                            if (Int32.TryParse(att.Value, out var val) && val > refVal)
+                            if (Int32.TryParse(att.Value, out var defNumber) && defNumber > refVal)
                             {
-                                refVal = val;
+                                refVal = defNumber;
                             }
                         }
                     }
@@ -491,9 +491,9 @@ namespace RALROVO.SharkPLC.IDE.Infrastructure
                         .Select(attr => attr.Value)
                         .Where(path => path.EndsWith("hmiproj"))
                         .ToArray();
-                foreach (var item in items)
+                foreach (var projectPath in items)
                 {
-                    var fi = new FileInfo(Path.Combine(solution.Directory.FullName, item));
+                    var fi = new FileInfo(Path.Combine(solution.Directory.FullName, projectPath));
                     if (fi.Exists)
                     {
                         XDocument hmiProjDocument = null;
