@@ -534,9 +534,9 @@ namespace RALROVO.NotificationLibrary.Shared.Data
 
                     if(gi.Transitions != null)
                     {
-                        Tuple<bool, string> svr = this.GraphLevelValidator(gi.Transitions, isGraphRepetitive, overflowCheck);
-                        isValidResult &= svr.Item1;
-                        errorMessage += svr.Item2;
+                        Tuple<bool, string> subLevelResult = this.GraphLevelValidator(gi.Transitions, isGraphRepetitive, overflowCheck);
+                        isValidResult &= subLevelResult.Item1;
+                        errorMessage += subLevelResult.Item2;
                     }
                 }
             }
