@@ -74,16 +74,16 @@ namespace RALROVO.ApplicationModel.Data
                 // outside the lock, only once, on the thread that created the collection.
                 if (this.m_Children == null)
                 {
-                    bool flag = false;
+                    bool created = false;
                     lock (this)
                     {
                         if (this.m_Children == null)
                         {
                             this.CreateChildrenCollection();
-                            flag = true;
+                            created = true;
                         }
                     }
-                    if (flag)
+                    if (created)
                     {
                         this.OnChildrenCreated();
                     }
@@ -118,8 +118,8 @@ namespace RALROVO.ApplicationModel.Data
         }
         private void CreateChildrenCollection()
         {
-            TreeModel.TreeModelCollection<object> value = new TreeModel.TreeModelCollection<object>(this);
-            Interlocked.Exchange<IObservableList<object>>(ref this.m_Children, value);
+            TreeModel.TreeModelCollection<object> children = new TreeModel.TreeModelCollection<object>(this);
+            Interlocked.Exchange<IObservableList<object>>(ref this.m_Children, children);
         }
         protected virtual void OnChildrenCreated()
         {
