@@ -311,11 +311,11 @@ namespace RALROVO.DataModel.PropertyGridViews
             {
                 foreach (var validation in PropertyValidationAttribute.GetValidationFor(TargetProperty(target)))
                 {
-                    int flag = validation.Validate(target);
-                    if (flag != 0)
+                    int errorCode = validation.Validate(target);
+                    if (errorCode != 0)
                     {
-                        ErrorInfo = validation.GetErrorInfo(flag);
-                        return flag;
+                        ErrorInfo = validation.GetErrorInfo(errorCode);
+                        return errorCode;
                     }
                 }
             }
