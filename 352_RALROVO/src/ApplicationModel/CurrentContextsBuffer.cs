@@ -116,13 +116,13 @@ namespace RALROVO.ApplicationModel
 			// different flag.
 			m_UsedFlags[freeFlag - 1] = true;
 
-			foreach (var c in contexts)
+			foreach (var context in contexts)
 			{
-				m_Contexts.Add(c);
+				m_Contexts.Add(context);
 				m_Flags.Add(freeFlag);
 			}
 
-			IDisposable d = new ActionDisposable(() =>
+			IDisposable undo = new ActionDisposable(() =>
 			{
 				// Walks backwards so RemoveAt does not shift entries not yet visited.
 				for (int i = m_Flags.Count - 1; i >= 0; i--)
@@ -136,7 +136,7 @@ namespace RALROVO.ApplicationModel
 				m_UsedFlags[freeFlag - 1] = false;
 			});
 
-			return d;
+			return undo;
 		}
 
 		public IDisposable MakeCurrentImpl(IEnumerable<ActivityContextBase> contexts)
@@ -174,9 +174,9 @@ namespace RALROVO.ApplicationModel
 				// their original flags, appended after anything added meanwhile.
 				for (int i = 0; i < oldContexts.Length; i++)
 				{
-					var c = Thread.VolatileRead(ref oldContexts[i].m_ActivationCount);
+					var activationCount = Thread.VolatileRead(ref oldContexts[i].m_ActivationCount);
 
-					if (c > 0)
+					if (activationCount > 0)
 					{
 						m_Contexts.Add(oldContexts[i]);
 						m_Flags.Add(oldFlags[i]);
