@@ -1484,11 +1484,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor
             new TemporaryPropertyDefinition<bool, object>(
                 $"Temporary.{typeof(GadgetProperties).FullName}.UseTargetDeviceRTC",
                 target => VariableProperty.Get(target) is DeviceRTCLink,
-                (obj, value) =>
+                (target, value) =>
                 {
                     // Only gadgets are handled. For any other target the set does nothing, so the
                     // flag keeps reading from whatever Variable holds.
-                    if (obj is GadgetBase gadget)
+                    if (target is GadgetBase gadget)
                     {
                         // Setting the value it already has returns early. Without this, setting
                         // false on a gadget bound to an ordinary variable would clear that binding
