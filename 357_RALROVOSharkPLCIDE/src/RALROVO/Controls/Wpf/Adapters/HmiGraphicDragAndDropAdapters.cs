@@ -200,11 +200,11 @@ namespace RALROVO.Controls.Wpf.Adapters
                                 return;
 
                             editorView.ReclaimFocus   = page;
-                            var switchedPage1 = page;
+                            var switchedPage = page;
                         
                             // Only one page stays selected: every other selected page is
                             // deselected before this one is selected.
-                            foreach (var p in editorView.Pages.Where(p => p.IsSelected && p != switchedPage1))
+                            foreach (var p in editorView.Pages.Where(p => p.IsSelected && p != switchedPage))
                                 p.IsSelected = false;
 
                             page.IsSelected = true;
@@ -351,29 +351,29 @@ namespace RALROVO.Controls.Wpf.Adapters
                     if (m_Element == null)
                         return;
 
-                    var p = m_Page;
+                    var page = m_Page;
 
                     var dispatcher = m_Element.Dispatcher;
 
                     dispatcher?.InvokeAsync(() =>
                     {
-                        if (p == null)
+                        if (page == null)
                             return;
 
-                        var currentEditor = p.Editor;
+                        var currentEditor = page.Editor;
 
                         if (currentEditor == null)
                             return;
 
-                        currentEditor.ReclaimFocus = p;
+                        currentEditor.ReclaimFocus = page;
 
                         VisualTreeHelpers.FindVisualParent<TabControl>(m_Element);
 
-                        foreach (var page1 in currentEditor.Pages.Where(t => t.IsSelected && t != p))
-                            page1.IsSelected = false;
+                        foreach (var otherPage in currentEditor.Pages.Where(t => t.IsSelected && t != page))
+                            otherPage.IsSelected = false;
 
-                        p.IsSelected = true;
-                        currentEditor.ReclaimFocus = p;
+                        page.IsSelected = true;
+                        currentEditor.ReclaimFocus = page;
                     });
                 }
             }
