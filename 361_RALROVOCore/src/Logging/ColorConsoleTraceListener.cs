@@ -97,26 +97,26 @@ namespace RALROVO.Core.Logging
 
 				sb.Append(" - ");
 
-				var str = format == null ? "" : args == null ? format : string.Format(format, args);
+				var message = format == null ? "" : args == null ? format : string.Format(format, args);
 
-				var str2 = new StringBuilder(str);
+				var indentedMessage = new StringBuilder(message);
 
 				// Each break (\r\n, \n\r, \n or \r) becomes one newline plus spaces as wide as the
 				// prefix, so continuation lines sit under the message. Mapping to \0 first keeps
 				// \r\n from counting as two breaks. A \0 already in the message also becomes a
 				// break.
-				if (str.Contains("\r") || str.Contains("\n"))
+				if (message.Contains("\r") || message.Contains("\n"))
 				{
-					str2.Replace("\r\n", "\0");
-					str2.Replace("\n\r", "\0");
-					str2.Replace("\n", "\0");
-					str2.Replace("\r", "\0");
-					str2.Replace("\0", Environment.NewLine + new string(' ', sb.Length));
-					sb.Append(str2);
+					indentedMessage.Replace("\r\n", "\0");
+					indentedMessage.Replace("\n\r", "\0");
+					indentedMessage.Replace("\n", "\0");
+					indentedMessage.Replace("\r", "\0");
+					indentedMessage.Replace("\0", Environment.NewLine + new string(' ', sb.Length));
+					sb.Append(indentedMessage);
 				}
 				else
 				{
-					sb.Append(str);
+					sb.Append(message);
 				}
 
 				sb.Append("\r\n");
