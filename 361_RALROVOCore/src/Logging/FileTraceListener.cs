@@ -233,23 +233,23 @@ namespace RALROVO.Core.Logging
 					sb.AppendFormat("REQ[{0}], ", reqIdObj);
 			}
 
-			var str = format == null ? "" : args == null ? format : string.Format(format, args);
+			var message = format == null ? "" : args == null ? format : string.Format(format, args);
 
-			var str2 = new StringBuilder(str);
+			var indentedMessage = new StringBuilder(message);
 
 			// Continuation lines are indented to the prefix width, including any REQ field.
-			if (str.Contains("\r") || str.Contains("\n"))
+			if (message.Contains("\r") || message.Contains("\n"))
 			{
-				str2.Replace("\r\n", "\0");
-				str2.Replace("\n\r", "\0");
-				str2.Replace("\n", "\0");
-				str2.Replace("\r", "\0");
-				str2.Replace("\0", Environment.NewLine + new string(' ', sb.Length));
-				sb.Append(str2);
+				indentedMessage.Replace("\r\n", "\0");
+				indentedMessage.Replace("\n\r", "\0");
+				indentedMessage.Replace("\n", "\0");
+				indentedMessage.Replace("\r", "\0");
+				indentedMessage.Replace("\0", Environment.NewLine + new string(' ', sb.Length));
+				sb.Append(indentedMessage);
 			}
 			else
 			{
-				sb.Append(str);
+				sb.Append(message);
 			}
 
 			sb.Append("\r\n");
