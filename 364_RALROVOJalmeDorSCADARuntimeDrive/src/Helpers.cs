@@ -77,13 +77,13 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                 path = device.Name;
             }
 
-            var list = new List<int>();
+            var objectIds = new List<int>();
 
-            if (GetObjectList(client, device, RootObject, PropertyId, ref list))
+            if (GetObjectList(client, device, RootObject, PropertyId, ref objectIds))
             {
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < objectIds.Count; i++)
                 {
-                    int objId = list[i];
+                    int objId = objectIds[i];
 
                     BacnetObject type = (BacnetObject)(objId >> 22);
 
@@ -167,10 +167,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                         // A one-element list can come back as a plain int instead of a list.
                         if (result.GetType() == typeof(List<object>))
                         {
-                            var list = (List<object>)result;
-                            for (int i = 0; i < list.Count; i++)
+                            var ids = (List<object>)result;
+                            for (int i = 0; i < ids.Count; i++)
                             {
-                                objects.Add((int)list[i]);
+                                objects.Add((int)ids[i]);
                             }
                             return true;
                         }
@@ -186,26 +186,26 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                 case BacnetSegmentation.Receive:
                 case BacnetSegmentation.NoSegmentation:
                     {
-                        object result2 = client.ReadPropertyValue(new BacnetFullAddress(device, rootObject, propertyId,
+                        object lengthResult = client.ReadPropertyValue(new BacnetFullAddress(device, rootObject, propertyId,
                             BacnetValueType.Null, typeof(int), 0));
 
-                        if ((result2 != null) && (result2.GetType() == typeof(int)))
+                        if ((lengthResult != null) && (lengthResult.GetType() == typeof(int)))
                         {
-                            int length = (int)result2;
+                            int length = (int)lengthResult;
 
-                            BacnetFullAddress address2 = new BacnetFullAddress(device, rootObject, propertyId,
+                            BacnetFullAddress elementAddress = new BacnetFullAddress(device, rootObject, propertyId,
                                 BacnetValueType.Null, typeof(int), 1);
 
                             // Elements that fail to read or are not ints are skipped, and the
                             // method still returns true.
                             for (int i = 1; i <= length; i++)
                             {
-                                address2.ArrayIndex = i;
-                                object result3 = client.ReadPropertyValue(address2);
+                                elementAddress.ArrayIndex = i;
+                                object elementResult = client.ReadPropertyValue(elementAddress);
 
-                                if ((result3 != null) && (result3.GetType() == typeof(int)))
+                                if ((elementResult != null) && (elementResult.GetType() == typeof(int)))
                                 {
-                                    objects.Add((int)result3);
+                                    objects.Add((int)elementResult);
                                 }
                             }
 
@@ -225,9 +225,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
             infos.PropertyId = name ? BacnetProperty.ObjectName : BacnetProperty.Description;
             infos.InterpretAs = typeof(string);
 
-            string str = (string)client.ReadPropertyValue(infos);
+            string nameOrDescription = (string)client.ReadPropertyValue(infos);
 
-            return str;
+            return nameOrDescription;
         }
 
         /// <summary>
@@ -453,26 +453,26 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
                 {
                     // Every request uses the same device, so the first request's address selects
                     // the only result entry.
-                    ObjectsPropertiesDevice objects2 = result[props[0].NetworkAddress];
-                    Dictionary<string, int> list2 = new Dictionary<string, int>();
+                    ObjectsPropertiesDevice deviceObjects = result[props[0].NetworkAddress];
+                    Dictionary<string, int> nameMap = new Dictionary<string, int>();
 
                     for (int i = 0; i < objects.Count; i++)
                     {
                         int objId = (int)objects[i];
-                        if (!objects2.ContainsKey(objId))
+                        if (!deviceObjects.ContainsKey(objId))
                         {
                             continue;
                         }
-                        string name = (string)objects2[objId][BacnetProperty.ObjectName].Value;
+                        string name = (string)deviceObjects[objId][BacnetProperty.ObjectName].Value;
                         if (name == null)
                         {
                             continue;
                         }
                         // A duplicate object name makes Add throw.
-                        list2.Add(name, objId);
+                        nameMap.Add(name, objId);
                     }
 
-                    return list2;
+                    return nameMap;
                 }
             }
 
