@@ -92,9 +92,9 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 						// Regex.Escape runs, then "_" becomes "." and "%" becomes ".*", and only
 						// then are the placeholders turned back into literals. For example,
 						// "ab/_c%" becomes ^ab_c.*$.
-						string str1 = Regex.Escape(filterItem.Value.Replace("/_", tr_UnderScore).Replace("/%", tr_Percent));
-						string str2 = string.Format("^{0}$", str1.Replace('_', '.').Replace(tr_UnderScore, "_").Replace("%", ".*").Replace(tr_Percent, "%"));
-						Regex regex = new Regex(str2, RegexOptions.IgnoreCase);
+						string escapedValue = Regex.Escape(filterItem.Value.Replace("/_", tr_UnderScore).Replace("/%", tr_Percent));
+						string pattern = string.Format("^{0}$", escapedValue.Replace('_', '.').Replace(tr_UnderScore, "_").Replace("%", ".*").Replace(tr_Percent, "%"));
+						Regex regex = new Regex(pattern, RegexOptions.IgnoreCase);
 						// The regex is anchored and ignores case, so the whole text must match. A
 						// null field value never matches.
 						predicates.Add(new Predicate<T>((x) => { var y = field.GetValue(x); return y != null && regex.IsMatch(y.ToString()); }));
@@ -185,7 +185,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 							continue;
 						}
 						string operationEnum = filterItem.Value.StartsWith("=") || filterItem.Value.StartsWith(">") || filterItem.Value.StartsWith("<") || filterItem.Value.StartsWith("!=") ? filterItem.Value.Substring(0, filterItem.Value.IndexOf(' ')) : "=";
-						string value2 = filterItem.Value.Substring(filterItem.Value.IndexOf(' ') + 1);
+						string value2Enum = filterItem.Value.Substring(filterItem.Value.IndexOf(' ') + 1);
 						bool okQ = false;
 
 						long value2EnumLong = 0;
@@ -202,7 +202,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 								// Enum.Parse accepts either a member name or a numeric string. The
 								// comparison is then made on the underlying integer value, so "<"
 								// and ">" follow the numeric order of the enum.
-								object objValue = Enum.Parse(fieldType, value2);
+								object objValue = Enum.Parse(fieldType, value2Enum);
 								Type underlyingType = Enum.GetUnderlyingType(objValue.GetType());
 								// Only int, long, uint and ulong underlying types are handled. Any
 								// other underlying type leaves okQ false, and no predicate is
@@ -224,7 +224,7 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 							}
 							catch
 							{
-								logger.LogWarning($"Value in filter can not be parsed to Enum (Exception). Value: {value2}, Name: {typeAndName.Item2}, Type: {fieldType}");
+								logger.LogWarning($"Value in filter can not be parsed to Enum (Exception). Value: {value2Enum}, Name: {typeAndName.Item2}, Type: {fieldType}");
 							}
 
 							if (okQ==true)
@@ -274,12 +274,12 @@ namespace RALROVO.Domain2.Store.MariaDB.DbTableCache
 							}
 							else
 							{
-								logger.LogWarning($"Value in filter can not be parsed to Enum (valueFound). Value: {value2}, Name: {typeAndName.Item2}, Type: {fieldType}");
+								logger.LogWarning($"Value in filter can not be parsed to Enum (valueFound). Value: {value2Enum}, Name: {typeAndName.Item2}, Type: {fieldType}");
 							}
 						}
 						else
 						{
-							logger.LogWarning($"Value in filter can not be parsed to Enum because field is not enum. Value: {value2}, Name: {typeAndName.Item2}, Type: {fieldType}");
+							logger.LogWarning($"Value in filter can not be parsed to Enum because field is not enum. Value: {value2Enum}, Name: {typeAndName.Item2}, Type: {fieldType}");
 						}
 						break;
 
