@@ -82,22 +82,22 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 			// null.
 			if (Type.TypeId != 0)
 			{
-				m_CompatiblePrototypes = DevicePrototypeFactory.Current.GetDevicesWithVersion(KbusProtocol.Key, delegate (Item y)
+				m_CompatiblePrototypes = DevicePrototypeFactory.Current.GetDevicesWithVersion(KbusProtocol.Key, delegate (Item prototype)
 				{
-					if (DeviceProperties.DeviceParameters.Get(y) is KbusDeviceParameters kbusDeviceParameters)
+					if (DeviceProperties.DeviceParameters.Get(prototype) is KbusDeviceParameters kbusDeviceParameters)
 					{
 						KbusSeries series = KbusDeviceParameters.DeviceSeriesProperty.Get(kbusDeviceParameters);
 						// Type id and variant must match. The series must match too, unless either
 						// side is UnknownOrDontCare (KS0000), which acts as a wildcard.
-						bool flag = KbusDeviceParameters.DeviceTypeIdProperty.Get(kbusDeviceParameters) == Type.TypeId && KbusDeviceParameters.DeviceVariant2Property.Get(kbusDeviceParameters) == Type.Variant && (series == Type.Series || series == KbusSeries.UnknownOrDontCare || Type.Series == KbusSeries.UnknownOrDontCare);
+						bool compatible = KbusDeviceParameters.DeviceTypeIdProperty.Get(kbusDeviceParameters) == Type.TypeId && KbusDeviceParameters.DeviceVariant2Property.Get(kbusDeviceParameters) == Type.Variant && (series == Type.Series || series == KbusSeries.UnknownOrDontCare || Type.Series == KbusSeries.UnknownOrDontCare);
 						// For variant 9 the extended variant must also match the prototype's
 						// device variant.
-						if (flag && Type.Variant == 9)
+						if (compatible && Type.Variant == 9)
 						{
-							flag = flag && KbusDeviceParameters.DeviceVariantProperty.Get(kbusDeviceParameters) == Type.VariantExtended;
+							compatible = compatible && KbusDeviceParameters.DeviceVariantProperty.Get(kbusDeviceParameters) == Type.VariantExtended;
 						}
 
-						return flag;
+						return compatible;
 					}
 
 					return false;
