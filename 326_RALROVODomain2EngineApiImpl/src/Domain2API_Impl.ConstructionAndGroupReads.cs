@@ -486,7 +486,7 @@ IncludeExceptionDetailInFaults = true)]
 						Result__HasValue = true,
 						Result__Value = new GetGroupInfoResponsePayload
 						{
-							GroupInfoSelectGridResult_Rows = sourceGroupList.ConvertAll(_ => this.CreateNewGroupInfoWithOnlyBaseDataAndFakeItToNativeDomainOfCallingUser(_, null, ownerInfoBase.OwnerContext_Domain)),
+							GroupInfoSelectGridResult_Rows = sourceGroupList.ConvertAll(groupInfo => this.CreateNewGroupInfoWithOnlyBaseDataAndFakeItToNativeDomainOfCallingUser(groupInfo, null, ownerInfoBase.OwnerContext_Domain)),
 							LogicExit = new LogicExit { ExitCode = (ulong)LogicExit.LogicExitCodeKeys.LogicSuccess, ExitMessage = "Show Groups successfully done" }
 						},
 					};
@@ -590,23 +590,23 @@ IncludeExceptionDetailInFaults = true)]
                                                                          Result__Value = new GetGroupUsersAndGroupsResponsePayload
                                                                          {
                                                                              GroupInfo = groupInfoOnFE,
-                                                                             UserInfoBaseList_External = foreignDomainUserInfoBaseSimpleList.ConvertAll(_ => this.CreateNewUserBaseInfoWithOnlyBaseDataAndFakeItToNativeDomainOfCallingUser(_, null, null)),
-                                                                             UserInfoBaseList_Internal = nativeDomainUserInfoBaseSimpleList.ConvertAll(_ => this.CreateNewUserBaseInfoWithOnlyBaseDataAndFakeItToNativeDomainOfCallingUser(_, nativeDomainUserInfoRoleInDomainOfCallingUser, null)), // pokud se bude pouzivat tato metoda jinde, tak bud tato vlastnos brat z DB nebo to neposialt na FE !
-                                                                             ParrentGroupInfoBaseSimpleList = sourceGroupList[0].GroupInfoBaseSimpleList_Realy.ConvertAll(y => new GroupInfo
+                                                                             UserInfoBaseList_External = foreignDomainUserInfoBaseSimpleList.ConvertAll(userInfo => this.CreateNewUserBaseInfoWithOnlyBaseDataAndFakeItToNativeDomainOfCallingUser(userInfo, null, null)),
+                                                                             UserInfoBaseList_Internal = nativeDomainUserInfoBaseSimpleList.ConvertAll(userInfo => this.CreateNewUserBaseInfoWithOnlyBaseDataAndFakeItToNativeDomainOfCallingUser(userInfo, nativeDomainUserInfoRoleInDomainOfCallingUser, null)), // pokud se bude pouzivat tato metoda jinde, tak bud tato vlastnos brat z DB nebo to neposialt na FE !
+                                                                             ParrentGroupInfoBaseSimpleList = sourceGroupList[0].GroupInfoBaseSimpleList_Realy.ConvertAll(groupInfo => new GroupInfo
                                                                              {
-                                                                                 GroupDetail = y.GroupDetail,
-                                                                                 Guid = y.Guid,
-                                                                                 DomainInfoRole = y.DomainInfoRole == null
+                                                                                 GroupDetail = groupInfo.GroupDetail,
+                                                                                 Guid = groupInfo.Guid,
+                                                                                 DomainInfoRole = groupInfo.DomainInfoRole == null
                                                                                      ? null
-                                                                                     : new DomainInfoRole { Role = y.DomainInfoRole.Role, Guid = ownerInfoBase.OwnerContext_Domain, DomainInfo = new DomainInfoDetail { Guid = ownerInfoBase.OwnerContext_Domain } }
+                                                                                     : new DomainInfoRole { Role = groupInfo.DomainInfoRole.Role, Guid = ownerInfoBase.OwnerContext_Domain, DomainInfo = new DomainInfoDetail { Guid = ownerInfoBase.OwnerContext_Domain } }
                                                                              }).OrderBy(x => x.GroupDetail.FullyQualifiedName).ToList(),
-                                                                             ChildGroupInfoBaseSimpleList = sourceGroupList[0].GroupInfoBaseSimpleList_Ref.ConvertAll(y => new GroupInfo
+                                                                             ChildGroupInfoBaseSimpleList = sourceGroupList[0].GroupInfoBaseSimpleList_Ref.ConvertAll(groupInfo => new GroupInfo
                                                                              {
-                                                                                 GroupDetail = y.GroupDetail,
-                                                                                 Guid = y.Guid,
-                                                                                 DomainInfoRole = y.DomainInfoRole == null
+                                                                                 GroupDetail = groupInfo.GroupDetail,
+                                                                                 Guid = groupInfo.Guid,
+                                                                                 DomainInfoRole = groupInfo.DomainInfoRole == null
                                                                                      ? null
-                                                                                     : new DomainInfoRole { Role = y.DomainInfoRole.Role, Guid = ownerInfoBase.OwnerContext_Domain, DomainInfo = new DomainInfoDetail { Guid = ownerInfoBase.OwnerContext_Domain } }
+                                                                                     : new DomainInfoRole { Role = groupInfo.DomainInfoRole.Role, Guid = ownerInfoBase.OwnerContext_Domain, DomainInfo = new DomainInfoDetail { Guid = ownerInfoBase.OwnerContext_Domain } }
                                                                              }).OrderBy(x => x.GroupDetail.FullyQualifiedName).ToList(),
                                                                              LogicExit = new LogicExit { ExitCode = (ulong)LogicExit.LogicExitCodeKeys.LogicSuccess, ExitMessage = "Show Group Users and Groups successfully done" }
                                                                          }
