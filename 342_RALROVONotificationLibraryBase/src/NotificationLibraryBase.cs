@@ -337,12 +337,12 @@ namespace RALROVO.NotificationLibrary.Base
 
         if (doItImmediately)
         {
-          var r = await AddOrReplaceGroupImmediately_Internal(groupFromOutside, utcTimeBorderForSkippingActions);
-          if (r.ResultCodeType == ResultCodeType.Ok)
+          var addResult = await AddOrReplaceGroupImmediately_Internal(groupFromOutside, utcTimeBorderForSkippingActions);
+          if (addResult.ResultCodeType == ResultCodeType.Ok)
           {
             return result;
           }
-          return r;
+          return addResult;
         }
         else
         {
