@@ -183,8 +183,8 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                         BasicTpgValue basicTpgValue = (BasicTpgValue)value;
                         // The schedule holds at most 42 entries of 4 bytes each (168 bytes from
                         // offset); extra week items are dropped.
-                        int num = Math.Min(42, basicTpgValue.WeekItems.Length);
-                        for (int j = 0; j < num; j++)
+                        int usedSlots = Math.Min(42, basicTpgValue.WeekItems.Length);
+                        for (int j = 0; j < usedSlots; j++)
                         {
                             // Start time is stored as whole minutes from the beginning of the week
                             // in 16 bits; fractional minutes are truncated.
@@ -193,10 +193,10 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                         }
                         // Unused slots are padded with start time 0xFFFF and value 0, which
                         // ParseValue reads as the end of the schedule.
-                        for (; num < 42; num++)
+                        for (; usedSlots < 42; usedSlots++)
                         {
-                            BEConverter.SetUint16ToBuffer(buffer, offset + 4 * num, ushort.MaxValue);
-                            BEConverter.SetUint16ToBuffer(buffer, offset + 4 * num + 2, 0);
+                            BEConverter.SetUint16ToBuffer(buffer, offset + 4 * usedSlots, ushort.MaxValue);
+                            BEConverter.SetUint16ToBuffer(buffer, offset + 4 * usedSlots + 2, 0);
                         }
                         break;
                     }
@@ -301,7 +301,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                     }
                 case ElementType.BASIC_INT_TPG:
                     {
-                        int num = 0;
+                        int itemCount = 0;
                         // This scan and the item reads below start at offset, where the schedule
                         // is expected.
                         for (int i = offset; i < data.Length; i += 4)
@@ -313,10 +313,10 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                             {
                                 break;
                             }
-                            num++;
+                            itemCount++;
                         }
-                        BasicTpgValueItem[] array = new BasicTpgValueItem[num];
-                        for (int j = 0; j < num; j++)
+                        BasicTpgValueItem[] weekItems = new BasicTpgValueItem[itemCount];
+                        for (int j = 0; j < itemCount; j++)
                         {
                             BasicTpgValueItem basicTpgValueItem = default;
                             basicTpgValueItem.StartTime = TimeSpan.FromMinutes(BEConverter.GetUint16FromBuffer(data, offset + 4 * j));
@@ -326,11 +326,11 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                             // false.
                             basicTpgValueItem.Float32Value = basicTpgValueItem.Int16Value;
                             basicTpgValueItem.BoolValue = basicTpgValueItem.Int16Value > 0;
-                            array[j] = basicTpgValueItem;
+                            weekItems[j] = basicTpgValueItem;
                         }
                         // No valid entries yields the shared Empty value rather than a new
                         // instance with a zero-length array.
-                        if (num == 0)
+                        if (itemCount == 0)
                         {
                             result = BasicTpgValue.Empty;
                         }
@@ -338,7 +338,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                         {
                             result = new BasicTpgValue
                             {
-                                WeekItems = array
+                                WeekItems = weekItems
                             };
                         }
                         break;
