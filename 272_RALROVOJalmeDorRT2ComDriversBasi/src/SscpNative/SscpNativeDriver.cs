@@ -141,8 +141,8 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 // the parser, so each segment's request and reply stay within one message.
                 for (segment = readGroup.GetNextSegment((int)this.m_Parser.MaxServerDataSize); segment != null; segment = readGroup.GetNextSegment((int)this.m_Parser.MaxServerDataSize))
                 {
-                    bool flag = false;
-                    IEnumerable<RawHiLoValue> enumerable = null;
+                    bool readViaFile = false;
+                    IEnumerable<RawHiLoValue> values = null;
                     List<VariableDefinition> vardefinition;
                     // The variable list of a segment shrinks as unknown variables are masked out;
                     // the loop resends until the reply no longer reports missing variables or the
@@ -154,7 +154,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                         await this.ReceiveResponseAsync();
                         try
                         {
-                            this.m_Parser.ProcessReadVariablesDirectly(this.m_ReadBuffer, 0, readGroup.TransferFlags, vardefinition, out timeStamp, out enumerable);
+                            this.m_Parser.ProcessReadVariablesDirectly(this.m_ReadBuffer, 0, readGroup.TransferFlags, vardefinition, out timeStamp, out values);
                         }
                         catch (SscpNoSuchVariable ex)
                         {
@@ -168,28 +168,28 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                             // reply, so the loop stops and the data is fetched from the
                             // "/var/direct" file instead.
                             if (ex.ErrorCode == ErrorCodes.NoDirectRamAccess)
-                                flag = true;
+                                readViaFile = true;
                             else
                                 throw;
                         }
 
-                        if (segment.IsNoSuchVariableErrorSolved() || flag)
+                        if (segment.IsNoSuchVariableErrorSolved() || readViaFile)
                             break;
                     }
 
-                    if (flag)
+                    if (readViaFile)
                     {
                         using (MemoryStream ms = new MemoryStream())
                         {
                             await this.ReceiveDataViaFileTransferAsync("/var/direct", (Stream)ms, 0);
-                            this.m_Parser.RetrieveData(ms.ToArray(), 0, segment.GetVardefinition(), readGroup.TransferFlags, out timeStamp, out enumerable);
+                            this.m_Parser.RetrieveData(ms.ToArray(), 0, segment.GetVardefinition(), readGroup.TransferFlags, out timeStamp, out values);
                         }
                     }
 
                     // If every attempt ended with an unknown-variable error and no data, the
                     // elements of this segment are left unchanged.
-                    if (enumerable != null)
-                        segment.UpdateElements(new List<RawHiLoValue>(enumerable));
+                    if (values != null)
+                        segment.UpdateElements(new List<RawHiLoValue>(values));
                 }
             }
         }
@@ -448,13 +448,13 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
             // Login starts at protocol version 22 and steps down by one each time the controller
             // answers with a protocol-version error, stopping at 1; any other error, or a version
             // error at 1, is rethrown.
-            byte i = (byte)22;
-            while (i > (byte)0)
+            byte version = (byte)22;
+            while (version > (byte)0)
             {
                 try
                 {
-                    int num = this.m_Parser.CreateLoginMessage(this.m_WriteBuffer, 0, device.User, device.Password, device.ProxyId, i);
-                    await this.m_Channel.WriteAsync(this.m_WriteBuffer, 0, num);
+                    int length = this.m_Parser.CreateLoginMessage(this.m_WriteBuffer, 0, device.User, device.Password, device.ProxyId, version);
+                    await this.m_Channel.WriteAsync(this.m_WriteBuffer, 0, length);
                     await this.ReceiveResponseAsync();
                     // A login response that is processed without error but reports failure ends
                     // the attempt at once with false; the version is only lowered on the
@@ -463,10 +463,9 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.SscpNative
                 }
                 catch (SscpErrorException ex)
                 {
-                    if (ex.ErrorCode == ErrorCodes.InvalidVersion && i > (byte)1)
+                    if (ex.ErrorCode == ErrorCodes.InvalidVersion && version > (byte)1)
                     {
-                        byte num = i;
-                        i = (byte)((uint)num - 1U);
+                        version--;
                     }
                     else
                         throw;
