@@ -446,7 +446,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
         #region Events
 
-        private void StateMappingView_PropertyChanged(object s, PropertyChangedEventArgs e) => OnCurrentItemPropertyChanged(s, e);
+        private void StateMappingView_PropertyChanged(object sender, PropertyChangedEventArgs e) => OnCurrentItemPropertyChanged(sender, e);
 
         #endregion
 
