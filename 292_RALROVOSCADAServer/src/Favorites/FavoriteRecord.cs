@@ -76,23 +76,23 @@ namespace RALROVO.SCADA.Server.Favorites
 
         public override bool Equals(Object obj)
         {
-            FavoriteRecord obj2 = obj as FavoriteRecord;
-            if (obj2 == null)
+            FavoriteRecord other = obj as FavoriteRecord;
+            if (other == null)
                 return false;
 
             // Equal counts, plus every key here being found in the other with the same value,
             // means both records hold the same key set.
-            if (obj2.m_Dict.Count != m_Dict.Count)
+            if (other.m_Dict.Count != m_Dict.Count)
                 return false;
 
-            foreach (KeyValuePair<string, string> item1 in m_Dict)
+            foreach (KeyValuePair<string, string> entry in m_Dict)
             {
                 string value;
-                if (!obj2.m_Dict.TryGetValue(item1.Key, out value))
+                if (!other.m_Dict.TryGetValue(entry.Key, out value))
                     return false;
 
                 // Ordinal string comparison, so a null value matches only null.
-                if (item1.Value != value)
+                if (entry.Value != value)
                     return false;
             }
 
