@@ -82,7 +82,7 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                     // The three handlers cover a single add, a single remove and a reset of
                     // Children.
                     m_Subscription = Children.AddCollectionChangedHandler(
-                        x => 
+                        added => 
                         {
                             // Children are in the flat view only while this node is expanded, so
                             // changes are mirrored only then.
@@ -90,18 +90,18 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
                             {
                                 VariableGuidFromAlvoTixProjDialog root = ((IChild<object>)this).GetPredecessor<VariableGuidFromAlvoTixProjDialog>();
                                 if(root != null)
-                                    ((VariableItemView)x).AddSelfAndVisibleChildren(root);
+                                    ((VariableItemView)added).AddSelfAndVisibleChildren(root);
                             }
                             m_ChildrenSnapshot = Children.Cast<VariableItemView>().ToList();
                             RaisePropertyChanged("IsExpandable");
                         },
-                        x =>
+                        removed =>
                         {
                             if(IsExpanded)
                             {
                                 VariableGuidFromAlvoTixProjDialog root = ((IChild<object>)this).GetPredecessor<VariableGuidFromAlvoTixProjDialog>();
                                 if(root != null)
-                                    ((VariableItemView)x).RemoveSelfAndVisibleChildren(root);
+                                    ((VariableItemView)removed).RemoveSelfAndVisibleChildren(root);
                             }
                             m_ChildrenSnapshot = Children.Cast<VariableItemView>().ToList();
                             if(IsExpandable)
