@@ -70,9 +70,9 @@ public class TextParserGroupAddress : IntegrationGroupAddress
     {
         var endianness = Image.Endianness;
         base.Read(br, partInfo);
-        var evaluatorTypeLong = GenericBitConverter.ReadUInt8(endianness, br);
-        TextEvaluatorType evaluatorType = (TextEvaluatorType)(evaluatorTypeLong);
-        EvaluatorType = (TextEvaluatorType)evaluatorTypeLong;
+        var evaluatorTypeRaw = GenericBitConverter.ReadUInt8(endianness, br);
+        TextEvaluatorType evaluatorType = (TextEvaluatorType)(evaluatorTypeRaw);
+        EvaluatorType = (TextEvaluatorType)evaluatorTypeRaw;
         FormulaId = GenericBitConverter.ReadUInt8(endianness, br);
         ExpectedStatusCode = GenericBitConverter.ReadUInt16(endianness, br);
         // This flag is not in the stream; every group that is read comes back visible.
@@ -248,10 +248,10 @@ public class WebTextParserGroupAddress : TextParserGroupAddress
         if (partInfo.SectionVersion > 2)
         {
             GenericBitConverter.WriteUInt8(endianness, PairingKey, bw);
-            WebGroupType mode = WebGroupType;
-            GenericBitConverter.WriteUInt8(endianness, (byte)mode, bw);
+            WebGroupType groupType = WebGroupType;
+            GenericBitConverter.WriteUInt8(endianness, (byte)groupType, bw);
 
-            switch (mode)
+            switch (groupType)
             {
                 case WebGroupType.Request:
                     GenericBitConverter.WriteUInt8(endianness, (byte)ProcessingMode, bw);
