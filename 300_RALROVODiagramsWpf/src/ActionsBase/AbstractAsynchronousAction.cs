@@ -41,35 +41,35 @@ namespace RALROVO.Diagrams.Wpf.ActionsBase
 		/// </summary>
 		public void CheckTarget(DependencyObject o)
 		{
-			bool flag = false;
+			bool allowed = false;
 
 			if (o is DiagramComponent)
 			{
 				if ((this.AllowedTargets & ActionTarget.DiagramComponent) > 0)
 				{
-					flag = true;
+					allowed = true;
 				}
 			}
 			else if (o is LogicalGroup)
 			{
 				if ((this.AllowedTargets & ActionTarget.LogicalGroup) > 0)
 				{
-					flag = true;
+					allowed = true;
 				}
 			}
 			else if (o is Selection)
 			{
 				if ((this.AllowedTargets & ActionTarget.Selection) > 0)
 				{
-					flag = true;
+					allowed = true;
 				}
 			}
 			else if (o is FrameworkElement && (this.AllowedTargets & ActionTarget.Element) > 0)
 			{
-				flag = true;
+				allowed = true;
 			}
 
-			if (!flag)
+			if (!allowed)
 			{
 				throw new Exception("given object is not of supported type");
 			}
