@@ -730,11 +730,11 @@ namespace RALROVO.Diagrams.Wpf.Tools {
 			if(DiagramComponent.LogicalSelection.Count >= 1) {
 				FrameworkElement fe = DiagramComponent.LogicalSelection[0] as FrameworkElement;
 				DiagramTreeLayer layer = DiagramComponent.GetLayer(fe) as DiagramTreeLayer;
-				List<UIElement> list = new List<UIElement>();
-				foreach(UIElement fel in DiagramComponent.LogicalSelection) {
-					list.Add(fel);
+				List<UIElement> selectedElements = new List<UIElement>();
+				foreach(UIElement element in DiagramComponent.LogicalSelection) {
+					selectedElements.Add(element);
 				}
-				layer.MoveUp(list);
+				layer.MoveUp(selectedElements);
 			}
 		}
 		protected void CanMoveZUp(object o, CanExecuteRoutedEventArgs args) {
@@ -747,11 +747,11 @@ namespace RALROVO.Diagrams.Wpf.Tools {
 			if(DiagramComponent.LogicalSelection.Count >= 1) {
 				FrameworkElement fe = DiagramComponent.LogicalSelection[0] as FrameworkElement;
 				DiagramTreeLayer layer = DiagramComponent.GetLayer(fe) as DiagramTreeLayer;
-				List<UIElement> list = new List<UIElement>();
-				foreach(UIElement fel in DiagramComponent.LogicalSelection) {
-					list.Add(fel);
+				List<UIElement> selectedElements = new List<UIElement>();
+				foreach(UIElement element in DiagramComponent.LogicalSelection) {
+					selectedElements.Add(element);
 				}
-				layer.MoveDown(list);
+				layer.MoveDown(selectedElements);
 			}
 		}
 		protected void CanMoveZDown(object o, CanExecuteRoutedEventArgs args) {
