@@ -62,7 +62,7 @@ namespace RALROVO.Core.Nt.Collections
 			{
 				BitStack64.ThrowMaxDepth();
 			}
-			this.Set((int)this.m_Depth, value);
+			this.Set(this.m_Depth, value);
 			this.m_Depth += 1;
 		}
 
@@ -80,7 +80,7 @@ namespace RALROVO.Core.Nt.Collections
 			}
 			// Depth is lowered first because the top flag sits at index Depth minus one.
 			this.m_Depth -= 1;
-			return this.Get((int)this.m_Depth);
+			return this.Get(this.m_Depth);
 		}
 
 		/// <summary>
@@ -114,17 +114,17 @@ namespace RALROVO.Core.Nt.Collections
 				{
 					BitStack64.ThrowMaxDepth();
 				}
-				this.m_Depth = (byte)((int)this.m_Depth + tokenIndex);
+				this.m_Depth = (byte)(this.m_Depth + tokenIndex);
 				this.m_Value <<= tokenIndex;
 			}
 			else if (tokenIndex < 0)
 			{
 				tokenIndex = -tokenIndex;
-				if (tokenIndex > (int)this.m_Depth)
+				if (tokenIndex > this.m_Depth)
 				{
 					BitStack64.ThrowMaxDepth();
 				}
-				this.m_Depth = (byte)((int)this.m_Depth - tokenIndex);
+				this.m_Depth = (byte)(this.m_Depth - tokenIndex);
 				// Arithmetic right shift copies the sign bit, so if bit 63 was set, the vacated
 				// high bits fill with ones rather than zeros.
 				this.m_Value >>= tokenIndex;
