@@ -102,22 +102,22 @@ namespace RALROVO.StatServer.Shared
         /// Context block: a flag byte, then when non-empty a count and key, value, IsKey triples.
         /// Null and empty lists both give the single byte 0.
         /// </summary>
-        private static List<byte> EncodeContextData(List<ContextData> cds)
+        private static List<byte> EncodeContextData(List<ContextData> contextData)
         {
             var result = new List<byte>();
 
-            if (cds != null
-                && cds.Count > 0)
+            if (contextData != null
+                && contextData.Count > 0)
             {
-                foreach (var cd in cds)
+                foreach (var entry in contextData)
                 {
-                    result.AddRange(GenericBitConverter.WriteTerminatedString(m_Endianness, cd.Key, false));
-                    result.AddRange(GenericBitConverter.WriteTerminatedString(m_Endianness, cd.Value, false));
-                    result.AddRange(GenericBitConverter.Write(m_Endianness, (cd.IsKey ? (byte)1 : (byte)0)));
+                    result.AddRange(GenericBitConverter.WriteTerminatedString(m_Endianness, entry.Key, false));
+                    result.AddRange(GenericBitConverter.WriteTerminatedString(m_Endianness, entry.Value, false));
+                    result.AddRange(GenericBitConverter.Write(m_Endianness, (entry.IsKey ? (byte)1 : (byte)0)));
                 }
                 // Count and flag are inserted at the front after the loop, so the final order is
                 // flag, count, entries.
-                result.InsertRange(0, GenericBitConverter.Write(m_Endianness, cds.Count));
+                result.InsertRange(0, GenericBitConverter.Write(m_Endianness, contextData.Count));
                 result.InsertRange(0, GenericBitConverter.Write(m_Endianness, (byte)1));
             }
             else
@@ -218,9 +218,9 @@ namespace RALROVO.StatServer.Shared
             if (hasContextData == (byte) 1)
             {
                 // complex message, retranslate context
-                var repeat = GenericBitConverter.ReadInt32(m_Endianness, binaryReader);
+                var remaining = GenericBitConverter.ReadInt32(m_Endianness, binaryReader);
                 // A negative or zero count reads no entries.
-                while (repeat > 0)
+                while (remaining > 0)
                 {
                     string key = GenericBitConverter.ReadTerminatedString(m_Endianness, false, binaryReader);
                     string value = GenericBitConverter.ReadTerminatedString(m_Endianness, false, binaryReader);
@@ -228,7 +228,7 @@ namespace RALROVO.StatServer.Shared
 
                     targetMessage.ContextData.Add(new ContextData(key, value, isKey));
 
-                    repeat--;
+                    remaining--;
                 }
             }
         }
