@@ -268,7 +268,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         {
             // The acknowledge action writes bit 0x1 into Source; NopMask 0 leaves no other bits
             // ignored.
-            StateMapping sm = new StateMapping()
+            StateMapping ackMapping = new StateMapping()
             {
                 AlarmState = false,
                 AndMask = REQ_TO_ACK_BIT_MASK,
@@ -278,11 +278,11 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 Value = null,
                 Type = StateMappingType.Mask
             };
-            MaskValueActionProperty action = new MaskValueActionProperty(sm.Text, "Source", sm, this.m_ParentDataPoint);
+            MaskValueActionProperty action = new MaskValueActionProperty(ackMapping.Text, "Source", ackMapping, this.m_ParentDataPoint);
             this.m_ParentDataPoint.AddActionProperty(action);
 
             // The reset action writes bit 0x2 into Source.
-            StateMapping sm2 = new StateMapping()
+            StateMapping resetMapping = new StateMapping()
             {
                 AlarmState = false,
                 AndMask = REQ_TO_RES_BIT_MASK,
@@ -292,7 +292,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 Value = null,
                 Type = StateMappingType.Mask
             };
-            action = new MaskValueActionProperty(sm2.Text, "Source", sm2, this.m_ParentDataPoint);
+            action = new MaskValueActionProperty(resetMapping.Text, "Source", resetMapping, this.m_ParentDataPoint);
             this.m_ParentDataPoint.AddActionProperty(action);
         }
 
@@ -341,9 +341,9 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 			LocalRunResult locRunRes = new LocalRunResult();
 
             // Get and convert values from source value
-            ValuePropertyAttributes vpa;
+            ValuePropertyAttributes sourceAttributes;
             // Negative Int64 values cause Convert.ToUInt64 to throw an overflow exception.
-            UInt64 sourceValue = Convert.ToUInt64(this.m_Source.GetValue(out vpa));
+            UInt64 sourceValue = Convert.ToUInt64(this.m_Source.GetValue(out sourceAttributes));
 
             // Check alarm bit states
             // Get all valid mask values
@@ -363,7 +363,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             {
                 // ValidMasks lists every imported mapping that fits, joined by ";" with the text
                 // escaped, unlike Output which keeps only the first exact match.
-                this.m_ParentDataPoint.GetValueProperty(ValidMasksPropertyName).SetValue(newMaskValue, vpa);
+                this.m_ParentDataPoint.GetValueProperty(ValidMasksPropertyName).SetValue(newMaskValue, sourceAttributes);
             }
 
             // Get new mapping value
@@ -379,10 +379,10 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             }
 
             // Write output value
-            this.m_ParentDataPoint.GetValueProperty("Output").SetValue(newMaskValue, vpa);
+            this.m_ParentDataPoint.GetValueProperty("Output").SetValue(newMaskValue, sourceAttributes);
 
             // Set comm error indication flag
-            locRunRes.CommErrorOnOutputProperty = (vpa.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
+            locRunRes.CommErrorOnOutputProperty = (sourceAttributes.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
 
             // Get generic alarm activity
             string genericAlarmsMsg = string.Empty;
@@ -394,7 +394,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     false);
 
             // If quality is GOOD
-            if (vpa.Quality.HasFlag(ValuePropertyQuality.Good))
+            if (sourceAttributes.Quality.HasFlag(ValuePropertyQuality.Good))
             {
                 // Check alarm states
                 if (alarmPresent)
