@@ -219,9 +219,9 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
     public override LocalRunResult LocalRun(ILocalRunServices localRunServices)
     {
-      LocalRunResult lr;
-      ValuePropertyAttributes att;
-      ulong sourceValue = Convert.ToUInt64(m_Source.GetValue(out att));
+      LocalRunResult result;
+      ValuePropertyAttributes sourceAttributes;
+      ulong sourceValue = Convert.ToUInt64(m_Source.GetValue(out sourceAttributes));
 
       bool alarmPresent = false;
       bool matchesOkState = false;
@@ -232,7 +232,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
       // when that property exists.
       var outputString = GetMappingString(sourceValue, false, false, out alarmPresent, Rt2Alarm.AlarmStateImportedMappingsPropertyName, out matchesOkState, out matchFound, m_ActiveStates);
       if (m_ParentDataPoint.GetValueProperty(ValidMasksPropertyName) != null)
-        m_ParentDataPoint.GetValueProperty(ValidMasksPropertyName).SetValue(outputString, att);
+        m_ParentDataPoint.GetValueProperty(ValidMasksPropertyName).SetValue(outputString, sourceAttributes);
       // Second pass: the configured mappings with exact match, first hit only. If none fits, the
       // defaults are used without exact match. Each pass rewrites ActiveStates, so the last pass
       // wins.
@@ -240,10 +240,10 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
       if (!matchFound)
         outputString = GetMappingString(sourceValue, false, false, out alarmPresent, Rt2Alarm.DefaultAlarmStateMappings, out matchesOkState, out matchFound, m_ActiveStates);
 
-      m_ParentDataPoint.GetValueProperty("Output").SetValue(outputString, att);
+      m_ParentDataPoint.GetValueProperty("Output").SetValue(outputString, sourceAttributes);
 
       // A communication fault on the source is reported as a fault on the output.
-      lr.CommErrorOnOutputProperty = (att.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
+      result.CommErrorOnOutputProperty = (sourceAttributes.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
 
       // Aktivace genericke DP-alarmu
       var genericAlarmName = string.Empty;
@@ -253,7 +253,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
 
       // Raising, cancelling, resetting and acknowledging happen only when the source quality
       // carries the Nowhere flag.
-      if (att.Quality.HasFlag(ValuePropertyQuality.Good))
+      if (sourceAttributes.Quality.HasFlag(ValuePropertyQuality.Good))
       {
         if (alarmPresent)
         {
@@ -314,7 +314,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         this.m_LastAlarmActive = alarmPresent;
         m_FirstRun = false;
       }
-      return lr;
+      return result;
     }
 
     /// <summary>
@@ -331,13 +331,13 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
       matchFound = false;
       try
       {
-        DPValueProperty pro = m_ParentDataPoint.GetValueProperty(mappingPropertyName);
-        if (pro != null)
+        DPValueProperty mappingProperty = m_ParentDataPoint.GetValueProperty(mappingPropertyName);
+        if (mappingProperty != null)
         {
-          StateMappings map = (StateMappings)pro.GetValue();
-          if (map.Mappings != null)
+          StateMappings mappings = (StateMappings)mappingProperty.GetValue();
+          if (mappings.Mappings != null)
           {
-            result = GetMappingString(sourceValue, stopOnFirstValid, exactMatch, out alarmPresent, map, out matchesOkState, out matchFound, activeStatesProp);
+            result = GetMappingString(sourceValue, stopOnFirstValid, exactMatch, out alarmPresent, mappings, out matchesOkState, out matchFound, activeStatesProp);
           }
         }
       }
