@@ -108,13 +108,13 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             {
                 m_ParentDataPoint.AddValueProperty(new RALROVO.SCADA.Data.CommunicationDPPropertiesRT2.AlarmPointRt2CommunicationValueProperty("Source", string.Empty, m_ParentDataPoint));
 
-                StateMappingValueProperty sm = new StateMappingValueProperty(AlarmStateMappingsPropertyName, string.Empty, m_ParentDataPoint);
-                m_ParentDataPoint.AddValueProperty(sm);
-                sm.SetValue(DefaultAlarmStateMappings, ValuePropertyAttributes.NowAndGood, false);
+                StateMappingValueProperty stateMappings = new StateMappingValueProperty(AlarmStateMappingsPropertyName, string.Empty, m_ParentDataPoint);
+                m_ParentDataPoint.AddValueProperty(stateMappings);
+                stateMappings.SetValue(DefaultAlarmStateMappings, ValuePropertyAttributes.NowAndGood, false);
 
                 m_ParentDataPoint.AddValueProperty(new StringValueProperty("Output", string.Empty, m_ParentDataPoint));
-                StringValueProperty vm = new StringValueProperty(ValidMasksPropertyName, string.Empty, m_ParentDataPoint);
-                vm.SetValue("", ValuePropertyAttributes.NowAndGood, false);
+                StringValueProperty validMasks = new StringValueProperty(ValidMasksPropertyName, string.Empty, m_ParentDataPoint);
+                validMasks.SetValue("", ValuePropertyAttributes.NowAndGood, false);
                 m_ParentDataPoint.AddValueProperty(vm);
                 m_ParentDataPoint.AddValueProperty(new ActiveStatesValueProperty(ActiveStatesPropertyName, string.Empty, m_ParentDataPoint));
             }
@@ -130,10 +130,10 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         /// <param name="rstString">reset action name - it is used in code, cannot be changed during runtime</param>
         public void CreateDefaultActionProperties(string ackString, string rstString)
         {
-            AlarmActionProperty ap = new AlarmActionProperty(ackString, m_ParentDataPoint, AlarmActionProperty.AlarmActionKind.Acknowledge, true);
-            m_ParentDataPoint.AddActionProperty(ap);
-            ap = new AlarmActionProperty(rstString, m_ParentDataPoint, AlarmActionProperty.AlarmActionKind.Reset, true);
-            m_ParentDataPoint.AddActionProperty(ap);
+            AlarmActionProperty action = new AlarmActionProperty(ackString, m_ParentDataPoint, AlarmActionProperty.AlarmActionKind.Acknowledge, true);
+            m_ParentDataPoint.AddActionProperty(action);
+            action = new AlarmActionProperty(rstString, m_ParentDataPoint, AlarmActionProperty.AlarmActionKind.Reset, true);
+            m_ParentDataPoint.AddActionProperty(action);
         }
 
         /// <summary> Initialize basic DP core validates data point configuration and properties correctness </summary>
@@ -142,11 +142,11 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         /// <returns> True if initialized otherwise false </returns>
         public override bool Initialize(RunCommand runCommand, IServerEnvironment serverEnvironment)
         {
-            bool fromConfigOrLoad = true;
-            m_Source = m_ParentDataPoint.GetAndCheckValueProperty(ref fromConfigOrLoad, "Source", true, typeof(RALROVO.JalmeDor.RT2Com.Shared.AlarmPointValue)
+            bool success = true;
+            m_Source = m_ParentDataPoint.GetAndCheckValueProperty(ref success, "Source", true, typeof(RALROVO.JalmeDor.RT2Com.Shared.AlarmPointValue)
                     , null, serverEnvironment);
 
-            m_Output = m_ParentDataPoint.GetAndCheckValueProperty(ref fromConfigOrLoad, "Output", true, typeof(string), null, serverEnvironment);
+            m_Output = m_ParentDataPoint.GetAndCheckValueProperty(ref success, "Output", true, typeof(string), null, serverEnvironment);
 
             // Older configurations may lack ActiveStates, so it is added before it is checked.
             var onlineStateProperty = m_ParentDataPoint.GetValueProperty(ActiveStatesPropertyName);
@@ -155,30 +155,30 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 m_ParentDataPoint.AddValueProperty(new ActiveStatesValueProperty(ActiveStatesPropertyName, string.Empty, m_ParentDataPoint));
             }
 
-            // fromConfigOrLoad is passed by ref through all checks, so a single failed property
+            // success is passed by ref through all checks, so a single failed property
             // makes Initialize return false and skips copying the attributes.
-            m_ActiveStates = m_ParentDataPoint.GetAndCheckValueProperty(ref fromConfigOrLoad, ActiveStatesPropertyName, false, typeof(ActiveStateMappings)
+            m_ActiveStates = m_ParentDataPoint.GetAndCheckValueProperty(ref success, ActiveStatesPropertyName, false, typeof(ActiveStateMappings)
                 , null, serverEnvironment);
-            if (fromConfigOrLoad)
+            if (success)
             {
                 AssignSourceAttributesToOutput();
             }
-            return fromConfigOrLoad;
+            return success;
         }
 
         /// <summary> The method will be invoked every local data update (alarm points together with alarm property points are updated at first) </summary>
         /// <returns> Write-to-process mode request: write or not only values changed, ignore all other logic, write always (all) values now </returns>
         public override LocalRunResult LocalRun(ILocalRunServices localRunServices)
         {
-            ValuePropertyAttributes attrs;
+            ValuePropertyAttributes sourceAttributes;
             // The cast assumes the Source property always holds an AlarmPointValue. Initialize
             // checks this type.
-            AlarmPointValue sourceValue = (AlarmPointValue)m_Source.GetValue(out attrs);
+            AlarmPointValue sourceValue = (AlarmPointValue)m_Source.GetValue(out sourceAttributes);
 
             bool alarmPresent;
             bool okState;
             bool validMask;
-            bool hasM=HasMemoryState(sourceValue.State);
+            bool hasMemory=HasMemoryState(sourceValue.State);
 
             // Cleared before any alarm call, so a reset started elsewhere is still reported back
             // to the controller by OnAlarmReset.
@@ -189,7 +189,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 AlarmStateImportedMappingsPropertyName, out okState, out validMask, m_ActiveStates);
             if (validMask && m_ParentDataPoint.GetValueProperty(ValidMasksPropertyName)!=null)
             {
-                m_ParentDataPoint.GetValueProperty(ValidMasksPropertyName).SetValue(mappingString, attrs, false);
+                m_ParentDataPoint.GetValueProperty(ValidMasksPropertyName).SetValue(mappingString, sourceAttributes, false);
             }
             // The configured mappings decide the Output text. If none of them fits the state, the
             // built-in defaults are used instead.
@@ -202,21 +202,21 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             }
             // Output takes the source's attributes, so its quality and timestamp follow the
             // controller value.
-            m_ParentDataPoint.GetValueProperty("Output").SetValue(mappingString, attrs, false);
+            m_ParentDataPoint.GetValueProperty("Output").SetValue(mappingString, sourceAttributes, false);
 
-            LocalRunResult lrr;
+            LocalRunResult result;
 
-            lrr.CommErrorOnOutputProperty = (attrs.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
+            result.CommErrorOnOutputProperty = (sourceAttributes.Quality & ValuePropertyQuality.CommError) == ValuePropertyQuality.CommError;
 
-            string alarmExh = string.Empty;
+            string genericAlarmText = string.Empty;
             // Generic alarms on the data point also count as present. Their explanation is
             // appended to the alarm text after "; ", but only when both parts are non-empty. For
             // example, "ACTIVE" and "X" give "ACTIVE; X".
-            alarmPresent |= m_ParentDataPoint.Alarm != null ? m_ParentDataPoint.Alarm.IsAnyGenericAlarmActive(m_ParentDataPoint, out alarmExh) : false;
+            alarmPresent |= m_ParentDataPoint.Alarm != null ? m_ParentDataPoint.Alarm.IsAnyGenericAlarmActive(m_ParentDataPoint, out genericAlarmText) : false;
 
             // Transitions are evaluated only on good quality. m_LastAlarmState and m_FirstRun stay
             // unchanged otherwise, so the next good value is compared with the last good one.
-            if (attrs.Quality.HasFlag(ValuePropertyQuality.Good))
+            if (sourceAttributes.Quality.HasFlag(ValuePropertyQuality.Good))
             {
                 // On the first good value there is no previous state. The alarm is simply raised
                 // or cancelled to match the controller.
@@ -230,7 +230,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                         {
                             localRunServices.CancelAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                 string.Format("{0}{1}{2}",
-                                mappingString, (mappingString.Length > 0 && alarmExh.Length > 0 ? "; " : ""), alarmExh));
+                                mappingString, (mappingString.Length > 0 && genericAlarmText.Length > 0 ? "; " : ""), genericAlarmText));
                         }
                         break;
                     case (uint)(SscpAlarmStateType.Active):
@@ -238,7 +238,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                         {
                             localRunServices.RaiseAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                 string.Format("{0}{1}{2}",
-                                mappingString, (mappingString.Length > 0 && alarmExh.Length > 0 ? "; " : ""), alarmExh));
+                                mappingString, (mappingString.Length > 0 && genericAlarmText.Length > 0 ? "; " : ""), genericAlarmText));
                         }
                         break;
                     }
@@ -259,7 +259,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                             case (uint)(SscpAlarmStateType.ActiveAcked):
                                 localRunServices.CancelAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                     string.Format("{0}{1}{2}",
-                                    mappingString, (mappingString.Length > 0 && alarmExh.Length > 0 ? "; " : ""), alarmExh));
+                                    mappingString, (mappingString.Length > 0 && genericAlarmText.Length > 0 ? "; " : ""), genericAlarmText));
                                 break;
                             case (uint)(SscpAlarmStateType.AckedMemory):
                             case (uint)(SscpAlarmStateType.Memory):
@@ -285,7 +285,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                                 m_ResetingFromLocalRun = false;
                                 localRunServices.RaiseAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                     string.Format("{0}{1}{2}",
-                                    mappingString, (mappingString.Length > 0 && alarmExh.Length > 0 ? "; " : ""), alarmExh));
+                                    mappingString, (mappingString.Length > 0 && genericAlarmText.Length > 0 ? "; " : ""), genericAlarmText));
                                 break;
                             // Ok or Memory to Active raises a new alarm. Active to Active does
                             // nothing.
@@ -293,7 +293,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                             case (uint)(SscpAlarmStateType.Memory): // missed
                                 localRunServices.RaiseAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                     string.Format("{0}{1}{2}",
-                                    mappingString, (mappingString.Length > 0 && alarmExh.Length > 0 ? "; " : ""), alarmExh));
+                                    mappingString, (mappingString.Length > 0 && genericAlarmText.Length > 0 ? "; " : ""), genericAlarmText));
                                 break;
                             }
                         }
@@ -343,7 +343,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                                 {
                                     localRunServices.CancelAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                         string.Format("{0}{1}{2}",
-                                        mappingString, (mappingString.Length > 0 && alarmExh.Length > 0 ? "; " : ""), alarmExh));
+                                        mappingString, (mappingString.Length > 0 && genericAlarmText.Length > 0 ? "; " : ""), genericAlarmText));
                                 }
                                 break;
                             }
@@ -360,7 +360,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                                 {
                                     localRunServices.CancelAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                                         string.Format("{0}{1}{2}",
-                                        mappingString, (mappingString.Length > 0 && alarmExh.Length > 0 ? "; " : ""), alarmExh));
+                                        mappingString, (mappingString.Length > 0 && genericAlarmText.Length > 0 ? "; " : ""), genericAlarmText));
                                 }
                                 break;
                             // Memory to AckedMemory means the controller acknowledged the held
@@ -388,16 +388,16 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 // Presets the value that the Int64 ACK action writes without a prompt. Active
                 // leads to Acknowledged and Memory leads to AckedMemory, while other states keep
                 // the previous preset. Any failure here is ignored, so it cannot stop LocalRun.
-                Int64ValueInitActionProperty ap = m_ParentDataPoint.GetActionProperty(ACTION_ACK_STRING) as Int64ValueInitActionProperty;
-                if (ap != null)
+                Int64ValueInitActionProperty ackAction = m_ParentDataPoint.GetActionProperty(ACTION_ACK_STRING) as Int64ValueInitActionProperty;
+                if (ackAction != null)
                 {
                     switch (sourceValue.State)
                     {
                     case (uint)SscpAlarmStateType.Active:
-                        ap.NonInteractiveValue = (long)SscpAlarmStateType.ActiveAcked;
+                        ackAction.NonInteractiveValue = (long)SscpAlarmStateType.ActiveAcked;
                         break;
                     case (uint)SscpAlarmStateType.Memory:
-                        ap.NonInteractiveValue = (long)SscpAlarmStateType.AckedMemory;
+                        ackAction.NonInteractiveValue = (long)SscpAlarmStateType.AckedMemory;
                         break;
                     }
                 }
@@ -405,7 +405,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             catch
             {
             }
-            return lrr;
+            return result;
         }
 
         /// <summary> checks if MEMORY state is active </summary>
@@ -619,20 +619,20 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
             ExecuteActionResult ret = ExecuteActionResult.Nothing;
             {
                 // Alarm action properties are handled entirely by their own default execution.
-                AlarmActionProperty ap = action as AlarmActionProperty;
-                if (ap != null)
+                AlarmActionProperty alarmAction = action as AlarmActionProperty;
+                if (alarmAction != null)
                 {
                     // Cleared so that the acknowledge triggered by this operator action is sent to
                     // the controller.
                     m_AcknowledgingFromLocalRun = false;
-                    ret = ap.ExecuteActionInDefaultManner(parameter, principal, serverEnvironment.EventSystemRegister, null);
+                    ret = alarmAction.ExecuteActionInDefaultManner(parameter, principal, serverEnvironment.EventSystemRegister, null);
                     return ret;
                 }
-                Int64ValueInitActionProperty int64ap = action as Int64ValueInitActionProperty;
+                Int64ValueInitActionProperty int64Action = action as Int64ValueInitActionProperty;
                 // When local run services are present, ACK and RESET act on the alarm as the
                 // operator. Without a principal identity they fall back to the DP core system
                 // identity.
-                if (localRunServices != null && int64ap!=null)
+                if (localRunServices != null && int64Action!=null)
                 {
                     switch (action.Name)
                     {
@@ -652,25 +652,25 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     ret.DetailedResult = null;
                 }
                 else
-                if (int64ap != null)
+                if (int64Action != null)
                 {
                     ret = ExecuteActionResult.ExecutedInDefaultMannerBase;
-                    DPValueProperty vp = m_ParentDataPoint.GetValueProperty(int64ap.TargetPropertyName);
-                    if (vp != null)
+                    DPValueProperty targetProperty = m_ParentDataPoint.GetValueProperty(int64Action.TargetPropertyName);
+                    if (targetProperty != null)
                     {
-                        long oldValue = vp.GetTypedValue<long>();
-                        long newValue = parameter != null ? (long)parameter.Value : int64ap.NonInteractiveValue;
+                        long oldValue = targetProperty.GetTypedValue<long>();
+                        long newValue = parameter != null ? (long)parameter.Value : int64Action.NonInteractiveValue;
                         // The parameter's timestamp is used when present, otherwise the current
                         // UTC time.
-                        ValuePropertyAttributes vpattr = new ValuePropertyAttributes(parameter != null ? parameter.Timestamp ?? DateTime.UtcNow : DateTime.UtcNow, ValuePropertyQuality.Good);
-                        vp.SetValue(newValue, vpattr, false);
-                        ret.LogWritten = int64ap.LogValueChangedByActionInDefaultManner(serverEnvironment.EventSystemRegister, principal?.Identity,
-                            int64ap.TargetPropertyName, "Int64", oldValue, vp.Unit, newValue, vp.Unit);
+                        ValuePropertyAttributes attributes = new ValuePropertyAttributes(parameter != null ? parameter.Timestamp ?? DateTime.UtcNow : DateTime.UtcNow, ValuePropertyQuality.Good);
+                        targetProperty.SetValue(newValue, attributes, false);
+                        ret.LogWritten = int64Action.LogValueChangedByActionInDefaultManner(serverEnvironment.EventSystemRegister, principal?.Identity,
+                            int64Action.TargetPropertyName, "Int64", oldValue, targetProperty.Unit, newValue, targetProperty.Unit);
                     }
                     else
                     {
-                        ret.LogWritten = int64ap.LogMisconfiguredInDefaultManner(serverEnvironment.EventSystemRegister, principal?.Identity,
-                            int64ap.TargetPropertyName, "Int64");
+                        ret.LogWritten = int64Action.LogMisconfiguredInDefaultManner(serverEnvironment.EventSystemRegister, principal?.Identity,
+                            int64Action.TargetPropertyName, "Int64");
                     }
                     ret.Executed = true;
                     ret.DetailedResult = null;
