@@ -320,38 +320,38 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
         private void UpdateCanCommit()
         {
-            var flag = false;
+            var hasBlockingError = false;
             // With no validators there is nothing to check, so CanCommit stays true and the error
             // is cleared.
             if (m_Validators != null && m_Validators.Length != 0)
             {
                 // Validation runs on committed copies of the views, so pending edits are checked
                 // without being written.
-                var array = Children.Select<UserRightsEditorUserParametersView, UserRightsParameters>(ch => ch.CreateCommitedVersion()).ToArray();
+                var committedUsers = Children.Select<UserRightsEditorUserParametersView, UserRightsParameters>(ch => ch.CreateCommitedVersion()).ToArray();
                 var validators = m_Validators;
                 if (validators != null)
                 {
                     foreach (var validator in validators)
                     {
-                        foreach (var validationResult in validator.ValidateUsers(m_Device, array))
+                        foreach (var validationResult in validator.ValidateUsers(m_Device, committedUsers))
                         {
                             // Only Danger or higher blocks a commit. The first such result found
                             // stops both loops, and its message is the one shown.
                             if (validationResult.Level >= ValidationResult.Levels.Error)
                             {
                                 ErrorMessage = validationResult.Message;
-                                flag = true;
+                                hasBlockingError = true;
                                 break;
                             }
                         }
-                        if (flag)
+                        if (hasBlockingError)
                             break;
                     }
                 }
             }
-            if (!flag)
+            if (!hasBlockingError)
                 ErrorMessage = null;
-            CanCommit = !flag;
+            CanCommit = !hasBlockingError;
         }
 
         private void UpdateHasChange()
@@ -372,24 +372,23 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             // The method returns early unless there is a change and validation passes.
             if (!HasChange || !CanCommit)
                 return;
-            var list1 = (UserRights ?? Enumerable.Empty<UserRightsParameters>()).ToList();
-            var list2 = Children.ToList();
-            var list3 = list2.Select(ch => ch.WrappedItem).ToList();
+            var storedUsers = (UserRights ?? Enumerable.Empty<UserRightsParameters>()).ToList();
+            var childViews = Children.ToList();
+            var editedUsers = childViews.Select(ch => ch.WrappedItem).ToList();
             // Stored users still in the view keep their stored entries. Users added in this
             // session are committed in place on their own objects. Example: stored {A,B} and views
             // over {B,N} give common {B} and new {N}. N is committed, B is replaced by B's
             // committed copy, and the result is {B', N} sorted by name.
-            var commonUsers = list1.Where<UserRightsParameters>(group => list3.Contains(group)).ToList();
-            var newUsers = list3.Except(list1).ToList();
-            foreach (var child in list2.OfType<UserRightsEditorUserParametersView>().Where(ch => newUsers.Contains(ch.WrappedItem)))
+            var commonUsers = storedUsers.Where<UserRightsParameters>(user => editedUsers.Contains(user)).ToList();
+            var newUsers = editedUsers.Except(storedUsers).ToList();
+            foreach (var child in childViews.OfType<UserRightsEditorUserParametersView>().Where(ch => newUsers.Contains(ch.WrappedItem)))
                 child.CommitChanges();
-            list3.RemoveRange(commonUsers);
-            var list4 = list3;
-            list4.AddRange(list2.OfType<UserRightsEditorUserParametersView>().Where(ch => commonUsers.Contains(ch.WrappedItem)).Select(ch => ch.CreateCommitedVersion()));
+            editedUsers.RemoveRange(commonUsers);
+            editedUsers.AddRange(childViews.OfType<UserRightsEditorUserParametersView>().Where(ch => commonUsers.Contains(ch.WrappedItem)).Select(ch => ch.CreateCommitedVersion()));
             // Assigning UserRights raises the device's property change, and that runs
             // DiscardChanges. The views are rebuilt from the saved data and the collection flag is
             // reset.
-            UserRights = list3.OrderBy(a => a.Name).ToArray();
+            UserRights = editedUsers.OrderBy(a => a.Name).ToArray();
             HasChange = false;
         }
 
@@ -491,11 +490,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         {
             // New users start in the device parent's default group for both read and read/write.
             // First throws if the parent has no default group.
-            var userRightsParameters = GroupsProperties.Groups.Get(this.m_Device.Parent).First(a => a.IsDefault);
-            var str = userRightsParameters.ID.ToString();
+            var defaultGroup = GroupsProperties.Groups.Get(this.m_Device.Parent).First(a => a.IsDefault);
+            var defaultGroupId = defaultGroup.ID.ToString();
 
             this.Children.Add(new UserRightsEditorUserParametersView(new UserRightsParameters(this.GetUniqueName("User"),
-                "password", str, str, false, false, false, false)));
+                "password", defaultGroupId, defaultGroupId, false, false, false, false)));
         }
         #endregion
 
