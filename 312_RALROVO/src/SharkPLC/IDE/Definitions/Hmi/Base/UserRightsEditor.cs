@@ -141,12 +141,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                     _ => UpdateDeployPlatforms(), GroupsProperties.Groups.Name)
             );
 
-            var value = UserRights ?? UserRightsParameters.GetDefaultData();
+            var initialUsers = UserRights ?? UserRightsParameters.GetDefaultData();
             // Each Children.Add below runs OnChildrenCollectionChanged, which sets
             // m_HasCollectionChange. Restoring the saved flag afterwards keeps the initial load
             // from counting as an edit.
             var originalvalue = m_HasCollectionChange;
-            foreach (var userright in value)
+            foreach (var userright in initialUsers)
                 Children.Add(new UserRightsEditorUserParametersView(userright));
             m_HasCollectionChange = originalvalue;
             UpdateHasChange();
@@ -187,10 +187,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         {
             // A device whose capabilities resolve to no platform ends up with no validators and no
             // internal groups.
-            var val = GetPlatforms(m_Device) ?? Enumerable.Empty<DeployPlatformRegistration>();
+            var platforms = GetPlatforms(m_Device) ?? Enumerable.Empty<DeployPlatformRegistration>();
             var validators = new List<IUserRightsValidator>();
 
-            foreach (var platform in val)
+            foreach (var platform in platforms)
             {
 
                 // Only platforms whose validator also checks user rights take part. The rest add
@@ -211,20 +211,20 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             var internalGroups = GetInternalGroups();
             var readGroups = internalGroups.Where<GroupsParameters>(new Func<GroupsParameters, bool>(GroupsParametersInternalProperties.AllowRead.Get)).ToHashSet<GroupsParameters>();
             var readWriteGroups = internalGroups.Where<GroupsParameters>(new Func<GroupsParameters, bool>(GroupsParametersInternalProperties.AllowWrite.Get)).ToHashSet<GroupsParameters>();
-            var index2 = 0;
+            var readIndex = 0;
             // The lists are synced in place rather than replaced, so bound views keep their
             // existing items and order. Each kept item is removed from the set, which leaves only
             // the new items to append. With current {A,B,C} and wanted {B,D}: A and C go, B stays,
             // and D is added.
-            while (index2 < this.m_InternalGroupsRead.Count)
+            while (readIndex < this.m_InternalGroupsRead.Count)
             {
-                if (!readGroups.Remove(this.m_InternalGroupsRead[index2]))
+                if (!readGroups.Remove(this.m_InternalGroupsRead[readIndex]))
                 {
-                    this.m_InternalGroupsRead.RemoveAt(index2);
+                    this.m_InternalGroupsRead.RemoveAt(readIndex);
                 }
                 else
                 {
-                    ++index2;
+                    ++readIndex;
                 }
             }
 
@@ -233,16 +233,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 this.m_InternalGroupsRead.Add(groupsParameters);
             }
 
-            var index3 = 0;
-            while (index3 < this.m_InternalGroupsReadWrite.Count)
+            var readWriteIndex = 0;
+            while (readWriteIndex < this.m_InternalGroupsReadWrite.Count)
             {
-                if (!readWriteGroups.Remove(this.m_InternalGroupsReadWrite[index3]))
+                if (!readWriteGroups.Remove(this.m_InternalGroupsReadWrite[readWriteIndex]))
                 {
-                    this.m_InternalGroupsReadWrite.RemoveAt(index3);
+                    this.m_InternalGroupsReadWrite.RemoveAt(readWriteIndex);
                 }
                 else
                 {
-                    ++index3;
+                    ++readWriteIndex;
                 }
             }
 
@@ -256,7 +256,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
         private HashSet<GroupsParameters> GetInternalGroups()
         {
-            var hashSet = new HashSet<GroupsParameters>();
+            var internalGroups = new HashSet<GroupsParameters>();
             // Takes a local copy so the loop works on a single array even if UpdateDeployPlatforms
             // swaps m_Validators meanwhile.
             var validators = m_Validators;
@@ -265,10 +265,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
                 foreach (IUserRightsValidator validator in validators)
                 {
                     foreach (var groupsParameters in validator.GetSpecialGroups())
-                        hashSet.Add(groupsParameters);
+                        internalGroups.Add(groupsParameters);
                 }
             }
-            return hashSet;
+            return internalGroups;
         }
 
         private IEnumerable<DeployPlatformRegistration> GetPlatforms(RALROVO.ApplicationModel.Infrastructure.Document.Item device)
