@@ -188,10 +188,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             {
                 if (Groups != null)
                 {
-                    foreach (GroupsParameters groups in Groups.ToArray())
+                    foreach (GroupsParameters group in Groups.ToArray())
                     {
                         m_CollectionAdded = true;
-                        Children.Add(new GroupsEditorParametersView(groups));
+                        Children.Add(new GroupsEditorParametersView(group));
                     }
                 }
                 else
@@ -232,10 +232,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             if (ParentInfo.Parent != null)
             {
                 Children.Clear();
-                foreach (GroupsParameters groups in Groups)
+                foreach (GroupsParameters group in Groups)
                 {
                     m_CollectionAdded = true;
-                    Children.Add(new GroupsEditorParametersView(groups));
+                    Children.Add(new GroupsEditorParametersView(group));
                 }
             }
         }
@@ -253,8 +253,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
             return Math.Max(Children.Select(a =>
             {
-                int t;
-                return int.TryParse(a.ID, out t) ? t : 0;
+                int id;
+                return int.TryParse(a.ID, out id) ? id : 0;
             }).Max() + 1, 1);
         }
 
@@ -387,9 +387,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 
                 // New groups are committed in place, so the wrapped object itself is what gets
                 // stored.
-                foreach (GroupsEditorParametersView dp in children.OfType<GroupsEditorParametersView>().Where(ch => newGroups.Contains(ch.WrappedItem)))
+                foreach (GroupsEditorParametersView view in children.OfType<GroupsEditorParametersView>().Where(ch => newGroups.Contains(ch.WrappedItem)))
                 {
-                    dp.CommitChanges();
+                    view.CommitChanges();
                 }
 
                 GroupsEditorChangeLog logInfo = new GroupsEditorChangeLog()
@@ -421,14 +421,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             // The list is rebuilt from the stored groups. The load flag is not set here, so each
             // Add marks a change, and HasChange is cleared again at the end.
             Children.Clear();
-            foreach (GroupsParameters groups in GroupsProperties.Groups.Get(m_Deploy).ToList())
+            foreach (GroupsParameters group in GroupsProperties.Groups.Get(m_Deploy).ToList())
             {
-                Children.Add(new GroupsEditorParametersView(groups));
+                Children.Add(new GroupsEditorParametersView(group));
             }
 
-            foreach (GroupsEditorParametersView dp in Children.OfType<GroupsEditorParametersView>())
+            foreach (GroupsEditorParametersView view in Children.OfType<GroupsEditorParametersView>())
             {
-                dp.DiscardChanges();
+                view.DiscardChanges();
             }
             HasChange = false;
         }
