@@ -115,7 +115,7 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 m_ParentDataPoint.AddValueProperty(new StringValueProperty("Output", string.Empty, m_ParentDataPoint));
                 StringValueProperty validMasks = new StringValueProperty(ValidMasksPropertyName, string.Empty, m_ParentDataPoint);
                 validMasks.SetValue("", ValuePropertyAttributes.NowAndGood, false);
-                m_ParentDataPoint.AddValueProperty(vm);
+                m_ParentDataPoint.AddValueProperty(validMasks);
                 m_ParentDataPoint.AddValueProperty(new ActiveStatesValueProperty(ActiveStatesPropertyName, string.Empty, m_ParentDataPoint));
             }
 
@@ -524,11 +524,11 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     else
                     if (mappings.DefaultState != null && mappings.DefaultState.StateId != null)
                     {
-                        StateMapping? sm = mappings.GetState(mappings.DefaultState.StateId);
-                        if (sm != null)
+                        StateMapping? defaultState = mappings.GetState(mappings.DefaultState.StateId);
+                        if (defaultState != null)
                         {
-                            retStr = sm.Value.Text;
-                            activeStates.Add(new ActiveStateMapping { Id = sm.Value.Id });
+                            retStr = defaultState.Value.Text;
+                            activeStates.Add(new ActiveStateMapping { Id = defaultState.Value.Id });
                         }
                     }
                 }
