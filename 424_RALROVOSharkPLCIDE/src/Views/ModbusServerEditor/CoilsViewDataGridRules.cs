@@ -29,8 +29,8 @@ public static class CoilsViewDataGridRules
 		Rules = delegate(object target)
 		{
 			// Columns are ordered by Priority, from register (1000) down to note (700).
-			SimpleDataGridColumnRules[] array = new SimpleDataGridColumnRules[4];
-			ResourceColumnDataGridRules obj = new ResourceColumnDataGridRules("ModbusServer_Value")
+			SimpleDataGridColumnRules[] columns = new SimpleDataGridColumnRules[4];
+			ResourceColumnDataGridRules registerColumn = new ResourceColumnDataGridRules("ModbusServer_Value")
 			{
 				Priority = 1000,
 				HeaderGenerator = () => MetadataProperties.DisplayName.Get(ModbusDataPointParameters.RegisterProperty),
@@ -42,15 +42,14 @@ public static class CoilsViewDataGridRules
 			// The register is stored zero-based; the filter and sort above add one so they match
 			// the one-based numbers shown, e.g. stored 0 filters and sorts as 1. The cast wraps a
 			// stored 65535 to 0.
-			array[0] = obj;
-			ResourceColumnDataGridRules obj2 = new ResourceColumnDataGridRules("ModbusServer_Value")
+			columns[0] = registerColumn;
+			ResourceColumnDataGridRules functionColumn = new ResourceColumnDataGridRules("ModbusServer_Value")
 			{
 				Priority = 900,
 				HeaderGenerator = () => MetadataProperties.DisplayName.Get(ModbusDataPointParameters.ModbusFunctionProperty),
 				ComparisonKey = "RegistersView_ModbusVariableType",
 				CellViewGenerator = (object rowmodel, IViewModel rowview) => RegisterSubView(rowview, ModbusDataPointParameters.ModbusFunctionProperty, (object model) => NestedValueView.Create(model, ModbusDataPointParameters.ModbusFunctionProperty))
 			};
-			ResourceColumnDataGridRules obj3 = obj2;
 			// Both the filter and the sort for the function column go through the Modbus proxy, so
 			// rows without Modbus parameters report no value instead of the first enum member.
 			Func<object, (ModbusVariableType, bool)> getter = (object x) => DpParametersProxy(x, (ModbusDataPointParameters modbusDataPointParameters) => ModbusDataPointParameters.ModbusFunctionProperty.Get(modbusDataPointParameters));
@@ -62,11 +61,11 @@ public static class CoilsViewDataGridRules
 				ModbusVariableType.Coil,
 				ModbusVariableType.DiscreteInput
 			};
-			obj3.Filter = new EnumEqualFilter<ModbusVariableType>(getter, enumeratedFilterValue);
+			functionColumn.Filter = new EnumEqualFilter<ModbusVariableType>(getter, enumeratedFilterValue);
 			// Sorts by the enum's underlying integer, not by its displayed name.
-			obj2.Sort = Sort.Create((object x) => DpParametersProxy(x, (ModbusDataPointParameters modbusDataPointParameters) => (int)ModbusDataPointParameters.ModbusFunctionProperty.Get(modbusDataPointParameters)));
-			array[1] = obj2;
-			array[2] = new ResourceColumnDataGridRules("ModbusServer_Value")
+			functionColumn.Sort = Sort.Create((object x) => DpParametersProxy(x, (ModbusDataPointParameters modbusDataPointParameters) => (int)ModbusDataPointParameters.ModbusFunctionProperty.Get(modbusDataPointParameters)));
+			columns[1] = functionColumn;
+			columns[2] = new ResourceColumnDataGridRules("ModbusServer_Value")
 			{
 				Priority = 800,
 				HeaderGenerator = () => MetadataProperties.DisplayName.Get(ModbusDataPointParameters.MappedVariableProperty),
@@ -75,7 +74,7 @@ public static class CoilsViewDataGridRules
 				Filter = new ContainFilter<string>((object x) => DpParametersProxy(x, (ModbusDataPointParameters modbusDataPointParameters) => m_VariableModelReferenceConverter.Convert(ModbusDataPointParameters.MappedVariableProperty.Get(modbusDataPointParameters), null, null, null) as string), new FilterValue<string>()),
 				Sort = Sort.Create((object x) => DpParametersProxy(x, (ModbusDataPointParameters modbusDataPointParameters) => m_VariableModelReferenceConverter.Convert(ModbusDataPointParameters.MappedVariableProperty.Get(modbusDataPointParameters), null, null, null) as string))
 			};
-			array[3] = new ResourceColumnDataGridRules("ModbusServer_Value")
+			columns[3] = new ResourceColumnDataGridRules("ModbusServer_Value")
 			{
 				Priority = 700,
 				HeaderGenerator = () => MetadataProperties.DisplayName.Get(ItemProperties.NoteProperty),
@@ -94,7 +93,7 @@ public static class CoilsViewDataGridRules
 				Filter = FilterHelper.GetFilterForType(ItemProperties.NoteProperty),
 				Sort = SortHelper.GetSortForType(ItemProperties.NoteProperty)
 			};
-			return array;
+			return columns;
 		}
 	};
 
