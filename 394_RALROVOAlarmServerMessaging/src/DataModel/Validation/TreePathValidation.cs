@@ -33,7 +33,7 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
         /// </summary>
         protected override int ValidateCore(object target, string value)
         {
-            int flag = 0;
+            int errorCode = 0;
             var tg = target as ISourcePathPropertyTarget;
             if(tg != null && tg.Context is ConfigurationDocument)
             {
@@ -64,19 +64,19 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
                                 }
                                 catch (Exception)
                                 {
-                                    flag = 2;
+                                    errorCode = 2;
                                 }
                             }
                         }
                 }
                 catch
                 {
-                        flag = 1;
+                        errorCode = 1;
                 }
 
                 
             }
-            return flag;
+            return errorCode;
         }
     }
 }

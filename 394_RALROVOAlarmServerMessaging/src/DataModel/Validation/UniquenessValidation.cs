@@ -32,16 +32,16 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
 
         protected override int ValidateCore(object target, object value)
         {
-            int flag = 0;
+            int errorCode = 0;
             // Only string values inside a document are checked. A count above 1 means another node
             // shares this id.
             if (target.GetMsgDocument() != null && value is string)
             {
                 IdsVisitor.CollectUsedIds(target.GetMsgDocument(), ContextId);
                 if (IdsVisitor.GetIdsCountForDocument(target.GetMsgDocument(), ContextId, (string)value) > 1)
-                    flag = 1;
+                    errorCode = 1;
             }
-            return flag;
+            return errorCode;
         }
 
         protected override string GetErrorInfoCore(int flag)
