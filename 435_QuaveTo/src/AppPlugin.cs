@@ -866,10 +866,10 @@ namespace QuaveTo
     /// example, 1 day 6:30:15 gives day 1, 6 h, 30 min, 15 s. Days outside 0..6 are clamped, the
     /// end is only checked, and the function is truncated to uint.
     /// </summary>
-    private RCTPGWeek CreateTPGWeek(TPGValue val)
+    private RCTPGWeek CreateTPGWeek(TPGValue tpg)
     {
       RCTPGWeek rctpg_week = new RCTPGWeek();
-      foreach (TPGItem item in val)
+      foreach (TPGItem item in tpg)
       {
         int day_index = ValidateDayIndex(item.Start.Ticks / TimeSpan.TicksPerDay);
         ValidateDayIndex(item.End.Ticks / TimeSpan.TicksPerDay);
@@ -967,13 +967,13 @@ namespace QuaveTo
           int index = d * RCTPG_DAY_OFFSET + s * RCTPG_TRANSITION_OFFSET;
           if (IsEvent(tpg_array, index))
           {
-            byte val = tpg_array[index + 4];
+            byte function = tpg_array[index + 4];
             TPGItem tempItem = new TPGItem();
             tempItem.Start = ParseTime(tpg_array, index);
-            tempItem.DoubleValue = val;
-            tempItem.BoolValue = ((val & 1) == 1);
-            tempItem.Int64Value = val;
-            tempItem.StringValue = val.ToString();
+            tempItem.DoubleValue = function;
+            tempItem.BoolValue = ((function & 1) == 1);
+            tempItem.Int64Value = function;
+            tempItem.StringValue = function.ToString();
             items.Add(tempItem);
           }
         }
