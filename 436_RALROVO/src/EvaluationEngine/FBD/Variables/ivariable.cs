@@ -473,14 +473,14 @@ namespace RALROVO.EvaluationEngine.FBD.Variables {
     /// </summary>
     /// <param name="node_reader"></param>
     public void LoadFromXML(XmlReader node_reader, bool launch_write_event) {
-      string val = "";
+      string storage_string = "";
 
       lock (this.m_value_access_lock) {
-        // The stored value text is returned through val and applied only after the attributes are
-        // read. The changed event then fires inside the value lock.
-        this.m_value_attributes.RuntimeAttributes.LoadFromXML(node_reader, "Variable", out val);
+        // The stored value text is returned through storage_string and applied only after the
+        // attributes are read. The changed event then fires inside the value lock.
+        this.m_value_attributes.RuntimeAttributes.LoadFromXML(node_reader, "Variable", out storage_string);
 
-        SetFromStorageString(val);
+        SetFromStorageString(storage_string);
 
         if (launch_write_event && OnVariableValueChangedEvent != null)
           OnVariableValueChangedEvent(this);
@@ -745,10 +745,10 @@ namespace RALROVO.EvaluationEngine.FBD.Variables {
       lock(this.m_value_access_lock) {
         // The low byte is the committed request byte XOR the request byte in val, so a request bit
         // set in val toggles the matching pending request. The upper bits are taken from val as
-        // given. For example, with m_value 0x0001 and val 0x0501, tmp is 0x01 ^ 0x01 = 0, and the
-        // staged value is 0x0500.
-        long tmp = (this.m_value & 0xff) ^ (val & 0xff);
-        this.m_temp_value = (val & ~0xffL) | tmp;
+        // given. For example, with m_value 0x0001 and val 0x0501, request_byte is 0x01 ^ 0x01 = 0,
+        // and the staged value is 0x0500.
+        long request_byte = (this.m_value & 0xff) ^ (val & 0xff);
+        this.m_temp_value = (val & ~0xffL) | request_byte;
         this.m_temp_value_attributes = value_attribs;
       }
     }
