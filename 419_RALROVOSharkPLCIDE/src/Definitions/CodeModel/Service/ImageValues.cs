@@ -94,7 +94,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 						{
 							// A type can already be mapped here because it was reached as a field
 							// or parent of an earlier section.
-							if (!m_EnValuesMap.TryGetValue(typeSection, out var val))
+							if (!m_EnValuesMap.TryGetValue(typeSection, out _))
 								GenerateTokenMaps(typeSection);
 						}
 
@@ -356,11 +356,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 				{
 					if (enValues.Length > 0)
 					{
-						VariableRuntimeInfo[] v = new VariableRuntimeInfo[enValues.Length];
+						VariableRuntimeInfo[] runtimeInfos = new VariableRuntimeInfo[enValues.Length];
 						for (int i = 0; i < enValues.Length; i++)
-							v[i] = new VariableRuntimeInfo(node, enValues[i].Offset, enValues[i].Type, enValues[i].Size, enValues[i].FieldIndex);
+							runtimeInfos[i] = new VariableRuntimeInfo(node, enValues[i].Offset, enValues[i].Type, enValues[i].Size, enValues[i].FieldIndex);
 
-						node.RegisterEnValues(v);
+						node.RegisterEnValues(runtimeInfos);
 					}
 				}
 			return node;
