@@ -517,9 +517,9 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend
 
                     RalrovoDbTraceSource.Engine.TraceEvent(TraceEventType.Information, 0, "Log file prepared");
                 }
-                catch (Exception ex2)
+                catch (Exception prepareEx)
                 {
-                    RalrovoDbTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, ("Exception #2 during log initialization: {0}"), ex2);
+                    RalrovoDbTraceSource.Engine.TraceEvent(TraceEventType.Error, 0, ("Exception #2 during log initialization: {0}"), prepareEx);
                 }
             }
             finally
