@@ -592,7 +592,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           #endregion
                 
           #region Copy files
-          List<ZipDefinitionItem> list = new List<ZipDefinitionItem>();
+          List<ZipDefinitionItem> zipItems = new List<ZipDefinitionItem>();
           string rootPath = archiveTempDirInfo.FullName;
 
           foreach (var fileInfo in 
@@ -603,7 +603,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             // a file C:\T\abc\P\a.spr give the entry \P\a.spr.
             var pathInZip = fileInfo.FullName.Substring(rootPath.Length);
 
-            list.Add(new ZipDefinitionItem()
+            zipItems.Add(new ZipDefinitionItem()
             {
               PathInZip = pathInZip,
               FullPathFileName = fileInfo.FullName
@@ -611,7 +611,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           }
 
           FileInfo zipFileInfo = new FileInfo(archiveDialogResult.FullFileLocation);
-          FileAccessLock.ZipFiles(zipFileInfo, list);
+          FileAccessLock.ZipFiles(zipFileInfo, zipItems);
           #endregion
 
           #region Solution settings
