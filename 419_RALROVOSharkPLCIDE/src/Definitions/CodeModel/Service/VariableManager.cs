@@ -206,7 +206,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 					vmItem.IsFullyRebuilt = false;
 				}
 
-				var it = GlobalContext.LookupManager.GlobalLookup["solution_items"].Cast<Item>()
+				var originModules = GlobalContext.LookupManager.GlobalLookup["solution_items"].Cast<Item>()
 				                      .Where(modOrigin => modOrigin.IsItem("project") || modOrigin.IsItem("controller"))
 				                      .SelectMany(modOrigin => CompilationProperties.ModuleProperty.Get(modOrigin),
 				                                  (modOrigin, mod) => new
@@ -215,9 +215,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 					                                  modOrigin
 				                                  });
 
-				foreach (var a in it)
+				foreach (var originModule in originModules)
 				{
-					VariableModelBuilder.BuildRoots(this, a.modOrigin.GetRef(), a.mod, m_BuildId);
+					VariableModelBuilder.BuildRoots(this, originModule.modOrigin.GetRef(), originModule.mod, m_BuildId);
 				}
 
 
@@ -1432,11 +1432,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 					children = m_VariableManager.Children.ToArray();
 				}
 
-				var list = new List<VariableModel>(children.Length);
+				var flatVarModels = new List<VariableModel>(children.Length);
 
-				AppendFlatVariables(children, list, m_VariableManager);
+				AppendFlatVariables(children, flatVarModels, m_VariableManager);
 
-				return list.ToArray();
+				return flatVarModels.ToArray();
 			}
 
 			public VariableModel[] FlatVariables => m_FlatVariables.Value;
