@@ -129,10 +129,10 @@ public sealed class DeviceEditorsSession : IDisposable
     {
         int index = 0;
 
-        foreach (var s in m_Slots)
+        foreach (var existing in m_Slots)
         {
-            if (s == slot) return index;
-            if (s.Editor != null) index++;
+            if (existing == slot) return index;
+            if (existing.Editor != null) index++;
         }
 
         // Only reached if the slot is not in the list, which append to the end.
