@@ -352,10 +352,10 @@ namespace RALROVO.SCADA.Shared.Data
         {
             // Every section defaults to being written, so a writer without parameters emits the
             // full item.
-            bool sa = true;
-            bool sb = true;
-            bool spa = true;
-            bool sp = true;
+            bool serializeAlarms = true;
+            bool serializeBlocks = true;
+            bool serializePendingActions = true;
+            bool serializeProperties = true;
             bool omitDefinitionProp = false;
             bool omitExcluvive = false;
             DateTime? dateFilter = null;
@@ -363,10 +363,10 @@ namespace RALROVO.SCADA.Shared.Data
             SerializationParameters param = writer.SerializationParameters;
             if (param != null)
             {
-                sa = param.GetData(SerializeAlarmsSerializationParameter, sa);
-                sb = param.GetData(SerializeBlocksSerializationParameter, sb);
-                spa = param.GetData(SerializePendingActionsSerializationParameter, spa);
-                sp = param.GetData(SerializePropertiesSerializationParameter, sp);
+                serializeAlarms = param.GetData(SerializeAlarmsSerializationParameter, serializeAlarms);
+                serializeBlocks = param.GetData(SerializeBlocksSerializationParameter, serializeBlocks);
+                serializePendingActions = param.GetData(SerializePendingActionsSerializationParameter, serializePendingActions);
+                serializeProperties = param.GetData(SerializePropertiesSerializationParameter, serializeProperties);
 
                 // The option is applied here by building a filtered copy, so the underlying
                 // property objects are never modified.
@@ -378,9 +378,9 @@ namespace RALROVO.SCADA.Shared.Data
             writer.WriteValueAsAttribute("http://dev.vendor.example/scada/datapoints", "id", m_DataPointId, Guid.Empty);
             // The receiver sets both its alarm and block flags from this value, so a block sent
             // without the alarm is read back with the flag false.
-            writer.WriteValueAsAttribute("http://dev.vendor.example/scada/datapoints", "serAlr", m_SerializeAlarm & sa, false);
+            writer.WriteValueAsAttribute("http://dev.vendor.example/scada/datapoints", "serAlr", m_SerializeAlarm & serializeAlarms, false);
 
-            if ((m_SerializeAlarm & sa) && m_Alarm != null)
+            if ((m_SerializeAlarm & serializeAlarms) && m_Alarm != null)
             {
                 if (m_Dp_JustForServerUsage != null)
                 {
@@ -399,7 +399,7 @@ namespace RALROVO.SCADA.Shared.Data
                 }
             }
 
-            if ((m_SerializeBlock & sb) && m_Block != null)
+            if ((m_SerializeBlock & serializeBlocks) && m_Block != null)
             {
                 if (m_Dp_JustForServerUsage != null)
                 {
@@ -418,12 +418,12 @@ namespace RALROVO.SCADA.Shared.Data
 
             // Pending actions are gated only by the writer parameter and emptiness, not by the
             // alarm/block flags.
-            if (spa && m_PendingActions != null && m_PendingActions.Length > 0)
+            if (serializePendingActions && m_PendingActions != null && m_PendingActions.Length > 0)
             {
                 writer.WriteListOfObjects<PendingActionItem>("http://dev.vendor.example/scada/datapoints", "pa", "a", m_PendingActions);
             }
 
-            if (sp && m_Properties != null)
+            if (serializeProperties && m_Properties != null)
             {
                 List<DPValueProperty> props = null;
 
