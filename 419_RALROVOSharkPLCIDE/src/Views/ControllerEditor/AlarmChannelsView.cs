@@ -380,9 +380,9 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
         {
             // The lookup is detached from the parent before the field is nulled, so OnFocused and
             // OnActivated stop reattaching it.
-            LookupBase ls = m_Lookup;
-            if (ls != null)
-                ParentInfo.Lookup().RemoveChild(ls);
+            LookupBase lookup = m_Lookup;
+            if (lookup != null)
+                ParentInfo.Lookup().RemoveChild(lookup);
 
             m_Lookup = null;
 
@@ -461,8 +461,8 @@ namespace RALROVO.SharkPLC.IDE.Views.ControllerEditor
 
             Sort = Sort.Create<String>(x =>
                         Tuple.Create((x as AlarmChannelView).ChannelKind.ToString(), true)),
-            Filter = ContainFilter.Create<String>(i =>
-                        ValueTuple.Create((i as AlarmChannelView).ChannelKind.ToString(), true)),
+            Filter = ContainFilter.Create<String>(x =>
+                        ValueTuple.Create((x as AlarmChannelView).ChannelKind.ToString(), true)),
 
             Priority = -200,
         };
