@@ -16,15 +16,15 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
 
         protected override string GetErrorInfoCore(int flag)
         {
-            string s = Messages.UnknownError;
+            string message = Messages.UnknownError;
             switch(flag)
             {
-                case 1: s = Messages.PathInvalidSyntax;
+                case 1: message = Messages.PathInvalidSyntax;
                     break;
-                case 2: s = Messages.PathDoesntExist;
+                case 2: message = Messages.PathDoesntExist;
                     break;
             }
-            return s;
+            return message;
         }
 
         /// <summary>
@@ -34,10 +34,10 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
         protected override int ValidateCore(object target, string value)
         {
             int errorCode = 0;
-            var tg = target as ISourcePathPropertyTarget;
-            if(tg != null && tg.Context is ConfigurationDocument)
+            var pathTarget = target as ISourcePathPropertyTarget;
+            if(pathTarget != null && pathTarget.Context is ConfigurationDocument)
             {
-                var doc = ((ConfigurationDocument)tg.Context);
+                var doc = ((ConfigurationDocument)pathTarget.Context);
                 try
                 {
                         TreeNode<AlarmPointTreeItem>.ParsePath(value);
@@ -48,7 +48,7 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
                             // When several trees share the name, the last one wins.
                             foreach (PermissionItemTree<AlarmPointTreeItem> treeitem in trees)
                             {
-                                if (treeitem.Name == tg.TreeId)
+                                if (treeitem.Name == pathTarget.TreeId)
                                 {
                                     tree = treeitem;
                                 }

@@ -46,12 +46,12 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
 
         protected override string GetErrorInfoCore(int flag)
         {
-            string s = "";
+            string message = "";
             if (flag == 1)
             {
-                s = "this object is not unique over document";
+                message = "this object is not unique over document";
             }
-            return s;
+            return message;
         }
     }
 }
