@@ -734,11 +734,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     // that register. It becomes the block's register.
                     UInt32 lowestOffset = UInt32.MaxValue;
                     UInt32 highestOffset = 0;
-                    foreach (var p in regDiag)
+                    foreach (var prop in regDiag)
                     {
-                        UInt32 reg = PlatformIoAssignablePropertyParameters.Register.Get(PrototypeAssignableProperty.AssignedParameters.Get(p.Prop));
-                        UInt32 offset = PlatformIoAssignablePropertyParameters.Offset.Get(PrototypeAssignableProperty.AssignedParameters.Get(p.Prop));
-                        UInt32 byteCount = PlatformIoAssignablePropertyParameters.ByteCount.Get(PrototypeAssignableProperty.AssignedParameters.Get(p.Prop));
+                        UInt32 reg = PlatformIoAssignablePropertyParameters.Register.Get(PrototypeAssignableProperty.AssignedParameters.Get(prop.Prop));
+                        UInt32 offset = PlatformIoAssignablePropertyParameters.Offset.Get(PrototypeAssignableProperty.AssignedParameters.Get(prop.Prop));
+                        UInt32 byteCount = PlatformIoAssignablePropertyParameters.ByteCount.Get(PrototypeAssignableProperty.AssignedParameters.Get(prop.Prop));
                         // The block length is the furthest end of any field. For example, fields
                         // at offset 0 (2 bytes) and offset 3 (1 byte) give 4 bytes, and byte 2
                         // stays zero.
@@ -1538,11 +1538,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // block.
             UInt32 lowestOffset = UInt32.MaxValue;
             UInt32 highestOffset = 0;
-            foreach (var p in regDiag)
+            foreach (var prop in regDiag)
             {
-                UInt32 reg = PlatformIoAssignablePropertyParameters.Register.Get(PrototypeAssignableProperty.AssignedParameters.Get(p.Prop));
-                UInt32 offset = PlatformIoAssignablePropertyParameters.Offset.Get(PrototypeAssignableProperty.AssignedParameters.Get(p.Prop));
-                UInt32 byteCount = PlatformIoAssignablePropertyParameters.ByteCount.Get(PrototypeAssignableProperty.AssignedParameters.Get(p.Prop));
+                UInt32 reg = PlatformIoAssignablePropertyParameters.Register.Get(PrototypeAssignableProperty.AssignedParameters.Get(prop.Prop));
+                UInt32 offset = PlatformIoAssignablePropertyParameters.Offset.Get(PrototypeAssignableProperty.AssignedParameters.Get(prop.Prop));
+                UInt32 byteCount = PlatformIoAssignablePropertyParameters.ByteCount.Get(PrototypeAssignableProperty.AssignedParameters.Get(prop.Prop));
                 if ((offset + byteCount) > highestOffset)
                     highestOffset = (offset + byteCount);
                 if (reg < lowestOffset)
