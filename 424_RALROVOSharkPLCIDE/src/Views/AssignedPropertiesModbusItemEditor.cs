@@ -126,9 +126,9 @@ namespace RALROVO.SharkPLC.IDE.Views
 			};
 			// The range check applies to the one-based display value, so the stored value stays
 			// within 0..65534; returning null accepts the value.
-			Func<object, int, Exception> validation = (x, v) =>
+			Func<object, int, Exception> validation = (x, value) =>
 			{
-				if (v < 1 || v > 65535)
+				if (value < 1 || value > 65535)
 				{
 					return new Exception(GT._("Value out of range 1..65535"));
 				}
