@@ -97,18 +97,18 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend.Indexing {
             BinaryTreeNode<T> curr = m_Root;
             while (curr != null) {
                 // Equal keys are not allowed, so every key in the tree is unique.
-                int r = m_Comparer.Compare(data, curr.Data);
-                if (r == 0) {
+                int comparison = m_Comparer.Compare(data, curr.Data);
+                if (comparison == 0) {
                     throw new InvalidOperationException("Binary-tree contains item: '" + data + "'");
                 }
-                if (r < 0) {
+                if (comparison < 0) {
                     if (curr.Left == null) {
                         curr.AttachLeft(data);
                         return;
                     }
                     curr = curr.Left;
                 }
-                else if (r > 0) {
+                else if (comparison > 0) {
                     if (curr.Right == null) {
                         curr.AttachRight(data);
                         return;
