@@ -184,11 +184,11 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
     {
       get
       {
-        var type = WrappedItem.Variable;
-        if (type == null)
+        var variable = WrappedItem.Variable;
+        if (variable == null)
           return string.Empty;
         else
-          return type.GetNamespacePlain();
+          return variable.GetNamespacePlain();
       }
     }
 
@@ -537,13 +537,13 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
     /// </summary>
     private void IncrementRootChangeCounter()
     {
-      var vv = this;
-      while (vv.ParentInfo?.Parent is VariableView p)
-        vv = p;
+      var rootView = this;
+      while (rootView.ParentInfo?.Parent is VariableView parentView)
+        rootView = parentView;
 
-      short counter = (short)vv.GetFlag_ChangeCounter();
+      short counter = (short)rootView.GetFlag_ChangeCounter();
       counter++;
-      vv.SetFlag_ChangeCounter(counter);
+      rootView.SetFlag_ChangeCounter(counter);
     }
 
     private void SetManualModeToChildren(bool value)
@@ -853,13 +853,13 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
     /// </summary>
     private bool IsExpandedToRoot()
     {
-      var p = ParentInfo.Parent;
-      while (!(p is VariableTreeView))
+      var ancestor = ParentInfo.Parent;
+      while (!(ancestor is VariableTreeView))
       {
-        if ((p as VariableView).IsExpanded == false)
+        if ((ancestor as VariableView).IsExpanded == false)
           return false;
 
-        p = (p as VariableView).ParentInfo.Parent;
+        ancestor = (ancestor as VariableView).ParentInfo.Parent;
       }
 
       return true;
