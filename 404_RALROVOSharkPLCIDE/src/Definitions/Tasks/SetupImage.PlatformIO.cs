@@ -90,7 +90,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// </summary>
             public ChannelSection[] DeployI2C()
             {
-                List<ChannelSection> x = new List<ChannelSection>();
+                List<ChannelSection> channelSections = new List<ChannelSection>();
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
                     var linkProto = (I2CLinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
@@ -106,11 +106,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         i2CChannelSection.BusNumber = busNum;
                         i2CChannelSection.BaudRate = I2CLinkProtocol.BaudRateProperty.Get(linkProto);
                         i2CChannelSection.AddressingMode = I2CLinkProtocol.AddressingModeProperty.Get(linkProto);
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
+                        FqNameAndOffset errorAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset priorityRefreshAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
                         // The status-word and health-data attributes are bound to the driver
                         // section by their fully qualified variable names.
-                        PlatformIOSection platformIOSection = new PlatformIOSection(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
+                        PlatformIOSection platformIOSection = new PlatformIOSection(m_DeployParams.Image, errorAttributeFqName.VariableFqName, priorityRefreshAttributeFqName.VariableFqName, 5);
 
                         foreach (Item device in m_StructuresContainer.Devices[channel])
                         {
@@ -194,7 +194,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 i2CChannelSection.ClientDriverSection.AddVariableGroups(new[] { channelVariableGroups[i] });
                             }
                         }
-                        x.Add(i2CChannelSection);
+                        channelSections.Add(i2CChannelSection);
                     }
                     else
                     {
@@ -202,7 +202,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         m_DeployParams.ContainsError = true;
                     }
                 }
-                return x.ToArray();
+                return channelSections.ToArray();
             }
 
             #endregion
@@ -214,7 +214,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// </summary>
             public ChannelSection[] DeployOneWire()
             {
-                List<ChannelSection> x = new List<ChannelSection>();
+                List<ChannelSection> channelSections = new List<ChannelSection>();
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
                     var linkProto = (OneWireLinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
@@ -226,10 +226,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         OneWireChannelSection oneWireChannelSection = new OneWireChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
                         oneWireChannelSection.BusNumber = busNum;
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
+                        FqNameAndOffset errorAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset priorityRefreshAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
-                        oneWireChannelSection.ClientDriverSection = new PlatformIOSection(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
+                        oneWireChannelSection.ClientDriverSection = new PlatformIOSection(m_DeployParams.Image, errorAttributeFqName.VariableFqName, priorityRefreshAttributeFqName.VariableFqName, 5);
 
                         // This must be set before GetChannelVariableGroups, so that groups without
                         // variables (for example pure command groups) stay in the image.
@@ -260,7 +260,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 oneWireChannelSection.ClientDriverSection.AddVariableGroups(new[] { channelVariableGroups[i] });
                             }
                         }
-                        x.Add(oneWireChannelSection);
+                        channelSections.Add(oneWireChannelSection);
                     }
                     else
                     {
@@ -268,7 +268,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         m_DeployParams.ContainsError = true;
                     }
                 }
-                return x.ToArray();
+                return channelSections.ToArray();
             }
             #endregion
 
@@ -279,7 +279,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// </summary>
             public ChannelSection[] DeploySPI()
             {
-                List<ChannelSection> x = new List<ChannelSection>();
+                List<ChannelSection> channelSections = new List<ChannelSection>();
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
                     var linkProto = (SPILinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
@@ -290,13 +290,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         SPIChannelSection sPIChannelSection = new SPIChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
                         sPIChannelSection.BusNumber = busNum;
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
-                        sPIChannelSection.ClientDriverSection = new PlatformIOSection(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
+                        FqNameAndOffset errorAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset priorityRefreshAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
+                        sPIChannelSection.ClientDriverSection = new PlatformIOSection(m_DeployParams.Image, errorAttributeFqName.VariableFqName, priorityRefreshAttributeFqName.VariableFqName, 5);
                         List<VariableGroup> channelVariableGroups = GetChannelVariableGroups(channel, sPIChannelSection.ClientDriverSection);
                         sPIChannelSection.ClientDriverSection.AddVariableGroups(channelVariableGroups);
 
-                        x.Add(sPIChannelSection);
+                        channelSections.Add(sPIChannelSection);
                     }
                     else
                     {
@@ -304,7 +304,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         m_DeployParams.ContainsError = true;
                     }
                 }
-                return x.ToArray();
+                return channelSections.ToArray();
             }
             #endregion
 
@@ -315,7 +315,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// </summary>
             public ChannelSection[] DeployGPIO()
             {
-                List<ChannelSection> x = new List<ChannelSection>();
+                List<ChannelSection> channelSections = new List<ChannelSection>();
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
                     var linkProto = (GPIOLinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
@@ -327,11 +327,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "gpio:" + busNum, m_DeployParams.Controller, channel))
                     {
                         GPIOChannelSection gpioChannelSection = new GPIOChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
+                        FqNameAndOffset errorAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset priorityRefreshAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
 
-                        PlatformIOSection platformIOSection = new PlatformIOSection(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
+                        PlatformIOSection platformIOSection = new PlatformIOSection(m_DeployParams.Image, errorAttributeFqName.VariableFqName, priorityRefreshAttributeFqName.VariableFqName, 5);
                         // One configuration collects the register blocks of all server devices. If
                         // two devices write the same register, both entries are present.
                         PlatformIODeviceConfiguration deviceConfiguration = new PlatformIODeviceConfiguration();
@@ -353,7 +353,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                         List<VariableGroup> channelVariableGroups = GetChannelVariableGroups(channel, platformIOSection);
                         gpioChannelSection.ClientDriverSection.AddVariableGroups(channelVariableGroups);
-                        x.Add(gpioChannelSection);
+                        channelSections.Add(gpioChannelSection);
                     }
                     else
                     {
@@ -361,7 +361,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         m_DeployParams.ContainsError = true;
                     }
                 }
-                return x.ToArray();
+                return channelSections.ToArray();
             }
             #endregion
 
@@ -621,9 +621,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     cbByteOrder = TransformByteOrder(PlatformIODataPointParameters.ByteOrderProperty.Get(dpPar), byteCount);
                 }
-                catch (ArgumentException x)
+                catch (ArgumentException ex)
                 {
-                    DeployTask.EmitError(m_DeployParams.Controller, new[] { channel, device, dataPoint }, x.Message);
+                    DeployTask.EmitError(m_DeployParams.Controller, new[] { channel, device, dataPoint }, ex.Message);
                     m_DeployParams.ContainsError = true;
                 }
 
@@ -899,7 +899,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// </summary>
             public ChannelSection[] DeployI2C()
             {
-                List<ChannelSection> x = new List<ChannelSection>();
+                List<ChannelSection> channelSections = new List<ChannelSection>();
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
                     var linkProto = (I2CLinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
@@ -913,9 +913,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         i2CChannelSection.BusNumber = busNum;
                         i2CChannelSection.BaudRate = I2CLinkProtocol.BaudRateProperty.Get(linkProto);
                         i2CChannelSection.AddressingMode = I2CLinkProtocol.AddressingModeProperty.Get(linkProto);
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
-                        PlatformIOSectionV5p platformIOSection = new PlatformIOSectionV5p(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
+                        FqNameAndOffset errorAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset priorityRefreshAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
+                        PlatformIOSectionV5p platformIOSection = new PlatformIOSectionV5p(m_DeployParams.Image, errorAttributeFqName.VariableFqName, priorityRefreshAttributeFqName.VariableFqName, 5);
 
                         foreach (Item device in m_StructuresContainer.Devices[channel])
                         {
@@ -1002,7 +1002,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 i2CChannelSection.ClientDriverSection.AddVariableGroups(new[] { channelVariableGroups[i] });
                             }
                         }
-                        x.Add(i2CChannelSection);
+                        channelSections.Add(i2CChannelSection);
                     }
                     else
                     {
@@ -1010,7 +1010,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         m_DeployParams.ContainsError = true;
                     }
                 }
-                return x.ToArray();
+                return channelSections.ToArray();
             }
             #endregion
 
@@ -1021,7 +1021,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// </summary>
             public ChannelSection[] DeployOneWire()
             {
-                List<ChannelSection> x = new List<ChannelSection>();
+                List<ChannelSection> channelSections = new List<ChannelSection>();
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
                     var linkProto = (OneWireLinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
@@ -1031,10 +1031,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         OneWireChannelSection oneWireChannelSection = new OneWireChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
                         oneWireChannelSection.BusNumber = busNum;
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
+                        FqNameAndOffset errorAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset priorityRefreshAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
-                        PlatformIOSectionV5p clientDriver = new PlatformIOSectionV5p(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
+                        PlatformIOSectionV5p clientDriver = new PlatformIOSectionV5p(m_DeployParams.Image, errorAttributeFqName.VariableFqName, priorityRefreshAttributeFqName.VariableFqName, 5);
                         oneWireChannelSection.ClientDriverSection = clientDriver;
 
                         foreach (Item device in m_StructuresContainer.Devices[channel])
@@ -1096,7 +1096,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 oneWireChannelSection.ClientDriverSection.AddVariableGroups(new[] { channelVariableGroups[i] });
                             }
                         }
-                        x.Add(oneWireChannelSection);
+                        channelSections.Add(oneWireChannelSection);
                     }
                     else
                     {
@@ -1104,7 +1104,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         m_DeployParams.ContainsError = true;
                     }
                 }
-                return x.ToArray();
+                return channelSections.ToArray();
             }
             #endregion
 
@@ -1115,7 +1115,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// </summary>
             public ChannelSection[] DeploySPI()
             {
-                List<ChannelSection> x = new List<ChannelSection>();
+                List<ChannelSection> channelSections = new List<ChannelSection>();
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
                     var linkProto = (SPILinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
@@ -1126,9 +1126,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     {
                         SPIChannelSection sPIChannelSection = new SPIChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
                         sPIChannelSection.BusNumber = busNum;
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
-                        PlatformIOSectionV5p platformIOSectionV5P = new PlatformIOSectionV5p(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
+                        FqNameAndOffset errorAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset priorityRefreshAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
+                        PlatformIOSectionV5p platformIOSectionV5P = new PlatformIOSectionV5p(m_DeployParams.Image, errorAttributeFqName.VariableFqName, priorityRefreshAttributeFqName.VariableFqName, 5);
                         PlatformIODeviceAddress deviceConfiguration = new PlatformIODeviceAddress(platformIOSectionV5P);
                         deviceConfiguration.AddressLength = 0;
                         deviceConfiguration.Address = 0;
@@ -1144,7 +1144,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         List<VariableGroup> channelVariableGroups = GetChannelVariableGroups(channel, sPIChannelSection.ClientDriverSection);
                         sPIChannelSection.ClientDriverSection.AddVariableGroups(channelVariableGroups);
 
-                        x.Add(sPIChannelSection);
+                        channelSections.Add(sPIChannelSection);
                     }
                     else
                     {
@@ -1152,7 +1152,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         m_DeployParams.ContainsError = true;
                     }
                 }
-                return x.ToArray();
+                return channelSections.ToArray();
             }
             #endregion
 
@@ -1163,7 +1163,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             /// </summary>
             public ChannelSection[] DeployGPIO()
             {
-                List<ChannelSection> x = new List<ChannelSection>();
+                List<ChannelSection> channelSections = new List<ChannelSection>();
                 foreach (Item channel in m_StructuresContainer.Channels)
                 {
                     var linkProto = (GPIOLinkProtocol)ChannelProperties.LinkProtocol.Get(channel);
@@ -1174,11 +1174,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     if (ControllerProperties.HwResources.Get(m_DeployParams.Controller).TryToAlloc(HwResourceType.Communication, "gpio:" + busNum, m_DeployParams.Controller, channel))
                     {
                         GPIOChannelSection gpioChannelSection = new GPIOChannelSection(m_DeployParams.Image, 1, GetStringFNV1Hash32(channel.GetName()));
-                        FqNameAndOffset attributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
-                        FqNameAndOffset attributeFqName2 = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
+                        FqNameAndOffset errorAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.Error);
+                        FqNameAndOffset priorityRefreshAttributeFqName = GetAttributeFqName(m_StructuresContainer.ChannelAttributes[channel], DataPointAttributeRole.PriorityRefresh);
 
 
-                        PlatformIOSectionV5p platformIOSection = new PlatformIOSectionV5p(m_DeployParams.Image, attributeFqName.VariableFqName, attributeFqName2.VariableFqName, 5);
+                        PlatformIOSectionV5p platformIOSection = new PlatformIOSectionV5p(m_DeployParams.Image, errorAttributeFqName.VariableFqName, priorityRefreshAttributeFqName.VariableFqName, 5);
                         PlatformIODeviceAddress deviceConfiguration = new PlatformIODeviceAddress(platformIOSection);
                         deviceConfiguration.AddressLength = 0;
                         deviceConfiguration.Address = 0;
@@ -1203,7 +1203,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
                         List<VariableGroup> channelVariableGroups = GetChannelVariableGroups(channel, platformIOSection);
                         platformIOSection.AddVariableGroups(channelVariableGroups);
-                        x.Add(gpioChannelSection);
+                        channelSections.Add(gpioChannelSection);
                     }
                     else
                     {
@@ -1211,7 +1211,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         m_DeployParams.ContainsError = true;
                     }
                 }
-                return x.ToArray();
+                return channelSections.ToArray();
             }
             #endregion
 
@@ -1434,9 +1434,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 {
                     cbByteOrder = TransformByteOrder(PlatformIODataPointParameters.ByteOrderProperty.Get(dpPar), byteCount);
                 }
-                catch (ArgumentException x)
+                catch (ArgumentException ex)
                 {
-                    DeployTask.EmitError(m_DeployParams.Controller, new[] { channel, device, dataPoint }, x.Message);
+                    DeployTask.EmitError(m_DeployParams.Controller, new[] { channel, device, dataPoint }, ex.Message);
                     m_DeployParams.ContainsError = true;
                 }
 
