@@ -297,13 +297,13 @@ namespace RALROVO.SCADA.Shared.Data
         /// <param name="reader"></param>
         public void ReadFrom(IReader reader)
         {
-            SerializationParameters sp = reader.SerializationParameters;
+            SerializationParameters param = reader.SerializationParameters;
             // "OmitDefinitionProps" is honoured on read as well as on write, so definition
             // properties can be dropped on either side.
             bool omitDefinitionProp = false;
-            if (sp != null)
+            if (param != null)
             {
-                omitDefinitionProp = sp.GetData("OmitDefinitionProps", omitDefinitionProp);
+                omitDefinitionProp = param.GetData("OmitDefinitionProps", omitDefinitionProp);
             }
 
             m_DataPointId = reader.ReadValueAsAttribute<Guid>("http://dev.vendor.example/scada/datapoints", "id", Guid.Empty);
@@ -332,14 +332,14 @@ namespace RALROVO.SCADA.Shared.Data
             // Reset first so a reused instance does not keep actions from an earlier read. An
             // empty list leaves the field null, the same state WriteTo treats as nothing to write.
             m_PendingActions = null;
-            IList<PendingActionItem> pal = reader.ReadListOfObjects<PendingActionItem>("http://dev.vendor.example/scada/datapoints", "pa", "a");
-            if (pal != null && pal.Count > 0)
+            IList<PendingActionItem> pendingActions = reader.ReadListOfObjects<PendingActionItem>("http://dev.vendor.example/scada/datapoints", "pa", "a");
+            if (pendingActions != null && pendingActions.Count > 0)
             {
-                m_PendingActions = new PendingActionItem[pal.Count];
+                m_PendingActions = new PendingActionItem[pendingActions.Count];
 
-                for (int index = 0; index < pal.Count; index++)
+                for (int index = 0; index < pendingActions.Count; index++)
                 {
-                    m_PendingActions[index] = pal[index];
+                    m_PendingActions[index] = pendingActions[index];
                 }
             }
         }
