@@ -376,19 +376,19 @@ namespace RALROVO.SharkPLC.IDE.Views.VariableBrowser
       if (controller == null)
         return false;
 
-      VariableView vv = this;
+      VariableView current = this;
       do
       {
-        if (vv.m_ManualModes is { } values && values.TryGetValue(controller, out bool value))
+        if (current.m_ManualModes is { } values && values.TryGetValue(controller, out bool value))
         {
           if (value)
             return true;
         }
 
         // The walk stops at the first node that does not inherit from its parent.
-        vv = vv.m_ManualModesFromParent ? vv.ParentInfo.Parent as VariableView : (VariableView)null;
+        current = current.m_ManualModesFromParent ? current.ParentInfo.Parent as VariableView : (VariableView)null;
       }
-      while (vv != null);
+      while (current != null);
 
       return false;
     }
