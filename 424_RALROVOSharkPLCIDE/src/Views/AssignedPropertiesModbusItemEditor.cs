@@ -98,8 +98,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 					View = new SimplePropertyView<string>(null, null),
 				},
 			};
-			IViewModel p = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, string>(null, target, propertyExpression, getter, setter, "", flags, rules);
-			return p;
+			IViewModel view = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, string>(null, target, propertyExpression, getter, setter, "", flags, rules);
+			return view;
 		}
 		public IViewModel PropertyName { get { return m_PropertyName.Value; } }
 
@@ -148,8 +148,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 			};
 			// 0 is the value passed alongside the getter and setter; it lies outside the accepted
 			// range 1..65535.
-			IViewModel p = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Int32>(null, target, propertyExpression, getter, setter, 0, flags, rules);
-			return p;
+			IViewModel view = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Int32>(null, target, propertyExpression, getter, setter, 0, flags, rules);
+			return view;
 		}
 		public IViewModel StartRegister { get { return m_StartRegister.Value; } }
 
@@ -177,8 +177,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 					View = new EditablePropertyViewWrapper<Int32>(new SimplePropertyView<Int32>(null, null), null, null),
 				}
 			};
-			IViewModel p = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Int32>(null, target, propertyExpression, getter, setter, 0, flags, rules);
-			return p;
+			IViewModel view = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Int32>(null, target, propertyExpression, getter, setter, 0, flags, rules);
+			return view;
 		}
 		public IViewModel RegisterCount { get { return m_RegisterCount.Value; } }
 
@@ -208,8 +208,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 			};
 			// For this field the value passed is true, while the read-only field below passes
 			// false.
-			IViewModel p = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, bool>(null, target, propertyExpression, getter, setter, true, flags, rules);
-			return p;
+			IViewModel view = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, bool>(null, target, propertyExpression, getter, setter, true, flags, rules);
+			return view;
 		}
 		public IViewModel StoredInEeprom { get { return m_StoredInEeprom.Value; } }
 
@@ -238,8 +238,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 					View = new EditablePropertyViewWrapper<Byte>(new SimplePropertyView<Byte>(null, null), null, null),
 				}
 			};
-			IViewModel p = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Byte>(null, target, propertyExpression, getter, setter, 0, flags, rules);
-			return p;
+			IViewModel view = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Byte>(null, target, propertyExpression, getter, setter, 0, flags, rules);
+			return view;
 		}
 		public IViewModel ShiftValue { get { return m_ShiftValue.Value; } }
 
@@ -267,8 +267,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 					View = new EditablePropertyViewWrapper<Int32>(new SimplePropertyView<Int32>(null, null), null, null),
 				}
 			};
-			IViewModel p = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Int32>(null, target, propertyExpression, getter, setter, 0, flags, rules);
-			return p;
+			IViewModel view = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Int32>(null, target, propertyExpression, getter, setter, 0, flags, rules);
+			return view;
 		}
 		public IViewModel Argument1 { get { return m_Argument1.Value; } }
 
@@ -294,8 +294,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 					View = new EditablePropertyViewWrapper<Int32>(new SimplePropertyView<Int32>(null, null), null, null),
 				}
 			};
-			IViewModel p = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Int32>(null, target, propertyExpression, getter, setter, 0, flags, rules);
-			return p;
+			IViewModel view = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, Int32>(null, target, propertyExpression, getter, setter, 0, flags, rules);
+			return view;
 		}
 		public IViewModel Argument2 { get { return m_Argument2.Value; } }
 
@@ -323,8 +323,8 @@ namespace RALROVO.SharkPLC.IDE.Views
 					View = new EditablePropertyViewWrapper<bool>(new SimplePropertyView<bool>(null, null), null, null),
 				}
 			};
-			IViewModel p = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, bool>(null, target, propertyExpression, getter, setter, false, flags, rules);
-			return p;
+			IViewModel view = SimplePropertyGrid.GenerateSingle<object, PrototypeAssignableProperty, bool>(null, target, propertyExpression, getter, setter, false, flags, rules);
+			return view;
 		}
 		public IViewModel ReadOnly { get { return m_ReadOnly.Value; } }
 	}
