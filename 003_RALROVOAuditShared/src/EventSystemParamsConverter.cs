@@ -309,13 +309,13 @@ namespace RALROVO.Audit.Shared
             }
 
             object[] res = null;
-            var list = CustomSplit(values);
-            if(list != null && list.Count > 0)
+            var parts = CustomSplit(values);
+            if(parts != null && parts.Count > 0)
             {
-                res = new object[list.Count];
-                for (int i = 0; i < list.Count; i++)
+                res = new object[parts.Count];
+                for (int i = 0; i < parts.Count; i++)
                 {
-                    res[i] = ConvertStringToObject(EscapeSplitPart(list[i]));
+                    res[i] = ConvertStringToObject(EscapeSplitPart(parts[i]));
                 }
             }
             return res;
