@@ -193,11 +193,11 @@ namespace RALROVO.Audit.Shared
         /// Expects "name/value/type" and splits only on the first two slashes, so a slash in the
         /// value itself still reaches the type part. A wrong part count throws.
         /// </summary>
-        private Tuple<string, object> GetTypedParamFromString(string str)
+        private Tuple<string, object> GetTypedParamFromString(string paramText)
         {
             object param;
 
-            var splittedParam = str.Split(new char[] { '/' }, 3);
+            var splittedParam = paramText.Split(new char[] { '/' }, 3);
             if (splittedParam.Length != 3)
             {
                 throw new Exception("Invalid string parameters in GetTypeParamFromString");
