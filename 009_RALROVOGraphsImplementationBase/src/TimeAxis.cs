@@ -664,26 +664,26 @@ namespace RALROVO.Graphs.Implementation.Base
 		public string MakeDayString(long val)
 		{
 			DateTime dt = BaseFunctions.CreateDateTimeSecure(val);
-			string str = "???";
+			string dayText = "???";
 			switch(m_info_hold_back)
 			{
 				case InfoHoldBackType.Year:
-					str = string.Format("{0}.{1}", dt.Day.ToString("D2"), dt.Month.ToString("D2"));
+					dayText = string.Format("{0}.{1}", dt.Day.ToString("D2"), dt.Month.ToString("D2"));
 					break;
 				case InfoHoldBackType.Month:
-					str = string.Format("{0}", dt.Day.ToString("D2"));
+					dayText = string.Format("{0}", dt.Day.ToString("D2"));
 					break;
 				case InfoHoldBackType.Week:
-					str = string.Format("{0}", m_strings.GetDayString((int)dt.DayOfWeek)); 
+					dayText = string.Format("{0}", m_strings.GetDayString((int)dt.DayOfWeek)); 
 					break;
 				case InfoHoldBackType.Day:
-					str = ""; 
+					dayText = ""; 
 					break;
 				default: //None
-					str = string.Format("{0} {1}.{2}.{3}", m_strings.GetDayString((int)dt.DayOfWeek), dt.Day.ToString("D2"), dt.Month.ToString("D2"), dt.Year.ToString("D4")); 
+					dayText = string.Format("{0} {1}.{2}.{3}", m_strings.GetDayString((int)dt.DayOfWeek), dt.Day.ToString("D2"), dt.Month.ToString("D2"), dt.Year.ToString("D4")); 
 					break;
 			}
-			return str;
+			return dayText;
 		}
 
 		public string MakeWeekString(long val)
@@ -691,9 +691,9 @@ namespace RALROVO.Graphs.Implementation.Base
 			if (val < 0)
 				val = 0;
 			DateTime dt = BaseFunctions.CreateDateTimeSecure(val);
-			string str = "???";
-			str = m_strings.WeekBegin ;
-			return str;
+			string weekText = "???";
+			weekText = m_strings.WeekBegin ;
+			return weekText;
 		}
 
 		public string MakeMonthString(long val)
@@ -701,9 +701,9 @@ namespace RALROVO.Graphs.Implementation.Base
 			if (val < 0)
 				val = 0;
 			DateTime dt = BaseFunctions.CreateDateTimeSecure(val);
-			string str = "???";
-			str = m_strings.GetMonthString(dt.Month-1);
-			return str;
+			string monthText = "???";
+			monthText = m_strings.GetMonthString(dt.Month-1);
+			return monthText;
 		}
 
 		public string MakeYearString(long val)
@@ -711,9 +711,9 @@ namespace RALROVO.Graphs.Implementation.Base
 			if (val < 0)
 				val = 0;
 			DateTime dt = BaseFunctions.CreateDateTimeSecure(val);
-			string str = "???";
-			str = dt.Year.ToString("D4");
-			return str;
+			string yearText = "???";
+			yearText = dt.Year.ToString("D4");
+			return yearText;
 		}
 
 		/// <summary>
