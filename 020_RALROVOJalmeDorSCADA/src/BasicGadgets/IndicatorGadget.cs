@@ -262,8 +262,8 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
         /// <returns>строковой тег</returns>
         public override string ToString()
         {
-            string str = "Indicator";
-            return str;
+            string tag = "Indicator";
+            return tag;
         }
 
         public override void Paint(Graphics gr)

@@ -362,8 +362,8 @@ namespace RALROVO.JalmeDor.SCADA.BasicGadgets
 
         public override string ToString()
         {
-            string format = "Meter";
-            return format;
+            string tag = "Meter";
+            return tag;
         }
 
         public override void Paint(Graphics gr)
