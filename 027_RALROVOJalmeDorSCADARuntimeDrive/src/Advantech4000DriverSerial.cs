@@ -495,20 +495,20 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Advantech4000
 
         private string CreateTelegramString( byte[] buffer, int count )
         {
-            string str = "";
+            string telegram = "";
             for( int i = 0; i < count; i++ )
             {
                 if( buffer[i] < (byte)' ' )
                 {
-                    str = str + "\\x" + System.Convert.ToString( buffer[i], 16 );
+                    telegram = telegram + "\\x" + System.Convert.ToString( buffer[i], 16 );
                 }
                 else
                 {
-                    str = str + (char)buffer[i];
+                    telegram = telegram + (char)buffer[i];
                 }
             }
 
-            return str;
+            return telegram;
         }
 
         private CommunicationErrorDelegate m_event_communication_error;
