@@ -82,35 +82,35 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet
         {
             if (m_client_channel.PortMonitorActive)
             {
-                string str = "Variable '" + variableName + "' - Object: " + bacnetAddress.Device.ToString() + " / " + bacnetAddress.ToString() + " - ";
+                string message = "Variable '" + variableName + "' - Object: " + bacnetAddress.Device.ToString() + " / " + bacnetAddress.ToString() + " - ";
                 switch (m_BacnetClient.LastStatus)
                 {
                     case (BacnetLastOperStatus.Error):
-                        str += "Error class = " + m_BacnetClient.ErrorClass.ToString() + ", ErrorCode = " + m_BacnetClient.ErrorCode.ToString();
+                        message += "Error class = " + m_BacnetClient.ErrorClass.ToString() + ", ErrorCode = " + m_BacnetClient.ErrorCode.ToString();
                         break;
                     case (BacnetLastOperStatus.Rejected):
-                        str += "Request rejected. Reason = " + m_BacnetClient.RejectionReason.ToString();
+                        message += "Request rejected. Reason = " + m_BacnetClient.RejectionReason.ToString();
                         break;
                     case (BacnetLastOperStatus.Aborted):
-                        str += "Request aborted. Reason = " + m_BacnetClient.AbortReason.ToString();
+                        message += "Request aborted. Reason = " + m_BacnetClient.AbortReason.ToString();
                         break;
                     case (BacnetLastOperStatus.NoResponse):
-                        str += "Timeout";
+                        message += "Timeout";
                         break;
                     case (BacnetLastOperStatus.OtherError):
-                        str += "Non bacnet error";
+                        message += "Non bacnet error";
                         break;
                     case (BacnetLastOperStatus.BadArgType):
-                        str += "Incompatible data types " + bacnetAddress.InterpretAs.Name;
+                        message += "Incompatible data types " + bacnetAddress.InterpretAs.Name;
                         break;
                     case (BacnetLastOperStatus.InvalidInvokeID):
-                        str += "Invalid invoke ID received";
+                        message += "Invalid invoke ID received";
                         break;
                     default:
-                        str += "Unknown error = " + m_BacnetClient.LastStatus.ToString();
+                        message += "Unknown error = " + m_BacnetClient.LastStatus.ToString();
                         break;
                 }
-                m_client_channel.LaunchDataTransmissionEvent(new TransmittedDataDescription("/// BACnet driver error: " + str));
+                m_client_channel.LaunchDataTransmissionEvent(new TransmittedDataDescription("/// BACnet driver error: " + message));
             }
         }
         /// <summary>
