@@ -81,9 +81,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 
 			m_CommObjectDataType = (FenteVoCommObjectDataType)System.Enum.Parse(typeof(FenteVoCommObjectDataType), (String)XmlHelpers.ReadElement(reader, "DataType"));
 
-			string str = XmlHelpers.ReadElement(reader, "CommObjectId");
+			string elementText = XmlHelpers.ReadElement(reader, "CommObjectId");
 			int commObjectId;
-			if (int.TryParse(str, out commObjectId))
+			if (int.TryParse(elementText, out commObjectId))
 			{
 				m_CommObjectId = commObjectId;
 			}
@@ -92,11 +92,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.FenteVoPX
 				m_CommObjectId = 0;
 			}
 
-			str = XmlHelpers.ReadElement(reader, "ConfigCrc");
+			elementText = XmlHelpers.ReadElement(reader, "ConfigCrc");
 			ushort configCrc;
 			// The checksum is stored as hexadecimal text, unlike the other numbers, which are
 			// decimal.
-			if (ushort.TryParse(str, System.Globalization.NumberStyles.HexNumber, System.Globalization.NumberFormatInfo.InvariantInfo, out configCrc))
+			if (ushort.TryParse(elementText, System.Globalization.NumberStyles.HexNumber, System.Globalization.NumberFormatInfo.InvariantInfo, out configCrc))
 			{
 				m_ConfigurationCrc = configCrc;
 			}
