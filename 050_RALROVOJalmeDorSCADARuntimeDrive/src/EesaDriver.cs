@@ -536,16 +536,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Eesa
 		/// </summary>
 		private byte CalculateCrc(byte[] buffer, int startOffset, int length)
 		{
-			byte value = 0;
+			byte crc = 0;
 
 			for (int i = startOffset; i < startOffset + length; i++)
 			{
-				value ^= buffer[i];
+				crc ^= buffer[i];
 			}
 
-			value = (byte)(~value + 1);
+			crc = (byte)(~crc + 1);
 
-			return value;
+			return crc;
 		}
 
 		private bool ParseValue(CommunicationVariable commVar)
@@ -562,15 +562,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Eesa
 				// The number is ASCII text that starts at index 3 and is m_ReadBuffer[1] - 3
 				// characters long. It is parsed with the invariant culture, so '.' is the decimal
 				// separator. Trimming '\0' affects only the logged text.
-				string str = Encoding.ASCII.GetString(m_ReadBuffer, 3, m_ReadBuffer[1] - 3);
+				string valueText = Encoding.ASCII.GetString(m_ReadBuffer, 3, m_ReadBuffer[1] - 3);
 
 				if (m_ClientChannel.PortMonitorActive)
 				{
 					m_ClientChannel.LaunchDataTransmissionEvent(
 						new TransmittedDataDescription(
-						String.Format("String value: '{0}' ", str.Trim('\0'))));
+						String.Format("String value: '{0}' ", valueText.Trim('\0'))));
 				}
-				double value = Double.Parse(str, CultureInfo.InvariantCulture);
+				double value = Double.Parse(valueText, CultureInfo.InvariantCulture);
 
 				if (m_ClientChannel.PortMonitorActive)
 				{
