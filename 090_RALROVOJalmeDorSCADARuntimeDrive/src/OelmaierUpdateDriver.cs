@@ -210,7 +210,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Oelmaier
             // Data starts after 0x02, two station digits, 'H' and two count digits; the last five
             // bytes (checksum and 0x03) are excluded.
             int dataoffset = 6;
-            string str = Encoding.ASCII.GetString(buffer, dataoffset, length - dataoffset - 5);
+            string data = Encoding.ASCII.GetString(buffer, dataoffset, length - dataoffset - 5);
             for (int i = 0; i < m_RegisteredItems.Count; i++)
             {
                 OelmaierHWAddress hwAddr = m_RegisteredItems[i].CommVariable.CommunicationParameters as OelmaierHWAddress;
@@ -218,20 +218,20 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Oelmaier
                 {
                     // The value follows its parameter letter and runs to the next comma or the end
                     // of the data.
-                    int stradr = str.IndexOf(hwAddr.CustomParameter);
+                    int stradr = data.IndexOf(hwAddr.CustomParameter);
                     if (stradr >= 0) // parameter contained in received string
                     {
-                        int strend = str.IndexOf(',', stradr + 1);
+                        int strend = data.IndexOf(',', stradr + 1);
                         if (strend < 0)
-                            strend = str.Length;
-                        string valuestr = str.Substring(stradr + 1, strend - stradr - 1);
+                            strend = data.Length;
+                        string valuestr = data.Substring(stradr + 1, strend - stradr - 1);
                         try
                         {
                             m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription("Update single item: '" + m_RegisteredItems[i].CommVariable.Name + "', Address=" + hwAddr.ToString()));
                             // Values are hex; an unparsable value leaves that item unchanged while
                             // others still update.
                             long value = long.Parse(valuestr, System.Globalization.NumberStyles.HexNumber);
-                            m_RegisteredItems[i].CommVariable.SetInt64Value(ValueSelection.Runtime, (long)value, RuntimeValueAttributes.NowAndGood, ValueTransformation.Direct);
+                            m_RegisteredItems[i].CommVariable.SetInt64Value(ValueSelection.Runtime, value, RuntimeValueAttributes.NowAndGood, ValueTransformation.Direct);
                         }
                         catch { }
                     }
@@ -342,8 +342,8 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Oelmaier
             int val = 0;
             try
             {
-                string str = Encoding.ASCII.GetString(buffer, offset, len);
-                val = XmlConvert.ToInt32(str);
+                string numberText = Encoding.ASCII.GetString(buffer, offset, len);
+                val = XmlConvert.ToInt32(numberText);
             }
             catch
             { }
