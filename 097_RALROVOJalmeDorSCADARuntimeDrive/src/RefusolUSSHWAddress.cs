@@ -27,9 +27,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.RefusolUSS
 
 		public override string ToString()
 		{
-			string str = String.Format(System.Globalization.CultureInfo.InvariantCulture,
+			string addressText = String.Format(System.Globalization.CultureInfo.InvariantCulture,
 					"#{0} {1}.{2}", m_Address, m_Index, m_SubIndex);
-			return str;
+			return addressText;
 		}
 
 		public Guid DriverGuid { get => RefusolUSSDriver.DriverGUID; }
