@@ -263,18 +263,18 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.VantageMeteo
 			{
 				case VantageConversion.F_C:
 					// °C = (°F - 32) × 5/9
-					double num = ((double)value-32)*5/9;
-					commVar.SetDoubleValue(ValueSelection.Value, num, RuntimeValueAttributes.NowAndGood, ValueTransformation.Signal);
+					double celsius = ((double)value-32)*5/9;
+					commVar.SetDoubleValue(ValueSelection.Value, celsius, RuntimeValueAttributes.NowAndGood, ValueTransformation.Signal);
 					break;
 				case VantageConversion.F_C_10:
 					// °C = (°F - 32) × 5/9
-					double num_10 = (((double)value/10)-32)*5/9;
-					commVar.SetDoubleValue(ValueSelection.Value, num_10, RuntimeValueAttributes.NowAndGood, ValueTransformation.Signal);
+					double celsius_10 = (((double)value/10)-32)*5/9;
+					commVar.SetDoubleValue(ValueSelection.Value, celsius_10, RuntimeValueAttributes.NowAndGood, ValueTransformation.Signal);
 					break;
 				case VantageConversion.F_C_Extra:
 					// °C = (°F - 90 - 32) × 5/9
-					double num_extra = ((double)value - 90 - 32)*5/9;
-					commVar.SetDoubleValue(ValueSelection.Value, num_extra, RuntimeValueAttributes.NowAndGood, ValueTransformation.Signal);
+					double celsius_extra = ((double)value - 90 - 32)*5/9;
+					commVar.SetDoubleValue(ValueSelection.Value, celsius_extra, RuntimeValueAttributes.NowAndGood, ValueTransformation.Signal);
 					break;
 				case VantageConversion.Hg_hPa:
 					// hPa = 33.86389 × inHg
