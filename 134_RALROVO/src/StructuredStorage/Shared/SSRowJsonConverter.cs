@@ -39,9 +39,9 @@ namespace RALROVO.StructuredStorage.Shared
         // Values are normalized for the column type before conversion, so the string form follows
         // the same rules as an insert.
         var cval = SSColumn.FixValue("Serialized", column.GetFullName(), column.Type, row.Values[idx]);
-        var str = SSColumn.ConvertValueToString(column.Type, cval);
+        var valueText = SSColumn.ConvertValueToString(column.Type, cval);
 
-        writer.WriteValue(str);
+        writer.WriteValue(valueText);
       }
 
       writer.WriteEndArray();
