@@ -115,9 +115,9 @@ namespace RALROVO.StructuredStorage.Shared
           idx++;
 
           var cval = SSColumn.FixValue("Serialized", column.GetFullName(), column.Type, row.Values[idx]);
-          var str = SSColumn.ConvertValueToString(column.Type, cval);
+          var valueText = SSColumn.ConvertValueToString(column.Type, cval);
 
-          writer.WriteValue(str);
+          writer.WriteValue(valueText);
         }
         writer.WriteEndArray();
       }
