@@ -226,14 +226,14 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                             {
                                 if (sourceProp is ReferenceValueProperty)
                                 {
-                                    var list = new HashSet<DPValueProperty>();
+                                    var visited = new HashSet<DPValueProperty>();
                                     // Follows reference properties to the property that finally
                                     // holds the value. The set stops the walk when a reference
                                     // points back into the chain already visited.
                                     while (sourceProp is ReferenceValueProperty && ((sourceProp as ReferenceValueProperty).ReferencedValueProperty != null))
                                     {
-                                        list.Add(sourceProp);
-                                        if (list.Contains((sourceProp as ReferenceValueProperty).ReferencedValueProperty))
+                                        visited.Add(sourceProp);
+                                        if (visited.Contains((sourceProp as ReferenceValueProperty).ReferencedValueProperty))
                                         {
                                             break;
                                         }
@@ -1014,11 +1014,11 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                                 {
                                     if (sourceProp is ReferenceValueProperty)
                                     {
-                                        var list = new HashSet<DPValueProperty>();
+                                        var visited = new HashSet<DPValueProperty>();
                                         while (sourceProp is ReferenceValueProperty && ((sourceProp as ReferenceValueProperty).ReferencedValueProperty != null))
                                         {
-                                            list.Add(sourceProp);
-                                            if (list.Contains((sourceProp as ReferenceValueProperty).ReferencedValueProperty))
+                                            visited.Add(sourceProp);
+                                            if (visited.Contains((sourceProp as ReferenceValueProperty).ReferencedValueProperty))
                                             {
                                                 break;
                                             }
@@ -1221,11 +1221,11 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.TorsaRix
                                 {
                                     if (sourceProp is ReferenceValueProperty)
                                     {
-                                        var list = new HashSet<DPValueProperty>();
+                                        var visited = new HashSet<DPValueProperty>();
                                         while (sourceProp is ReferenceValueProperty && ((sourceProp as ReferenceValueProperty).ReferencedValueProperty != null))
                                         {
-                                            list.Add(sourceProp);
-                                            if (list.Contains((sourceProp as ReferenceValueProperty).ReferencedValueProperty))
+                                            visited.Add(sourceProp);
+                                            if (visited.Contains((sourceProp as ReferenceValueProperty).ReferencedValueProperty))
                                             {
                                                 break;
                                             }
