@@ -52,8 +52,8 @@ namespace RALROVO.SCADA.ServerAccess
 
         internal void AddData(Guid projectId, IEnumerable<DataPointValueItem> data)
         {
-            var list = EnsureData(projectId, true);
-            list.AddRange(data);
+            var projectItems = EnsureData(projectId, true);
+            projectItems.AddRange(data);
         }
 
         /// <summary>
