@@ -136,8 +136,8 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
 			// its proxy settings.
 			m_HttpClient = new HttpClient(httpClientHandler, disposeHandler: true);
 			Id = id;
-			string text = baseUri.AbsoluteUri.TrimEnd('/') + "/";
-			BaseUri = new Uri(text);
+			string baseAddress = baseUri.AbsoluteUri.TrimEnd('/') + "/";
+			BaseUri = new Uri(baseAddress);
 		}
 
 		/// <summary>
@@ -164,10 +164,10 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
 			// line adds exactly one back. Each RelativePath is therefore appended directly after
 			// the separator.
 			string directoryName = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory);
-			string str = directoryName + Path.DirectorySeparatorChar;
+			string baseDirectory = directoryName + Path.DirectorySeparatorChar;
 			foreach (InitPluginParams initPlugin in initPlugins)
 			{
-				RALROVO.SCADA.Shared.Plugins.Loader<object>.LoadImplementingTypes(str + initPlugin.RelativePath, "*.dll", loggerFactory);
+				RALROVO.SCADA.Shared.Plugins.Loader<object>.LoadImplementingTypes(baseDirectory + initPlugin.RelativePath, "*.dll", loggerFactory);
 			}
 			// The table is rebuilt from every assembly in the AppDomain, so it must run after all
 			// plugin assemblies have been loaded.
@@ -281,12 +281,12 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
 			{
 				// Rewound again, because the failed XML read may have consumed part of the stream.
 				ms.Position = 0L;
-				string str = "";
+				string message = "";
 				using (StreamReader streamReader = new StreamReader(ms))
 				{
-					str = string.Format("HttpResult: {0}; Message: {1}", hsc.ToString(), streamReader.ReadToEnd());
+					message = string.Format("HttpResult: {0}; Message: {1}", hsc.ToString(), streamReader.ReadToEnd());
 				}
-				return str;
+				return message;
 			}
 		}
 
