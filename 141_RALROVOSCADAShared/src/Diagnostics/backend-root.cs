@@ -635,22 +635,22 @@ namespace RALROVO.SCADA.Shared.Diagnostics
 		{
 			if (statusInfo.Status == DiagStatus.Started)
 			{
-				// The data point status must stay first in this array, because list[0] decides
+				// The data point status must stay first in this array, because childStatuses[0] decides
 				// between StartFailed and StartedWithWarnings below.
-				var list = new [] {m_Datapoints.Status, m_PropertyPlugins.Status, m_CorePlugins.Status, m_SystemModules.Status, m_Tasks.Status};
-				if (list.All(s => s == DiagStatus.Started) == false ||
+				var childStatuses = new [] {m_Datapoints.Status, m_PropertyPlugins.Status, m_CorePlugins.Status, m_SystemModules.Status, m_Tasks.Status};
+				if (childStatuses.All(s => s == DiagStatus.Started) == false ||
 					LoadCurrentValuesStatus == DiagProjectLoadStatus.LoadFailed)
 				{
 					// Only a data point StartFailed makes the project StartFailed. Plugin, module
 					// or task problems, and a failed current-values load, give
 					// StartedWithWarnings.
-					statusInfo = new DiagStatusInfo(list[0] == DiagStatus.StartFailed ? DiagStatus.StartFailed : DiagStatus.StartedWithWarnings);
+					statusInfo = new DiagStatusInfo(childStatuses[0] == DiagStatus.StartFailed ? DiagStatus.StartFailed : DiagStatus.StartedWithWarnings);
 				}
 			}
 			else if (statusInfo.Status == DiagStatus.Stopped)
 			{
-				var list = new[] { m_Datapoints.Status, m_PropertyPlugins.Status, m_CorePlugins.Status, m_SystemModules.Status, m_Tasks.Status };
-				if (list.All(s => s == DiagStatus.Stopped) == false)
+				var childStatuses = new[] { m_Datapoints.Status, m_PropertyPlugins.Status, m_CorePlugins.Status, m_SystemModules.Status, m_Tasks.Status };
+				if (childStatuses.All(s => s == DiagStatus.Stopped) == false)
 					statusInfo = new DiagStatusInfo(DiagStatus.StopFailed);
 			}
 			return statusInfo;
