@@ -104,13 +104,13 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 
 		private TPGItem FindTPGItemByTime(DateTime date)
 		{
-			foreach (var event1 in m_SpecialEvents)
+			foreach (var specialEvent in m_SpecialEvents)
 			{
 				// The start is inclusive and the end exclusive. The first match in list order
 				// wins.
-				if (event1.Start.Ticks <= date.Ticks && event1.End.Ticks > date.Ticks)
+				if (specialEvent.Start.Ticks <= date.Ticks && specialEvent.End.Ticks > date.Ticks)
 				{
-					return event1;
+					return specialEvent;
 				}
 			}
 
@@ -195,8 +195,8 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 
 			for (int i = 0; i < 7; i++)
 			{
-				string text = CultureInfo.CurrentCulture.DateTimeFormat.GetDayName((DayOfWeek)((i + 1) % 7)).Substring(0, 2); //1 Po , 2 Ut ....
-				g.DrawString(text, m_Font, m_BlackBrush, (int)((i + 0.5) * dayWidth) - g.MeasureString(text, m_Font).Width / 2, 1);
+				string dayAbbreviation = CultureInfo.CurrentCulture.DateTimeFormat.GetDayName((DayOfWeek)((i + 1) % 7)).Substring(0, 2); //1 Po , 2 Ut ....
+				g.DrawString(dayAbbreviation, m_Font, m_BlackBrush, (int)((i + 0.5) * dayWidth) - g.MeasureString(dayAbbreviation, m_Font).Width / 2, 1);
 			}
 
 			// The grid starts on the Monday on or before the 1st, so the first row may show days
@@ -279,11 +279,11 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 			g.Dispose();
 		}
 
-		private Color GetColorFromString(string str)
+		private Color GetColorFromString(string label)
 		{
 			foreach (TPGSetup.SelectorItem item in m_TPGSetup.SelectorItems)
 			{
-				if (item.Label == str)
+				if (item.Label == label)
 				{
 					return Color.FromArgb(item.ColorARGB);
 				}
