@@ -394,26 +394,26 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 			//clean events
 			schTPGValue.SchedulerEvents.RemoveAllEvents();
 
-			string str;
+			string eventText;
 			int id;
 			System.Drawing.Color color;
 
 			foreach(TPGItem item in tpg_val.CreateArrayWithBackwardCompatibility())
 			{
-				str = tpgValueSelector.GenerateEventString(item);
+				eventText = tpgValueSelector.GenerateEventString(item);
 				id = GenerateTPGItemID(item);
 				
 				color = schTPGValue.GetColorByID(id);
 
 				TPGItem tpgItem = item;
 				tpgItem.ID = id;
-				tpgItem.StringValue = str;
+				tpgItem.StringValue = eventText;
 
 				// The scheduler works in whole seconds, so ticks are divided by TicksPerSecond.
 				// For example, 36,000,000,000 ticks becomes 3600 s (01:00). Anything below a
 				// second is dropped, and the int cast limits the range to about 68 years of
 				// seconds.
-				schTPGValue.SchedulerEvents.AddEvent((int)(item.Start.Ticks/TimeSpan.TicksPerSecond), (int)(item.End.Ticks/TimeSpan.TicksPerSecond), id, tpgItem, str, color);
+				schTPGValue.SchedulerEvents.AddEvent((int)(item.Start.Ticks/TimeSpan.TicksPerSecond), (int)(item.End.Ticks/TimeSpan.TicksPerSecond), id, tpgItem, eventText, color);
 			}
 		}
 
@@ -472,10 +472,10 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 		/// </summary>
 		private void SetActualItemSettings2SelectedEvents()
 		{
-			System.Collections.ArrayList arr = schTPGValue.SchedulerEvents.GetSelectedEvents();
-			if(arr != null && arr.Count > 0)
+			System.Collections.ArrayList selectedEvents = schTPGValue.SchedulerEvents.GetSelectedEvents();
+			if(selectedEvents != null && selectedEvents.Count > 0)
 			{
-				foreach(WeeklySchedulerEvent wse in arr)
+				foreach(WeeklySchedulerEvent wse in selectedEvents)
 				{
 					//this will automatically select schedule text of event
 					wse.ID = schTPGValue.ActiveSelectionID;
@@ -489,8 +489,8 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 
 		private string GenerateTPGText(TPGItem item)
 		{
-			string str = item.DoubleValue.ToString() + ", " + item.BoolValue.ToString();
-			return str;
+			string tpgText = item.DoubleValue.ToString() + ", " + item.BoolValue.ToString();
+			return tpgText;
 		}
 
 		private void schTPGValue_OnEventsSelected(object sender, System.Collections.ArrayList selected_events)
