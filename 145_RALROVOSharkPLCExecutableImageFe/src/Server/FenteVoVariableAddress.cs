@@ -110,7 +110,7 @@ public class FenteVoVariableAddress : ServerVariableAddress
 		m_VarAccess = (FenteVoVarAccess)GenericBitConverter.ReadUInt8(base.Image.Endianness, br);
 		// A length of 0 reads back as null rather than an empty array, so an empty RawData does
 		// not survive a round trip unchanged.
-		uint num = GenericBitConverter.ReadUInt32(base.Image.Endianness, br);
-		m_RawData = ((num > 0) ? GenericBitConverter.ReadBytes(br, (int)num) : null);
+		uint rawDataLength = GenericBitConverter.ReadUInt32(base.Image.Endianness, br);
+		m_RawData = ((rawDataLength > 0) ? GenericBitConverter.ReadBytes(br, (int)rawDataLength) : null);
 	}
 }
