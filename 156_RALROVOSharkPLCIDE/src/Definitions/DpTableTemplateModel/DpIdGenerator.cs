@@ -88,8 +88,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableTemplateModel
                     // not yet taken.
                     do
                     {
-                        var str = SH.Format("{0}:{1}_{2}", index, deviceLink.DeviceName, deviceLink.PathPreview);
-                        guid = new Guid(m_MD5.ComputeHash(Encoding.UTF8.GetBytes(str)));
+                        var hashInput = SH.Format("{0}:{1}_{2}", index, deviceLink.DeviceName, deviceLink.PathPreview);
+                        guid = new Guid(m_MD5.ComputeHash(Encoding.UTF8.GetBytes(hashInput)));
                         index++;
                     } while (m_Guids.Contains(guid));
                 }
