@@ -131,24 +131,24 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
 
             private Action<object> CreateResetPropertyDelegate<T>(PropertyDefinitionBase<T> prop, Func<T, object, T> valueTransform = null)
             {
-                Action<object> resetDelegate = delegate (object obj)
+                Action<object> resetDelegate = delegate (object wrappedTarget)
                 {
                     using (new ChangeContext("HmiGraphicEditor-ResetPropertyValue"))
                     {
                         // An explicit reset is recorded for gadgets by writing their default
                         // value; any other target has its local value cleared with UnsetValue
                         // instead.
-                        var unwrappedTargets = SimplePropertyGrid.UnwrapTarget(obj);
+                        var unwrappedTargets = SimplePropertyGrid.UnwrapTarget(wrappedTarget);
                         foreach (object unwrappedTarget in unwrappedTargets)
                         {
                             if (unwrappedTarget is GadgetBase)
                             {
                                 T defaultValueForProperty = HmiGadgetManager.Current.GetDefaultValueForProperty<T>(prop, unwrappedTarget, true);
-                                T val = prop.Get(unwrappedTarget);
+                                T currentValue = prop.Get(unwrappedTarget);
                                 // Writing only when the value differs from the default avoids a
                                 // change notification and an undo step for properties that are
                                 // already at their default.
-                                if (!EqualityComparer<T>.Default.Equals(val, defaultValueForProperty))
+                                if (!EqualityComparer<T>.Default.Equals(currentValue, defaultValueForProperty))
                                 {
                                     // The transform receives the default and the target, so a
                                     // caller can adapt the default per gadget before it is stored.
@@ -180,13 +180,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             private GadgetBase[] ResolveGadgets(object[] unwrappedTargets, out Item resourcesFolder)
             {
                 resourcesFolder = null;
-                var list = new List<GadgetBase>(unwrappedTargets.Length);
+                var gadgets = new List<GadgetBase>(unwrappedTargets.Length);
                 for (int i = 0; i < unwrappedTargets.Length; i++)
                 {
                     if (unwrappedTargets[i] is GadgetBase)
                     {
                         var gadgetBase = (GadgetBase)unwrappedTargets[i];
-                        list.Add(gadgetBase);
+                        gadgets.Add(gadgetBase);
                         // The resources folder comes from the first gadget or preview that yields
                         // one; later targets never replace it.
                         if (resourcesFolder == null)
@@ -199,7 +199,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                         var gadgetStylePreviewView = unwrappedTargets[i] as GadgetStylePreviewView;
                         if (gadgetStylePreviewView != null)
                         {
-                            list.Add(gadgetStylePreviewView.PreviewGadget);
+                            gadgets.Add(gadgetStylePreviewView.PreviewGadget);
                             if (resourcesFolder == null)
                             {
                                 resourcesFolder = gadgetStylePreviewView.GetProjectResources();
@@ -207,7 +207,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
                         }
                     }
                 }
-                return list.ToArray();
+                return gadgets.ToArray();
             }
 
             /// <summary>
@@ -227,17 +227,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiGraphicEditor.MK
             {
                 if (target is INotifyPropertyChanged)
                 {
-                    var obj = (INotifyPropertyChanged)target;
+                    var notifier = (INotifyPropertyChanged)target;
                     // The event arguments are dropped; the action runs on any change of the listed
                     // properties.
-                    return obj.AddPropertyChangedHandler((INotifyPropertyChanged x) => action(), propertyNames);
+                    return notifier.AddPropertyChangedHandler((INotifyPropertyChanged x) => action(), propertyNames);
                 }
                 return null;
             }
 
-            private SelectHmiResourceDialog CreateSelectHmiResourceDialog(object obj, PropertyDefinitionBase<ItemReference> prop)
+            private SelectHmiResourceDialog CreateSelectHmiResourceDialog(object wrappedTarget, PropertyDefinitionBase<ItemReference> prop)
             {
-                var targets = SimplePropertyGrid.UnwrapTarget(obj);
+                var targets = SimplePropertyGrid.UnwrapTarget(wrappedTarget);
                 var existingValue = targets.Select((object ut) => prop.Get(ut)).Where((ItemReference val) => val != null).FirstOrDefault();
                 // Initial resources come from preview views only when every target is one;
                 // otherwise they come from the first gadget. If no target of the chosen kind
