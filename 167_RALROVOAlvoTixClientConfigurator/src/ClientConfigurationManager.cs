@@ -57,9 +57,9 @@ namespace RALROVO.AlvoTix.Client.Configurator
 			{
 				found = false;
 
-				foreach(string str in params_array)
+				foreach(string entry in params_array)
 				{
-					if(str.Trim(' ').ToUpper() == prop.ID.ToUpper())
+					if(entry.Trim(' ').ToUpper() == prop.ID.ToUpper())
 					{
 						found = true;
 						break;
