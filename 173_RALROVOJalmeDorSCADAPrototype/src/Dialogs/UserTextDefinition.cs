@@ -528,13 +528,13 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.Dialogs
 
         private void btTest_Click(object sender, EventArgs e)
         {//test
-            string str = "";
+            string report = "";
             ParseUserText();
             foreach (UserTextPart utp in mUserText.TextParts)
             {
-                str += string.Format("|{0}| {1}| {2}| {3}\r\n", utp.Text, utp.TextPartType, utp.CSFormattingString, utp.CPPFormattingString);
+                report += string.Format("|{0}| {1}| {2}| {3}\r\n", utp.Text, utp.TextPartType, utp.CSFormattingString, utp.CPPFormattingString);
             }
-            MessageBox.Show(str);
+            MessageBox.Show(report);
         }
 
         /// <summary>
