@@ -503,7 +503,7 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.GALDAVELMenu
         /// </summary>
         public static string GetStatesString(List<StateMask> states, PersistenceManipulation.MenuKind menuKind)
         {
-            string str = "";
+            string statesText = "";
             int count = 0;
             int maxCount = -1; //no limit
 
@@ -530,15 +530,15 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.GALDAVELMenu
                         break;
                 }
 
-                str += string.Format("{0},{1},", sm.Value, sm.Text);
+                statesText += string.Format("{0},{1},", sm.Value, sm.Text);
             }
 
-            return (str.Length > 0 ? str.Remove(str.Length - 1) : str);
+            return (statesText.Length > 0 ? statesText.Remove(statesText.Length - 1) : statesText);
         }
 
         public static string GetStatesMappingString(Dictionary<int, string> states, PersistenceManipulation.MenuKind menuKind)
         {
-            string str = "";
+            string statesText = "";
             int maxCount = -1; //no limit
             switch (menuKind)
             {
@@ -565,10 +565,10 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.GALDAVELMenu
                         break;
                 }
 
-                str += string.Format("{0},{1},", enumerator.Current.Key, enumerator.Current.Value);
+                statesText += string.Format("{0},{1},", enumerator.Current.Key, enumerator.Current.Value);
             }
 
-            return (str.Length > 0 ? str.Remove(str.Length - 1) : str);
+            return (statesText.Length > 0 ? statesText.Remove(statesText.Length - 1) : statesText);
         }
 
         /// <summary>
