@@ -523,17 +523,17 @@ namespace RALROVO.JalmeDor.SCADA.Prototype.MDIForms
 		/// </summary>
 		private void SelectGadget(GadgetBase gadget)
 		{
-			foreach (object obj in this.uiTabSchemas.Controls)
+			foreach (object tabPage in this.uiTabSchemas.Controls)
 			{
 				// A control inside a tab that is not a PanelControl gives a null panel. The
 				// NullReferenceException is swallowed here, which skips the rest of that tab.
 				try
 				{
-					if (obj is UiTabPanel)
+					if (tabPage is UiTabPanel)
 					{
-						foreach (object obj2 in (obj as UiTabPanel).Controls)
+						foreach (object child in (tabPage as UiTabPanel).Controls)
 						{
-							PanelControl panel = obj2 as PanelControl;
+							PanelControl panel = child as PanelControl;
 							if (panel.GadgetsContainer.Contains(gadget))
 							{
 								panel.SchemaDisplay.Selection.Add(gadget.GoObject);
