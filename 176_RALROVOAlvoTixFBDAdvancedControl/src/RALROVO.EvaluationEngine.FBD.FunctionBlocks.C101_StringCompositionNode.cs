@@ -225,10 +225,10 @@ namespace RALROVO.AlvoTix.FBDAdvancedControl
                // m_InvolvedInputs, e.g. "{dx1:f2} {bx3}" becomes "{0:f2} {1}".
                int match_sequence = 0;
                MatchEvaluator ReplaceEvaluator = new MatchEvaluator(delegate(Match m) {
-					   string str = m.Groups[1].Value;
+					   string inputName = m.Groups[1].Value;
 					   // Replace acts on the whole match text, but the name occurs there only
 					   // once, so only the name is swapped for the index.
-					   return m.Value.Replace(str, String.Format("{0}", match_sequence++)); // "sx1:f2" -> "{0:f2}" 
+					   return m.Value.Replace(inputName, String.Format("{0}", match_sequence++)); // "sx1:f2" -> "{0:f2}" 
 			   });
 
                // Literal braces elsewhere in the mapping are left as they are and can make
