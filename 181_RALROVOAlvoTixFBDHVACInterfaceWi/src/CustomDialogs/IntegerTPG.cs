@@ -407,14 +407,14 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
 			// ArrayList raises no change notifications, so the grid is unbound while the list is
 			// rebuilt and rebound afterwards. Add and Delete follow the same pattern.
 			gridEX1.DataSource=null;
-			string str;
+			string setup_xml;
 			try{
-				str=m_node.Parameters["inner_string"].DefaultValue.GetStringValue();
+				setup_xml=m_node.Parameters["inner_string"].DefaultValue.GetStringValue();
 			
 				// An empty string, or one holding only the type tag, means no states were saved,
 				// so two default states, 0 and 1, are created.
-				if (str!=null && str!=string.Empty && str!="<x><tp>int</tp></x>"){
-					m_tpgsetup=TPGSetupToXMLStringConversions.LoadTPGSetupItems(str);
+				if (setup_xml!=null && setup_xml!=string.Empty && setup_xml!="<x><tp>int</tp></x>"){
+					m_tpgsetup=TPGSetupToXMLStringConversions.LoadTPGSetupItems(setup_xml);
 				}else
 				{
 					m_tpgsetup=new TPGSetup( TPGSetup.TPGType.INT );
@@ -498,19 +498,19 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
 				m_tpgsetup.SelectorItems.Add ((m_griditems.P[i] as GridItem).ToSelectorItem());
 			}
 
-			string s=TPGSetupToXMLStringConversions.SaveTPGSetupItems(m_tpgsetup);
+			string setup_xml=TPGSetupToXMLStringConversions.SaveTPGSetupItems(m_tpgsetup);
 
 			// serializes tpgsetup into the node
-			m_params.SetValue(m_node.Parameters["inner_string"].DefaultValue,s, false);
-			return s;
+			m_params.SetValue(m_node.Parameters["inner_string"].DefaultValue,setup_xml, false);
+			return setup_xml;
 		}
 
 		private void TPGbutton_Click(object sender, System.EventArgs e){
 			// The current states are written into the node before the editor opens, so cancelling
 			// this dialog later does not undo that write.
-			string s=SaveXMLString();
+			string setup_xml=SaveXMLString();
 
-			TPGEditor dlg=new TPGEditor( (m_node.Parameters["TPG"].DefaultValue as TPGVariable).GetTPGValue(),s);
+			TPGEditor dlg=new TPGEditor( (m_node.Parameters["TPG"].DefaultValue as TPGVariable).GetTPGValue(),setup_xml);
 
 			if (dlg.ShowDialog()==DialogResult.OK){
 				//sets new TPG value
@@ -627,11 +627,11 @@ namespace RALROVO.AlvoTix.FBDHVAC.Interface.WinForms.CustomDialogs
 
 			int row_to_delete=gridEX1.Row;
 
-			string s="";
-			s=gridEX1.GetRow().Cells["Integer"].Text;
+			string integer_text="";
+			integer_text=gridEX1.GetRow().Cells["Integer"].Text;
 
 			for (int i=0;i<=m_griditems.P.Count-1;i++){
-				if (s==(m_griditems.P[i] as GridItem).Integer.ToString()){
+				if (integer_text==(m_griditems.P[i] as GridItem).Integer.ToString()){
 					row_to_delete=i;
 					break;
 				}
