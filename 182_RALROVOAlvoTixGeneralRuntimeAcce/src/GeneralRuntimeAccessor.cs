@@ -121,12 +121,12 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 		/// <returns>ValueSample containing full request for the variable</returns>
 		public ValueSample GetValue(Guid guid)
 		{
-			ValueCacheItem v;
+			ValueCacheItem cacheItem;
 
 			lock (mValuesAccessLock)
 			{
-				if ((v = this.mCachedValues[guid] as ValueCacheItem) != null)
-					return v.GetValue();
+				if ((cacheItem = this.mCachedValues[guid] as ValueCacheItem) != null)
+					return cacheItem.GetValue();
 			}
 			return null;
 		}
@@ -138,7 +138,7 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 		public void SetValue(VariableImageList variablesList, bool forceWrite)
 		{
 			DateTime now;
-			VariableImage temp;
+			VariableImage image;
 			ValueCacheItem valueCacheItem;
 
 			lock (mCommunicationLock)
@@ -146,18 +146,18 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 				now = DateTime.UtcNow;
 				for (int index = 0; index < variablesList.Count; index++)
 				{
-					temp = variablesList[index];
+					image = variablesList[index];
 
 					// When forceWrite is true the cache is left unchanged and only the device
 					// write happens. Otherwise the cached image is updated before the device
 					// confirms the write.
-					if (temp != null && !forceWrite)
+					if (image != null && !forceWrite)
 					{
 						// This reads the cache under mCommunicationLock rather than
 						// mValuesAccessLock.
-						valueCacheItem = this.mCachedValues[temp.GUID] as ValueCacheItem;
+						valueCacheItem = this.mCachedValues[image.GUID] as ValueCacheItem;
 						if (valueCacheItem != null)
-							valueCacheItem.SetNewImage(temp, now);
+							valueCacheItem.SetNewImage(image, now);
 					}
 				}
 				// This needs the refresh thread to have created mDeviceAccess and mSocketClient.
@@ -309,12 +309,12 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 			lock (mValuesAccessLock)
 			{
 				now = DateTime.UtcNow;
-				foreach (ValueCacheItem temp in this.mCachedValues.Values)
+				foreach (ValueCacheItem cacheItem in this.mCachedValues.Values)
 				{
 					// Items whose deadline has passed stay in the cache but are no longer fetched.
 					// A later GetValue revives them, and they return the last stored image until
 					// the next cycle.
-					if (temp.AbsoluteExpiration >= now)
+					if (cacheItem.AbsoluteExpiration >= now)
 						guids.Add(temp.VariableGuid);
 				}
 			}
@@ -478,21 +478,21 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 		/// <summary>
 		/// For every member of the returned list (values) in the acquired list looks in the cachedValues for the request and updates the imgage
 		/// </summary>
-		/// <param name="list">List to go through</param>
+		/// <param name="images">List to go through</param>
 		private void UpdateImages(VariableImageList list)
 		{
 			DateTime currTime;
 			lock (mValuesAccessLock)
 			{
 				currTime = DateTime.UtcNow;
-				for (int index = 0; index < list.Count; index++)
+				for (int index = 0; index < images.Count; index++)
 				{
-					VariableImage temp = list[index];
-					if (temp != null)
+					VariableImage image = images[index];
+					if (image != null)
 					{
-						ValueCacheItem valueCacheItem = this.mCachedValues[temp.GUID] as ValueCacheItem;
+						ValueCacheItem valueCacheItem = this.mCachedValues[image.GUID] as ValueCacheItem;
 						if (valueCacheItem != null)
-							valueCacheItem.SetNewImage(temp, currTime);
+							valueCacheItem.SetNewImage(image, currTime);
 					}
 				}
 			}
@@ -528,10 +528,10 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 						{
 							// The name is rebuilt as NamePrefix + "." + Name and matched exactly.
 							// Names that are not found leave Guid.Empty in their slot.
-							string temp = description.NamePrefix + "." + description.Name;
+							string fullName = description.NamePrefix + "." + description.Name;
 							for (int index = 0; index < variableNames.Length; index++)
 							{
-								if (variableNames[index] == temp)
+								if (variableNames[index] == fullName)
 									retValue[index] = description.GUID;
 							}
 						}
@@ -568,10 +568,10 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 				socketClient.Connect(false);
 				if (socketClient.Connected && deviceAccess.AlvoTixDeviceConfiguration.Login(loginMethod, userName, password).Success)
 				{
-					VariableDescriptionList list = deviceAccess.AlvoTixDataStorage.ListAvailableVariables(VariableSelection.All);
-					if (list != null)
+					VariableDescriptionList descriptionsList = deviceAccess.AlvoTixDataStorage.ListAvailableVariables(VariableSelection.All);
+					if (descriptionsList != null)
 					{
-						retValue = list;
+						retValue = descriptionsList;
 					}
 				}
 			}
@@ -628,10 +628,10 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 			{
 				// With no connections this is false, not vacuously true. The same rule holds for
 				// AllRefreshed and LoggedIn.
-				bool temp = mRuntimeConnections.Count > 0;
+				bool allConnected = mRuntimeConnections.Count > 0;
 				foreach (DictionaryEntry connection in mRuntimeConnections)
 				{
-					temp &= (connection.Value as RuntimeConnection).Connected;
+					allConnected &= (connection.Value as RuntimeConnection).Connected;
 				}
 				return temp;
 			}
@@ -660,10 +660,10 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 		{
 			get
 			{
-				bool temp = mRuntimeConnections.Count > 0;
+				bool allRefreshed = mRuntimeConnections.Count > 0;
 				foreach (DictionaryEntry connection in mRuntimeConnections)
 				{
-					temp &= (connection.Value as RuntimeConnection).AllRefreshed;
+					allRefreshed &= (connection.Value as RuntimeConnection).AllRefreshed;
 				}
 				return temp;
 			}
@@ -678,10 +678,10 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 			{
 				// With no connections the result is Invalid. Otherwise it is the mode of whichever
 				// connection Hashtable enumeration yields last, which is not a defined order.
-				DeviceRunMode temp = mRuntimeConnections.Count > 0 ? DeviceRunMode.UnknownOrDuringConfiguration : DeviceRunMode.Invalid;
+				DeviceRunMode runMode = mRuntimeConnections.Count > 0 ? DeviceRunMode.UnknownOrDuringConfiguration : DeviceRunMode.Invalid;
 				foreach (DictionaryEntry connection in mRuntimeConnections)
 				{
-					temp = (connection.Value as RuntimeConnection).RunMode;//just the last one
+					runMode = (connection.Value as RuntimeConnection).RunMode;//just the last one
 				}
 				return temp;
 			}
@@ -694,10 +694,10 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 		{
 			get
 			{
-				bool temp = mRuntimeConnections.Count > 0;
+				bool allLoggedIn = mRuntimeConnections.Count > 0;
 				foreach (DictionaryEntry connection in mRuntimeConnections)
 				{
-					temp &= (connection.Value as RuntimeConnection).LoggedIn;
+					allLoggedIn &= (connection.Value as RuntimeConnection).LoggedIn;
 				}
 				return temp;
 			}
@@ -756,10 +756,10 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 		/// <returns>Returns the success flag of the operation</returns>
 		public bool RegisterVariable(ValueProperties valueProperties)
 		{
-			Guid tempGuid;
-			RuntimeConnection runtimeConnection = GetConnectionFromSVC(valueProperties.mId, out tempGuid);
+			Guid variableGuid;
+			RuntimeConnection runtimeConnection = GetConnectionFromSVC(valueProperties.mId, out variableGuid);
 
-			if (runtimeConnection != null && runtimeConnection.RegisterVariable(tempGuid, valueProperties))
+			if (runtimeConnection != null && runtimeConnection.RegisterVariable(variableGuid, valueProperties))
 			{
 				return true;
 			}
@@ -838,9 +838,9 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 				}
 				else
 				{
-					foreach (DictionaryEntry value in mRuntimeConnections)
+					foreach (DictionaryEntry entry in mRuntimeConnections)
 					{
-						RuntimeConnection runtimeConnection = value.Value as RuntimeConnection;
+						RuntimeConnection runtimeConnection = entry.Value as RuntimeConnection;
 						// The first connection that knows the name or the guid wins. The search
 						// order follows Hashtable enumeration.
 						if (runtimeConnection.HasVariable(id) || runtimeConnection.HasVariable(varGuid))
@@ -888,9 +888,9 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 				}
 				else
 				{
-					foreach (DictionaryEntry temp in mRuntimeConnections)
+					foreach (DictionaryEntry entry in mRuntimeConnections)
 					{
-						RuntimeConnection runtimeConnection = temp.Value as RuntimeConnection;
+						RuntimeConnection runtimeConnection = entry.Value as RuntimeConnection;
 						// Unlike GetValue, the loop keeps going after a match. A second matching
 						// connection is also written to, but its Add calls throw on the id that is
 						// now present.
