@@ -81,7 +81,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                 // Answering Yes keys the project by variable name and No keys it by BACnet object
                 // name. The flag is true for No, and the same flag selects the hwvar field used at
                 // lookup.
-                bool matchWithName = !(MessageBox.Show("Match variables by its name(=Yes) or by BACNet object name (=No) ?", "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes);
+                bool matchByObjectName = !(MessageBox.Show("Match variables by its name(=Yes) or by BACNet object name (=No) ?", "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes);
 
                 Dictionary<string, CommunicationVariable> variables = new Dictionary<string, CommunicationVariable>();
                 #region Create Dictionary of current project
@@ -91,7 +91,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                     string name = "";
                     try
                     {
-                        if (matchWithName == true)
+                        if (matchByObjectName == true)
                         {
                             BACNetHWAddress address = item.CommunicationParameters as BACNetHWAddress;
                             name = address.BacnetAddress.ObjectName;
@@ -135,13 +135,13 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                                     {
                                         #region
 
-                                        string Name = "";
-                                        // If reading the attribute throws, Name stays empty and is
+                                        string variableName = "";
+                                        // If reading the attribute throws, variableName stays empty and is
                                         // used only in the log text.
                                         try
                                         {
                                             reader.MoveToAttribute("Name");
-                                            Name = reader.Value;
+                                            variableName = reader.Value;
                                         }
                                         catch { }
 
@@ -180,15 +180,15 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                                         }
 
                                         CommunicationVariable compare = null;
-                                        string name1 = matchWithName ? variableObjectName : Name;
-                                        if (variables.ContainsKey(name1) == true)
+                                        string key = matchByObjectName ? variableObjectName : variableName;
+                                        if (variables.ContainsKey(key) == true)
                                         {
-                                            compare = variables[name1];
+                                            compare = variables[key];
                                             // Matched entries are removed, so whatever is left
                                             // afterwards is the set of project variables absent
                                             // from the file. A second file entry with the same key
                                             // is therefore reported as not found.
-                                            variables.Remove(name1);
+                                            variables.Remove(key);
                                         }
 
                                         if (compare != null)
@@ -212,7 +212,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                                         {
                                             // The log entry carries no variable, so
                                             // double-clicking it shows the "doesn't exist" error.
-                                            lbLog.Items.Add(new ListItem("Variable name: '" + Name + "'/'" + variableObjectName + "' not found in project !", null));
+                                            lbLog.Items.Add(new ListItem("Variable name: '" + variableName + "'/'" + variableObjectName + "' not found in project !", null));
                                         }
 
                                         #endregion
@@ -449,7 +449,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
             {
                 varList.Owner = this;
 
-                string list = "";
+                string names = "";
 
                 string filter = tbFilter.Text;
                 // This conversion must stay identical to the one in btExecute_Click, so that Show
@@ -465,7 +465,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                 {
                     if (regex.Match(commVar.Name).Success && MatchDataType(commVar))
                     {
-                        list += commVar.Name + "\r\n";
+                        names += commVar.Name + "\r\n";
                     }
                 }
 
