@@ -162,9 +162,9 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
                 // Each assignment replaces the list. Only the first element returned by
                 // ParseCommonName is offered for each entry.
                 this.cbWeatherVariables.Items.Clear();
-                foreach (string str in value)
+                foreach (string variableName in value)
                 {
-                    this.cbWeatherVariables.Items.Add(RcWeatherImplementation.ParseCommonName(str)[0]);
+                    this.cbWeatherVariables.Items.Add(RcWeatherImplementation.ParseCommonName(variableName)[0]);
                 }
             }
         }
@@ -175,9 +175,9 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.MPC
             {
                 // Names are listed exactly as given and replace any earlier list.
                 this.cbSchemaVariables.Items.Clear();
-                foreach (string str in value)
+                foreach (string variableName in value)
                 {
-                    this.cbSchemaVariables.Items.Add(str);
+                    this.cbSchemaVariables.Items.Add(variableName);
                 }
             }
         }
