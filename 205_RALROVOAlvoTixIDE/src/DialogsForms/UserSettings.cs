@@ -149,10 +149,10 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
         public static void FillCombo( ComboBox combo, StringHistory history, bool set_combo_text )
         {
             combo.Items.Clear();
-            foreach (string str in history)
+            foreach (string entry in history)
             {
-                if (str != null && str != "")
-                    combo.Items.Add(str);
+                if (entry != null && entry != "")
+                    combo.Items.Add(entry);
             }
             if (set_combo_text)
             {
