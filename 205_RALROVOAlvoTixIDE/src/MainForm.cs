@@ -3066,10 +3066,10 @@ namespace RALROVO.AlvoTix.IDE
         /// <summary>
         /// Adds a text-only row. It has no Tag, so double-clicking it navigates nowhere.
         /// </summary>
-        private static void AddMessage(ListView lvCompilerOutput, string str)
+        private static void AddMessage(ListView lvCompilerOutput, string message)
         {
             var lvi = new ListViewItem("");
-            lvi.SubItems.Add(str);
+            lvi.SubItems.Add(message);
             lvi.SubItems.Add("");
             lvCompilerOutput.Items.Add(lvi);
         }
