@@ -140,9 +140,9 @@ namespace RALROVO.AlvoTix.Platforms.MiniPLC
         /// <summary>The variables of one selection, as the remote access of the device lists them.</summary>
         public VariableDescriptionList GetVariablesDescription(VariableSelection selection)
         {
-            VariableDescriptionList list = new VariableDescriptionList(new RemoteVersion(0, 3, 0, 0));
+            VariableDescriptionList descriptions = new VariableDescriptionList(new RemoteVersion(0, 3, 0, 0));
             if (m_parameters.VariableStorage == null)
-                return list;
+                return descriptions;
 
             foreach (DictionaryEntry entry in m_parameters.VariableStorage)
             {
@@ -159,11 +159,11 @@ namespace RALROVO.AlvoTix.Platforms.MiniPLC
                 }
                 // only the variables that went into the image
                 if (pass && (m_variables_by_guid == null || m_variables_by_guid.ContainsKey(item.EngineVariable.GUID)))
-                    list.AddDescription(new VariableDescription(new RemoteVersion(0, 3, 0, 0), item.EngineVariable.GUID, item.EngineVariable.Name,
+                    descriptions.AddDescription(new VariableDescription(new RemoteVersion(0, 3, 0, 0), item.EngineVariable.GUID, item.EngineVariable.Name,
                         item.VariableNamePrefix, item.EngineVariable.Unit, VariableImage.GetVariableType(item.EngineVariable)));
             }
-            list.AlphabeticallySort();
-            return list;
+            descriptions.AlphabeticallySort();
+            return descriptions;
         }
 
         /// <summary>The links (variable bindings) are the engine's own; any other block must be one the platform supports.</summary>
