@@ -238,7 +238,7 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
                                         // The multipart field names and the "TRUE" flag form the
                                         // request contract with the server. replaceIfExists is
                                         // always sent as TRUE.
-                                        var list = new List<HttpMultipartFormData>()
+                                        var formParts = new List<HttpMultipartFormData>()
                                         {
                                                 new HttpMultipartFormData()
                                                 {
@@ -274,7 +274,7 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
 
                                         WriteToLog(String.Format(" - \"{0}\"", chart.Name));
                                         sw.Restart();
-                                        var result = scadaClient.SetChartAsync(list.ToArray(), Encoding.UTF8).Result;
+                                        var result = scadaClient.SetChartAsync(formParts.ToArray(), Encoding.UTF8).Result;
                                         sw.Stop();
                                         WriteToLog(String.Format("  - took {0}", sw.Elapsed));
                                     }
@@ -286,7 +286,7 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
                                         sw.Restart();
                                         try
                                         {
-                                            var list = new List<HttpMultipartFormData>()
+                                            var formParts = new List<HttpMultipartFormData>()
                                             {
                                                     new HttpMultipartFormData()
                                                     {
@@ -328,26 +328,26 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
                                             catch { }
                                             if (schemaImagesList != null)
                                             {
-                                                list.Add(new HttpMultipartFormData()
+                                                formParts.Add(new HttpMultipartFormData()
                                                 {
                                                     Name = "schemaImageCount",
                                                     ContentType = "text",
                                                     Content = Encoding.UTF8.GetBytes(GetAvailableImagesCount(schemaImagesList, projectsBasePath, projectsToUpload[i].Id).ToString())
                                                 });
-                                                int cnt = 0;
+                                                int imageIndex = 0;
                                                 for (int j = 0; j < schemaImagesList.Count; j++)
                                                 {
-                                                    var f1 = string.Format(@"{0}scada\projects\{1}\schemas\img\{2}", projectsBasePath, projectsToUpload[i].Id, schemaImagesList[j]);
-                                                    if (File.Exists(f1))
+                                                    var imagePath = string.Format(@"{0}scada\projects\{1}\schemas\img\{2}", projectsBasePath, projectsToUpload[i].Id, schemaImagesList[j]);
+                                                    if (File.Exists(imagePath))
                                                     {
-                                                        list.Add(new HttpMultipartFormData()
+                                                        formParts.Add(new HttpMultipartFormData()
                                                         {
-                                                            Name = string.Format("schemaImage{0}", cnt),
+                                                            Name = string.Format("schemaImage{0}", imageIndex),
                                                             Filename = schemaImagesList[j],
                                                             ContentType = "file",
-                                                            Content = File.ReadAllBytes(f1)
+                                                            Content = File.ReadAllBytes(imagePath)
                                                         });
-                                                        cnt++;
+                                                        imageIndex++;
                                                     }
                                                     else
                                                     {
@@ -357,7 +357,7 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
                                             }
                                             else
                                             {
-                                                list.Add(new HttpMultipartFormData()
+                                                formParts.Add(new HttpMultipartFormData()
                                                 {
                                                     Name = "schemaImageCount",
                                                     ContentType = "text",
@@ -372,7 +372,7 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
                                             // attached here come from separate File.Exists checks.
                                             // If a file appears or disappears between the two
                                             // passes, the count and the attached parts can differ.
-                                            var result = scadaClient.SetSchemaAsync(list.ToArray(), Encoding.UTF8).Result;
+                                            var result = scadaClient.SetSchemaAsync(formParts.ToArray(), Encoding.UTF8).Result;
                                             sw.Stop();
                                             WriteToLog(String.Format("  - took {0} [sending]/ {1} [preparing]", sw.Elapsed, preparing));
                                         }
@@ -514,16 +514,16 @@ namespace RALROVO.Vision.Proxy.DataConverter.Engine
         /// </summary>
         static private int GetAvailableImagesCount(List<string> schemaImagesList, string projectsBasePath, Guid projectId)
         {
-            int cnt = 0;
+            int availableCount = 0;
             for (int j = 0; j < schemaImagesList.Count; j++)
             {
-                var f1 = string.Format(@"{0}scada\projects\{1}\schemas\img\{2}", projectsBasePath, projectId, schemaImagesList[j]);
-                if (File.Exists(f1))
+                var imagePath = string.Format(@"{0}scada\projects\{1}\schemas\img\{2}", projectsBasePath, projectId, schemaImagesList[j]);
+                if (File.Exists(imagePath))
                 {
-                    cnt++;
+                    availableCount++;
                 }
             }
-            return cnt;
+            return availableCount;
         }
     }
 }
