@@ -85,14 +85,14 @@ namespace RALROVO.Vision.Proxy.Shared.VisionDataModel
 		/// Reads pairs of hex digits. An odd last character is dropped, so "ABC" gives {0xAB}, and
 		/// "" gives an empty array. A character that is not hex throws.
 		/// </summary>
-		private byte[] HexStringToByteArray(string text)
+		private byte[] HexStringToByteArray(string hex)
 		{
-			byte[] array = new byte[text.Length / 2];
-			for (int i = 0; i < text.Length / 2; i++)
+			byte[] bytes = new byte[hex.Length / 2];
+			for (int i = 0; i < hex.Length / 2; i++)
 			{
-				array[i] = byte.Parse(text.Substring(i * 2, 2), System.Globalization.NumberStyles.HexNumber);
+				bytes[i] = byte.Parse(hex.Substring(i * 2, 2), System.Globalization.NumberStyles.HexNumber);
 			}
-			return array;
+			return bytes;
 		}
 	}
 }
