@@ -206,11 +206,11 @@ namespace RALROVO.Core.Logging
                         }
 
                         else if (value is string) { result.AppendFormat("'{0}'", (string)value); }
-                        else if (value is DateTime) { var v = (DateTime)value; result.AppendFormat("{0} {1}", v.ToString("dd.MM.yyyy HH:mm:ss"), v.Kind); }
+                        else if (value is DateTime) { var dateTime = (DateTime)value; result.AppendFormat("{0} {1}", dateTime.ToString("dd.MM.yyyy HH:mm:ss"), dateTime.Kind); }
                         else if (value is DateTime?)
                         {
-                            var v = (DateTime?)value;
-                            if (v.HasValue) { result.AppendFormat("{0} {1}", v.Value.ToString("dd.MM.yyyy HH:mm:ss"), v.Value.Kind); }
+                            var dateTime = (DateTime?)value;
+                            if (dateTime.HasValue) { result.AppendFormat("{0} {1}", dateTime.Value.ToString("dd.MM.yyyy HH:mm:ss"), dateTime.Value.Kind); }
                             else { result.Append("null"); }
                         }
 
