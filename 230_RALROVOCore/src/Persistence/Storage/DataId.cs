@@ -194,10 +194,10 @@ namespace RALROVO.Core.Persistence.Storage
             CheckValidity(x);
             CheckValidity(y);
 
-            var list = new System.Collections.Generic.List<string>(x.Path.Length + y.Path.Length);
-            list.AddRange(x.Path);
-            list.AddRange(y.Path);
-            var result = new DataId(list.ToArray());
+            var segments = new System.Collections.Generic.List<string>(x.Path.Length + y.Path.Length);
+            segments.AddRange(x.Path);
+            segments.AddRange(y.Path);
+            var result = new DataId(segments.ToArray());
             CheckValidity(result);
             return result;
         }
