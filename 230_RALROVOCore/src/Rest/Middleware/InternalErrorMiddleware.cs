@@ -72,9 +72,9 @@ namespace RALROVO.Core.Rest.Middleware
 
                 // A missing Result maps to Ok; ToGlobalResponse always sets Result, so this branch
                 // is only defensive.
-                var str = BuildSerializedErrorResponse(response.Result == null ? GlobalResultCode.Ok : (GlobalResultCode)response.Result.Code, desc);
+                var responseBody = BuildSerializedErrorResponse(response.Result == null ? GlobalResultCode.Ok : (GlobalResultCode)response.Result.Code, desc);
 
-                await httpContext.Response.WriteAsync(str);                              
+                await httpContext.Response.WriteAsync(responseBody);                              
                 
                 return;
             }
