@@ -31,8 +31,8 @@ namespace RALROVO.SCADA.Modules.Schemas.Implementation.ScadaSchema.Actions
         public override void ReadFrom(IReader reader)
         {
             base.ReadFrom(reader);
-            string str = reader.ReadValueAsAttribute("http://dev.vendor.example/scada/schemas", "uri", "empty://");
-            this.Uri = new Uri(str, UriKind.RelativeOrAbsolute);
+            string uriText = reader.ReadValueAsAttribute("http://dev.vendor.example/scada/schemas", "uri", "empty://");
+            this.Uri = new Uri(uriText, UriKind.RelativeOrAbsolute);
             this.Parameters = reader.ReadValueAsAttribute("http://dev.vendor.example/scada/schemas", "params", string.Empty);
         }
 
