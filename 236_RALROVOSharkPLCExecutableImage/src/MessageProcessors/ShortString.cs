@@ -57,22 +57,22 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
 
         public void WriteContent(Endianness kind, System.IO.BinaryWriter bw)
         {
-            ReadOnlyMemory<byte> uft8Bytes;
+            ReadOnlyMemory<byte> utf8Bytes;
             if (m_StringValue != null)
             {
-                uft8Bytes = Encoding.UTF8.GetBytes(m_StringValue);
+                utf8Bytes = Encoding.UTF8.GetBytes(m_StringValue);
             }
             else
             {
-                uft8Bytes = m_Utf8Value;
+                utf8Bytes = m_Utf8Value;
             }
             // At most 255 bytes are written. Truncation is by byte count, so it can split a
             // multi-byte UTF-8 character.
-            byte len = (byte)Math.Min(255, uft8Bytes.Length);
-            GenericBitConverter.WriteUInt8(kind, (byte)len, bw);
+            byte len = (byte)Math.Min(255, utf8Bytes.Length);
+            GenericBitConverter.WriteUInt8(kind, len, bw);
             if (len > 0)
             {
-                GenericBitConverter.WriteBytes(uft8Bytes.Slice(0, len), bw);
+                GenericBitConverter.WriteBytes(utf8Bytes.Slice(0, len), bw);
             }
         }
 
@@ -96,9 +96,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
         {
             // This encodes a new copy on every call when built from a string. The UTF-8 methods
             // return the full length with no 255-byte limit.
-            if (m_StringValue is string str)
+            if (m_StringValue is string stringValue)
             {
-                return UTF8Helpers.GetUTF8Bytes(str.AsSpan());
+                return UTF8Helpers.GetUTF8Bytes(stringValue.AsSpan());
             }
             else
             { 
@@ -108,9 +108,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.MessageProcessors
 
         public ReadOnlyMemory<byte> GetUTF8Memory()
         {
-            if (m_StringValue is string str)
+            if (m_StringValue is string stringValue)
             {
-                return Encoding.UTF8.GetBytes(str);
+                return Encoding.UTF8.GetBytes(stringValue);
             }
             else
             {
