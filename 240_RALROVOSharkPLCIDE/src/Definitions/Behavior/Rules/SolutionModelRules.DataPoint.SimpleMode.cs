@@ -299,12 +299,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                                         // Passing false lets a point that still belongs to a
                                         // generating couple map to the couple's variable instead
                                         // of being cleared.
-                                        foreach (var item in removed) ResetMapping(item, false);
+                                        foreach (var removedDp in removed) ResetMapping(removedDp, false);
                                         var chunks = GenerateChunksFor(added, removed);
-                                        foreach (var item in added)
+                                        foreach (var addedDp in added)
                                         {
-                                            SetupGeneratedVariable(item);
-                                            SetupMapping(item);
+                                            SetupGeneratedVariable(addedDp);
+                                            SetupMapping(addedDp);
                                         }
                                         return chunks;
                                     }
@@ -352,7 +352,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         private static IEnumerable<RefactorChunk> GenerateChunksFor(IList<Item> added, IList<Item> removed)
         {
             var mod2proj = TypeManager.Current.ModuleItemOriginsDictionary;
-            var prjectChunks = new Dictionary<ItemReference, ProjectSetItem>(mod2proj.Count);
+            var projectChunks = new Dictionary<ItemReference, ProjectSetItem>(mod2proj.Count);
             for (int i = 0; i < added.Count; i++)
             {
                 var variableRef = DataPointPropertiesSimpleMode.GeneratedVariableSet.Get(added[i]);
@@ -361,7 +361,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                 if (targetProject == null)
                     continue;
 
-                var addChunks = prjectChunks.GetCreate(targetProject, () => new ProjectSetItem { Added = new List<VariableRefactorChunk>(added.Count), Removed = new List<RemoveElementRefactorChunk>(removed.Count) }).Added;
+                var addChunks = projectChunks.GetCreate(targetProject, () => new ProjectSetItem { Added = new List<VariableRefactorChunk>(added.Count), Removed = new List<RemoveElementRefactorChunk>(removed.Count) }).Added;
                 // A resolved previous variable becomes Original, so the refactor renames or
                 // retypes it; otherwise a new variable is created.
                 addChunks.Add(new VariableRefactorChunk()
@@ -381,7 +381,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                     mod2proj.TryGetValue(variableRef.ModuleName, out var targetProject);
                     if (targetProject != null)
                     {
-                        var removeChunks = prjectChunks.GetCreate(targetProject, () => new ProjectSetItem { Added = new List<VariableRefactorChunk>(added.Count), Removed = new List<RemoveElementRefactorChunk>(removed.Count) }).Removed;
+                        var removeChunks = projectChunks.GetCreate(targetProject, () => new ProjectSetItem { Added = new List<VariableRefactorChunk>(added.Count), Removed = new List<RemoveElementRefactorChunk>(removed.Count) }).Removed;
                         removeChunks.Add(new RemoveElementRefactorChunk()
                         {
                             Original = variableRef
@@ -391,7 +391,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
             }
             // Each project chunk always has two children: the added group then the removed group,
             // either of which may be empty.
-            return prjectChunks.Select(kvp =>
+            return projectChunks.Select(kvp =>
             {
                 ProjectRefactorChunk c = new ProjectRefactorChunk() { Original = kvp.Key };
                 c.Children.Add(CompleteChunk(kvp.Value.Added, kvp.Key));
@@ -415,9 +415,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                 if (autoChunk.Original != null) codeunit = RefactorTask.GetCodeUnitFor(project, autoChunk.Original);
                 if (codeunit == null)
                 {
-                    var projct = RefactorTask.GetProjectFor(autoChunk.Original);
-                    if (projct != null)
-                        codeunit = RefactorTask.GetCodeUnitFor(projct, autoChunk.Original);
+                    var originalProject = RefactorTask.GetProjectFor(autoChunk.Original);
+                    if (originalProject != null)
+                        codeunit = RefactorTask.GetCodeUnitFor(originalProject, autoChunk.Original);
                 }
                 if (codeunit == null)
                 {
@@ -426,8 +426,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
                 }
                 if (!dict.ContainsKey(codeunit))
                 {
-                    var list = new List<ElementRefactorChunk>() { autoChunk };
-                    dict.Add(codeunit, list);
+                    var unitChunks = new List<ElementRefactorChunk>() { autoChunk };
+                    dict.Add(codeunit, unitChunks);
                 }
                 else
                 {
@@ -436,21 +436,21 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
             }
 
             var chunk = new CompoundRefactorChunk();
-            foreach (var item in dict.Keys)
+            foreach (var codeUnitRef in dict.Keys)
             {
-                CodeUnitRefactorChunk ch = null;
-                if (item.Equals(def))
+                CodeUnitRefactorChunk codeUnitChunk = null;
+                if (codeUnitRef.Equals(def))
                 {
                     // New variables are created in the generated globals file of the project.
-                    ch = new CodeUnitRefactorChunk() { Id = "create.global", FullName = "Globals/generated", Kind = CodeUnitKind.Mixed, ImplementationLanguage = "st" };
+                    codeUnitChunk = new CodeUnitRefactorChunk() { Id = "create.global", FullName = "Globals/generated", Kind = CodeUnitKind.Mixed, ImplementationLanguage = "st" };
                 }
                 else
                 {
                     // Double slashes in the stored full name are collapsed to single ones.
-                    ch = new CodeUnitRefactorChunk() { Id = "remove.autogen", FullName = ((Item)item.Element).Get(CodeUnitProperties.FullnameProperty).Replace("//", "/"), Kind = ((Item)item.Element).Get(CodeUnitProperties.CodeUnitKindProperty), ImplementationLanguage = ((Item)item.Element).Get(CodeUnitProperties.CodeUnitLanguageTypeProperty), Original = item };
+                    codeUnitChunk = new CodeUnitRefactorChunk() { Id = "remove.autogen", FullName = ((Item)codeUnitRef.Element).Get(CodeUnitProperties.FullnameProperty).Replace("//", "/"), Kind = ((Item)codeUnitRef.Element).Get(CodeUnitProperties.CodeUnitKindProperty), ImplementationLanguage = ((Item)codeUnitRef.Element).Get(CodeUnitProperties.CodeUnitLanguageTypeProperty), Original = codeUnitRef };
                 }
-                ch.Children.AddRange(dict[item]);
-                chunk.Children.Add(ch);
+                codeUnitChunk.Children.AddRange(dict[codeUnitRef]);
+                chunk.Children.Add(codeUnitChunk);
             }
             return chunk;
         }
@@ -462,10 +462,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior.Rules
         private static LibraryElementReference GetOutType(Item dp)
         {
             var targetRef = ((LibraryElement)SolutionRules.GetDataPointEffectiveType(dp)).GetRefSafe();
-            var trasnform = dp.Get(DataPointProperties.TransformParametersProperty);
-            if (!trasnform.IsIdentity && trasnform.Transformation.Element != null && trasnform.Transformation.Element != null)
+            var transformParameters = dp.Get(DataPointProperties.TransformParametersProperty);
+            if (!transformParameters.IsIdentity && transformParameters.Transformation.Element != null && transformParameters.Transformation.Element != null)
             {
-                var transformTypes = SolutionRules.GetTransformTypes(SolutionRules.GetTransform(trasnform.Transformation));
+                var transformTypes = SolutionRules.GetTransformTypes(SolutionRules.GetTransform(transformParameters.Transformation));
                 return transformTypes?.Item2.GetRefSafe() ?? targetRef;
             }
             return targetRef;
