@@ -64,9 +64,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 var codeproj = (Item)((IEnumerable<object>)GlobalContext.LookupManager.GlobalLookup["codeproj"]).FirstOrDefault();
                 // Same defaults as the single-device case, applied to the direct children of every
                 // added device.
-                foreach (var item in AddCommandContract.TryGetResult<Item[]>(channel))
+                foreach (var device in AddCommandContract.TryGetResult<Item[]>(channel))
                 {
-                    foreach (var dp in item.Children.WhereIsAnyItemOf("datapoint", "dpcouple"))
+                    foreach (var dp in device.Children.WhereIsAnyItemOf("datapoint", "dpcouple"))
                     {
                         dp.Set(DataPointPropertiesSimpleMode.GenerateVariables, true);
                         dp.Set(DataPointPropertiesSimpleMode.GenerateVariablesRetain, true);
@@ -85,13 +85,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 }
 
                 var codeproj = (Item)((IEnumerable<object>)GlobalContext.LookupManager.GlobalLookup["codeproj"]).FirstOrDefault();
-                var list = AddCommandContract.TryGetResult<List<Item>>(channel);
+                var devices = AddCommandContract.TryGetResult<List<Item>>(channel);
                 // The result may be absent here, and then nothing is changed.
-                if (list != null)
+                if (devices != null)
                 {
-                    foreach (var item in list)
+                    foreach (var device in devices)
                     {
-                        foreach (var dp in item.Children.WhereIsAnyItemOf("datapoint", "dpcouple"))
+                        foreach (var dp in device.Children.WhereIsAnyItemOf("datapoint", "dpcouple"))
                         {
                             dp.Set(DataPointPropertiesSimpleMode.GeneratedVariablesTargetProject, codeproj.GetRef());
                             dp.Set(DataPointPropertiesSimpleMode.GenerateVariables, true);
