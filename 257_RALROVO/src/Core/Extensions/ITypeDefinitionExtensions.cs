@@ -43,16 +43,16 @@ namespace RALROVO.Core.Extensions
             // Aliases are resolved first, so a type derived from a numeric or enum type still
             // counts as numeric.
             type = type.GetBaseType();
-            if (type is INumericType type2)
+            if (type is INumericType numeric)
             {
-                numericType = type2;
+                numericType = numeric;
                 return true;
             }
 
             // An enum resolves to its underlying numeric type.
-            if (type is IEnumType type1)
+            if (type is IEnumType enumType)
             {
-                numericType = type1.UnderlyingType;
+                numericType = enumType.UnderlyingType;
                 return true;
             }
             numericType = null;
@@ -73,40 +73,40 @@ namespace RALROVO.Core.Extensions
                 
                 case IClassTypeDefinition aggregateTypeDefinition:
                 {
-                    int c = 0;
+                    int count = 0;
                     foreach (var field in aggregateTypeDefinition.Fields)
                     {
-                        c += 1 + field.Type.GetSubValueCount();
+                        count += 1 + field.Type.GetSubValueCount();
                     }
 
                     // The base class counts as one value plus its own sub values, the same as a
                     // field.
                     if (aggregateTypeDefinition.BaseClass != null)
                     {
-                        c += 1 + aggregateTypeDefinition.BaseClass.GetSubValueCount();
+                        count += 1 + aggregateTypeDefinition.BaseClass.GetSubValueCount();
                     }
 
-                    return c;
+                    return count;
                 }
                 case IStructTypeDefinition aggregateTypeDefinition:
                 {
-                    int c = 0;
+                    int count = 0;
                     foreach (var field in aggregateTypeDefinition.Fields)
                     {
-                        c += 1 + field.Type.GetSubValueCount();
+                        count += 1 + field.Type.GetSubValueCount();
                     }
 
-                    return c;
+                    return count;
                 }
                 case IBitFlagsType bitFlagsType:
                 {
-                    int c = 0;
-                    foreach (var flag in bitFlagsType.BitFlags)
+                    int count = 0;
+                    foreach (var bitFlag in bitFlagsType.BitFlags)
                     {
-                        c += 1 + flag.ValueType.GetSubValueCount();
+                        count += 1 + bitFlag.ValueType.GetSubValueCount();
                     }
 
-                    return c;
+                    return count;
                 }
                 // Scalars and any type not listed here have no sub values.
                 default:
