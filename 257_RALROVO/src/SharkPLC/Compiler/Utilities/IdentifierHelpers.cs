@@ -117,9 +117,9 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
                 int i = 0;
                 for (int ti = 0; ti < compounds.Length; ti++)
                 {
-                    var c = compounds[ti] as IIdentifier;
-                    if (c != null)
-                        identifiers[i++] = c;
+                    var identifier = compounds[ti] as IIdentifier;
+                    if (identifier != null)
+                        identifiers[i++] = identifier;
                 }
             }
 
@@ -132,7 +132,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
         /// </summary>
         public static List<Token> Tokenize(string value, bool partialPath)
         {
-            var l = new List<IdentifierHelpers.Token>(6);
+            var tokens = new List<IdentifierHelpers.Token>(6);
 
             // Partial mode lets the path start with '.' or '[' at position 0, used when appending
             // to an existing identifier.
@@ -183,8 +183,8 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
                                     // separator, so one character is dropped. Example: "$ab$.c"
                                     // gives token "ab".
                                     var validStringLength = state == State.Char ? i - tokenStart : i - tokenStart - 1;
-                                    l.Add(new Token(TokenType.String, value.Substring(tokenStart, validStringLength)));
-                                    l.Add(new Token(TokenType.Operator, @"."));
+                                    tokens.Add(new Token(TokenType.String, value.Substring(tokenStart, validStringLength)));
+                                    tokens.Add(new Token(TokenType.Operator, @"."));
                                 }
                                 else
                                 {
@@ -200,7 +200,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
                                 throw new IdentifierParserException("Array indices must contain only numbers and commas");
                             case State.MaybeNextArray:
                                 tokenStart = i + 1;
-                                l.Add(new Token(TokenType.Operator, @"."));
+                                tokens.Add(new Token(TokenType.Operator, @"."));
                                 state = State.Idle;
 
                                 break;
@@ -229,7 +229,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
                             case State.Char:
                             case State.EscapingDual:
                                 var validStringLength = state == State.Char ? i - tokenStart : i - tokenStart - 1;
-                                l.Add(new Token(TokenType.String, value.Substring(tokenStart, validStringLength)));
+                                tokens.Add(new Token(TokenType.String, value.Substring(tokenStart, validStringLength)));
                                 tokenStart = i + 1;
                                 state = State.Array;
                                 break;
@@ -270,7 +270,7 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
                             case State.ArrayIndices:
                                 // The array token holds just the text between the brackets, e.g.
                                 // "1, 2" for "[1, 2]"; index parsing happens later.
-                                l.Add(new Token(TokenType.Array, value.Substring(tokenStart, i - tokenStart)));
+                                tokens.Add(new Token(TokenType.Array, value.Substring(tokenStart, i - tokenStart)));
                                 // After ']' only another '[' or a '.' may follow.
                                 state = State.MaybeNextArray;
                                 tokenStart = i + 1;
@@ -339,17 +339,17 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
                         break;
                     case State.EscapingDual:
                         // Drops the closing '$' of a trailing escaped name.
-                        l.Add(new Token(TokenType.String, value.Substring(tokenStart, value.Length - tokenStart - 1)));
+                        tokens.Add(new Token(TokenType.String, value.Substring(tokenStart, value.Length - tokenStart - 1)));
                         break;
                     case State.Char:
-                        l.Add(new Token(TokenType.String, value.Substring(tokenStart)));
+                        tokens.Add(new Token(TokenType.String, value.Substring(tokenStart)));
                         break;
                     default:
                         throw new IdentifierParserException("Unclosed operator or escaping");
                 }
             }
 
-            return l;
+            return tokens;
         }
 
         /// <summary>
@@ -727,31 +727,31 @@ namespace RALROVO.SharkPLC.Compiler.Utilities
                 if (m_ArrayIndexesBuffer == null || m_ArrayIndexesBuffer.Length < iCount)
                     m_ArrayIndexesBuffer = new int[iCount > 32 ? iCount : 32];
 
-                int idx2    = 0;
+                int position = 0;
                 int arrayId = 0;
                 for (int i = 0; i < iCount; i++)
                 {
-                    SkipWhitespace(ref idx2, tokenText);
+                    SkipWhitespace(ref position, tokenText);
                     // After the first index a comma must separate values; arrayId advances only on
                     // a comma, so the slot written depends on the commas seen.
-                    if (i > 0 && tokenText[idx2] == ',')
+                    if (i > 0 && tokenText[position] == ',')
                     {
-                        idx2++;
+                        position++;
                         arrayId++;
                     }
                     else
                     {
-                        SkipWhitespace(ref idx2, tokenText);
+                        SkipWhitespace(ref position, tokenText);
                     }
 
                     int readLength;
-                    if (ArrayOperator.TryParseIndex(tokenText.Slice(idx2), out m_ArrayIndexesBuffer[arrayId], out readLength))
+                    if (ArrayOperator.TryParseIndex(tokenText.Slice(position), out m_ArrayIndexesBuffer[arrayId], out readLength))
                     {
-                        idx2 += readLength;
+                        position += readLength;
                     }
                     else
                     {
-                        ExceptionsWrapper.ThrowInvalidArrayIndexToken(tokenText.Slice(idx2).ToString());
+                        ExceptionsWrapper.ThrowInvalidArrayIndexToken(tokenText.Slice(position).ToString());
                     }
                 }
 
