@@ -309,9 +309,9 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             WriteLine(string.Format(@"type {0}:", section.GetStName()));
             WriteLine(@"(");
             PushIndent();
-            foreach (var val in section.ValueNames)
+            foreach (var enumValue in section.ValueNames)
             {
-                WriteLine(string.Format(@"{0},", val.Name));
+                WriteLine(string.Format(@"{0},", enumValue.Name));
             }
             PopIndent();
             WriteLine(string.Format(@") := {0};", GenerateValue(section.DefaultValue)));
@@ -379,25 +379,25 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             m_IndentCount--;
         }
 
-        private void WriteLine(string str)
+        private void WriteLine(string text)
         {
             // The modulo caps the indent at 99 tabs and turns a negative depth into no indent,
             // because Append with a negative count throws.
             m_resultBuilder.Append('\t', m_IndentCount % 100);
-            m_resultBuilder.AppendLine(str);
+            m_resultBuilder.AppendLine(text);
         }
 
-        private void Write(string str)
+        private void Write(string text)
         {
-            m_resultBuilder.Append(str);
+            m_resultBuilder.Append(text);
         }
 
-        private IEnumerable<T> CollectionFilter<T>(Predicate<T> predicate, IEnumerable<T> enumr)
+        private IEnumerable<T> CollectionFilter<T>(Predicate<T> predicate, IEnumerable<T> items)
         {
-            foreach (var i in enumr)
+            foreach (var item in items)
             {
-                if (predicate(i))
-                    yield return i;
+                if (predicate(item))
+                    yield return item;
             }
         }
 
