@@ -144,15 +144,15 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             m_IndentCount--;
         }
 
-        private void WriteLine(string str)
+        private void WriteLine(string text)
         {
             m_resultBuilder.Append('\t', m_IndentCount % 100);
-            m_resultBuilder.AppendLine(str);
+            m_resultBuilder.AppendLine(text);
         }
 
-        private void Write(string str)
+        private void Write(string text)
         {
-            m_resultBuilder.Append(str);
+            m_resultBuilder.Append(text);
         }
 
         #endregion
