@@ -315,7 +315,7 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 					// A later GetValue revives them, and they return the last stored image until
 					// the next cycle.
 					if (cacheItem.AbsoluteExpiration >= now)
-						guids.Add(temp.VariableGuid);
+						guids.Add(cacheItem.VariableGuid);
 				}
 			}
 			return guids.ToArray(typeof(Guid)) as Guid[];
@@ -479,7 +479,7 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 		/// For every member of the returned list (values) in the acquired list looks in the cachedValues for the request and updates the imgage
 		/// </summary>
 		/// <param name="images">List to go through</param>
-		private void UpdateImages(VariableImageList list)
+		private void UpdateImages(VariableImageList images)
 		{
 			DateTime currTime;
 			lock (mValuesAccessLock)
@@ -633,7 +633,7 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 				{
 					allConnected &= (connection.Value as RuntimeConnection).Connected;
 				}
-				return temp;
+				return allConnected;
 			}
 		}
 
@@ -665,7 +665,7 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 				{
 					allRefreshed &= (connection.Value as RuntimeConnection).AllRefreshed;
 				}
-				return temp;
+				return allRefreshed;
 			}
 		}
 
@@ -683,7 +683,7 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 				{
 					runMode = (connection.Value as RuntimeConnection).RunMode;//just the last one
 				}
-				return temp;
+				return runMode;
 			}
 		}
 
@@ -699,7 +699,7 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 				{
 					allLoggedIn &= (connection.Value as RuntimeConnection).LoggedIn;
 				}
-				return temp;
+				return allLoggedIn;
 			}
 		}
 
@@ -788,13 +788,13 @@ namespace RALROVO.AlvoTix.GeneralRuntimeAccessor
 			// Throws if svcId is null.
 			if (svcId.StartsWith("svc://"))
 			{
-				string[] list = svcId.Split('/');
-				if (list.Length == 4)
+				string[] parts = svcId.Split('/');
+				if (parts.Length == 4)
 				{
-					connectionId = list[2];
+					connectionId = parts[2];
 					try
 					{
-						guid = XmlConvert.ToGuid(list[3]);
+						guid = XmlConvert.ToGuid(parts[3]);
 						return true;
 					}
 					catch
