@@ -427,7 +427,7 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 			schTPGValue.SchedulerEvents.MergeEventsToTimeContinousMode();
 
 			int i = 0;
-			TPGItem[] arr = new TPGItem[schTPGValue.SchedulerEvents.Events.Count];
+			TPGItem[] tpgItems = new TPGItem[schTPGValue.SchedulerEvents.Events.Count];
 			// A single TPGItem is declared outside the loop and reused for every event. An event
 			// whose Tag is not a TPGItem is stored with the values left over from the previous
 			// event, or with defaults if it is the first.
@@ -437,22 +437,22 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 				//start and end as timestamps
 				if(wse.Tag != null && wse.Tag.GetType() == typeof(TPGItem))
 				{
-					TPGItem tmp = (TPGItem)wse.Tag;
+					TPGItem taggedItem = (TPGItem)wse.Tag;
 					// This is the inverse of the conversion in FillTPG. A Begin of 3600 s gives
 					// 36,000,000,000 ticks.
 					tpg_item.Start = new System.TimeSpan(wse.Begin * TimeSpan.TicksPerSecond);
 					tpg_item.End = new System.TimeSpan(wse.End * TimeSpan.TicksPerSecond);
-					tpg_item.BoolValue = tmp.BoolValue;
-					tpg_item.DoubleValue = tmp.DoubleValue;
-					tpg_item.Int64Value = tmp.Int64Value;
-					tpg_item.StringValue = tmp.StringValue;
+					tpg_item.BoolValue = taggedItem.BoolValue;
+					tpg_item.DoubleValue = taggedItem.DoubleValue;
+					tpg_item.Int64Value = taggedItem.Int64Value;
+					tpg_item.StringValue = taggedItem.StringValue;
 					tpg_item.ID = wse.ID;
 				}
-				arr[i] =  tpg_item;
+				tpgItems[i] =  tpg_item;
 				i++;
 			}
 
-			TPGValue tpgValue = TPGValue.CreateWellDefined(arr);
+			TPGValue tpgValue = TPGValue.CreateWellDefined(tpgItems);
 			// Special events are copied into a new array, so the returned value does not share
 			// storage with m_SpecialEvents.
 			tpgValue.SpecialEvents = new TPGItem[m_SpecialEvents.Count];
@@ -581,10 +581,10 @@ namespace RALROVO.Schedulers.WeeklyScheduler
 
 		private void btEdit_Click(object sender, System.EventArgs e)
 		{
-			System.Collections.ArrayList arr = schTPGValue.SelectedEvents;
-			if(arr != null && arr.Count > 0 && arr[0] is WeeklySchedulerEvent)
+			System.Collections.ArrayList selectedEvents = schTPGValue.SelectedEvents;
+			if(selectedEvents != null && selectedEvents.Count > 0 && selectedEvents[0] is WeeklySchedulerEvent)
 			{
-				TextEditEvent((WeeklySchedulerEvent)arr[0]);
+				TextEditEvent((WeeklySchedulerEvent)selectedEvents[0]);
 			}
 		}
 
