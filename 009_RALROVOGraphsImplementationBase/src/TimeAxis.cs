@@ -529,7 +529,7 @@ namespace RALROVO.Graphs.Implementation.Base
 			float p = Value2PixelPosition(val);
 			float pixel_spread;
 			SizeF ms;
-			String str;
+			String label;
 
 			// A pixel already holding a grid line is left alone, so a finer mark never draws over
 			// a coarser one at the same place.
@@ -542,11 +542,11 @@ namespace RALROVO.Graphs.Implementation.Base
 					return null;
 				is_pixel_used[pp] |= PixelUsage.GridLine;
 						
-				str = tm.MakeString(val);
-				ms = g.MeasureString(str, m_font);
+				label = tm.MakeString(val);
+				ms = g.MeasureString(label, m_font);
 				pixel_spread = ms.Width + m_min_pixels_between_texts;
 				bool fits = FitTextIntoLegend( p, pixel_spread/2,  is_pixel_used);
-				return new LegendPlacement(str, (decimal)val, p, fits);
+				return new LegendPlacement(label, (decimal)val, p, fits);
 			}
 			return null;
 		}
