@@ -27,16 +27,16 @@ namespace RALROVO.SCADA.ServerAccess
         /// </summary>
         private List<DataPointValueItem> EnsureData(Guid projectId, bool addIfCreated)
         {
-            List<DataPointValueItem> list;
-            if (!m_Data.TryGetValue(projectId, out list))
+            List<DataPointValueItem> projectItems;
+            if (!m_Data.TryGetValue(projectId, out projectItems))
             {
-                list = new List<DataPointValueItem>(200);
+                projectItems = new List<DataPointValueItem>(200);
                 if (addIfCreated)
                 {
-                    m_Data[projectId] = list;
+                    m_Data[projectId] = projectItems;
                 }
             }
-            return list;
+            return projectItems;
         }
 
         /// <summary>
