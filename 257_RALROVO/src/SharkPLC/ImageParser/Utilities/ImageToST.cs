@@ -162,11 +162,11 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
         /// <summary>
         /// A missing value yields an empty string, so the output can end in a bare ":=".
         /// </summary>
-        private string GenerateValue(Value val)
+        private string GenerateValue(Value value)
         {
-            if (val == null)
+            if (value == null)
                 return "";
-            return val.Type.FormatData(val);
+            return value.Type.FormatData(value);
         }
 
         /// <summary>
