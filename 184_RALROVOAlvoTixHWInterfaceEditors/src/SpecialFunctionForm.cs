@@ -469,7 +469,7 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Bacnet
                     }
                 }
 
-                varList.tbInfo.Text = list;
+                varList.tbInfo.Text = names;
                 varList.ShowDialog();
                 varList.Dispose();
             }
