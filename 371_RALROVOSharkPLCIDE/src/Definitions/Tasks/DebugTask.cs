@@ -40,11 +40,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         [Task(DebugDataFilterPhase)]
         static IEnumerable<RuntimeStateFragment> DataNoopFilter(IEnumerable<RuntimeStateFragment> roughdata)
         {
-            var list = new List<RuntimeStateFragment>();
+            var fragments = new List<RuntimeStateFragment>();
             foreach (var variablevalue in roughdata)
                 if (variablevalue.Value != null && variablevalue.Variable.Type != null)
-                    ExpandInto(list, variablevalue);
-            return list;
+                    ExpandInto(fragments, variablevalue);
+            return fragments;
         }
 
         /// <summary>
@@ -57,17 +57,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// Adds the fragment first, then its children depth-first, so a parent always precedes its
         /// members in the list.
         /// </summary>
-        static void ExpandInto(List<RuntimeStateFragment> list, RuntimeStateFragment fragment)
+        static void ExpandInto(List<RuntimeStateFragment> fragments, RuntimeStateFragment fragment)
         {
-            list.Add(fragment);
+            fragments.Add(fragment);
 
             if (fragment.Variable.Count > 0)
             {
                 // Zip pairs children with sub-values by position and stops at the shorter side: 3
                 // children with 2 sub-values yield 2 child fragments. A null sub-value becomes the
                 // invalid value, and children keep the parent's controller and timestamp.
-                foreach (var item in fragment.Variable.Children.OfType<VariableModel>().Zip(fragment.Value.SubData ?? m_EmptySubData, (child, val) => new {child, val = val ?? VariableRuntimeInfo.InvalidValue }).Select(subitem => new RuntimeStateFragment(fragment.SourcePlc, subitem.child, subitem.val, fragment.Timestamp)))
-                    ExpandInto(list, item);
+                foreach (var childFragment in fragment.Variable.Children.OfType<VariableModel>().Zip(fragment.Value.SubData ?? m_EmptySubData, (child, val) => new {child, val = val ?? VariableRuntimeInfo.InvalidValue }).Select(subitem => new RuntimeStateFragment(fragment.SourcePlc, subitem.child, subitem.val, fragment.Timestamp)))
+                    ExpandInto(fragments, childFragment);
             }
         }
 
