@@ -184,18 +184,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         /// Joins only the arguments that are non-empty strings with the separator. Arguments that
         /// are not strings, or are null or empty, are skipped, so ("a", "", "b") gives "a, b".
         /// </summary>
-        static string JoinString(string separator, params object[] str)
+        static string JoinString(string separator, params object[] parts)
         {
             var result = "";
 
-            for (int i = 0; i < str.Length; ++i)
+            for (int i = 0; i < parts.Length; ++i)
             {
-                var item = str[i] as string;
-                if (string.IsNullOrEmpty(item))
+                var part = parts[i] as string;
+                if (string.IsNullOrEmpty(part))
                     continue;
                 if (result.Length > 0)
                     result += separator;
-                result += str[i]?.ToString();
+                result += parts[i]?.ToString();
             }
 
             return result;
