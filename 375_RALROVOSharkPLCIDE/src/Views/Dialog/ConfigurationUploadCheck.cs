@@ -269,7 +269,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
     var lastConfigurationRuntimeProxy = lastConfigurationRuntime.Get(RuntimePartParameters.ProxyProperty);
     var remoteConfigurationRuntimeProxy = remoteConfigurationRuntime.Get(RuntimePartParameters.ProxyProperty);
 
-    var list = new List<ChangeNode>();
+    var changes = new List<ChangeNode>();
 
     string connectionMethodName;
 #pragma warning disable CS0618 // Type or member is obsolete
@@ -301,7 +301,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         UseDhcpChangelevel = ConfigurationChangeLevel.Warning;
         shouldWarnAboutLosingConnection = true;
       }
-      list.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntime.UseDhcp, remoteConfigurationRuntime.UseDhcp, UseDhcpChangelevel, GT._("Networking/DHCP")));
+      changes.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntime.UseDhcp, remoteConfigurationRuntime.UseDhcp, UseDhcpChangelevel, GT._("Networking/DHCP")));
     }
     if (!remoteConfigurationRuntime.UseDhcp || !lastConfigurationRuntime.UseDhcp) {
       var useDhcpChangeLevel = ConfigurationChangeLevel.Ok;
@@ -309,7 +309,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         useDhcpChangeLevel = ConfigurationChangeLevel.Warning;
         shouldWarnAboutLosingConnection = true;
       }
-      list.Add(ChangeNode.Create(GT._("Enabled"), !lastConfigurationRuntime.UseDhcp, !remoteConfigurationRuntime.UseDhcp, useDhcpChangeLevel, GT._("Networking/Static")));
+      changes.Add(ChangeNode.Create(GT._("Enabled"), !lastConfigurationRuntime.UseDhcp, !remoteConfigurationRuntime.UseDhcp, useDhcpChangeLevel, GT._("Networking/Static")));
       var ipAddressChangeLevel = ConfigurationChangeLevel.Ok;
       // Address fields are checked only when the new configuration is static; a change counts as
       // risky only if the old one was static too, while any unparsable new value is an Error
@@ -322,7 +322,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         if (!IPAddressValue.TryParseIPAddress(remoteConfigurationRuntime.IpAddress, false, out _))
           ipAddressChangeLevel = ConfigurationChangeLevel.Error;
       }
-      list.Add(ChangeNode.Create(GT._("IP Address"), lastConfigurationRuntime.IpAddress, remoteConfigurationRuntime.IpAddress, ipAddressChangeLevel, GT._("Networking/Static")));
+      changes.Add(ChangeNode.Create(GT._("IP Address"), lastConfigurationRuntime.IpAddress, remoteConfigurationRuntime.IpAddress, ipAddressChangeLevel, GT._("Networking/Static")));
       var netMaskChangelevel = ConfigurationChangeLevel.Ok;
       if (!remoteConfigurationRuntime.UseDhcp) {
         if (!lastConfigurationRuntime.UseDhcp && remoteConfigurationRuntime.NetMask != lastConfigurationRuntime.NetMask) {
@@ -332,7 +332,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         if (!IPAddressValue.TryParseIPAddress(remoteConfigurationRuntime.NetMask, false, out _))
           netMaskChangelevel = ConfigurationChangeLevel.Error;
       }
-      list.Add(ChangeNode.Create(GT._("Network Mask"), lastConfigurationRuntime.NetMask, remoteConfigurationRuntime.NetMask, netMaskChangelevel, GT._("Networking/Static")));
+      changes.Add(ChangeNode.Create(GT._("Network Mask"), lastConfigurationRuntime.NetMask, remoteConfigurationRuntime.NetMask, netMaskChangelevel, GT._("Networking/Static")));
       var gatewayChangeLevel = ConfigurationChangeLevel.Ok;
       if (!remoteConfigurationRuntime.UseDhcp) {
         if (!lastConfigurationRuntime.UseDhcp && remoteConfigurationRuntime.Gateway != lastConfigurationRuntime.Gateway) {
@@ -342,7 +342,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         if (!IPAddressValue.TryParseIPAddress(remoteConfigurationRuntime.Gateway, false, out _))
           gatewayChangeLevel = ConfigurationChangeLevel.Error;
       }
-      list.Add(ChangeNode.Create(GT._("Gateway"), lastConfigurationRuntime.Gateway, remoteConfigurationRuntime.Gateway, gatewayChangeLevel, GT._("Networking/Static")));
+      changes.Add(ChangeNode.Create(GT._("Gateway"), lastConfigurationRuntime.Gateway, remoteConfigurationRuntime.Gateway, gatewayChangeLevel, GT._("Networking/Static")));
       var DNSChangeLevel = ConfigurationChangeLevel.Ok;
       if (!remoteConfigurationRuntime.UseDhcp) {
         if (!lastConfigurationRuntime.UseDhcp && remoteConfigurationRuntime.Dns != lastConfigurationRuntime.Dns) {
@@ -352,7 +352,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         if (!IPAddressValue.TryParseIPAddress(remoteConfigurationRuntime.Dns, false, out _))
           DNSChangeLevel = ConfigurationChangeLevel.Error;
       }
-      list.Add(ChangeNode.Create(GT._("DNS"), lastConfigurationRuntime.Dns, remoteConfigurationRuntime.Dns, DNSChangeLevel, GT._("Networking/Static")));
+      changes.Add(ChangeNode.Create(GT._("DNS"), lastConfigurationRuntime.Dns, remoteConfigurationRuntime.Dns, DNSChangeLevel, GT._("Networking/Static")));
       // The lost-connection message is shown only for TCP or proxy uploads; UDP broadcast
       // discovery does not depend on a fixed address.
       if (shouldWarnAboutLosingConnection && Result.ProbeMethod == PlcProbingMethod.DeployParams) {
@@ -371,7 +371,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         sscpConfigurationEnableChangeLevel = ConfigurationChangeLevel.Error;
       }
     }
-    list.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntime.ConfigServiceEnable, remoteConfigurationRuntime.ConfigServiceEnable, sscpConfigurationEnableChangeLevel, GT._("SSCP/UDP")));
+    changes.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntime.ConfigServiceEnable, remoteConfigurationRuntime.ConfigServiceEnable, sscpConfigurationEnableChangeLevel, GT._("SSCP/UDP")));
     var configPortChangeLevel = ConfigurationChangeLevel.Ok;
     // Moving to the default port is accepted; moving away from it to any other value is an Error.
     if (lastConfigurationRuntime.ConfigServicePort != remoteConfigurationRuntime.ConfigServicePort &&
@@ -379,7 +379,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
       configPortChangeLevel = ConfigurationChangeLevel.Error;
       ErrorMessage = GT._("Changing to nonstandard UDP port may break detection and configuration over UDP.");
     }
-    list.Add(ChangeNode.Create(GT._("Port"), lastConfigurationRuntime.ConfigServicePort, remoteConfigurationRuntime.ConfigServicePort, configPortChangeLevel, GT._("SSCP/UDP")));
+    changes.Add(ChangeNode.Create(GT._("Port"), lastConfigurationRuntime.ConfigServicePort, remoteConfigurationRuntime.ConfigServicePort, configPortChangeLevel, GT._("SSCP/UDP")));
     var sscpTcpEnableChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeSscp.TcpEnable && !remoteConfigurationRuntimeSscp.TcpEnable) {
       sscpTcpEnableChangeLevel = ConfigurationChangeLevel.Warning;
@@ -392,12 +392,12 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         }
       }
     }
-    list.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntimeSscp.TcpEnable, remoteConfigurationRuntimeSscp.TcpEnable, sscpTcpEnableChangeLevel, GT._("SSCP/TCP")));
+    changes.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntimeSscp.TcpEnable, remoteConfigurationRuntimeSscp.TcpEnable, sscpTcpEnableChangeLevel, GT._("SSCP/TCP")));
     var sscpTcpPortChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeSscp.TcpPort != remoteConfigurationRuntimeSscp.TcpPort) {
       sscpTcpPortChangeLevel = ConfigurationChangeLevel.Warning;
     }
-    list.Add(ChangeNode.Create(GT._("Port"), lastConfigurationRuntimeSscp.TcpPort, remoteConfigurationRuntimeSscp.TcpPort, sscpTcpPortChangeLevel, GT._("SSCP/TCP")));
+    changes.Add(ChangeNode.Create(GT._("Port"), lastConfigurationRuntimeSscp.TcpPort, remoteConfigurationRuntimeSscp.TcpPort, sscpTcpPortChangeLevel, GT._("SSCP/TCP")));
     var sscpTcpsEnableChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeSscp.SslEnable && !remoteConfigurationRuntimeSscp.SslEnable) {
       sscpTcpsEnableChangeLevel = ConfigurationChangeLevel.Warning;
@@ -408,12 +408,12 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         }
       }
     }
-    list.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntimeSscp.SslEnable, remoteConfigurationRuntimeSscp.SslEnable, sscpTcpsEnableChangeLevel, GT._("SSCP/TCPS")));
+    changes.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntimeSscp.SslEnable, remoteConfigurationRuntimeSscp.SslEnable, sscpTcpsEnableChangeLevel, GT._("SSCP/TCPS")));
     var sscpTcpsPortChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeSscp.SslPort != remoteConfigurationRuntimeSscp.SslPort) {
       sscpTcpsPortChangeLevel = ConfigurationChangeLevel.Warning;
     }
-    list.Add(ChangeNode.Create(GT._("Port"), lastConfigurationRuntimeSscp.SslPort, remoteConfigurationRuntimeSscp.SslPort, sscpTcpsPortChangeLevel, GT._("SSCP/TCPS")));
+    changes.Add(ChangeNode.Create(GT._("Port"), lastConfigurationRuntimeSscp.SslPort, remoteConfigurationRuntimeSscp.SslPort, sscpTcpsPortChangeLevel, GT._("SSCP/TCPS")));
     var sscpSerialEnableChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeSscp.SerialEnable && !remoteConfigurationRuntimeSscp.SerialEnable) {
       sscpSerialEnableChangeLevel = ConfigurationChangeLevel.Warning;
@@ -422,22 +422,22 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         sscpSerialEnableChangeLevel = ConfigurationChangeLevel.Error;
       }
     }
-    list.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntimeSscp.SerialEnable, remoteConfigurationRuntimeSscp.SerialEnable, sscpSerialEnableChangeLevel, GT._("SSCP/Serial")));
+    changes.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntimeSscp.SerialEnable, remoteConfigurationRuntimeSscp.SerialEnable, sscpSerialEnableChangeLevel, GT._("SSCP/Serial")));
     var sscpSerialPortChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeSscp.SerialPort != remoteConfigurationRuntimeSscp.SerialPort) {
       sscpSerialPortChangeLevel = ConfigurationChangeLevel.Warning;
     }
-    list.Add(ChangeNode.Create(GT._("Port"), lastConfigurationRuntimeSscp.SerialPort, remoteConfigurationRuntimeSscp.SerialPort, sscpSerialPortChangeLevel, GT._("SSCP/Serial")));
+    changes.Add(ChangeNode.Create(GT._("Port"), lastConfigurationRuntimeSscp.SerialPort, remoteConfigurationRuntimeSscp.SerialPort, sscpSerialPortChangeLevel, GT._("SSCP/Serial")));
     var sscpSerialBaudrateChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeSscp.SerialBaudrate != remoteConfigurationRuntimeSscp.SerialBaudrate) {
       sscpSerialBaudrateChangeLevel = ConfigurationChangeLevel.Warning;
     }
-    list.Add(ChangeNode.Create(GT._("Baudrate"), lastConfigurationRuntimeSscp.SerialBaudrate, remoteConfigurationRuntimeSscp.SerialBaudrate, sscpSerialBaudrateChangeLevel, GT._("SSCP/Serial")));
+    changes.Add(ChangeNode.Create(GT._("Baudrate"), lastConfigurationRuntimeSscp.SerialBaudrate, remoteConfigurationRuntimeSscp.SerialBaudrate, sscpSerialBaudrateChangeLevel, GT._("SSCP/Serial")));
     var sscpSerialModeChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeSscp.SerialMode != remoteConfigurationRuntimeSscp.SerialMode) {
       sscpSerialModeChangeLevel = ConfigurationChangeLevel.Warning;
     }
-    list.Add(ChangeNode.Create(GT._("Mode"), lastConfigurationRuntimeSscp.SerialMode, remoteConfigurationRuntimeSscp.SerialMode, sscpSerialModeChangeLevel, GT._("SSCP/Serial")));
+    changes.Add(ChangeNode.Create(GT._("Mode"), lastConfigurationRuntimeSscp.SerialMode, remoteConfigurationRuntimeSscp.SerialMode, sscpSerialModeChangeLevel, GT._("SSCP/Serial")));
     var proxyEnableChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeProxy.Enable && !remoteConfigurationRuntimeProxy.Enable) {
       proxyEnableChangeLevel = ConfigurationChangeLevel.Warning;
@@ -446,7 +446,7 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         proxyEnableChangeLevel = ConfigurationChangeLevel.Error;
       }
     }
-    list.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntimeProxy.Enable, remoteConfigurationRuntimeProxy.Enable, proxyEnableChangeLevel, GT._("Proxy")));
+    changes.Add(ChangeNode.Create(GT._("Enabled"), lastConfigurationRuntimeProxy.Enable, remoteConfigurationRuntimeProxy.Enable, proxyEnableChangeLevel, GT._("Proxy")));
     var proxyHostChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeProxy.Host != remoteConfigurationRuntimeProxy.Host) {
       proxyHostChangeLevel = ConfigurationChangeLevel.Warning;
@@ -457,12 +457,12 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
       proxyHostChangeLevel = ConfigurationChangeLevel.Error;
     }
 
-    list.Add(ChangeNode.Create(GT._("Host"), lastConfigurationRuntimeProxy.Host, remoteConfigurationRuntimeProxy.Host, proxyHostChangeLevel, GT._("Proxy")));
+    changes.Add(ChangeNode.Create(GT._("Host"), lastConfigurationRuntimeProxy.Host, remoteConfigurationRuntimeProxy.Host, proxyHostChangeLevel, GT._("Proxy")));
     var proxyCertificateValidationChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeProxy.CertificateValidation && !remoteConfigurationRuntimeProxy.CertificateValidation) {
       proxyCertificateValidationChangeLevel = ConfigurationChangeLevel.Warning;
     }
-    list.Add(ChangeNode.Create(GT._("CertificateValidation"), lastConfigurationRuntimeProxy.CertificateValidation, remoteConfigurationRuntimeProxy.CertificateValidation, proxyCertificateValidationChangeLevel, GT._("Proxy")));
+    changes.Add(ChangeNode.Create(GT._("CertificateValidation"), lastConfigurationRuntimeProxy.CertificateValidation, remoteConfigurationRuntimeProxy.CertificateValidation, proxyCertificateValidationChangeLevel, GT._("Proxy")));
     var proxyProxyIdChangeLevel = ConfigurationChangeLevel.Ok;
     if (lastConfigurationRuntimeProxy.ProxyId != remoteConfigurationRuntimeProxy.ProxyId) {
       proxyProxyIdChangeLevel = ConfigurationChangeLevel.Warning;
@@ -478,17 +478,17 @@ public class ConfigurationUploadCheck : DialogLogicBase<ControllerOperationResul
         proxyProxyIdChangeLevel = ConfigurationChangeLevel.Error;
         break;
     }
-    list.Add(ChangeNode.Create(GT._("ProxyId"), lastConfigurationRuntimeProxy.ProxyId, remoteConfigurationRuntimeProxy.ProxyId, proxyProxyIdChangeLevel, GT._("Proxy")));
+    changes.Add(ChangeNode.Create(GT._("ProxyId"), lastConfigurationRuntimeProxy.ProxyId, remoteConfigurationRuntimeProxy.ProxyId, proxyProxyIdChangeLevel, GT._("Proxy")));
     var proxyKeepAliveChangeLevel = ConfigurationChangeLevel.Ok;
     // Compared as whole seconds, so a difference below one second, e.g. 30.4 s vs 30.9 s, is not
     // reported.
     if ((int)lastConfigurationRuntimeProxy.KeepAlive.TotalSeconds != (int)remoteConfigurationRuntimeProxy.KeepAlive.TotalSeconds) {
       proxyKeepAliveChangeLevel = ConfigurationChangeLevel.Warning;
     }
-    list.Add(ChangeNode.Create(GT._("KeepAlive"), (int)lastConfigurationRuntimeProxy.KeepAlive.TotalSeconds, (int)remoteConfigurationRuntimeProxy.KeepAlive.TotalSeconds, proxyKeepAliveChangeLevel, GT._("Proxy")));
+    changes.Add(ChangeNode.Create(GT._("KeepAlive"), (int)lastConfigurationRuntimeProxy.KeepAlive.TotalSeconds, (int)remoteConfigurationRuntimeProxy.KeepAlive.TotalSeconds, proxyKeepAliveChangeLevel, GT._("Proxy")));
     // The same list is shown in the grouped view and returned for the risk check.
-    m_ConfigurationItems.AddRange(list);
-    return list;
+    m_ConfigurationItems.AddRange(changes);
+    return changes;
   }
 
   static bool ValidateHostUri(string host) {
