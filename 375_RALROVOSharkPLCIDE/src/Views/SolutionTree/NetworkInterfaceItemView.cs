@@ -288,8 +288,8 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
             }
          }
 
-         var array = edited.ToArray();
-         AdvancedNetworkParameters.Nics.Set(parameters, array);
+         var remainingNics = edited.ToArray();
+         AdvancedNetworkParameters.Nics.Set(parameters, remainingNics);
       }
 
       #endregion
@@ -399,7 +399,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
       {
          // New children are built first and swapped in afterwards, so the old ones can be taken
          // out of the flat view before they are disposed.
-         var list = new List<ISolutionItemView>();
+         var newChildren = new List<ISolutionItemView>();
          {
             if (this.NetworkInterfaceParameters != null)
             {
@@ -411,7 +411,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
                      // connect reference with Network interface
                      var reference = new NetworkInterfaceReferenceView(id);
                      reference.ParentInfo.ParentSetter = this;
-                     list.Add(reference);
+                     newChildren.Add(reference);
                   }
                }
             }
@@ -430,7 +430,7 @@ namespace RALROVO.SharkPLC.IDE.Views.SolutionTree
          DisposeChildren();
 
          //add new items
-         this.m_Children.AddRange(list);
+         this.m_Children.AddRange(newChildren);
 
          // New children enter the flat view only if this item and every ancestor are expanded,
          // otherwise they would show under collapsed nodes.
