@@ -53,8 +53,8 @@ namespace Microsoft.Extensions.Logging
                 {
                     // A line looks like "14-05-09 [War] - text"; the tag is the first three
                     // letters of the level name.
-                    string str = $"{DateTime.Now:HH-mm-ss} [{level.ToString().Substring(0, 3)}] - {text}{Environment.NewLine}";
-                    File.AppendAllText(m_File, str, Encoding.UTF8);
+                    string line = $"{DateTime.Now:HH-mm-ss} [{level.ToString().Substring(0, 3)}] - {text}{Environment.NewLine}";
+                    File.AppendAllText(m_File, line, Encoding.UTF8);
                 }
                 catch
                 {
