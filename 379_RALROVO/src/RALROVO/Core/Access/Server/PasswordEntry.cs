@@ -57,15 +57,15 @@ namespace RALROVO.Core.Access.Server
         {
             // compute data hash expected for storing hashed credentials within ConnectedPrincipal class.
 
-            byte[] array;
-            if (string.IsNullOrEmpty(Text)) array = new byte[] { (byte)Encoding };
+            byte[] passwordBytes;
+            if (string.IsNullOrEmpty(Text)) passwordBytes = new byte[] { (byte)Encoding };
             else
             {
-                array = new byte[System.Text.Encoding.UTF8.GetByteCount(Text) + 1];
-                array[0] = (byte)Encoding;
-                System.Text.Encoding.UTF8.GetBytes(Text, 0, Text.Length, array, 1);
+                passwordBytes = new byte[System.Text.Encoding.UTF8.GetByteCount(Text) + 1];
+                passwordBytes[0] = (byte)Encoding;
+                System.Text.Encoding.UTF8.GetBytes(Text, 0, Text.Length, passwordBytes, 1);
             }
-            return new DataHash(array);
+            return new DataHash(passwordBytes);
         }
 
         // --- public properties --------------------------------------------
