@@ -30,9 +30,9 @@ namespace RALROVO.Core.ServerMonitor.Server
 
     #region IWebDataRetrieval Members
 
-    private void WriteStringToStream(Stream stream, string str)
+    private void WriteStringToStream(Stream stream, string text)
     {
-      byte[] callbackFunctionNameArr = System.Text.Encoding.ASCII.GetBytes(str);
+      byte[] callbackFunctionNameArr = System.Text.Encoding.ASCII.GetBytes(text);
 
       stream.Write(callbackFunctionNameArr, 0, callbackFunctionNameArr.Length);
     }
