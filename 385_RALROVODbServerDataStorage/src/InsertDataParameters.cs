@@ -70,9 +70,9 @@ namespace RALROVO.Db.Server.DataStorage
 			}
 			else if (type == typeof(string))
 			{
-				string str = (string)value;
-				if (!string.IsNullOrEmpty(str))
-					m_DataSize = str.Length;
+				string text = (string)value;
+				if (!string.IsNullOrEmpty(text))
+					m_DataSize = text.Length;
 				else
 					m_DataSize = 0;
 			}
