@@ -82,7 +82,7 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
             }
             // DateTime.MinValue in From or To means that bound is absent, and it is passed on as
             // null.
-            var list = await this.GetIncidents(
+            var incidents = await this.GetIncidents(
                 null,
                 null,
                 projectFilter,
@@ -92,14 +92,14 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                 countToStore,
                 true);
             // Fewer rows than countToStore means this was the last page.
-            if (list.Count() == countToStore)
+            if (incidents.Count() == countToStore)
             {
                 nextOffset = request.Offset + request.Count;
-                list = list.Take(request.Count);
+                incidents = incidents.Take(request.Count);
             }
             return new GetAlarmHistoryResponse
             {
-                Incidents = list.ToList(),
+                Incidents = incidents.ToList(),
                 NextOffset = nextOffset,
                 ServerTime = DateTime.UtcNow
             };
@@ -168,8 +168,8 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                     projectFilter.Add(project.Id, null);
                     // No time window, offset or count, so every Created incident of the project is
                     // read.
-                    IEnumerable<NotificationsAlarmHistoryIncident> list = this.GetIncidents(null, NotificationsAlarmHistoryIncidentState.Opened, projectFilter, null, null, null, null, true).Result;
-                    foreach (NotificationsAlarmHistoryIncident inc in list)
+                    IEnumerable<NotificationsAlarmHistoryIncident> openedIncidents = this.GetIncidents(null, NotificationsAlarmHistoryIncidentState.Opened, projectFilter, null, null, null, null, true).Result;
+                    foreach (NotificationsAlarmHistoryIncident inc in openedIncidents)
                     {
                         if (!m_NotificationsAlarmHistoryIncidents.ContainsKey(inc.ProjectId))
                         {
@@ -179,7 +179,7 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                         // last one read is the one kept.
                         m_NotificationsAlarmHistoryIncidents[inc.ProjectId][inc.PointId] = inc;
                     }
-                    ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Verbose, Thread.CurrentThread.ManagedThreadId, "AlarmHistoryManager.ProjectStarting: opened incidents loaded, projId={0}, incCount={1}", project.Id, list.Count());
+                    ScadaServerTraceSource.Engine.TraceEvent(System.Diagnostics.TraceEventType.Verbose, Thread.CurrentThread.ManagedThreadId, "AlarmHistoryManager.ProjectStarting: opened incidents loaded, projId={0}, incCount={1}", project.Id, openedIncidents.Count());
                 }
                 finally
                 {
@@ -688,19 +688,19 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                         if (projectFilter != null && projectFilter.Count > 0)
                         {
                             List<SSFilter> projOrList = new List<SSFilter>();
-                            foreach (KeyValuePair<Guid, Guid[]> item in projectFilter)
+                            foreach (KeyValuePair<Guid, Guid[]> projectPoints in projectFilter)
                             {
                                 // A project with points matches only those points. A project
                                 // without points, whether null or empty, matches all of its
                                 // points.
-                                if (item.Value != null && item.Value.Length > 0)
+                                if (projectPoints.Value != null && projectPoints.Value.Length > 0)
                                 {
-                                    projOrList.Add(SSFilter.And(SSFilter.EQ("ProjectId", item.Key),
-                                                                SSFilter.Or(item.Value.Select(f => SSFilter.EQ("PointId", f)).ToArray())));
+                                    projOrList.Add(SSFilter.And(SSFilter.EQ("ProjectId", projectPoints.Key),
+                                                                SSFilter.Or(projectPoints.Value.Select(f => SSFilter.EQ("PointId", f)).ToArray())));
                                 }
                                 else
                                 {
-                                    projOrList.Add(SSFilter.EQ("ProjectId", item.Key));
+                                    projOrList.Add(SSFilter.EQ("ProjectId", projectPoints.Key));
                                 }
                             }
                             filterList.Add(SSFilter.ApplyIf(projOrList.Count > 0, SSFilter.Or(projOrList.ToArray())));
@@ -808,12 +808,12 @@ namespace RALROVO.SCADA.Modules.Notifications.Service
                                             Int32 incId = row.GetInt32(0);
                                             if (!incidentData.ContainsKey(incId))
                                             {
-                                                List<NotificationsAlarmHistoryIncidentData> value = new List<NotificationsAlarmHistoryIncidentData>();
-                                                incidentData.Add(incId, value);
+                                                List<NotificationsAlarmHistoryIncidentData> incidentDataList = new List<NotificationsAlarmHistoryIncidentData>();
+                                                incidentData.Add(incId, incidentDataList);
                                                 // An incident's IncidentData is set only when at
                                                 // least one change row exists for it. Incidents
                                                 // without rows keep whatever the constructor sets.
-                                                result[incId].IncidentData = value;
+                                                result[incId].IncidentData = incidentDataList;
                                             }
                                             incidentData[incId].Add(new NotificationsAlarmHistoryIncidentData()
                                             {
