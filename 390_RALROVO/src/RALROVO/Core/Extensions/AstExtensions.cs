@@ -160,12 +160,12 @@ namespace RALROVO.Core.Extensions
     /// </summary>
     public static IList<Action> GetCreateTransformations(this STNode node)
     {
-      var list = node.TryGetTransformations();
-      if (list == null)
+      var transformations = node.TryGetTransformations();
+      if (transformations == null)
       {
-        node.SetMetadata("transformations", list = new List<Action>());
+        node.SetMetadata("transformations", transformations = new List<Action>());
       }
-      return list;
+      return transformations;
     }
 
     public static void ResetTransformations(this STNode node)
