@@ -150,15 +150,15 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 			m_run++;
 			// Copies the list so the search can remove items without changing the stored adjacency
 			// list.
-			var list = new List<T>(GetAdjacencyListInternal(a));
+			var pending = new List<T>(GetAdjacencyListInternal(a));
 			m_Visited[a] = m_run;
-			while (list.Count > 0)
+			while (pending.Count > 0)
 			{
-				var item = list[0];
+				var item = pending[0];
 				m_Visited[item] = m_run;
 				// Remove deletes the first equal item, which is index 0 here, so the list works as
 				// a queue and the search is breadth first.
-				list.Remove(item);
+				pending.Remove(item);
 				if (item.Equals(b))
 					return true;
 
@@ -166,7 +166,7 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 				// never changes the result.
 				foreach (var adjacencyItem in GetAdjacencyListInternal(item))
 					if (!m_Visited.ContainsKey(adjacencyItem) || m_Visited[adjacencyItem] != m_run)
-						list.Add(adjacencyItem);
+						pending.Add(adjacencyItem);
 			}
 
 			return false;
