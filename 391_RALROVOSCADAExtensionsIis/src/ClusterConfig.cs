@@ -65,11 +65,11 @@ namespace RALROVO.SCADA.Extensions.Iis
 		{
 			// Reading requires at least one server; an empty or missing list throws, so a loaded
 			// config always has servers.
-			var list = reader.ReadListOfObjects<ScadaServer>(ClusterConfigXmlNamespace, "scadaServers", "server");
+			var servers = reader.ReadListOfObjects<ScadaServer>(ClusterConfigXmlNamespace, "scadaServers", "server");
 
-			if (list != null && list.Count > 0)
+			if (servers != null && servers.Count > 0)
 			{
-				this.Servers = list.ToArray();
+				this.Servers = servers.ToArray();
 			}
 			else
 			{
