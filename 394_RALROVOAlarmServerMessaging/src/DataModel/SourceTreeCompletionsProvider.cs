@@ -58,18 +58,16 @@ namespace RALROVO.AlarmServer.Messaging.DataModel
             m_Completions = null;
             m_AdviceIndex = -1;
 
-            string str = inputText;
-
             if (cursorPosition == 0
-                || str.Length < 1
-                || str[0] != '/'
+                || inputText.Length < 1
+                || inputText[0] != '/'
                 || CurrentAlarmServerTrees == null
                 || SelectedTreeName == null)
                 return;
 
             // Everything but the last segment forms the parent path; for "/a/b/c" the path
             // searched is "/a/b/", and the partly typed "c" is ignored.
-            string[] nodes = TreeNode<AlarmPointTreeItem>.ParsePath(str);
+            string[] nodes = TreeNode<AlarmPointTreeItem>.ParsePath(inputText);
 
             m_PathToLook = "/";
             for (int i = 0; i < nodes.Length - 1; i++)
