@@ -22,9 +22,9 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.SpecialViews
             // Setting the same string would raise no change, so a space is appended and removed to
             // force dependents to re-read the path after the tree id changes.
             if (changed is ISinglePropertyView && ((ISinglePropertyView) changed).TargetPropertyName == "TreeId") {
-                var str = Value;
+                var path = Value;
                 Value += " "; //refresh :(
-                Value = str;
+                Value = path;
             }
         }
 
@@ -38,10 +38,10 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.SpecialViews
             var doc = target.GetMsgDocument() ?? ConfigurationDocument.Current;
             if (target is ISourcePathPropertyTarget && doc != null && doc.AlarmServerTrees != null)
             {
-                var o = (ISourcePathPropertyTarget)target;
+                var pathTarget = (ISourcePathPropertyTarget)target;
                 foreach (var tree in doc.AlarmServerTrees)
                 {
-                    if(tree.Name == o.TreeId)
+                    if(tree.Name == pathTarget.TreeId)
                     {
                         return true;
                     }
@@ -57,11 +57,11 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.SpecialViews
             var doc = target.GetMsgDocument() ?? ConfigurationDocument.Current;
             if (target is ISourcePathPropertyTarget && doc != null && doc.AlarmServerTrees != null)
             {
-                var o = (ISourcePathPropertyTarget)target;
+                var pathTarget = (ISourcePathPropertyTarget)target;
                 PermissionItemTree<AlarmPointTreeItem> tree = null;
                 // No break here: when several trees share a name, the last one wins.
                 foreach (var t in doc.AlarmServerTrees) {
-                    if (t.Name == o.TreeId) {
+                    if (t.Name == pathTarget.TreeId) {
                         tree = t;
                     }
                 }
