@@ -12,13 +12,13 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
         public ReactionRefValidation(PropertyInfo pi) : base(pi) { }
         protected override string GetErrorInfoCore(int flag)
         {
-            string s = Messages.UnknownError;
+            string message = Messages.UnknownError;
             switch(flag)
             {
-                case 1: s = Messages.InvalidReference;
+                case 1: message = Messages.InvalidReference;
                     break;
             }
-            return s;
+            return message;
         }
 
         protected override int ValidateCore(object target, ReactionModel value)
