@@ -18,23 +18,23 @@ namespace RALROVO.AlarmServer.Messaging.DataModel.Validation
 
         protected override string GetErrorInfoCore(int flag)
         {
-            string s = Messages.UnknownError;
+            string message = Messages.UnknownError;
             switch (flag)
             {
                 case 1:
-                    s = Messages.InvalidMail;
+                    message = Messages.InvalidMail;
                     break;
                 case 2:
-                    s = Messages.InvalidPhoneNumber;
+                    message = Messages.InvalidPhoneNumber;
                     break;
                 case 3:
-                    s = Messages.InvalidTwitterId;
+                    message = Messages.InvalidTwitterId;
                     break;
                 case 4:
-                    s = Messages.InvalidSkypeId;
+                    message = Messages.InvalidSkypeId;
                     break;
             }
-            return s;
+            return message;
         }
 
         /// <summary>
