@@ -12,8 +12,8 @@ namespace RALROVO.AlarmServer.Messaging.UserControls.Dialogs
             // sequence, a null first element or a non-sequence returns null.
             if( item != null && item is System.Collections.IEnumerable )
             {
-                var list = (System.Collections.IEnumerable)item;
-                if( list.Cast<object>().FirstOrDefault() != null )
+                var sequence = (System.Collections.IEnumerable)item;
+                if( sequence.Cast<object>().FirstOrDefault() != null )
                     return ((FrameworkElement)container).FindResource( "DataTemplate2" ) as DataTemplate;
             }
             return null;
