@@ -152,15 +152,15 @@ namespace RALROVO.SCADA.Data.LegacyDPProperties.ValueProperties
       // Reads a missing "o" as 0, not -1 like the three-argument constructor, because the writer
       // omits the attribute when it is 0.
       this.DpAddr.DefaultOutputInterface = reader.ReadValueAsAttribute<int>(LegacyPropertiesLibrary.LegacyPropertiesXmlNamespace, "o", 0);
-      var list = reader.ReadListOfObjects<InterfaceNumberPropertyMapping>(LegacyPropertiesLibrary.LegacyPropertiesXmlNamespace, "m");
+      var mappings = reader.ReadListOfObjects<InterfaceNumberPropertyMapping>(LegacyPropertiesLibrary.LegacyPropertiesXmlNamespace, "m");
       // A missing or empty list leaves InterfaceMapping as it was, so on a fresh value it stays
       // null. An empty array written out therefore reads back as null, and AreTheSame treats the
       // two as different.
-      if (list != null && list.Count > 0)
+      if (mappings != null && mappings.Count > 0)
       {
-        this.InterfaceMapping = new InterfaceNumberPropertyMapping[list.Count];
+        this.InterfaceMapping = new InterfaceNumberPropertyMapping[mappings.Count];
         for (int i = 0; i < this.InterfaceMapping.Length; i++)
-          this.InterfaceMapping[i] = list[i];
+          this.InterfaceMapping[i] = mappings[i];
       }
     }
 
