@@ -49,7 +49,7 @@ namespace RALROVO.Domain2.Engine
 
                     if (req.OperType == 1)
                     {
-                        var list = await Store.Store.GetInstance().GetGroupInfoAsync(null,
+                        var foundGroups = await Store.Store.GetInstance().GetGroupInfoAsync(null,
                                                                         req.Guid.Value,
                                                                         null,
                                                                         null,
@@ -61,7 +61,7 @@ namespace RALROVO.Domain2.Engine
                                                                         false,
                                                                         null,
                                                                         auditMessageCtx);
-                        groupActual = list[0];
+                        groupActual = foundGroups[0];
                         // On update the group is looked up by guid alone, so domainContext is the
                         // group's owning domain, and field permissions below are checked against
                         // that domain rather than req.Domain.
@@ -227,7 +227,7 @@ namespace RALROVO.Domain2.Engine
                 {
                     // The group must be found in req.Domain; the permission type is then derived
                     // from its owning domain.
-                    var list = await Store.Store.GetInstance().GetGroupInfoAsync(req.Domain,
+                    var foundGroups = await Store.Store.GetInstance().GetGroupInfoAsync(req.Domain,
                                                                                  req.Guid,
                                                                                  null, null,
                                                                                  null, null,
@@ -237,7 +237,7 @@ namespace RALROVO.Domain2.Engine
                                                                                  null,
                                                                                  auditMessageCtx
                                                                                 );
-                    var groupInfo = list[0];
+                    var groupInfo = foundGroups[0];
 
                     PermissionDataKeys.PermissionTypes permissionType = authUser.DeterminePermissionType(permissionCtx, null, ((KVDataBase<GroupInfo, GroupInfo.GroupInfoKeys>)groupInfo).OwnerContext_Domain);
                     auditMessageCtx.PermType = permissionType;
