@@ -64,7 +64,7 @@ namespace RALROVO.Domain2.Engine
 
 
 					// select permissions
-					var list = req.GetPermissionInfo_CheckPermission(
+					var permissions = req.GetPermissionInfo_CheckPermission(
 						authUser, 
 						permissionType,
 						permissionCtx,
@@ -76,15 +76,15 @@ namespace RALROVO.Domain2.Engine
 					// whose AppName is listed are kept, e.g. AppNames ["a"] over entries for "a"
 					// and "b" stores only "a".
 					if ((req.AppNames?.Length ?? 0) > 0)
-						list = list.Where(x => req.AppNames.Contains(x.AppName)).ToList();
+						permissions = permissions.Where(x => req.AppNames.Contains(x.AppName)).ToList();
 
 					// The app name array is derived from the filtered list, so applications
 					// filtered out above are passed neither as entries nor as names.
 					await Store.Store.GetInstance().UpdateRoleDefaultPermissionsAsync(
 						req.Domain,
 						role,
-						list,
-						list.Select(x => x.AppName).Distinct().ToArray(),
+						permissions,
+						permissions.Select(x => x.AppName).Distinct().ToArray(),
 						context,
 						auditMessageCtx,
 						false);
@@ -154,7 +154,7 @@ namespace RALROVO.Domain2.Engine
 
 
 					// SELECT
-					var list = (await Store.Store.GetInstance()
+					var permissions = (await Store.Store.GetInstance()
 						.GetRoleDefaultPermissionsAsync(
 							req.Domain,
 							role,
@@ -165,7 +165,7 @@ namespace RALROVO.Domain2.Engine
 					var response = new GetRoleDefaultSettingResponse();
 					bool hasPermissionResult;
 					response.SetPermissionInfo_CheckPermission(
-						list.ToArray(),
+						permissions.ToArray(),
 						authUser,
 						permissionType,
 						out hasPermissionResult,
@@ -229,7 +229,7 @@ namespace RALROVO.Domain2.Engine
 
 
 					// select permissions
-					var list = req.GetPermissionInfo_CheckPermission(
+					var permissions = req.GetPermissionInfo_CheckPermission(
 						authUser, 
 						permissionType,
 						permissionCtx,
@@ -240,15 +240,15 @@ namespace RALROVO.Domain2.Engine
 					// An empty or null AppNames list keeps every entry; otherwise only listed
 					// applications remain.
 					if ((req.AppNames?.Length ?? 0) > 0)
-						list = list.Where(x => req.AppNames.Contains(x.AppName)).ToList();
+						permissions = permissions.Where(x => req.AppNames.Contains(x.AppName)).ToList();
 
 					// The app name array comes from the filtered list, so applications removed
 					// above are not passed to the store.
 					await Store.Store.GetInstance().UpdateRoleLimitPermissionsAsync(
 						req.Domain,
 						role,
-						list,
-						list.Select(x => x.AppName).Distinct().ToArray(),
+						permissions,
+						permissions.Select(x => x.AppName).Distinct().ToArray(),
 						context,
 						auditMessageCtx,
 						false);
@@ -313,7 +313,7 @@ namespace RALROVO.Domain2.Engine
 
 
 					// SELECT
-					var list = (await Store.Store.GetInstance()
+					var permissions = (await Store.Store.GetInstance()
 						.GetRoleLimitPermissionsAsync(
 							req.Domain,
 							role,
@@ -324,7 +324,7 @@ namespace RALROVO.Domain2.Engine
 					var response = new GetRoleLimitSettingResponse();
 					bool hasPermissionResult;
 					response.SetPermissionInfo_CheckPermission(
-						list.ToArray(),
+						permissions.ToArray(),
 						authUser,
 						permissionType,
 						out hasPermissionResult,
