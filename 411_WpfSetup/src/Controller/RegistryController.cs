@@ -416,7 +416,7 @@ namespace WpfSetup.Controller
         /// <returns></returns>
         public static List<ProductRegistryModel> GetInstalledProductsRegistryModels()
         {
-            var list = new List<ProductRegistryModel>();
+            var products = new List<ProductRegistryModel>();
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true);
 
             RegistryKey caldelioKey = key.OpenSubKey("Caldelio Control System s.r.o.");
@@ -440,9 +440,9 @@ namespace WpfSetup.Controller
                             object packageVersion = countryKeys.GetValue("Msi Package Version");
                             if (packageName == null || packageVersion == null) continue;
                             ProductRegistryModel model = new ProductRegistryModel(keyName, packageName.ToString(), new Version(packageVersion.ToString()));
-                            list.Add(model);
+                            products.Add(model);
                         }
-                        return list;
+                        return products;
                     }
                     else return null;
                 }
