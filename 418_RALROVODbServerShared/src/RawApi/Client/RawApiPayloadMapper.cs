@@ -378,15 +378,15 @@ public class RawApiPayloadMapper
     /// <param name="cacheKey"></param>
     private void AddValueRecord(Dictionary<string, List<ProcessedValueRecord>> records, ProcessedValueRecord valueRecord, string cacheKey)
     {
-        if (records.TryGetValue(cacheKey, out var list))
+        if (records.TryGetValue(cacheKey, out var groupRecords))
         {
-            list.Add(valueRecord);
+            groupRecords.Add(valueRecord);
         }
         else
         {
-            List<ProcessedValueRecord> tmp = [];
-            tmp.Add(valueRecord);
-            records.Add(cacheKey, tmp);
+            List<ProcessedValueRecord> newGroupRecords = [];
+            newGroupRecords.Add(valueRecord);
+            records.Add(cacheKey, newGroupRecords);
         }
     }
 
