@@ -74,10 +74,10 @@ namespace RALROVO.Db.Server.Shared.Soap
             XElement differential = arguments.Element(SoapConstants.XName_variableKeys)!;
 
             // Create tarray
-            object[] array = SoapUtils.CreateArrayOfKeyValuePairElements(variableKeys);
+            object[] keyElements = SoapUtils.CreateArrayOfKeyValuePairElements(variableKeys);
 
             // Create keys element
-            differential.Add(array);
+            differential.Add(keyElements);
 
             // Execute Request
             response = await ExecuteRequest("http://dev.jalmedor.eu/esgdb/HistoryDbAccess/DeleteData", document);
@@ -107,10 +107,10 @@ namespace RALROVO.Db.Server.Shared.Soap
                 .Element(SoapConstants.XName_variableKeys)!;
 
             // Create tarray
-            object[] array = SoapUtils.CreateArrayOfKeyValuePairElements(variableKeys);
+            object[] keyElements = SoapUtils.CreateArrayOfKeyValuePairElements(variableKeys);
 
             // Create keys element
-            differential.Add(array);
+            differential.Add(keyElements);
 
             // Execute Request
             response = await ExecuteRequest("http://dev.jalmedor.eu/esgdb/HistoryDbAccess/DeleteVariables", document);
@@ -330,10 +330,10 @@ namespace RALROVO.Db.Server.Shared.Soap
             XElement differential = arguments.Element(SoapConstants.XName_variableKeys)!;
 
             // Create tarray
-            object[] array = SoapUtils.CreateArrayOfKeyValuePairElements(variableKeys);
+            object[] elements = SoapUtils.CreateArrayOfKeyValuePairElements(variableKeys);
 
             // Create keys element
-            differential.Add(array);
+            differential.Add(elements);
 
             // Get records
             XElement recordsElement = document.Root!
@@ -341,10 +341,10 @@ namespace RALROVO.Db.Server.Shared.Soap
                 .Element(SoapConstants.XName_ReplaceData)!
                 .Element(SoapConstants.XName_records)!;
 
-            // The array variable is reused for the records so both keys and records are added as
+            // The elements variable is reused for the records so both keys and records are added as
             // element arrays.
-            array = SoapUtils.CreateValueRecordElements(records);
-            recordsElement.Add(array);
+            elements = SoapUtils.CreateValueRecordElements(records);
+            recordsElement.Add(elements);
 
             // Execute Request
             response = await ExecuteRequest("http://dev.jalmedor.eu/esgdb/HistoryDbAccess/ReplaceData", document);
