@@ -48,21 +48,21 @@ namespace RALROVO.SharkPLC.IDE.Controls
 
         public void Save(FileInfo file)
         {
-            var list = new SettingsList();
+            var settingsList = new SettingsList();
             lock (m_Locker)
-                list.Settings.AddRange(m_Settings.Values);
+                settingsList.Settings.AddRange(m_Settings.Values);
             if (!file.Directory.Exists)
                 file.Directory.Create();
-            new RalrovoXmlSerializer(file.FullName).WriteRoot(XML_NAMESPACE, XML_ROOT, list);
+            new RalrovoXmlSerializer(file.FullName).WriteRoot(XML_NAMESPACE, XML_ROOT, settingsList);
         }
 
         public void Load(FileInfo file)
         {
-            var list = new RalrovoXmlSerializer(file.FullName).ReadRoot<SettingsList>(XML_NAMESPACE, XML_ROOT);
+            var settingsList = new RalrovoXmlSerializer(file.FullName).ReadRoot<SettingsList>(XML_NAMESPACE, XML_ROOT);
             var settings = new Dictionary<string, DataGridSettingsEx>();
-            foreach (var s in list?.Settings ?? new List<DataGridSettingsEx>())
-                if (s.Key != null)
-                    settings[s.Key] = s;
+            foreach (var gridSettings in settingsList?.Settings ?? new List<DataGridSettingsEx>())
+                if (gridSettings.Key != null)
+                    settings[gridSettings.Key] = gridSettings;
             lock (m_Locker)
                 m_Settings = settings;
             DataGridSettingsInvalidatedEvent.Publish(true);
