@@ -55,34 +55,34 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                 // ones, this stores declared items, metadata tags and source text
                                 // as properties. These properties are serialized with the item
                                 // onto the clipboard.
-                                foreach (object item in
+                                foreach (object codeUnit in
                                     CopyPasteCommandContract
                                         .GetUnwrappedTargets()
                                         .OfType<Item>()
                                         .SelectMany(x => x.DescendantsAndSelf())
                                         .WhereIsItem("codeunit"))
                                 {
-                                    var cu = CompilationProperties.CompilationUnitProperty.Get(item);
+                                    var cu = CompilationProperties.CompilationUnitProperty.Get(codeUnit);
                                     if (cu != null)
                                     {
                                         STLib.Library library = cu.Library;
                                         if (library != null)
                                         {
-                                            List<LibraryElementReference> list = new List<LibraryElementReference>();
-                                            FindDeclaredItems(library.DefaultNamespace, list);
+                                            List<LibraryElementReference> declaredItems = new List<LibraryElementReference>();
+                                            FindDeclaredItems(library.DefaultNamespace, declaredItems);
                                             // The list is stored only when something was found. An
                                             // empty namespace leaves the property untouched.
-                                            if (list.Count > 0)
+                                            if (declaredItems.Count > 0)
                                             {
-                                                PersistentList<LibraryElementReference> ll =
+                                                PersistentList<LibraryElementReference> persistentDeclaredItems =
                                                     new PersistentList<LibraryElementReference>();
-                                                ll.AddRange(list);
-                                                CopyPasteCodeUnitDeclaredItemsProperty.Set(item,
-                                                    ll);
+                                                persistentDeclaredItems.AddRange(declaredItems);
+                                                CopyPasteCodeUnitDeclaredItemsProperty.Set(codeUnit,
+                                                    persistentDeclaredItems);
                                             }
                                         }
                                     }
-                                    IModuleScopedReference codeunitReference = item
+                                    IModuleScopedReference codeunitReference = codeUnit
                                         .Get(CodeUnitProperties.DeclarationReference)
                                         .GetModuleScopedRef();
 
@@ -99,7 +99,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                         // nothing is added.
                                         dataPathTag = Guid.NewGuid();
                                         CommandContext.Current.Workspace.Add(dataPathTag.ToString(), dataPath);
-                                        CopyPasteMetadataTagProperty.Set(item, dataPathTag);
+                                        CopyPasteMetadataTagProperty.Set(codeUnit, dataPathTag);
                                     }
 
                                     if (codeunitReference.Element != null)
@@ -127,8 +127,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                     }
 
                                     var cuStreamDirectory =
-                                        ItemProperties.NearestDefinitionStreamDirectoryProperty.Get(item);
-                                    var cuStreamPath = ItemProperties.DocumentStreamPathProperty.Get(item);
+                                        ItemProperties.NearestDefinitionStreamDirectoryProperty.Get(codeUnit);
+                                    var cuStreamPath = ItemProperties.DocumentStreamPathProperty.Get(codeUnit);
 
                                     if (!string.IsNullOrEmpty(cuStreamDirectory) &&
                                         !string.IsNullOrEmpty(cuStreamPath))
@@ -149,7 +149,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                                         // to UTF-8 Base64, so it travels through
                                                         // serialization as plain ASCII.
                                                         CopyPasteCodeUnitFileContentProperty
-                                                            .Set(item, Convert.ToBase64String(
+                                                            .Set(codeUnit, Convert.ToBase64String(
                                                                 Encoding.UTF8.GetBytes(sr.ReadToEnd())));
                                                     }
                                                 },
@@ -576,12 +576,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                             var groupName = DataPointProperties.GroupProperty.Get(item);
                             if (!string.IsNullOrEmpty(groupName))
                             {
-                                if (!dataPointsForPaste.TryGetValue(groupName, out var list))
+                                if (!dataPointsForPaste.TryGetValue(groupName, out var groupDataPoints))
                                 {
-                                    dataPointsForPaste[groupName] = list = new List<Item>();
+                                    dataPointsForPaste[groupName] = groupDataPoints = new List<Item>();
                                 }
 
-                                list.Add(item);
+                                groupDataPoints.Add(item);
                             }
                         }
                         else if (item.IsItem("group"))
@@ -593,7 +593,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                     foreach (Item group in groupsForPaste)
                     {
                         var groupName = ItemProperties.NameProperty.Get(group);
-                        if (dataPointsForPaste.TryGetValue(groupName, out var list))
+                        if (dataPointsForPaste.TryGetValue(groupName, out var groupDataPoints))
                         {
                             // Runs after the context completes, when a pasted group may have been
                             // renamed to avoid a clash. Data points that named the old group then
@@ -604,7 +604,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                                 var currentGroupName = ItemProperties.NameProperty.Get(group);
                                 if (currentGroupName != groupName)
                                 {
-                                    foreach (var dataPoint in list)
+                                    foreach (var dataPoint in groupDataPoints)
                                     {
                                         DataPointProperties.GroupProperty.Set(dataPoint, currentGroupName);
                                     }
