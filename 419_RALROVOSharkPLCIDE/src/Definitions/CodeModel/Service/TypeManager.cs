@@ -141,7 +141,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 		{
 			// The flag is cleared only when the query completes. An exception leaves it set.
 			m_IsRebuildingInfo = true;
-			var array =
+			var moduleInfos =
 					GlobalContext.LookupManager.GlobalLookup["solution_items"]
 						.Where(modOrigin => modOrigin.IsItem("project") || modOrigin.IsItem("controller"))
 						.Concat(LibraryManager.Current.Libraries)
@@ -151,7 +151,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 						.Concat(new []{Tuple.Create(Library.BaseLibrary, (object)null)})
 						.ToArray();
 			m_IsRebuildingInfo = false;
-			return array;
+			return moduleInfos;
 		}
 
 		#region Provided Library Elements Access
@@ -183,7 +183,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 			m_CachedTypes = new List<Type>();
 			m_CachedVariableDefinitions = new List<LibraryElement>();
 			m_CachedCallableDefinitions = new List<LibraryElement>();
-			var temp = new List<object>();
+			var heldLocks = new List<object>();
 			try
 			{
 				foreach (var orig in ModuleItemOrigins)
@@ -194,7 +194,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 						// Only tries each compilation result lock, without waiting. If any is
 						// busy, it returns and the finally block releases the locks already taken.
 						if (System.Threading.Monitor.TryEnter(res.CompilationResultsLock))
-							temp.Add(res.CompilationResultsLock);
+							heldLocks.Add(res.CompilationResultsLock);
 						else
 						{
 							m_NeedsRetry = true;
@@ -210,8 +210,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.CodeModel.Service
 			finally
 			{
 				// Releases exactly the locks acquired above, in acquisition order.
-				foreach (var x in temp)
-					System.Threading.Monitor.Exit(x);
+				foreach (var heldLock in heldLocks)
+					System.Threading.Monitor.Exit(heldLock);
 			}
 		}
 
