@@ -137,7 +137,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
         {
             try
             {
-                var list = (new RalrovoXmlSerializer(documentData)).ReadRoot<SerializationHelpers.PersistentList<Metadata>>(MetadataProperties.MetadataElementsNamespaceUri,
+                var loadedMetadata = (new RalrovoXmlSerializer(documentData)).ReadRoot<SerializationHelpers.PersistentList<Metadata>>(MetadataProperties.MetadataElementsNamespaceUri,
                     MetadataProperties.MetadataSectionElementName,
                     MetadataProperties.MetadataSectionNamespaceUri,
                     MetadataProperties.MetadataSectionNamespacePrefix);
@@ -146,7 +146,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
                 // content stays and only a trace is written.
                 this.Clear();
 
-                foreach (var metadata in (List<Metadata>)list)
+                foreach (var metadata in (List<Metadata>)loadedMetadata)
                 {
                     // If two entries share a target, the later one replaces the earlier one.
                     this[metadata.Target] = metadata;
@@ -182,11 +182,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
                 }
             });
 
-            var list = new SerializationHelpers.PersistentList<Metadata>(MetadataProperties.MetadataSectionNamespaceUri, MetadataProperties.MetadataSectionNamespacePrefix);
+            var sortedMetadata = new SerializationHelpers.PersistentList<Metadata>(MetadataProperties.MetadataSectionNamespaceUri, MetadataProperties.MetadataSectionNamespacePrefix);
             // Sorting by escaped name gives a stable element order in the saved XML, whatever the
             // order of the dictionary or the parallel loop. Entries of other reference kinds sort
             // first under the empty key.
-            list.AddRange(metadataList.OrderBy(x =>
+            sortedMetadata.AddRange(metadataList.OrderBy(x =>
             {
                 if (x.Target is LibraryElementReference)
                     return (x.Target as LibraryElementReference).FullNameEscaped;
@@ -203,7 +203,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.LibraryModel
 
             serializer.WriteRoot(MetadataProperties.MetadataElementsNamespaceUri,
                 MetadataProperties.MetadataSectionElementName,
-                list);
+                sortedMetadata);
         }
 
         public Metadata GetOrAdd(IModuleScopedReference reference, Metadata value)
