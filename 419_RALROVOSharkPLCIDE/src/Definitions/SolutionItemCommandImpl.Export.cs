@@ -86,12 +86,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 // Each rule file is copied from the working directory into Rules_folder,
                 // overwriting any existing file. File.Copy throws if a source file is missing or
                 // the folder does not exist.
-                foreach (var list in ImageProvider.me.Ruleslist)
+                foreach (var ruleFileName in ImageProvider.me.Ruleslist)
                 {
-                    string destFile = System.IO.Path.Combine(currentdir, list);
+                    string destFile = System.IO.Path.Combine(currentdir, ruleFileName);
                     string currentdir1 = System.IO.Directory.GetCurrentDirectory();
-                    string sourceFile = System.IO.Path.Combine(currentdir1, list);
-                    if (list == "ADDITIONAL_CODE_WXT.gee")
+                    string sourceFile = System.IO.Path.Combine(currentdir1, ruleFileName);
+                    if (ruleFileName == "ADDITIONAL_CODE_WXT.gee")
                     {
                         if ((System.IO.File.Exists(@".\Rules_folder" + "\\" + "ADDITIONAL_CODE_WTX.gee")) == true)
                         {
@@ -114,12 +114,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions
                 // The comparison reads the freshly copied Rules_folder, so it has to run after the
                 // copy loop. headerRes receives the comparison details.
                 bool hdr_chng_flag = val.VarchangeComparision(currentdir, out headerRes);
-                MainWindow Obj = new MainWindow();
+                MainWindow mainWindow = new MainWindow();
                 if (hdr_chng_flag == false)
                 {
                     // A false result means the headers did not pass. The user is told and the
                     // export is abandoned.
-                    Obj.Show_Header_Module_Msgbx();
+                    mainWindow.Show_Header_Module_Msgbx();
                     return;
                 }
                 else
