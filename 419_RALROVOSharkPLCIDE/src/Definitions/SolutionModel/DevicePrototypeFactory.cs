@@ -172,36 +172,36 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
 
             // Picks the highest firmware version that does not exceed the requested one. For
             // example, with versions 3, 5 and 8 and a request for 6, group 5 is chosen.
-            var g = devices.Where(y => version >= y.Item1).OrderBy(y => y.Item1).GroupBy(y => y.Item1).LastOrDefault();
-            Item i1 = null;
-            if (g != null)
+            var firmwareGroup = devices.Where(y => version >= y.Item1).OrderBy(y => y.Item1).GroupBy(y => y.Item1).LastOrDefault();
+            Item prototype = null;
+            if (firmwareGroup != null)
             {
                 // Within that firmware group, takes the highest prototype version, released ones
                 // only if preferReleaseStatus is set. If no entry qualifies, the result stays null
                 // even though lower firmware groups might have one.
-                var z = g.OrderBy(y => DevicePrototypeProperties.PrototypeVersionIdProperty.Get(y.Item2)).
+                var newestEntry = firmwareGroup.OrderBy(y => DevicePrototypeProperties.PrototypeVersionIdProperty.Get(y.Item2)).
                 Where(y => !preferReleaseStatus || DevicePrototypeProperties.StatusProperty.Get(y.Item2) == LibraryElementStatus.Release).LastOrDefault();
-                if (z != null)
-                    i1 = z.Item2;
+                if (newestEntry != null)
+                    prototype = newestEntry.Item2;
             }
             //Accepter ny firmware: Brug en nyere rcl-version i stedet hvis indstilling viser dette.
-            if (i1 == null && SolutionSettingsProperties.AcceptNewerFirmwareOfHwPrototype.Get(SettingsService.Current.Settings))
+            if (prototype == null && SolutionSettingsProperties.AcceptNewerFirmwareOfHwPrototype.Get(SettingsService.Current.Settings))
             {
                 // Fallback to the lowest firmware version above the requested one. For example,
                 // with versions 3, 5 and 8 and a request for 2, group 3 is chosen.
-                var g2 = devices.Where(y => version < y.Item1).OrderBy(y => y.Item1).GroupBy(y => y.Item1).FirstOrDefault();
-                if (g2 != null)
+                var newerFirmwareGroup = devices.Where(y => version < y.Item1).OrderBy(y => y.Item1).GroupBy(y => y.Item1).FirstOrDefault();
+                if (newerFirmwareGroup != null)
                 {
-                    var z = g2.OrderBy(y => DevicePrototypeProperties.PrototypeVersionIdProperty.Get(y.Item2)).
+                    var newestEntry = newerFirmwareGroup.OrderBy(y => DevicePrototypeProperties.PrototypeVersionIdProperty.Get(y.Item2)).
                         Where(y => !preferReleaseStatus || DevicePrototypeProperties.StatusProperty.Get(y.Item2) == LibraryElementStatus.Release).LastOrDefault();
-                    if (z != null)
-                        i1 = z.Item2;
+                    if (newestEntry != null)
+                        prototype = newestEntry.Item2;
                 }
             }
 
-            if (i1 == null) return null;
+            if (prototype == null) return null;
 
-            var item = ProceedWithFullLoadIfRequired(i1);
+            var item = ProceedWithFullLoadIfRequired(prototype);
             return item;
         }
 
@@ -358,18 +358,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
             // Collects prototypes from this batch whose id already exists in the catalogue, plus
             // repeats inside the batch, so they can be reported. The batch's own copies are
             // listed, not the catalogue's.
-            var list = prototypes.Intersect(m_Prototypes, m_Comparer).Concat(prototypes.Except(prototypes.Distinct(m_Comparer))).ToList();
+            var duplicates = prototypes.Intersect(m_Prototypes, m_Comparer).Concat(prototypes.Except(prototypes.Distinct(m_Comparer))).ToList();
             // Union keeps the first item per prototype id, and the new batch comes first. So a new
             // prototype with an existing id replaces the catalogue entry, and only the first of
             // repeated ids in the batch is kept.
-            var list2 = prototypes.Union(m_Prototypes, m_Comparer).ToList();
+            var mergedPrototypes = prototypes.Union(m_Prototypes, m_Comparer).ToList();
 
             m_Prototypes.Clear();
-            m_Prototypes.AddRange(list2);
+            m_Prototypes.AddRange(mergedPrototypes);
 
             // Traced at error level on every call, even when the duplicate list is empty.
             m_Trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "HW PROTOTYPES, found duplicates:\n{0}",
-                string.Join(Environment.NewLine, list.Select(x => DevicePrototypeProperties.PrototypeIdProperty.Get(x))));
+                string.Join(Environment.NewLine, duplicates.Select(x => DevicePrototypeProperties.PrototypeIdProperty.Get(x))));
             m_Trace.TraceInformation("HW PROTOTYPES:\n{0}",
                 string.Join(Environment.NewLine, prototypes.Select(x => DevicePrototypeProperties.PrototypeIdProperty.Get(x))));
         }
