@@ -119,12 +119,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.SolutionModel
         /// </summary>
         public void ReadFrom(IReader reader)
         {
-            var list = reader.ReadListOfObjects<ItemReference>("http://dev.example/shark-ide-2", "refs");
+            var references = reader.ReadListOfObjects<ItemReference>("http://dev.example/shark-ide-2", "refs");
 
-            if (list != null)
+            if (references != null)
             {
-                this.References = new ItemReference[list.Count];
-                list.CopyTo(this.References, 0);
+                this.References = new ItemReference[references.Count];
+                references.CopyTo(this.References, 0);
             }
         }
 
