@@ -482,10 +482,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 						propname,
 						x =>
 						{
-							var str = getter(x);
+							var literal = getter(x);
 							// A null literal becomes a null value, so the grid shows the value as
 							// unset rather than as zero.
-							return str == null ? null : new TimeValue(str, false);
+							return literal == null ? null : new TimeValue(literal, false);
 						},
 						(x, value) => setter(x, value == null ? null : TimeFormatHelpers.TimeToStString(value.Ticks.Value)),
 						LibraryElementReference.Create((LibraryElement)type));
@@ -494,8 +494,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 						propname,
 						x =>
 						{
-							var str = getter(x);
-							return str == null ? null : new TimeValue(str, true);
+							var literal = getter(x);
+							return literal == null ? null : new TimeValue(literal, true);
 						},
 						(x, value) => setter(x, value == null ? null : TimeFormatHelpers.LTimeToStString(value.Ticks.Value)),
 						LibraryElementReference.Create((LibraryElement)type));
@@ -504,8 +504,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 						propname,
 						x =>
 						{
-							var str = getter(x);
-							return str == null ? null : new TimeOfDayValue(str, false);
+							var literal = getter(x);
+							return literal == null ? null : new TimeOfDayValue(literal, false);
 						},
 						(x, value) => setter(x, value == null ? null : value.StringValue),
 						LibraryElementReference.Create((LibraryElement)type));
@@ -514,8 +514,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 						propname,
 						x =>
 						{
-							var str = getter(x);
-							return str == null ? null : new TimeOfDayValue(str, true);
+							var literal = getter(x);
+							return literal == null ? null : new TimeOfDayValue(literal, true);
 						},
 						(x, value) => setter(x, value == null ? null : value.StringValue),
 						LibraryElementReference.Create((LibraryElement)type));
@@ -524,8 +524,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 						propname,
 						x =>
 						{
-							var str = getter(x);
-							return str == null ? null : new DateValue(str, false);
+							var literal = getter(x);
+							return literal == null ? null : new DateValue(literal, false);
 						},
 						(x, value) => setter(x, value == null ? null : value.StringValue),
 						LibraryElementReference.Create((LibraryElement)type));
@@ -534,8 +534,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 						propname,
 						x =>
 						{
-							var str = getter(x);
-							return str == null ? null : new DateValue(str, true);
+							var literal = getter(x);
+							return literal == null ? null : new DateValue(literal, true);
 						},
 						(x, value) => setter(x, value == null ? null : value.StringValue),
 						LibraryElementReference.Create((LibraryElement)type));
@@ -544,8 +544,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 						propname,
 						x =>
 						{
-							var str = getter(x);
-							return str == null ? null : new DateAndTimeValue(str, false);
+							var literal = getter(x);
+							return literal == null ? null : new DateAndTimeValue(literal, false);
 						},
 						(x, value) => setter(x, value == null ? null : value.StringValue),
 						LibraryElementReference.Create((LibraryElement)type));
@@ -554,8 +554,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.StTypeDescriptors
 						propname,
 						x =>
 						{
-							var str = getter(x);
-							return str == null ? null : new DateAndTimeValue(str, true);
+							var literal = getter(x);
+							return literal == null ? null : new DateAndTimeValue(literal, true);
 						},
 						(x, value) => setter(x, value == null ? null : value.StringValue),
 						LibraryElementReference.Create((LibraryElement)type));
