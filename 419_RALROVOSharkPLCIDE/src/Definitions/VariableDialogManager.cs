@@ -85,9 +85,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions
       {
         // The enumerator is read by hand so an empty sequence can be told apart without running
         // the expanders twice.
-        using (var list = m_progExpanders.Select(lazy => lazy.Value).SelectMany(expander => expander.Expand(program)).GetEnumerator())
+        using (var expansions = m_progExpanders.Select(lazy => lazy.Value).SelectMany(expander => expander.Expand(program)).GetEnumerator())
         {
-          if (!list.MoveNext())
+          if (!expansions.MoveNext())
           {
             nonExpandableCache.Add(program);
           }
@@ -95,8 +95,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           {
             do
             {
-              rootWrapper.AddChild(list.Current);
-            } while (list.MoveNext());
+              rootWrapper.AddChild(expansions.Current);
+            } while (expansions.MoveNext());
           }
         }
       }
@@ -378,14 +378,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions
             if (!nonExpandableCache.Contains(child.Type))
             {
               //for compatibility reason whe have to expande whole list
-              var list = m_fbExpanders.Select(lazy => lazy.Value).SelectMany(expander => expander.Expand(child.Type as FunctionBlockType)).ToList();
-              if (list.Count == 0)
+              var expansions = m_fbExpanders.Select(lazy => lazy.Value).SelectMany(expander => expander.Expand(child.Type as FunctionBlockType)).ToList();
+              if (expansions.Count == 0)
               {
                 nonExpandableCache.Add(child.Type);
               }
               else
               {
-                foreach (var fbc in list)
+                foreach (var fbc in expansions)
                 {
                   fakeModel.AddChild(fbc);
                 }
@@ -400,14 +400,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           var fakeModel = new VariableWrapper(child, child.Type);
           if (!nonExpandableCache.Contains(child.Type))
           {
-            var list = m_fbExpanders.Select(lazy => lazy.Value).SelectMany(expander => expander.Expand(child.Type as FunctionBlockType)).ToList();
-            if (list.Count == 0)
+            var expansions = m_fbExpanders.Select(lazy => lazy.Value).SelectMany(expander => expander.Expand(child.Type as FunctionBlockType)).ToList();
+            if (expansions.Count == 0)
             {
               nonExpandableCache.Add(child.Type);
             }
             else
             {
-              foreach (var fbc in list)
+              foreach (var fbc in expansions)
               {
                 fakeModel.AddChild(fbc);
               }
@@ -928,12 +928,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         // Variables are grouped by their namespace wrapper, so each namespace path is rebuilt once
         // under the target folder.
         var groups = m_GlobalVariablesList.GroupBy(gl => gl.Parent).ToList();
-        foreach (var item in groups.Where(gr => !(gr.Key is ModuleWrapper)))
+        foreach (var variableGroup in groups.Where(gr => !(gr.Key is ModuleWrapper)))
         {
           // Variables in a namespace named "hw_hidden" (any case) are left out of both folders.
-          if (string.Equals(item.Key.Name, "hw_hidden", StringComparison.InvariantCultureIgnoreCase)) continue;
+          if (string.Equals(variableGroup.Key.Name, "hw_hidden", StringComparison.InvariantCultureIgnoreCase)) continue;
           var parents = new List<NamespaceWrapper>();
-          IDialogItemWrapper parentNrap = item.Key;
+          IDialogItemWrapper parentNrap = variableGroup.Key;
           // Parents are collected innermost first and then reversed, so the folder path is rebuilt
           // from the outermost namespace down.
           while(parentNrap is NamespaceWrapper)
@@ -945,8 +945,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
           // A variable is hardware mapped when a data point of this controller maps it, forward or
           // reverse.
-          var allHwVariables = item.Where(v => hwVariables.Any(libEl => libEl.Equals(v.Element))).ToList();
-          var notHw = item.Except(allHwVariables).ToList();
+          var allHwVariables = variableGroup.Where(v => hwVariables.Any(libEl => libEl.Equals(v.Element))).ToList();
+          var notHw = variableGroup.Except(allHwVariables).ToList();
           if (allHwVariables.Count > 0)
           {
             IDialogItemWrapperWithChildren currentRootNs = m_HwVariables;
@@ -1002,10 +1002,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         // Variables declared directly in a module go straight into the folders, with no namespace
         // nodes.
-        foreach (var item in groups.Where(gr => gr.Key is ModuleWrapper))
+        foreach (var variableGroup in groups.Where(gr => gr.Key is ModuleWrapper))
         {
-          var allHwVariables = item.Where(v => hwVariables.Any(libEl => libEl.Equals(v.Element))).ToList();
-          var notHw = item.Except(allHwVariables).ToList();
+          var allHwVariables = variableGroup.Where(v => hwVariables.Any(libEl => libEl.Equals(v.Element))).ToList();
+          var notHw = variableGroup.Except(allHwVariables).ToList();
           foreach (var vw in notHw)
           {
             m_GlobalVariables.AddChild(vw);
@@ -1079,11 +1079,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
         var groups = m_GlobalVariablesList.GroupBy(gl => gl.Parent).ToList();
         
-        foreach (var item in groups.Where(gr => !(gr.Key is ModuleWrapper)))
+        foreach (var variableGroup in groups.Where(gr => !(gr.Key is ModuleWrapper)))
         {
-          if (string.Equals(item.Key.Name, "hw_hidden", StringComparison.InvariantCultureIgnoreCase)) continue;
+          if (string.Equals(variableGroup.Key.Name, "hw_hidden", StringComparison.InvariantCultureIgnoreCase)) continue;
           var parents = new List<DataSourceNamespaceWrapper>();
-          IDialogItemWrapper parentNrap = item.Key;
+          IDialogItemWrapper parentNrap = variableGroup.Key;
           while (parentNrap is DataSourceNamespaceWrapper)
           {
             parents.Add(parentNrap as DataSourceNamespaceWrapper);
@@ -1106,16 +1106,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions
           }
           if (var_parent is DataSourceNamespaceWrapper)
           {
-            foreach (var vw in item)
+            foreach (var vw in variableGroup)
             {
               var_parent.AddChild(vw);
             }
           }
         }
         
-        foreach (var item in groups.Where(gr => gr.Key is ModuleWrapper))
+        foreach (var variableGroup in groups.Where(gr => gr.Key is ModuleWrapper))
         {
-          foreach (var vw in item)
+          foreach (var vw in variableGroup)
           {
             m_GlobalVariables.AddChild(vw);
           }
