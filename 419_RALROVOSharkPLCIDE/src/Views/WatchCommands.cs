@@ -90,9 +90,9 @@ namespace RALROVO.SharkPLC.IDE.Views
 
                             foreach (var v in byPlc)
                             {
-                                var list = ControllerProperties_Watches.PersistentWatchesProperty.Get(v.Key);
+                                var watches = ControllerProperties_Watches.PersistentWatchesProperty.Get(v.Key);
 
-                                if (list != null)
+                                if (watches != null)
                                 {
                                     bool mod = false;
 
@@ -100,12 +100,12 @@ namespace RALROVO.SharkPLC.IDE.Views
                                     {
                                         // Set is called only when at least one reference was
                                         // removed, so unchanged lists are not rewritten.
-                                        mod |= list.Remove(r);
+                                        mod |= watches.Remove(r);
                                     }
 
                                     if (mod)
                                     {
-                                        ControllerProperties_Watches.PersistentWatchesProperty.Set(v.Key, list);
+                                        ControllerProperties_Watches.PersistentWatchesProperty.Set(v.Key, watches);
                                     }
                                 }
                             }
@@ -210,10 +210,10 @@ namespace RALROVO.SharkPLC.IDE.Views
                             {
                                 // Each list is replaced with a fresh one, and the HashSet means a
                                 // variable added twice is saved once.
-                                var list = new PersistentList<VariableModelReference>();
+                                var watches = new PersistentList<VariableModelReference>();
 
-                                list.AddRange(v.Value);
-                                ControllerProperties_Watches.PersistentWatchesProperty.Set(v.Key, list);
+                                watches.AddRange(v.Value);
+                                ControllerProperties_Watches.PersistentWatchesProperty.Set(v.Key, watches);
                             }
 
                         }},
