@@ -52,8 +52,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hw
                             // Example: a parent named "Ch1" with host plc.local, port 12346, SSL
                             // on and no proxy gives "Ch1_plc.local:12346_S". Two devices on the
                             // same channel and endpoint therefore get the same id.
-                            var str = $"{channelOrDevice.Parent.GetName()}_{dnsEndPoint.Host}:{dnsEndPoint.Port}{(dnsEndPoint.UseSsl ? "_S" : string.Empty)}{(string.IsNullOrEmpty(dnsEndPoint.ProxyId) ? string.Empty : "_" + dnsEndPoint.ProxyId)}";
-                            id = RealTimeChannelDeployHelper.GetStringFNV1Hash32(str);
+                            var endpointKey = $"{channelOrDevice.Parent.GetName()}_{dnsEndPoint.Host}:{dnsEndPoint.Port}{(dnsEndPoint.UseSsl ? "_S" : string.Empty)}{(string.IsNullOrEmpty(dnsEndPoint.ProxyId) ? string.Empty : "_" + dnsEndPoint.ProxyId)}";
+                            id = RealTimeChannelDeployHelper.GetStringFNV1Hash32(endpointKey);
                         }
                     }
                 }
