@@ -72,7 +72,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
             {
                 // Eight binary digits split into two nibbles, for example 5 becomes "0000 0101".
                 // PadLeft keeps leading zeros so bit positions line up with the coil labels.
-                var str = (Convert.ToString(Values[i], 2).PadLeft(8, '0')).Insert(4, " ");
+                var byteBits = (Convert.ToString(Values[i], 2).PadLeft(8, '0')).Insert(4, " ");
 
                 // Last byte
                 if (i == Values.Length - 1)
@@ -83,16 +83,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         // padding count. For start 0 and 10 coils: 16 - 6 = 10, and the range
                         // shown is 10 down to 10 - 7 + 6 = 9.
                         coilNumber -= spaceHolder;
-                        sb.Append(SH.Format(GT._("{0} space holder(s) and coils {1}-{2} ({3})"), spaceHolder, coilNumber, coilNumber - 7 + spaceHolder, str));
+                        sb.Append(SH.Format(GT._("{0} space holder(s) and coils {1}-{2} ({3})"), spaceHolder, coilNumber, coilNumber - 7 + spaceHolder, byteBits));
                     }
                     else
                     {
-                        sb.Append(SH.Format(GT._("coils {0}-{1} ({2})"), coilNumber, coilNumber - 7, str));
+                        sb.Append(SH.Format(GT._("coils {0}-{1} ({2})"), coilNumber, coilNumber - 7, byteBits));
                     }
                 }
                 else
                 {
-                    sb.Append(SH.Format(GT._("coils {0}-{1} ({2}), "), coilNumber, coilNumber - 7, str));
+                    sb.Append(SH.Format(GT._("coils {0}-{1} ({2}), "), coilNumber, coilNumber - 7, byteBits));
                 }
 
                 // Advances the label to the next byte's highest coil. Empty Values yield an empty
@@ -158,7 +158,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
 
             for (var i = 0; i < Values.Length; i++)
             {
-                var str = (Convert.ToString(Values[i], 2).PadLeft(8, '0')).Insert(4, " ");
+                var byteBits = (Convert.ToString(Values[i], 2).PadLeft(8, '0')).Insert(4, " ");
 
                 // Last byte
                 if (i == Values.Length - 1)
@@ -168,16 +168,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
                         // Shifts the last byte's top label past the padding bits. Start 0 with 3
                         // inputs gives inputs 3-1.
                         coilNumber -= spaceHolder;
-                        sb.Append(SH.Format(GT._("{0} space holder(s) and discrete inputs {1}-{2} ({3})"), spaceHolder, coilNumber, coilNumber - 7 + spaceHolder, str));
+                        sb.Append(SH.Format(GT._("{0} space holder(s) and discrete inputs {1}-{2} ({3})"), spaceHolder, coilNumber, coilNumber - 7 + spaceHolder, byteBits));
                     }
                     else
                     {
-                        sb.Append(SH.Format(GT._("discrete inputs {0}-{1} ({2})"), coilNumber, coilNumber - 7, str));
+                        sb.Append(SH.Format(GT._("discrete inputs {0}-{1} ({2})"), coilNumber, coilNumber - 7, byteBits));
                     }
                 }
                 else
                 {
-                    sb.Append(SH.Format(GT._("discrete inputs {0}-{1} ({2}), "), coilNumber, coilNumber - 7, str));
+                    sb.Append(SH.Format(GT._("discrete inputs {0}-{1} ({2}), "), coilNumber, coilNumber - 7, byteBits));
                 }
 
                 coilNumber += 8;
@@ -424,7 +424,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
 
             for (var i = 0; i < Values.Length; i++)
             {
-                var str = (Convert.ToString(Values[i], 2).PadLeft(8, '0')).Insert(4, " ");
+                var byteBits = (Convert.ToString(Values[i], 2).PadLeft(8, '0')).Insert(4, " ");
 
                 // Last byte
                 if (i == Values.Length - 1)
@@ -435,16 +435,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Modbus
 
                     if (spaceHolder > 0)
                     {
-                        sb.Append(SH.Format(GT._("{0} space holder(s) and coils {1}-{2} ({3})"), spaceHolder, coilNumber, coilNumber - 7 + spaceHolder, str));
+                        sb.Append(SH.Format(GT._("{0} space holder(s) and coils {1}-{2} ({3})"), spaceHolder, coilNumber, coilNumber - 7 + spaceHolder, byteBits));
                     }
                     else
                     {
-                        sb.Append(SH.Format(GT._("coils {0}-{1} ({2})"), coilNumber, coilNumber - 7, str));
+                        sb.Append(SH.Format(GT._("coils {0}-{1} ({2})"), coilNumber, coilNumber - 7, byteBits));
                     }
                 }
                 else
                 {
-                    sb.Append(SH.Format(GT._("coils {0}-{1} ({2}), "), coilNumber, coilNumber - 7, str));
+                    sb.Append(SH.Format(GT._("coils {0}-{1} ({2}), "), coilNumber, coilNumber - 7, byteBits));
                 }
 
                 coilNumber += 8;
