@@ -63,28 +63,28 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
     public IProcessorTemplate CreateSave(TextDocument document, Item group,
       (string name, ItemReference reference)[] currentDataPointNames, string[] keys, string[] strings)
     {
-      var dictionary = new Dictionary<string, ItemReference>();
+      var nameMap = new Dictionary<string, ItemReference>();
       for (var i = 0; i < currentDataPointNames.Length; i++)
       {
         (var name, var itemReference) = currentDataPointNames[i];
         // When a name repeats, the later reference wins.
-        dictionary[name] = itemReference;
+        nameMap[name] = itemReference;
       }
 
       // A changed document always yields a new instance carrying the freshly serialized template.
       if (!TemplateHelpers.IsDocumentEqual(document, m_Template.Span, out var serialized, out var length))
       {
         var template = serialized.AsMemory(0, length);
-        return new SimpleJPathTemplate { m_Template = template, m_DataPointNames = dictionary, m_Keys = keys, m_Strings = strings };
+        return new SimpleJPathTemplate { m_Template = template, m_DataPointNames = nameMap, m_Keys = keys, m_Strings = strings };
       }
 
       // The document hasn't changed...
 
       if (!keys.SequenceEqual(Keys ?? Array.Empty<string>()) ||
-          !m_DataPointNames.SetEquals(dictionary) ||
+          !m_DataPointNames.SetEquals(nameMap) ||
           !strings.SequenceEqual(Strings ?? Array.Empty<string>()))
       {
-        return new SimpleJPathTemplate { m_Template = m_Template, m_DataPointNames = dictionary, m_Keys = keys, m_Strings = strings };
+        return new SimpleJPathTemplate { m_Template = m_Template, m_DataPointNames = nameMap, m_Keys = keys, m_Strings = strings };
       }
 
       // Returning the same instance lets callers detect "no change" by reference.
@@ -419,13 +419,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
       reader = new Utf8JsonReader(buffer, JsonExtensions.DefaultOptions);
       var stack = new JNode[JsonExtensions.DefaultOptions.MaxDepth + 1].AsSpan();
       stack[0].SetAsRoot();
-      var list = new List<SimpleJPathWriteSegment>();
+      var segments = new List<SimpleJPathWriteSegment>();
       var lastOffset = 0;
       while (JsonExtensions.ReadSafe(ref reader))
       {
         var depth = reader.CurrentDepth;
-        var reference = reader.TokenType;
-        switch (reference)
+        var tokenType = reader.TokenType;
+        switch (tokenType)
         {
           case JsonTokenType.StartArray or JsonTokenType.StartObject:
             stack[depth].ArrayCounter = reader.TokenType == JsonTokenType.StartArray ? 0 : -1;
@@ -462,7 +462,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
               }
               // Segment holds the literal bytes between the previous mapping and this one. Values
               // for DataPointNames go after it, and lastOffset skips the mapping token itself.
-              list.Add(new SimpleJPathWriteSegment
+              segments.Add(new SimpleJPathWriteSegment
               {
                 Segment = templateBytes.Slice(lastOffset, tokenStart - lastOffset),
                 DataPointNames = dataPointNamePatterns
@@ -484,10 +484,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Processors
       // Text after the last mapping becomes a final segment with null DataPointNames.
       if (lastOffset < templateBytes.Length)
       {
-        list.Add(new SimpleJPathWriteSegment { Segment = templateBytes.Slice(lastOffset) });
+        segments.Add(new SimpleJPathWriteSegment { Segment = templateBytes.Slice(lastOffset) });
       }
 
-      return list.ToArray();
+      return segments.ToArray();
     }
 
     public static bool TryParseDataPoints(ReadOnlySpan<byte> stringValue, out string[] dataPointNames)
