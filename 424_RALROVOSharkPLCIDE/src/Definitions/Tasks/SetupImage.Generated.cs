@@ -156,8 +156,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // The keys are copied to a list so the dictionary's values can be changed while
             // iterating. The final shift moves the lowest placed area to zero, plus any offset
             // used in the last segment.
-            var list = new List<Item>(outOffsets.Keys);
-            foreach (var device in list)
+            var placedDevices = new List<Item>(outOffsets.Keys);
+            foreach (var device in placedDevices)
             {
                 outOffsets[device] -= minimum;
                 if (offset != byteSize)
@@ -257,7 +257,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 foreach (var propGroup in useableAssignedProperties.GroupBy(x => PiranhaAssignablePropertyParameters.Offset.Get(PrototypeAssignableProperty.AssignedParameters.Get(x.Prop))).ToArray())
                 {
                     var propGroupArray = propGroup.ToArray();
-                    var value = (ulong)0;
+                    var packedValue = (ulong)0;
                     for (var i = 0; i < propGroupArray.Length; i++)
                     {
                         var mapping = propGroupArray[i];
@@ -270,7 +270,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                         {
                             // The cast to ushort keeps only 16 bits, so a shift of 16 or more
                             // loses the bit.
-                            value |= (ushort)((boolean ? (ushort)1 : (ushort)0) << shiftAmount);
+                            packedValue |= (ushort)((boolean ? (ushort)1 : (ushort)0) << shiftAmount);
                         }
                         else if (propertyValue is TimeSpan span)
                         {
@@ -320,7 +320,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                                 }
                             }
 
-                            value |= (ushort)(((ushort)calcValue | rangesBytes) << shiftAmount);
+                            packedValue |= (ushort)(((ushort)calcValue | rangesBytes) << shiftAmount);
                         }
                         else
                         {
@@ -328,7 +328,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                             {
                                 // Values that cannot be unboxed as int are skipped without a
                                 // warning.
-                                value |= (ushort)((int)propertyValue << shiftAmount);
+                                packedValue |= (ushort)((int)propertyValue << shiftAmount);
                             }
                             catch (Exception)
                             {
@@ -344,7 +344,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     var byteCount = PiranhaAssignablePropertyParameters.ByteCount.Get(lastMapping);
                     for (var i = 0; i < byteCount; i++)
                     {
-                        initialConfiguration[offset + i] |= (byte)((value >> (i * 8)) & 0xFF);
+                        initialConfiguration[offset + i] |= (byte)((packedValue >> (i * 8)) & 0xFF);
                     }
                 }
 
