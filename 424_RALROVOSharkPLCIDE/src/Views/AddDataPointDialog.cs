@@ -111,7 +111,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                 // items is accepted.
                 if (m_ValidationFilter == null || children.All(m_ValidationFilter))
                 {
-                    var list = new List<Tuple<VariableModelReference, LibraryElementReference>>();
+                    var selectedVariables = new List<Tuple<VariableModelReference, LibraryElementReference>>();
                     foreach (var selected in children)
                     {
                        if (selected is IDialogItemWrapperWithVariableModel itemWrapperWithVariableModel)
@@ -121,7 +121,7 @@ namespace RALROVO.SharkPLC.IDE.Views
                             // silently. The selection can pass validation and still yield an empty
                             // list.
                             if (itemWrapperWithVariableModel.Type?.GetRefSafe() is { } typeReference)
-                                list.Add(Tuple.Create(modelReference, typeReference));
+                                selectedVariables.Add(Tuple.Create(modelReference, typeReference));
                         }
                         else
                         {
@@ -142,22 +142,22 @@ namespace RALROVO.SharkPLC.IDE.Views
                                     // Unresolved type references are left out, so every returned
                                     // tuple carries a usable type.
                                     if (typeReference.IsResolved)
-                                        list.Add(Tuple.Create(modelReference, typeReference));
+                                        selectedVariables.Add(Tuple.Create(modelReference, typeReference));
                                 }
                             }
                         }
                     }
                     // HasResult stays false unless at least one variable with a resolvable type
                     // was collected.
-                    if (list.Count > 0)
+                    if (selectedVariables.Count > 0)
                     {
                         if (
                             DataSelectionMode == DataGridSelectionMode.Single)
                         {
-                            Result = list.Take(1).ToList();
+                            Result = selectedVariables.Take(1).ToList();
                         }
                         else
-                            Result = list;
+                            Result = selectedVariables;
                         // The path of the first selected item is saved, not that of each returned
                         // entry.
                         AddDataPointTool.SavePath(children.FirstOrDefault());
