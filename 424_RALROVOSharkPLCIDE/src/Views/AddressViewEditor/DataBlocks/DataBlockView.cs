@@ -231,7 +231,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.DataBlocks
         #endregion
 
         #region Data Validation
-        public bool HasErrors => m_DataErrors.Values.Any(list => list.Count > 0);
+        public bool HasErrors => m_DataErrors.Values.Any(errors => errors.Count > 0);
         /// <summary>
         /// Checks if the final element address is outside our 16 bits of addressing.
         /// </summary>
@@ -239,7 +239,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.DataBlocks
         public void PropertyErrorsChanged(string propName) =>
             ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propName));
         public IEnumerable GetErrors(string propertyName) =>
-            propertyName != null && m_DataErrors.TryGetValue(propertyName, out var list) ? list : null;
+            propertyName != null && m_DataErrors.TryGetValue(propertyName, out var errors) ? errors : null;
         public void Validate(params string[] props)
         {
             if (props is null)
@@ -255,32 +255,32 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.DataBlocks
                 var property = prop;
                 // The list is cleared before rechecking, so a case whose "when" guard is false
                 // leaves the property with no errors.
-                IList<string> list = m_DataErrors.GetCreate(property, () => new List<string>());
-                list.Clear();
+                IList<string> errors = m_DataErrors.GetCreate(property, () => new List<string>());
+                errors.Clear();
                 switch (prop)
                 {
                     case nameof(CommTarget):
                         switch (CommTarget)
                         {
                             case SerialCommTarget { Address: null }:
-                                list.Add(GT._("Must enter an address."));
+                                errors.Add(GT._("Must enter an address."));
                                 break;
                             case DeviceCommTarget { DeviceRef: null }:
-                                list.Add(GT._("Must assign a device."));
+                                errors.Add(GT._("Must assign a device."));
                                 break;
                         }
                         break;
                     case nameof(StartingElement) when IsOutOfBounds:
-                        list.Add(Strings.TooManyElements);
+                        errors.Add(Strings.TooManyElements);
                         break;
                     case nameof(ElementCount):
                         if (ElementCount % TypeElementSize != 0)
-                            list.Add(SH.Format(GT._("Value must be a multiple of {0}."), TypeElementSize));
+                            errors.Add(SH.Format(GT._("Value must be a multiple of {0}."), TypeElementSize));
                         if (IsOutOfBounds)
-                            list.Add(Strings.TooManyElements);
+                            errors.Add(Strings.TooManyElements);
                         break;
                     case nameof(Type) when IsOutOfBounds:
-                        list.Add(Strings.TooManyElements);
+                        errors.Add(Strings.TooManyElements);
                         break;
                     case nameof(ByteOrder):
                         int byteOrder = ByteOrder;
@@ -290,7 +290,7 @@ namespace RALROVO.SharkPLC.IDE.Views.AddressViewEditor.DataBlocks
                         // 4 bytes, 3412 passes, while 1224, 123 and any value of 0 or less fail.
                         var byteOrderList = byteOrder <= 0 ? null: byteOrder.ToString().Select(c => int.Parse(char.ToString(c))).OrderBy(i => i);
                         if (byteOrderList is null || !expectedValues.SequenceEqual(byteOrderList))
-                            list.Add(Strings.IncorrectByteOrderFormat);
+                            errors.Add(Strings.IncorrectByteOrderFormat);
                         break;
                 }
                 PropertyErrorsChanged(property);
