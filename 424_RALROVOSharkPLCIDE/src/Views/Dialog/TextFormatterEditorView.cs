@@ -569,9 +569,9 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
 
 		private void ChangeProperty<T>(ref T valueHolder, T newValue, [System.Runtime.CompilerServices.CallerMemberName]string propertyName = "")
 		{
-			bool flag = PropertyChangedNotifierBase.IsChange(valueHolder, newValue);
+			bool changed = PropertyChangedNotifierBase.IsChange(valueHolder, newValue);
 
-			if (flag)
+			if (changed)
 			{
 				valueHolder = newValue;
 
