@@ -672,14 +672,14 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend.Indexing
       if (variable == null)
         return new List<IDataRegion>();
 
-      var list = new List<IDataRegion>(variable.Bag.Regions.Length);
+      var overlappingRegions = new List<IDataRegion>(variable.Bag.Regions.Length);
       foreach (DiskRegion region in variable.Bag.Regions)
       {
         if (region.IsTimeOverlap(seekFrom, seekTo))
-          list.Add(region);
+          overlappingRegions.Add(region);
       }
 
-      return list;
+      return overlappingRegions;
     }
 
     public void DumpVariable(string innerId)
