@@ -109,29 +109,29 @@ namespace RALROVO.Db.Server.DataStorage.FileBackend.UnitTests.UnitTests
 		/// </summary>
 		private string[] GetRandomVariables(IList<string> variables, int count)
 		{
-			Random r = new Random();
-			var list = new List<string>(count);
+			Random random = new Random();
+			var picked = new List<string>(count);
 
 			while (variables.Count > 0)
 			{
-				int index = r.Next(0, variables.Count);
+				int index = random.Next(0, variables.Count);
 				// Next with an exclusive upper bound always gives an index below Count, so this
 				// check always passes.
 				if (index < variables.Count)
 				{
-					list.Add(variables[index]);
+					picked.Add(variables[index]);
 					variables.RemoveAt(index);
 				}
 
 				// When fewer than count names remain, the whole remainder is returned, and the
 				// caller takes a short array as the end of the data.
-				if (list.Count == count)
+				if (picked.Count == count)
 				{
 					break;
 				}
 			}
 
-			return list.ToArray();
+			return picked.ToArray();
 		}
 
 		private static PermanentFileIndex ReadFidxIndex(out TimeSpan loadTime)
