@@ -789,8 +789,8 @@ namespace Northwoods.Go
         internal void Select(GoObject obj) { Clear(); Add(obj); }
         internal void AddHandle(GoObject obj, IGoHandle h)
         {
-            if (!Handles.TryGetValue(obj, out var list)) Handles[obj] = list = new List<IGoHandle>();
-            list.Add(h);
+            if (!Handles.TryGetValue(obj, out var objectHandles)) Handles[obj] = objectHandles = new List<IGoHandle>();
+            objectHandles.Add(h);
         }
         internal void RemoveHandles(GoObject obj) { Handles.Remove(obj); }
         public void AddAllSelectionHandles() { foreach (GoObject o in m_objects) if (!Handles.ContainsKey(o)) o.AddSelectionHandles(this, o); View?.Invalidate(); }
