@@ -31,10 +31,10 @@ namespace Procurios.Public
                         table[property.Key] = Convert(property.Value);
                     return table;
                 case JTokenType.Array:
-                    var list = new ArrayList();
+                    var elements = new ArrayList();
                     foreach (var item in (JArray)token)
-                        list.Add(Convert(item));
-                    return list;
+                        elements.Add(Convert(item));
+                    return elements;
                 case JTokenType.Integer:
                 case JTokenType.Float:
                     return token.Value<double>();
