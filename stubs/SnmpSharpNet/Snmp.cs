@@ -129,10 +129,10 @@ namespace SnmpSharpNet
 
         internal void Decode(Ber reader)
         {
-            var list = reader.Enter(0x30);
-            while (!list.AtEnd)
+            var sequence = reader.Enter(0x30);
+            while (!sequence.AtEnd)
             {
-                var vb = list.Enter(0x30);
+                var vb = sequence.Enter(0x30);
                 var oid = (Oid)vb.Read();
                 Add(new Vb(oid, vb.Read()));
             }
