@@ -58,12 +58,12 @@ namespace RALROVO.Tests.AlarmServer
         static List<ChannelBase> Channels(params Def.Channel[] definitions)
         {
             // the loader's channel visitor makes the engine's channels from the downloaded definitions
-            var list = new List<ChannelBase>();
+            var channels = new List<ChannelBase>();
             var visitorType = typeof(V2MsgLoader).GetNestedType("ChannelVisitor", BindingFlags.NonPublic);
-            var visitor = Activator.CreateInstance(visitorType, list);
-            foreach (var d in definitions)
-                visitorType.GetMethod("OnVisited", new[] { d.GetType() }).Invoke(visitor, new object[] { d });
-            return list;
+            var visitor = Activator.CreateInstance(visitorType, channels);
+            foreach (var definition in definitions)
+                visitorType.GetMethod("OnVisited", new[] { definition.GetType() }).Invoke(visitor, new object[] { definition });
+            return channels;
         }
 
         static void Call(ChannelBase channel, string method, params object[] args)
