@@ -48,10 +48,10 @@ namespace RALROVO.Tests.Boxes
             mux.Inputs["sel"].AttachedVariable = sel;
             mux.Inputs["x1"].AttachedVariable = new StringVariable("a", "", Guid.NewGuid(), "first");
             mux.Inputs["x2"].AttachedVariable = new StringVariable("b", "", Guid.NewGuid(), "second");
-            var list = new ExpressionItemsList("main");
-            list.AddExpression("mux", mux);
+            var expressions = new ExpressionItemsList("main");
+            expressions.AddExpression("mux", mux);
             var group = new ExpressionGroup("group");
-            group.AddExpressionsList(list);
+            group.AddExpressionsList(expressions);
             var evaluation = new Evaluation();
             evaluation.ExpressionGroups.AddGroup(group);
             evaluation.InitializeExpressions(InitializationReason.ProgramStart, null);
@@ -81,10 +81,10 @@ namespace RALROVO.Tests.Boxes
         /// <summary>A program of the one box, initialized for the reason given (the runtime starts a program uncompiled, as DeviceConfiguration does).</summary>
         static Evaluation Program(FunctionNode node, InitializationReason reason = InitializationReason.RuntimeEvaluationStartup)
         {
-            var list = new ExpressionItemsList("Program");
-            list.AddExpression("box", node);
+            var expressions = new ExpressionItemsList("Program");
+            expressions.AddExpression("box", node);
             var group = new ExpressionGroup("Main");
-            group.AddExpressionsList(list);
+            group.AddExpressionsList(expressions);
             var evaluation = new Evaluation();
             evaluation.ExpressionGroups.AddGroup(group);
             evaluation.InitializeExpressions(reason, null);
@@ -268,10 +268,10 @@ namespace RALROVO.Tests.Boxes
                 saved.Evaluation.Variables.InsertVariable(v.GUID, new VariableItem(v));
                 min.Inputs[input].AttachedVariable = v;
             }
-            var list = new ExpressionItemsList("Program");
-            list.AddExpression("min", min);
+            var expressions = new ExpressionItemsList("Program");
+            expressions.AddExpression("min", min);
             var group = new ExpressionGroup("Main");
-            group.AddExpressionsList(list);
+            group.AddExpressionsList(expressions);
             saved.Evaluation.ExpressionGroups.AddGroup(group);
             string file = Path.Combine(none, "min.splcproj");
             // AlvoTixSettings.SaveToXML stamps the entry assembly's version, which the test host lacks:
