@@ -69,11 +69,11 @@ namespace RALROVO.Tests.Engine
             var c = new DoubleVariable("c", "", Guid.NewGuid(), 0.0);
             var a_to_b = new VariableBindingNode(a, b, Guid.NewGuid());
             b.ParentNode = a_to_b;
-            var list = new ExpressionItemsList("main");
-            list.AddExpression("b_to_c", new VariableBindingNode(b, c, Guid.NewGuid()));
-            list.AddExpression("a_to_b", a_to_b);
+            var expressions = new ExpressionItemsList("main");
+            expressions.AddExpression("b_to_c", new VariableBindingNode(b, c, Guid.NewGuid()));
+            expressions.AddExpression("a_to_b", a_to_b);
             var group = new ExpressionGroup("group");
-            group.AddExpressionsList(list);
+            group.AddExpressionsList(expressions);
             var evaluation = new Evaluation();
             evaluation.ExpressionGroups.AddGroup(group);
 
