@@ -26,11 +26,11 @@ namespace RALROVO.Tests.Platform
             var c = new DoubleVariable("c", "", Guid.NewGuid(), 0.0);
             var a_to_b = new VariableBindingNode(a, b, Guid.NewGuid());
             b.ParentNode = a_to_b;
-            var list = new ExpressionItemsList("main");
-            list.AddExpression("a_to_b", a_to_b);
-            list.AddExpression("b_to_c", second_link(b, c));
+            var expressions = new ExpressionItemsList("main");
+            expressions.AddExpression("a_to_b", a_to_b);
+            expressions.AddExpression("b_to_c", second_link(b, c));
             var group = new ExpressionGroup("group");
-            group.AddExpressionsList(list);
+            group.AddExpressionsList(expressions);
             var evaluation = new Evaluation();
             evaluation.ExpressionGroups.AddGroup(group);
             foreach (var v in new[] { a, b, c })
