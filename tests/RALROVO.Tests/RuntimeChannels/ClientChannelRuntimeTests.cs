@@ -111,9 +111,9 @@ namespace RALROVO.Tests.RuntimeChannels
                     return Convert.ToDouble(value);
                 }, value =>
                 {
-                    var list = new VariableImageList();
-                    list.AddVariable(new VariableImage(variable.GUID, value, VariableType.Double, ValueAttributes.NowAndGood));
-                    dataAccess.AlvoTixDataStorage.SetVariables(list, new RemoteVersion(0, 7, 0, 0));
+                    var imagesToWrite = new VariableImageList();
+                    imagesToWrite.AddVariable(new VariableImage(variable.GUID, value, VariableType.Double, ValueAttributes.NowAndGood));
+                    dataAccess.AlvoTixDataStorage.SetVariables(imagesToWrite, new RemoteVersion(0, 7, 0, 0));
                 });
                 client.Close();
             }
