@@ -77,10 +77,10 @@ namespace RALROVO.Tests.ScadaGui
                 });
                 Click(form, "Panel...");
                 // "Analog indicator", the list's first gadget, double-clicked
-                var list = (ListView)form.Controls.Find("lvGadgets", true).Single();
-                var at = list.Items[0].Bounds;
+                var gadgetList = (ListView)form.Controls.Find("lvGadgets", true).Single();
+                var at = gadgetList.Items[0].Bounds;
                 typeof(ListView).GetMethod("OnMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(list, new object[] { new MouseEventArgs(MouseButtons.Left, 2, at.X + at.Width / 2, at.Y + at.Height / 2, 0) });
+                    .Invoke(gadgetList, new object[] { new MouseEventArgs(MouseButtons.Left, 2, at.X + at.Width / 2, at.Y + at.Height / 2, 0) });
                 Assert.Equal(1, form.Project.Schemas.Count);
                 var gadget = (IndicatorGadget)form.Project.Schemas[0].Single();
                 // the variable selector's OK binds the gadget to a variable of the project's connection
