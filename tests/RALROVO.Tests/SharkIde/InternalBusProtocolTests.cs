@@ -49,8 +49,8 @@ namespace RALROVO.Tests.SharkIde
             object Key(string type) => module.GetType("RALROVO.SharkPLC.IDE.Definitions.Hw." + type).GetField("Key").GetValue(null);
             Key("UPLCInternalBusLinkProtocol");
             var bus = Key("UPLCInternalBusProtocol");
-            var list = (IEnumerable)bus.GetType().GetProperty("SupportedCoProtocols").GetValue(bus);
-            return list.Cast<object>().Select(p => p == null ? "null" : (string)p.GetType().GetProperty("Name").GetValue(p)).ToArray();
+            var coProtocols = (IEnumerable)bus.GetType().GetProperty("SupportedCoProtocols").GetValue(bus);
+            return coProtocols.Cast<object>().Select(p => p == null ? "null" : (string)p.GetType().GetProperty("Name").GetValue(p)).ToArray();
         }
     }
 }
