@@ -90,11 +90,11 @@ namespace RALROVO.Tests.SharkImage
         {
             // a string (3) with memsize (bit 3), type UID (bit 4) and count (bit 6): six uint8 characters
             var image = Image.Parse(MakeImage(((3u << 24) | (1 << 3) | (1 << 4) | (1 << 6), new uint[] { 200, 6, 1, 6 })), false);
-            var str = (StringSection)image.GetSectionForUID(200);
+            var stringSection = (StringSection)image.GetSectionForUID(200);
 
             var buffer = new byte[6];
-            str.EncodeData(RALROVO.Core.Platforms.Endianness.LittleEndian, buffer, Value.Create(null, str, (object)"abc", 0));
-            str.DecodeData(RALROVO.Core.Platforms.Endianness.LittleEndian, buffer, 0, out var back);
+            stringSection.EncodeData(RALROVO.Core.Platforms.Endianness.LittleEndian, buffer, Value.Create(null, stringSection, (object)"abc", 0));
+            stringSection.DecodeData(RALROVO.Core.Platforms.Endianness.LittleEndian, buffer, 0, out var back);
 
             Assert.Equal("abc", back.Data);
         }
