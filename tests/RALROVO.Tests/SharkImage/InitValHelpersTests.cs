@@ -28,12 +28,12 @@ namespace RALROVO.Tests.SharkImage
         [Fact]
         public void ArrayInitializerWithArity_SetsEveryElementItCovers()
         {
-            var array = Section<ArraySection>(("Count", 3), ("Type", PrimitiveTypeSection.Sint16));
+            var arraySection = Section<ArraySection>(("Count", 3), ("Type", PrimitiveTypeSection.Sint16));
             var elements = Enumerable.Range(0, 3).Select(i => Value.Create(null, PrimitiveTypeSection.Sint16, (object)(short)0, i * 2)).ToArray();
             var initializer = new ArrayInitialvalue(new List<ArrayInitialvalue.Initializator> {
                 new ArrayInitialvalue.Initializator { Arity = 3, Value = new SimpleInitialvalue { NumericValue = 7 } } });
 
-            var merged = InitValHelpers.MergeValues(Value.Create(elements, array, null, 0), initializer);
+            var merged = InitValHelpers.MergeValues(Value.Create(elements, arraySection, null, 0), initializer);
 
             Assert.Equal(new object[] { (short)7, (short)7, (short)7 }, merged.SubData.Select(v => v.Data));
         }
