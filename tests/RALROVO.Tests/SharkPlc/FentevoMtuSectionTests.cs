@@ -24,8 +24,8 @@ namespace RALROVO.Tests.SharkPlc
             var group = new ReadOnlyVariableGroup(section, TimeSpan.FromSeconds(1), new FqNameAndOffset("err", 0),
                 new FqNameAndOffset("stamp", 0), new FqNameAndOffset("block", 0), new FqNameAndOffset("force", 0));
             group.GroupAddress = new MtuCanGroupAddress(group) { CanIdentifier = 0x18FF0021, Mux = 3 };
-            var array = new IOBinaryParsingBaseParameters(IOBinaryParsingBaseParameters.VariableType.Array, 4, 0, 2, 3, false);
-            group.AddVariables(new VariableAddress[] { new MtuCanVariableAddress(group, new FqNameAndOffset("temp", 0), null, array, new byte[] { 1, 0, 8, 8, 8, 8, 8, 8 }) });
+            var arrayParameters = new IOBinaryParsingBaseParameters(IOBinaryParsingBaseParameters.VariableType.Array, 4, 0, 2, 3, false);
+            group.AddVariables(new VariableAddress[] { new MtuCanVariableAddress(group, new FqNameAndOffset("temp", 0), null, arrayParameters, new byte[] { 1, 0, 8, 8, 8, 8, 8, 8 }) });
             section.AddVariableGroups(new VariableGroup[] { group });
 
             var ms = new MemoryStream();
