@@ -272,16 +272,16 @@ namespace RALROVO.SharkPLC.Compiler.Frontend
 		/// </summary>
 		public bool AddEdge(T a, T b)
 		{
-			var s = GetAdjacentNodes(a);
-			s.Add(GetCreateNode(b));
+			var adjacentNodes = GetAdjacentNodes(a);
+			adjacentNodes.Add(GetCreateNode(b));
 			return true;
 		}
 
 		public bool AddEdge(T a, IEnumerable<T> b)
 		{
-			var s = GetAdjacentNodes(a);
+			var adjacentNodes = GetAdjacentNodes(a);
 			foreach (var x in b)
-				s.Add(GetCreateNode(x));
+				adjacentNodes.Add(GetCreateNode(x));
 			return true;
 		}
 
