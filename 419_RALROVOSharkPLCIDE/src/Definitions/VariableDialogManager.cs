@@ -852,10 +852,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions
 
     public static IEnumerable<LibraryElementReference> GetHwMappedVariablesFromController(Item controller)
     {
-      var e = controller.Children.WhereIsItem("channel").OfType<Item>()
+      var dataPoints = controller.Children.WhereIsItem("channel").OfType<Item>()
         .SelectMany(channel => channel.Children.WhereIsItem("device").OfType<Item>())
         .SelectMany(device => device.Children.WhereIsItem("datapoint").OfType<Item>());
-      return VariableDialogManager.GetHwMappedGlobalVariables(e);
+      return VariableDialogManager.GetHwMappedGlobalVariables(dataPoints);
     }
 
 		public static IEnumerable<LibraryElementReference> GetHwMappedGlobalVariables(IEnumerable<Item> dataPoints)
