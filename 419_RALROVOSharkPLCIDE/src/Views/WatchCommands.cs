@@ -78,9 +78,9 @@ namespace RALROVO.SharkPLC.IDE.Views
                             // duplicates, so each watch list is loaded and saved once.
                             var byPlc = new Dictionary<Item, HashSet<VariableModelReference>>();
 
-                            foreach (var o in unwrapped)
+                            foreach (var unwrappedItem in unwrapped)
                             {
-                                if (o is WatchVariableView wv)
+                                if (unwrappedItem is WatchVariableView wv)
                                 {
                                     var key = wv.TargetPlc;
                                     byPlc.GetCreate(key.Element, () => new HashSet<VariableModelReference>())
