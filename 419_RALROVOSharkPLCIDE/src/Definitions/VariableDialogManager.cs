@@ -442,18 +442,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions
       // categorized folders.
       if (BuildModuleVariableTreeForController(controller, out var moduleTree, filter))
       {
-        var t = new ControllerTreeBuilder(moduleTree, controller);
-        return t.Result;
+        var treeBuilder = new ControllerTreeBuilder(moduleTree, controller);
+        return treeBuilder.Result;
       }
       else
       {
-        var dw = new DeviceWrapper(controller);
+        var deviceWrapper = new DeviceWrapper(controller);
         var dummy = new DummyWrapper(_("Missing image, Recompile Solution"), _("Error"));
         // The placeholder's filter verdict is preset to true, so any active filter still shows the
         // error.
         dummy.VisibilityFilterCache = true;
-        dw.AddChild(dummy);
-        return dw;
+        deviceWrapper.AddChild(dummy);
+        return deviceWrapper;
       }
     }
 
@@ -471,16 +471,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions
         return null;
       if (BuildModuleVariableTreeForDataSource(datasource, out var moduleTree, filter))
       {
-        var t = new DataSourceTreeBuilder(moduleTree, datasource);
-        return t.Result;
+        var treeBuilder = new DataSourceTreeBuilder(moduleTree, datasource);
+        return treeBuilder.Result;
       }
       else
       {
-        var dw = new DeviceWrapper(datasource);
+        var deviceWrapper = new DeviceWrapper(datasource);
         var dummy = new DummyWrapper(_("Missing or Invalid image"), _("Error"));
         dummy.VisibilityFilterCache = true;
-        dw.AddChild(dummy);
-        return dw;
+        deviceWrapper.AddChild(dummy);
+        return deviceWrapper;
       }
     }
 
