@@ -392,12 +392,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // At most 4 timers are written, even if the protocol defines more.
             for (var i = 0; i < 4 && i < pTmrs.Length; i++)
             {
-                var t = (ushort)(pTmrs[i].WaitTime.TotalMilliseconds * 10);
-                var it = (ushort)(pTmrs[i].InitValue.TotalMilliseconds * 10);
-                memory.Master.TimeReq[i, 0] = (byte)(t >> 8);
-                memory.Master.TimeReq[i, 1] = (byte)(t & 0xFF);
-                memory.Master.InitTimeReq[i, 0] = (byte)(it >> 8);
-                memory.Master.InitTimeReq[i, 1] = (byte)(it & 0xFF);
+                var waitTime = (ushort)(pTmrs[i].WaitTime.TotalMilliseconds * 10);
+                var initTime = (ushort)(pTmrs[i].InitValue.TotalMilliseconds * 10);
+                memory.Master.TimeReq[i, 0] = (byte)(waitTime >> 8);
+                memory.Master.TimeReq[i, 1] = (byte)(waitTime & 0xFF);
+                memory.Master.InitTimeReq[i, 0] = (byte)(initTime >> 8);
+                memory.Master.InitTimeReq[i, 1] = (byte)(initTime & 0xFF);
 
                 if (pTmrs[i].GroupRequest)
                 {
