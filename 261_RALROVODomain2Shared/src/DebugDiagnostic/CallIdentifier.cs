@@ -79,9 +79,9 @@ namespace RALROVO.Domain2.Shared.DebugDiagnostic
                             }
                         }
 
-                        foreach (var str in toDelete)
+                        foreach (var expired in toDelete)
                         {
-                            lastStrings.Remove(str);
+                            lastStrings.Remove(expired);
                         }
 
                         i = 0;
