@@ -149,10 +149,10 @@ namespace RALROVO.Domain2.Shared.DataModel
                                 typed = new List<List<KeyValuePair<string, object>>>();
                                 foreach (var possibleKVList in enumerableOfPossibleKVLists)
                                 {
-                                    var list = DataModelHelpers.ConvertToListOfKeyValuePairs(possibleKVList);
-                                    if (list != null)
+                                    var kvList = DataModelHelpers.ConvertToListOfKeyValuePairs(possibleKVList);
+                                    if (kvList != null)
                                     {
-                                        typed.Add(list);
+                                        typed.Add(kvList);
                                     }
                                 }
                             }
