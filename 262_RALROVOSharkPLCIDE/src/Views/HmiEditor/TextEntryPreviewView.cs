@@ -146,15 +146,15 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiEditor
                 return true;
             }
             m_HasOpenableGadget = WrappedItem.HasOpenableGadget;
-            var str = WrappedItem.Gadget.FormatForLcd;
+            var lcdText = WrappedItem.Gadget.FormatForLcd;
             // Pads short text to the display width so rows line up; longer text is kept in full so
             // Overlap can show the rest. "AB" at width 4 becomes "AB  ".
-            str = str.PadRight(Math.Max(m_MaxLength, str.Length), ' ');
+            lcdText = lcdText.PadRight(Math.Max(m_MaxLength, lcdText.Length), ' ');
             // Reports a change only when the padded text differs, so unchanged text raises no
             // events.
-            if (str != m_FullFormattingStringLcd)
+            if (lcdText != m_FullFormattingStringLcd)
             {
-                m_FullFormattingStringLcd = str;
+                m_FullFormattingStringLcd = lcdText;
                 return true;
             }
             return false;
