@@ -113,7 +113,7 @@ namespace RALROVO.SharkPLC.IDE.Api
         {
             CheckHistoryLog(historyLog);
 
-            var list = new List<HistoryVariableDescription>();
+            var variables = new List<HistoryVariableDescription>();
 
             GlobalContext.UIContext.Send(
                 delegate
@@ -123,7 +123,7 @@ namespace RALROVO.SharkPLC.IDE.Api
                     {
                         foreach (var probe in probes)
                         {
-                            list.Add(new HistoryVariableDescription()
+                            variables.Add(new HistoryVariableDescription()
                             {
                                 Probe = probe,
                                 KeyValuePairs = VariableProbeProperties.MetadataProperty.Get(probe),
@@ -135,7 +135,7 @@ namespace RALROVO.SharkPLC.IDE.Api
             null);
 
             // Returns null rather than an empty array when the log has no probes.
-            return (list.Count > 0) ? list.ToArray() : null;
+            return (variables.Count > 0) ? variables.ToArray() : null;
         }
 
         public void RemoveVariables(Item historyLog, IEnumerable<VariableProbe> probesToRemove)
