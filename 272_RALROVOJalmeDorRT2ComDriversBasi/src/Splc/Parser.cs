@@ -420,13 +420,13 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc
             splcTpgItem.Int64Value = m_Reader.ReadInt64();
             // When this flag is true a string follows, which matches WriteTpgItem writing
             // StringValue != null.
-            var stringIsNull = m_Reader.ReadBoolean();
+            var hasString = m_Reader.ReadBoolean();
 
-            if (stringIsNull)
+            if (hasString)
             {
                 // The string uses the same LEB128 length prefix as BinaryWriter.Write(string).
-                var str = await ReadString();
-                splcTpgItem.StringValue = str;
+                var stringValue = await ReadString();
+                splcTpgItem.StringValue = stringValue;
             }
             else
             {
@@ -883,8 +883,8 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc
                          m_Writer.Write((Int32)4);
 
                         //write as LEB128 (http://en.wikipedia.org/wiki/LEB128)
-                        byte[] array = Encoding.UTF8.GetBytes((string)elementToWrite.Value);
-                        int strLength = array.Length;
+                        byte[] utf8Bytes = Encoding.UTF8.GetBytes((string)elementToWrite.Value);
+                        int strLength = utf8Bytes.Length;
                         // This is the LEB128 encoding of the byte count, not the character count.
                         // For example, 300 is written as 0xAC then 0x02.
                         while (true)
@@ -899,7 +899,7 @@ namespace RALROVO.JalmeDor.RT2Com.Drivers.BasicPack.Splc
                             else
                                 m_Writer.Write((byte)(tempByte | 0x80));
                         }
-                        m_Writer.Write(array);
+                        m_Writer.Write(utf8Bytes);
                     }
                     break;
                 case VariableType.VT_TPG:
