@@ -279,9 +279,9 @@ namespace RALROVO.Controls.Wpf
                     return Math.Abs(a);
                 }
 
-                int num = a % b;
+                int remainder = a % b;
                 a = b;
-                b = num;
+                b = remainder;
             }
         }
     }
