@@ -9,23 +9,23 @@ namespace RALROVO.Controls.Wpf.Converters
         {
             if (value == null) return value;
 
-            string str = value.ToString();
+            string text = value.ToString();
 
             // The labelled replacements must run before the bare "\n" replacement, otherwise their
             // newlines would already be turned into " » " and these patterns would never match.
-            str = str.Replace("MAIL MESSAGE BODY\n/\n", "");
-            str = str.Replace("NEW:\n", "NEW: ");
-            str = str.Replace("OLD:\n", "OLD: ");
-            str = str.Replace("ACT:\n", "ACT: ");
+            text = text.Replace("MAIL MESSAGE BODY\n/\n", "");
+            text = text.Replace("NEW:\n", "NEW: ");
+            text = text.Replace("OLD:\n", "OLD: ");
+            text = text.Replace("ACT:\n", "ACT: ");
 
             // Removing "\r" first makes "\r\n" yield a single " » " rather than a stray carriage
             // return plus separator.
-            str = str.Replace("\r", "");
-            str = str.Replace("\n", " » ");
-            str = str.Replace("\t", " ");
-            str = str.Trim();
+            text = text.Replace("\r", "");
+            text = text.Replace("\n", " » ");
+            text = text.Replace("\t", " ");
+            text = text.Trim();
 
-            return str;
+            return text;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
