@@ -22,17 +22,17 @@ namespace RALROVO.Controls.Wpf.Converters
 			if (m_ValidStrings == null)
 				return Visibility.Collapsed;
 
-			var str = value != null ? value.ToString() : null;
+			var valueText = value != null ? value.ToString() : null;
 			// A null value, or one whose ToString returns null, is Collapsed.
-			if (str == null)
+			if (valueText == null)
 				return Visibility.Collapsed;
 
-			str = str.ToLowerInvariant();
+			valueText = valueText.ToLowerInvariant();
 
-			foreach (var item in m_ValidStrings)
+			foreach (var validString in m_ValidStrings)
 			{
 				// Throws if any valid string is null.
-				if (str == item.ToLowerInvariant())
+				if (valueText == validString.ToLowerInvariant())
 					return Visibility.Visible;
 			}
 
