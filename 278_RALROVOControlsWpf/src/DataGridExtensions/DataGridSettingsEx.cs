@@ -107,9 +107,9 @@ namespace RALROVO.Controls.Wpf.DataGridExtensions
 		/// </summary>
 		public static DataGridColumnSettingsEx[] ApplySort(IEnumerable<DataGridColumnSettingsEx> settings, DataGridColumnSettingsEx[] order)
 		{
-			var list = settings.ToList();
-			return list.Where(s => Array.IndexOf(order, s) >= 0).OrderBy(s => Array.IndexOf(order, s))
-				.Concat(list.Where(s => Array.IndexOf(order, s) < 0)).ToArray();
+			var settingsList = settings.ToList();
+			return settingsList.Where(s => Array.IndexOf(order, s) >= 0).OrderBy(s => Array.IndexOf(order, s))
+				.Concat(settingsList.Where(s => Array.IndexOf(order, s) < 0)).ToArray();
 		}
 		#endregion
 
