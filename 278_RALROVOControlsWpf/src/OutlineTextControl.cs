@@ -298,11 +298,11 @@ namespace RALROVO.Controls.Wpf
         {
             m_DelayedGeometryCalculation = new Lazy<bool>(() =>
                 {
-                    string str = Text;
+                    string text = Text;
 
                     // Empty text keeps only the padding offset, so measure reports just the
                     // padding added to the base size.
-                    if (String.IsNullOrEmpty(str))
+                    if (String.IsNullOrEmpty(text))
                     {
                         m_TextGeometry = null;
                         m_TextHighlightGeometry = null;
@@ -315,7 +315,7 @@ namespace RALROVO.Controls.Wpf
 
                     // Culture is fixed to en-US and direction to left-to-right. The brush is
                     // unused, since only the geometry is kept.
-                    var formattedText = new FormattedText(str,
+                    var formattedText = new FormattedText(text,
                                                           CultureInfo.GetCultureInfo("en-us"),
                                                           FlowDirection.LeftToRight,
                                                           new Typeface(Font, style, weight, FontStretches.Normal),
