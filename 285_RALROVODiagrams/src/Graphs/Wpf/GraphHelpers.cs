@@ -15,12 +15,12 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 		{
 			GraphicalPort Port = null;
 
-			var list = dc.DiagramTree.PickByPoint(dtPos);
-			foreach (var item in list)
+			var hitElements = dc.DiagramTree.PickByPoint(dtPos);
+			foreach (var element in hitElements)
 			{
-				if (item is GraphicalPort)
+				if (element is GraphicalPort)
 				{
-					Port = (GraphicalPort)item;
+					Port = (GraphicalPort)element;
 				}
 				if (Port != null)
 					break;
@@ -36,11 +36,11 @@ namespace RALROVO.Diagrams.Graphs.Wpf
 		{
 			GraphicalPort Port = null;
 
-			foreach (var item in list)
+			foreach (var element in list)
 			{
-				if (item is GraphicalPort)
+				if (element is GraphicalPort)
 				{
-					Port = (GraphicalPort)item;
+					Port = (GraphicalPort)element;
 				}
 				if (Port != null)
 					break;
