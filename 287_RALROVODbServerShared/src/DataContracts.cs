@@ -133,9 +133,9 @@ namespace RALROVO.Db.Server.Shared
 
         public static KeyValuePair[] RemoveAt(KeyValuePair[] keys, int index)
         {
-            var list = new List<KeyValuePair>(keys);
-            list.RemoveAt(index);
-            return list.ToArray();
+            var keyList = new List<KeyValuePair>(keys);
+            keyList.RemoveAt(index);
+            return keyList.ToArray();
         }
 
         /// <summary>Keeps the first of several keys with the same name; <paramref name="removed"/> tells whether any went.</summary>
@@ -165,15 +165,15 @@ namespace RALROVO.Db.Server.Shared
         public static bool UpdateNonPrimaryKeyValues(ref KeyValuePair[] keys, KeyValuePair[] update)
         {
             bool changed = false;
-            var list = new List<KeyValuePair>(keys ?? new KeyValuePair[0]);
+            var keyList = new List<KeyValuePair>(keys ?? new KeyValuePair[0]);
             foreach (var u in update)
             {
                 if (u == null || u.IsId || IsReserved(u.Key))
                     continue;
-                var existing = list.FirstOrDefault(k => k != null && k.Key == u.Key);
+                var existing = keyList.FirstOrDefault(k => k != null && k.Key == u.Key);
                 if (existing == null)
                 {
-                    list.Add(new KeyValuePair(false, u.Key, u.Value));
+                    keyList.Add(new KeyValuePair(false, u.Key, u.Value));
                     changed = true;
                 }
                 else if (existing.IsId == false && existing.Value != u.Value)
@@ -182,7 +182,7 @@ namespace RALROVO.Db.Server.Shared
                     changed = true;
                 }
             }
-            keys = list.ToArray();
+            keys = keyList.ToArray();
             return changed;
         }
 
