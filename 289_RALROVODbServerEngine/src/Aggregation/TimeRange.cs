@@ -544,9 +544,9 @@ namespace RALROVO.Db.Server.Engine.Aggregation
                 }
             }
 
-            for ( int i1 = m_StartIndex; i1 <= m_LastIndex; ++i1 )
+            for ( int i = m_StartIndex; i <= m_LastIndex; ++i )
             {
-                StoredValue cur = scanValues[ i1 ];
+                StoredValue cur = scanValues[ i ];
                 // Values that are not bool, long or double are skipped. No bridge is made from
                 // them, and the gap they leave is not filled.
                 if ( IsSupported( cur.Value ) )
@@ -556,10 +556,10 @@ namespace RALROVO.Db.Server.Engine.Aggregation
                         return;
                     }
 
-                    if ( i1 + 1 <= m_LastIndex )
+                    if ( i + 1 <= m_LastIndex )
                     {
                         TimeValue curValue = CreateByGoodThrough( cur );
-                        TimeValue nextValue = CreateByTimestamp( scanValues[ i1 + 1 ] );
+                        TimeValue nextValue = CreateByTimestamp( scanValues[ i + 1 ] );
 
                         if ( mode == InterpolationType.None )
                         {
