@@ -171,13 +171,13 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser.Evaluators
             for (int i = 0; i <= depth; i++)
             {
                 var current = stack[i];
-                var str = current.GetName(document, out var isProperty);
+                var name = current.GetName(document, out var isProperty);
                 if (isProperty)
                 {
                     sb.Append('.');
                 }
 
-                sb.Append(str);
+                sb.Append(name);
             }
 
             return sb.ToString();
