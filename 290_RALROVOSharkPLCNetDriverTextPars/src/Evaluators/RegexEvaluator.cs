@@ -81,11 +81,11 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser.Evaluators
                 return false;
             }
 
-            string str;
+            string replyText;
             try
             {
                 // Regex works on strings, so the whole reply is decoded before matching.
-                str = Encoding.UTF8.GetString(buffer.ToArray());
+                replyText = Encoding.UTF8.GetString(buffer.ToArray());
             }
             catch 
             {
@@ -97,7 +97,7 @@ namespace RALROVO.SharkPLC.NetDriver.TextParser.Evaluators
             // replies or earlier matches count toward the limit.
             while (this.m_MatchCount < matchCount)
             {
-                match = match == null ? regex.Match(str) : match.NextMatch();
+                match = match == null ? regex.Match(replyText) : match.NextMatch();
 
                 if (!match.Success)
                 {
