@@ -92,20 +92,20 @@ namespace RALROVO.SCADA.Server
             internal ScadaAccess.DeserializerResult<HttpMultipartFormData[]> Deserialize(Stream requestStream)
             {
                 ScadaAccess.DeserializerResult<HttpMultipartFormData[]> result = this.owner.CreateDeserializerResult<HttpMultipartFormData[]>(HttpMultipartFormParser.Parse(requestStream, this.contentLength, this.contentType, out this.encoding));
-                string str = ClientAuth.GetAuthorizationToken(this.context);
+                string token = ClientAuth.GetAuthorizationToken(this.context);
                 // The header token comes first. The "AuthorizationCookie" form field is read only
                 // when the header gives none, and it is decoded with the encoding the parser
                 // reported.
-                if (string.IsNullOrEmpty(str))
-                    str = ((IEnumerable<HttpMultipartFormData>)result.Request).Where<HttpMultipartFormData>((Func<HttpMultipartFormData, bool>)(pd => pd.Name == "AuthorizationCookie")).Select<HttpMultipartFormData, string>((Func<HttpMultipartFormData, string>)(x => this.encoding.GetString(x.Content))).FirstOrDefault<string>();
+                if (string.IsNullOrEmpty(token))
+                    token = result.Request.Where<HttpMultipartFormData>(pd => pd.Name == "AuthorizationCookie").Select<HttpMultipartFormData, string>(x => this.encoding.GetString(x.Content)).FirstOrDefault<string>();
                 HttpMultipartFormData[] data = result.Request;
                 // Both the token and the project id are required before anything touches the
                 // kernel. A missing one ends the request with an ArgumentException.
-                if (string.IsNullOrEmpty(str))
+                if (string.IsNullOrEmpty(token))
                     throw new ArgumentException("token not found");
                 if (!HttpMultipartFormParser.TryParseToGuid(data, ScadaAccess.SetChartFormProjectId, this.encoding, out this.projectId))
                     throw new ArgumentException("projectId not found");
-                ServerCredentials clientCredentials = new ServerCredentials(str);
+                ServerCredentials clientCredentials = new ServerCredentials(token);
                 result.Credentials = clientCredentials;
                 // This blocks on the async lookup, because deserialization runs synchronously.
                 this.principalState = this.owner.m_Kernel.GetConnectedPrincipalStateAsync(clientCredentials).Result;
