@@ -19,8 +19,8 @@ namespace RALROVO.SCADA.History.BasicPack.Shared
 
         public void ReadFrom(IReader reader)
         {
-            var list = reader.ReadListOfObjects<TorsaRixProfile>(TorsaRixProfile.TorsaRixConfigurationProfileXmlNamespace,"profiles","profile");
-            this.Profiles = list?.ToArray();
+            var profiles = reader.ReadListOfObjects<TorsaRixProfile>(TorsaRixProfile.TorsaRixConfigurationProfileXmlNamespace,"profiles","profile");
+            this.Profiles = profiles?.ToArray();
         }
 
         public void WriteTo(IWriter writer)
