@@ -27,13 +27,13 @@ namespace RALROVO.Core.Nt.Base64
 			length = Base64Helpers.GetDecodedBase64Length(base64Chars);
 			// Rent may return a larger array, so only the first length bytes are decoded; callers
 			// must return the array to the same pool.
-			byte[] array = pool.Rent(length);
+			byte[] buffer = pool.Rent(length);
 			// Zero-length input skips decoding, though an array is still rented.
 			if (length > 0)
 			{
-				Base64Helpers.DecodeBase64(base64Chars, array.AsSpan(0, length));
+				Base64Helpers.DecodeBase64(base64Chars, buffer.AsSpan(0, length));
 			}
-			return array;
+			return buffer;
 		}
 
 		static unsafe Base64Helpers()
