@@ -81,31 +81,31 @@ namespace RALROVO.Core.Nt.Boxing
 			[MethodImpl(MethodImplOptions.AggressiveInlining)]
 			public static object Get(T value)
 			{
-				object[] array = BoxingCache.BoxingWrapper<T>.m_Buffer;
+				object[] buffer = BoxingCache.BoxingWrapper<T>.m_Buffer;
 				// Default values never enter the ring buffer; they always return the single boxed
 				// zero.
 				if (EqualityComparer<T>.Default.Equals(default(T), value))
 				{
 					return BoxingCache.BoxingWrapper<T>.m_BoxedZero;
 				}
-				int num = array.Length;
+				int slotCount = buffer.Length;
 				// Linear scan of at most 8 slots; empty slots are null and fail the type test.
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < slotCount; i++)
 				{
-					object obj = array[i];
-					if (obj is T)
+					object cached = buffer[i];
+					if (cached is T)
 					{
-						T t = (T)((object)obj);
-						if (EqualityComparer<T>.Default.Equals(value, t))
+						T cachedValue = (T)cached;
+						if (EqualityComparer<T>.Default.Equals(value, cachedValue))
 						{
-							return obj;
+							return cached;
 						}
 					}
 				}
 				object result = value;
 				// Interlocked keeps concurrent callers from sharing a slot; the newest box
 				// overwrites the oldest, so a value can be boxed again after eviction.
-				array[Interlocked.Increment(ref BoxingCache.BoxingWrapper<T>.m_Index) & 7] = result;
+				buffer[Interlocked.Increment(ref BoxingCache.BoxingWrapper<T>.m_Index) & 7] = result;
 				return result;
 			}
 		}
