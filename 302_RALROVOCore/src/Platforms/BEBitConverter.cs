@@ -22,29 +22,29 @@ namespace RALROVO.Core.Platforms
 		/// 
 		/// This function uses no memory allocations.
 		/// </summary>
-		private static void ConvertToBuffer(byte[] array,int offset,int length)
+		private static void ConvertToBuffer(byte[] data,int offset,int length)
 		{
 			if(BitConverter.IsLittleEndian) {
 				// Reverse from Big to Little-Endian
 				for(var i = 0;i < length;i++)
-					Buffer[length - i - 1] = array[offset + i];
+					Buffer[length - i - 1] = data[offset + i];
 			} else {
 				// Copy from Big to Big-Endian
 				for(var i = 0;i < length;i++)
-					Buffer[i] = array[offset + i];
+					Buffer[i] = data[offset + i];
 			}
 		}
 
 		/// <summary>
 		/// Reverses the byte array from Little-Endian to Big-Endian if necessary.
 		/// </summary>
-		private static byte[] ReverseIfNecessary(byte[] array)
+		private static byte[] ReverseIfNecessary(byte[] data)
 		{
 			if( BitConverter.IsLittleEndian )
 				// Reverse from Big to Little-Endian
-				Array.Reverse( array );
+				Array.Reverse( data );
 
-			return array;
+			return data;
 		}
 
 		public static byte ReadHiloUInt8(byte[] data,int offset) => data[offset];
