@@ -82,16 +82,16 @@ namespace RALROVO.Core.RemoteAccess
 				{
 					if (s.Contains(Boundary))
 					{
-						var tmp = s.Trim();
-						boundaryTag += tmp.Substring(tmp.IndexOf(Boundary)+Boundary.Length+1);
+						var trimmed = s.Trim();
+						boundaryTag += trimmed.Substring(trimmed.IndexOf(Boundary)+Boundary.Length+1);
 					}
 
 					else if (s.Contains(Charset))
 					{
-						var tmp = s.Trim();
-						var tmpEncoding = Encoding.GetEncoding(tmp.Substring(tmp.IndexOf(Boundary)+Boundary.Length + 1));
-						if (tmpEncoding != null)
-							encoding = tmpEncoding;
+						var trimmed = s.Trim();
+						var charsetEncoding = Encoding.GetEncoding(trimmed.Substring(trimmed.IndexOf(Boundary)+Boundary.Length + 1));
+						if (charsetEncoding != null)
+							encoding = charsetEncoding;
 					}
 				}
 			}
@@ -140,14 +140,14 @@ namespace RALROVO.Core.RemoteAccess
 					case ParserState.ContentPart_0_Boundary:
 						if (currentData != null)
 							result.Add( currentData );
-						var str = currentRow.ExtractString(0, currentRow.Length, encoding, false);
-						if ( str == boundaryTag ) {
+						var boundaryRow = currentRow.ExtractString(0, currentRow.Length, encoding, false);
+						if ( boundaryRow == boundaryTag ) {
 							currentState = ParserState.ContentPart_1_Header;
 							currentData = new HttpMultipartFormData();
 							continue;
 						}
 
-						if ( str == boundaryTag + StartEndSectionMarker )
+						if ( boundaryRow == boundaryTag + StartEndSectionMarker )
 							continue;
 
 						throw new ArgumentException( "Boundary tag was expected" );
@@ -213,10 +213,10 @@ namespace RALROVO.Core.RemoteAccess
 			foreach (var data in inputData) {
 				appendBytes( eol );
 				// Write header
-				var m = ContentDisposition + ContentDispositionValue + "; " + $"{Name}=\"{data.Name}\"";
+				var dispositionHeader = ContentDisposition + ContentDispositionValue + "; " + $"{Name}=\"{data.Name}\"";
 				if (!string.IsNullOrEmpty(data.Filename))
-					m += $"; {Filename}=\"{data.Filename}\"";
-				appendBytes( encoding.GetBytes( m ) );
+					dispositionHeader += $"; {Filename}=\"{data.Filename}\"";
+				appendBytes( encoding.GetBytes( dispositionHeader ) );
 				appendBytes( eol );
 
 				// Write ContentType header
