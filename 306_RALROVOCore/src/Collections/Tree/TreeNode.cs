@@ -139,9 +139,9 @@ namespace RALROVO.Core.Collections.Tree
             readonly string Source;
             int pos;
             int previous;
-            public ParseTokenizer(string str)
+            public ParseTokenizer(string path)
             {
-                this.Source = str;
+                this.Source = path;
                 this.previous = 0;
                 this.pos = 0;
             }
