@@ -68,16 +68,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 
 				if (items != null && items.Count > 0)
 				{
-					var bundles = items
+					var bundledDependencies = items
 						.Where(DevicePrototypePropertiesHmi.CopyPasteBundle.IsDefinedFor)
 						.Select(DevicePrototypePropertiesHmi.CopyPasteBundle.Get)
 						.Where(bundle => bundle != null)
 						.SelectMany(bundle => bundle.Dependencies)
-						.DistinctBy(item => item.Id);
+						.DistinctBy(dependency => dependency.Id);
 
 					// Cloning from the prototype first means unbundling works on copies, so the
 					// packed dependencies on the library device are never modified.
-					var list = bundles
+					var dependencies = bundledDependencies
 						.Select(dep => dep.CloneFromPrototype())
 						.ToList();
 
@@ -90,9 +90,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 					// anything is unbundled, so a failed check leaves the solution untouched.
 					try
 					{
-						foreach (var item in list)
+						foreach (var dependency in dependencies)
 						{
-							var unused = BundlingManager.Instance.TryGetBundler(item.Item.TypeId, out var bundler);
+							var unused = BundlingManager.Instance.TryGetBundler(dependency.Item.TypeId, out var bundler);
 							await bundler.CheckPrerequisites(unbundleContext).AsActivity().ConfigureAwait().Post();
 						}
 
@@ -100,10 +100,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 						// since the unpacked items are placed against it.
 						await CreateHmiProjectIfNecessary(unbundleContext);
 
-						foreach (var item in list)
+						foreach (var dependency in dependencies)
 						{
-							BundlingManager.Instance.Unbundle(item, unbundleContext);
-							var unused = ItemReference.Create(item.Item);
+							BundlingManager.Instance.Unbundle(dependency, unbundleContext);
+							var unused = ItemReference.Create(dependency.Item);
 						}
 					}
 					finally
