@@ -479,11 +479,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 					{
 						try
 						{
-							var str = m_Encoding.GetString(inputToEncode, 0, bwc);
-							if (str.Length > 1)
+							var decoded = m_Encoding.GetString(inputToEncode, 0, bwc);
+							if (decoded.Length > 1)
 								warning = true;
 
-							translatedStr.Append(str[0]);
+							translatedStr.Append(decoded[0]);
 						}
 						catch (DecoderFallbackException)
 						{
