@@ -107,11 +107,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
         public IReadOnlyList<TView> GetByName(string name)
         {
             // Copies into a new array, so callers can keep the result while the index changes.
-            if (!m_ByName.TryGetValue(Key(name), out var list) || list.Count == 0)
+            if (!m_ByName.TryGetValue(Key(name), out var bucket) || bucket.Count == 0)
                 return Array.Empty<TView>();
-            var result = new TView[list.Count];
-            for (int i = 0; i < list.Count; i++)
-                result[i] = list[i].View;
+            var result = new TView[bucket.Count];
+            for (int i = 0; i < bucket.Count; i++)
+                result[i] = bucket[i].View;
             return result;
         }
 
@@ -123,7 +123,7 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
         /// <summary>True iff two or more registered views carry this name.</summary>
         public bool HasCollision(string name)
         {
-            return m_ByName.TryGetValue(Key(name), out var list) && list.Count > 1;
+            return m_ByName.TryGetValue(Key(name), out var bucket) && bucket.Count > 1;
         }
 
         /// <summary>
@@ -133,11 +133,11 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
         {
             // self may be null or unregistered; then any holder of the name counts as another
             // view.
-            if (!m_ByName.TryGetValue(Key(name), out var list))
+            if (!m_ByName.TryGetValue(Key(name), out var bucket))
                 return false;
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < bucket.Count; i++)
             {
-                if (!ReferenceEquals(list[i].View, self))
+                if (!ReferenceEquals(bucket[i].View, self))
                     return true;
             }
             return false;
@@ -153,19 +153,19 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiUserDatasetEditor
 
         private void AddToNameIndex(Registration reg)
         {
-            if (!m_ByName.TryGetValue(reg.IndexedName, out var list))
-                m_ByName[reg.IndexedName] = list = new List<Registration>(1);
-            list.Add(reg);
+            if (!m_ByName.TryGetValue(reg.IndexedName, out var bucket))
+                m_ByName[reg.IndexedName] = bucket = new List<Registration>(1);
+            bucket.Add(reg);
         }
 
         private void RemoveFromNameIndex(Registration reg)
         {
-            if (!m_ByName.TryGetValue(reg.IndexedName, out var list))
+            if (!m_ByName.TryGetValue(reg.IndexedName, out var bucket))
                 return;
-            list.Remove(reg);
+            bucket.Remove(reg);
             // Empty buckets are removed so that ContainsName stays true only for names that are
             // actually in use.
-            if (list.Count == 0)
+            if (bucket.Count == 0)
                 m_ByName.Remove(reg.IndexedName);
         }
 
