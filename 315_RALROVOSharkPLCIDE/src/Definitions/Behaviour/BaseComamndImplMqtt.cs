@@ -28,17 +28,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behaviour
         {
             var contextDescriptor = "ISelectable";
             var command = BaseCommands.Copy;
-            var params1 = new ContractCommandPartColl<ICopyPaste, Tuple<IEnumerable<ICopyPaste>, System.Windows.IDataObject>>();
-            params1.Add(RC.When(CopyPasteCommandContract.TargetsDetermined));  
-            params1.Add(CopyPasteCommandContract.OperationChecked); 
-            params1.Add((IEnumerable<ICopyPaste> targets, Tuple<IEnumerable<ICopyPaste>, System.Windows.IDataObject> parameter) =>
+            var copyParts = new ContractCommandPartColl<ICopyPaste, Tuple<IEnumerable<ICopyPaste>, System.Windows.IDataObject>>();
+            copyParts.Add(RC.When(CopyPasteCommandContract.TargetsDetermined));  
+            copyParts.Add(CopyPasteCommandContract.OperationChecked); 
+            copyParts.Add((IEnumerable<ICopyPaste> targets, Tuple<IEnumerable<ICopyPaste>, System.Windows.IDataObject> parameter) =>
             {
                 // Walks every copied item and all of its descendants, so a group nested inside a
                 // copied parent is refreshed as well.
-                foreach (var dataPoint in CopyPasteCommandContract.GetUnwrappedTargets().OfType<Item>().SelectMany(x => x.DescendantsAndSelf()).WhereIsItem("group"))
+                foreach (var groupItem in CopyPasteCommandContract.GetUnwrappedTargets().OfType<Item>().SelectMany(x => x.DescendantsAndSelf()).WhereIsItem("group"))
                 {
 
-                    if (DataPointProperties.GroupParameters.Get(dataPoint) is MqttGroupParameters group)
+                    if (DataPointProperties.GroupParameters.Get(groupItem) is MqttGroupParameters group)
                     {
                         var payloadTemplate = MqttGroupParameters.PayloadTemplateProperty.Get(group);
                         if (payloadTemplate != null)
@@ -54,16 +54,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behaviour
             });
             // The final predicate always allows the compound command, so the contract parts above
             // decide whether it runs.
-            m_CopyCommandImplementation = CommandFactory.CreateCompound(contextDescriptor, command, params1, (targets, parameter) => true);
+            m_CopyCommandImplementation = CommandFactory.CreateCompound(contextDescriptor, command, copyParts, (targets, parameter) => true);
 
 
             m_PasteCommandFinalizer_MqttTemplateRefactor = CommandFactory.CreateFinalizer(BaseCommands.Paste, (object _) =>
             {
                 // Does nothing unless the paste left its acted items in the workspace as a list of
                 // items.
-                if(CommandContext.Current.Workspace.TryGetValue("actedItems", out object list) && list is List<RALROVO.ApplicationModel.Infrastructure.Document.Item> pastedItems)
+                if(CommandContext.Current.Workspace.TryGetValue("actedItems", out object actedItems) && actedItems is List<RALROVO.ApplicationModel.Infrastructure.Document.Item> pastedItems)
                 {
-                    var grpDict = new List<RALROVO.ApplicationModel.Infrastructure.Document.Item>();
+                    var pastedGroups = new List<RALROVO.ApplicationModel.Infrastructure.Document.Item>();
                     // Pasted data points keyed by the group name they declare; data points with a
                     // null or empty group are left out.
                     var dpDict = new Dictionary<string, List<RALROVO.ApplicationModel.Infrastructure.Document.Item>>();
@@ -84,16 +84,16 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behaviour
                         }
                         else if(item.IsItem("group"))
                         {
-                            grpDict.Add(item);
+                            pastedGroups.Add(item);
                         }
                     }
 
                     // Only groups pasted in the same operation are remapped, matched by group name
                     // against the data point keys.
-                    foreach (var group in grpDict)
+                    foreach (var group in pastedGroups)
                     {
                         var groupName = ItemProperties.NameProperty.Get(group);
-                        if (dpDict.TryGetValue(groupName, out var list1))
+                        if (dpDict.TryGetValue(groupName, out var groupDataPoints))
                         {
                             if (DataPointProperties.GroupParameters.Get(group) is MqttGroupParameters parameters)
                             {
@@ -101,7 +101,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behaviour
                                 if (template != null)
                                 {
                                     var map = new Dictionary<string, ItemReference>();
-                                    foreach (var dataPoint in list1)
+                                    foreach (var dataPoint in groupDataPoints)
                                     {
                                         var dpName = ItemProperties.NameProperty.Get(dataPoint);
                                         // When two pasted data points share a name, the first one
