@@ -176,7 +176,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
                     BEConverter.SetUint64ToBuffer(buffer, offset, (UInt64)((DateTime)value).Ticks);
                     break;
                 case ElementarySTType.STRING:
-                    string str = (string)value;
+                    string stringValue = (string)value;
                     // Clears the whole buffer, not just from offset, so the unused tail ends in
                     // zero characters that ParseValue treats as the end of the string.
                     for (int i = 0; i < buffer.Length; i++)
@@ -185,7 +185,7 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.SSCP
                     }
                     // Two bytes per character in UTF-16 big-endian; an 8-character string takes 16
                     // bytes from offset.
-                    Encoding.BigEndianUnicode.GetBytes(str, 0, str.Length, buffer, offset);
+                    Encoding.BigEndianUnicode.GetBytes(stringValue, 0, stringValue.Length, buffer, offset);
                     break;
                 // A weekly schedule has a fixed 42 slots of 4 bytes each (168 bytes): start minute
                 // of the week, then a 16-bit value.
