@@ -29,8 +29,8 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared
         public void ReadFrom(IReader reader)
         {
             ProjectId = reader.ReadValueAsAttribute("http://dev.jalmedor.eu/scada/datapoints", "projId", System.Guid.Empty);
-            var list = reader.ReadListOfObjects<DataPointUsedProperties>("http://dev.jalmedor.eu/scada/datapoints", "dpProps", "dpp");
-            DataPointProperties = list == null ? null : new System.Collections.Generic.List<DataPointUsedProperties>(list);
+            var usedProperties = reader.ReadListOfObjects<DataPointUsedProperties>("http://dev.jalmedor.eu/scada/datapoints", "dpProps", "dpp");
+            DataPointProperties = usedProperties == null ? null : new System.Collections.Generic.List<DataPointUsedProperties>(usedProperties);
         }
     }
 }
