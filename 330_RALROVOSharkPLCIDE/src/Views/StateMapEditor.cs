@@ -110,21 +110,21 @@ namespace RALROVO.SharkPLC.IDE.Views
                             // The selected row carries the entries of every target at that
                             // position. Each target's list is searched for all of them, so only
                             // entries held by that target are removed and the others do not match.
-                            var items = (x as StateMapItemEditor).Targets.Select(t => t);
+                            var rowEntries = (x as StateMapItemEditor).Targets.Select(t => t);
                             foreach (var target in targets)
                             {
                                 var stateMap = VariableProbeProperties.StateMapProperty.Get(target);
                                 var stateList = new List<VariableProbeStateMap>();
 
                                 stateList.AddRange(stateMap);
-                                foreach (var item in items)
+                                foreach (var entry in rowEntries)
                                 {
                                     // Contains and Remove compare entries with the type's own
                                     // equality. Only the first matching entry is removed from each
                                     // list.
-                                    if (stateList.Contains(item))
+                                    if (stateList.Contains(entry))
                                     {
-                                        stateList.Remove(item);
+                                        stateList.Remove(entry);
                                     }
                                 }
                                 VariableProbeProperties.StateMapProperty.Set(target, stateList.ToArray());
