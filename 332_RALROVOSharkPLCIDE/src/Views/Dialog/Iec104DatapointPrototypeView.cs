@@ -299,24 +299,22 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         /// </summary>
         private static LibraryElementReference FindType(string typeString)
         {
-            var str = typeString.AsSpan();
+            var typeName = typeString.AsSpan();
             foreach (var type in TypeManager.Current.Types)
             {
                 // For example when type is 'INT'
-                if (type.FullNameIdentifier.CanonicalEquals(str))
+                if (type.FullNameIdentifier.CanonicalEquals(typeName))
                 {
-                    LibraryElementReference libraryElementReference = type.GetRef();
-                    return libraryElementReference;
+                    return type.GetRef();
                 }
             }
 
-            foreach (var type2 in TypeManager.Current.Types)
+            foreach (var type in TypeManager.Current.Types)
             {
                 // For example when type is 'TON'
-                if (type2.NameIdentifier.CanonicalEquals(str))
+                if (type.NameIdentifier.CanonicalEquals(typeName))
                 {
-                    LibraryElementReference refElement = type2.GetRef();
-                    return refElement;
+                    return type.GetRef();
                 }
             }
 
@@ -349,10 +347,10 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog
         /// </summary>
         private T FindSelectedView<T>(ISelectorView<T> selector)
         {
-            var obj = selector.SelectedItem;
-            if (obj is T t)
+            var selected = selector.SelectedItem;
+            if (selected is T selectedView)
             {
-                return t;
+                return selectedView;
             }
 
             string variableName = selector.FilterText;
