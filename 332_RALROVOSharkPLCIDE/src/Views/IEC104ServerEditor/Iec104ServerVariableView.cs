@@ -357,11 +357,11 @@ namespace RALROVO.SharkPLC.IDE.Views.IEC104ServerEditor
 
         IEnumerable<System.Windows.Input.ICommand> IDeferredCommands.GenerateCommands()
         {
-            var list = new List<System.Windows.Input.ICommand>();
+            var commands = new List<System.Windows.Input.ICommand>();
             // Commands come from the item's definition, with one command instance made for this
             // item per entry; only results that are ICommand are kept.
-            list.AddRangeOfType(DefinitionManager.Current.GetDefinition(WrappedItem).AssignedCommands.Select(c => c.GetCommandInstance(WrappedItem)));
-            return list;
+            commands.AddRangeOfType(DefinitionManager.Current.GetDefinition(WrappedItem).AssignedCommands.Select(c => c.GetCommandInstance(WrappedItem)));
+            return commands;
         }
 
 
