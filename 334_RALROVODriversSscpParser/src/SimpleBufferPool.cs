@@ -26,8 +26,8 @@ namespace RALROVO.Drivers.SscpParser
         }
         public byte[] Rent(int size)
         {
-            var result1 = EnsureBufferStack(size);
-            if(result1.Count > 0)
+            var spareBuffers = EnsureBufferStack(size);
+            if(spareBuffers.Count > 0)
             {
                 // Rented buffers are reused as they were returned, so earlier contents remain;
                 // callers must not assume zeroed bytes.
@@ -38,12 +38,12 @@ namespace RALROVO.Drivers.SscpParser
         public void Return(byte[] array)
         {
             const int startingPoolSize = 100000;
-            var result1 = EnsureBufferStack(array.Length);
+            var spareBuffers = EnsureBufferStack(array.Length);
             // Each size keeps at most 100000 spare buffers; a returned array past that cap is
             // dropped for the garbage collector.
-            if(result1.Count < startingPoolSize)
+            if(spareBuffers.Count < startingPoolSize)
             {
-                result1.Push(array);
+                spareBuffers.Push(array);
             }
         }
     }
