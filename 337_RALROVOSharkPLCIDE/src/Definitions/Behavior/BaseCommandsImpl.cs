@@ -52,11 +52,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 
 
 		/// <summary>
-		/// Reports whether the document text holds str, compared case-insensitively; for a
-		/// declaration search it only counts str preceded by a space and followed by a line break,
+		/// Reports whether the document text holds name, compared case-insensitively; for a
+		/// declaration search it only counts name preceded by a space and followed by a line break,
 		/// a space or a colon, so a bare substring inside a longer identifier does not match.
 		/// </summary>
-		private static bool StDocContains(StDocument doc, SearchedType type, string str)
+		private static bool StDocContains(StDocument doc, SearchedType type, string name)
 		{
 			var structureTxt = new List<string>();
 			switch (type)
@@ -66,12 +66,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Behavior
 					// counts as a hit.
 					var baseTxt = " {0}{1}";
 
-					structureTxt.Add(string.Format(baseTxt,str, Environment.NewLine));
-					structureTxt.Add(string.Format(baseTxt,str, " "));
-					structureTxt.Add(string.Format(baseTxt,str, ":"));
+					structureTxt.Add(string.Format(baseTxt,name, Environment.NewLine));
+					structureTxt.Add(string.Format(baseTxt,name, " "));
+					structureTxt.Add(string.Format(baseTxt,name, ":"));
 					break;
 				default:
-					structureTxt.Add(str);
+					structureTxt.Add(name);
 					break;
 			}
 
