@@ -80,8 +80,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			ISearchResult searchResult = null;
 			while ((searchResult = searchNamespaces.FindNext(document.Document, 0, document.Document.TextLength)) != null)
 			{
-				var text = searchResult.ReplaceWith("");
-				document.Document.Replace(searchResult, text);
+				var replacement = searchResult.ReplaceWith("");
+				document.Document.Replace(searchResult, replacement);
 			}
 
 			//// remove empty var_globals
@@ -111,8 +111,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			searchResult = null;
 			while ((searchResult = searchVarGlobals.FindNext(document.Document, 0, document.Document.TextLength)) != null)
 			{
-				var text = searchResult.ReplaceWith("");
-				document.Document.Replace(searchResult, text);
+				var replacement = searchResult.ReplaceWith("");
+				document.Document.Replace(searchResult, replacement);
 			}
 			//// remove multiple empty lines
 			var searchEmptyLines = SearchStrategyFactory.Create(@"(\s*\n){2,}",
@@ -243,18 +243,18 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			var document = cs.Document;
 
 			//// get original variable definition
-			var var = chunk.Original != null ? (TST::Variable)chunk.Original.Element : null;
+			var originalVariable = chunk.Original != null ? (TST::Variable)chunk.Original.Element : null;
 
 			////get original type definition and new type defintion
-			var type = var != null ? var.Type : null;
+			var type = originalVariable != null ? originalVariable.Type : null;
 			var newType = chunk.Type != null ? (TST::Type)chunk.Type.Element : type;
 
-			var initVal = var != null && var.InitialValue != null ? var.InitialValue.ToString() : null;
+			var initVal = originalVariable != null && originalVariable.InitialValue != null ? originalVariable.InitialValue.ToString() : null;
 
 			var newInitVal = chunk.InitVal.HasValue ? chunk.InitVal.Value : initVal;
 
 			//// detect the best suitable scope for the refactored variable
-			var pers = var != null ? var.VarPersistency : TST::Variable.Persistency.Auto;
+			var pers = originalVariable != null ? originalVariable.VarPersistency : TST::Variable.Persistency.Auto;
 			var newPers = chunk.Persistency ?? pers;
 			var refactoredName = cs.RefactoredName;
 			var refactoredNamespaceString = cs.RefactoredNamespaceString;
@@ -268,7 +268,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				for (var tokenIndex = o.TokenStartIndex; tokenIndex < o.TokenStopIndex; ++tokenIndex)
 				{
 					origTokenName = inputStream.Get(tokenIndex);
-					if (var.NameIdentifier.Equals(TSU.CanonicalIdentifier.Create(origTokenName.Text)))
+					if (originalVariable.NameIdentifier.Equals(TSU.CanonicalIdentifier.Create(origTokenName.Text)))
 					{
 						replacementVarSegment = new TextSegment
 						{
@@ -302,7 +302,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 							// The declaration is rewritten in place only when it stays in the same
 							// namespace and keeps its persistency; otherwise it is cut here and a
 							// new one is inserted in the target scope below.
-							if (visitor.Scope.Peek().FullNameIdentifier.Equals(refactoredNamespaceIdentifier) && (chunk.Persistency == null || var.VarPersistency == chunk.Persistency))
+							if (visitor.Scope.Peek().FullNameIdentifier.Equals(refactoredNamespaceIdentifier) && (chunk.Persistency == null || originalVariable.VarPersistency == chunk.Persistency))
 							{
 								newText = string.Format(newInitVal == null ? "{0}: {1};" : "{0}: {1} := {2};",
 														TSC::Compiler.SimplifyNamePart(refactoredName),
@@ -413,7 +413,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 			var document = m_CurrentScope.Document;
 
-			var var = chunk.Original != null ? (TST::Variable)chunk.Original.Element : null;
+			var originalVariable = chunk.Original != null ? (TST::Variable)chunk.Original.Element : null;
 			TextSegment replacementVarSegment = null;
 			IToken origTokenName = null;
 			var inputStream = ((TSC::Ast.STNode)o).AssociatedInputStream;
@@ -423,7 +423,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 				origTokenName = inputStream.Get(tokenIndex);
 				// Names are compared case-preservingly here, while the rename path compares
 				// canonical identifiers.
-				if (var.NameIdentifier.Equals(TSU.CasePreservingIdentifier.Create(origTokenName.Text)))
+				if (originalVariable.NameIdentifier.Equals(TSU.CasePreservingIdentifier.Create(origTokenName.Text)))
 				{
 					replacementVarSegment = new TextSegment
 					{
@@ -497,17 +497,17 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 		static string GetCodeForScope(TRM.VariableRefactorChunk chunk, TSC::Ast.STNode deepestExistingScopeNode = null, TSC::Ast.STNode suggestedVarSection = null)
 		{
 			var cs = m_CurrentScope;
-			var var = chunk.Original != null ? (TST::Variable)chunk.Original.Element : null;
+			var originalVariable = chunk.Original != null ? (TST::Variable)chunk.Original.Element : null;
 
 			////get new type defintion
-			var newType = (TC.LibraryElementReference)chunk.Type ?? var.Type.GetRef();
+			var newType = (TC.LibraryElementReference)chunk.Type ?? originalVariable.Type.GetRef();
 
-			var initVal = var != null && var.InitialValue != null ? var.InitialValue.ToString() : null;
+			var initVal = originalVariable != null && originalVariable.InitialValue != null ? originalVariable.InitialValue.ToString() : null;
 
 			var newInitVal = chunk.InitVal.HasValue ? chunk.InitVal.Value : initVal;
 
 
-			var pers = var != null ? var.VarPersistency : TST::Variable.Persistency.Auto;
+			var pers = originalVariable != null ? originalVariable.VarPersistency : TST::Variable.Persistency.Auto;
 			var newPers = chunk.Persistency ?? pers;
 
 			var startDepth = deepestExistingScopeNode != null ? ((TST::LibraryElement)(deepestExistingScopeNode.Metadata)).Depth : 0;
@@ -515,9 +515,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			var refactoredNamespaceSegment = new StringBuilder();
 
 			var deltaNamespaceStr = cs.RefactoredNamespaceArray.Skip(startDepth);
-			foreach (var str in deltaNamespaceStr)
+			foreach (var namespaceName in deltaNamespaceStr)
 			{
-				refactoredNamespaceSegment.AppendFormat("NAMESPACE {0} ", str);
+				refactoredNamespaceSegment.AppendFormat("NAMESPACE {0} ", namespaceName);
 
 			}
 			if (deltaNamespaceStr.Count() > 0)
@@ -547,7 +547,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
 			refactoredNamespaceSegment.AppendLine();
 
-			foreach (var str in deltaNamespaceStr)
+			foreach (var namespaceName in deltaNamespaceStr)
 			{
 				refactoredNamespaceSegment.AppendFormat(@"END_NAMESPACE ");
 
