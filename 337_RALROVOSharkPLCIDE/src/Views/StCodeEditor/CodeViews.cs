@@ -748,13 +748,13 @@ namespace RALROVO.SharkPLC.IDE.Views.StCodeEditor
         /// <returns></returns>
         public IEnumerable<NewFolding> CreateNewFoldings(TextDocument document, STNode astRoot)
         {
-            var list = new List<NewFolding>();
+            var foldings = new List<NewFolding>();
 
-            WalkTree(astRoot, document, ref list);
+            WalkTree(astRoot, document, ref foldings);
 
             // Foldings are sorted by start offset because the folding manager expects them in that
             // order.
-            return list.OrderBy(x => x.StartOffset);
+            return foldings.OrderBy(x => x.StartOffset);
         }
 
         /// <summary>
