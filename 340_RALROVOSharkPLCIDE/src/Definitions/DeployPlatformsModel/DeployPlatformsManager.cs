@@ -117,9 +117,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
          {
             // The comparison is by reference and happens before the write, so setting the same
             // registration again raises no notifications.
-            var flag = ! ReferenceEquals( m_ActiveRegistration, value );
+            var changed = ! ReferenceEquals( m_ActiveRegistration, value );
             m_ActiveRegistration = value;
-            if ( flag )
+            if ( changed )
             {
                // All three properties derive from the registration, so any change to it
                // invalidates all three together.
