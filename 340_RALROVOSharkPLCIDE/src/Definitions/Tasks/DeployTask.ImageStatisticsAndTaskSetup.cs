@@ -73,7 +73,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             // kept.
             var comparer = EqualityComparerFactory.Create(
                 ( Tuple<object, CompoundTable> x, Tuple<object, CompoundTable> y ) => x.Item1 == y.Item1,
-                obj => obj.Item1.GetHashCode()
+                project => project.Item1.GetHashCode()
             );
             return projects.Distinct(comparer).ToArray();
         }
@@ -161,13 +161,13 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
 
             var percent = Math.Round( 100 * realValue / maxValue, 1 );
-            var str = SH.Format( formatString, percent, realValue, maxValue );
-            sb.AppendLine( str );
+            var line = SH.Format( formatString, percent, realValue, maxValue );
+            sb.AppendLine( line );
 
             // The line is always added to the report; reaching the scaled limit also raises a
             // warning.
             if( realValue >= maxValue ) {
-                EmitWarning( controller, null, str );
+                EmitWarning( controller, null, line );
             }
         }
 
