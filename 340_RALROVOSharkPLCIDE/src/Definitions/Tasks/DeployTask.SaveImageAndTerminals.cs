@@ -114,10 +114,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
             else if (type is StructSection)
             {
-                var str = type as StructSection;
-                for (int j = 0; j < str.Fields.Count; j++)
+                var structSection = type as StructSection;
+                for (int j = 0; j < structSection.Fields.Count; j++)
                 {
-                    ret += RetainSize(defaultRetain, str.Fields[j].Type);
+                    ret += RetainSize(defaultRetain, structSection.Fields[j].Type);
                 }
             }
             else if (type is FBSection)
