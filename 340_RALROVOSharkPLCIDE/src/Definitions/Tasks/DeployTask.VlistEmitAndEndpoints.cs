@@ -321,11 +321,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
         /// </summary>
         static int FormatName(ICompoundIdentifier ident, ref char[] nameBuff)
         {
-            var array = ident.Compounds;
+            var compounds = ident.Compounds;
             int off = 0;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < compounds.Length; i++)
             {
-                switch (array[i])
+                switch (compounds[i])
                 {
                     case IIdentifier id: EnsureBuffer(ref nameBuff, off, id.Measure(IdentifierRenderType.Value));
                         off += id.WriteTo(IdentifierRenderType.Value, true, nameBuff.AsSpan(off));
