@@ -392,9 +392,9 @@ namespace RALROVO.SCADA.Data.HistoryProperties.BasicPack.TorsaRixV2
 							valueRecordToSave = new List<ValueRecord>(limitSize);
 							// The oldest records are copied under the lock, but the file write
 							// runs outside it so producers are not held up by disk access.
-							var array = m_RecordsToSave.ToArray();
+							var queuedRecords = m_RecordsToSave.ToArray();
 							for (int i = 0; i < limitSize; i++)
-								valueRecordToSave.Add(array[i]);
+								valueRecordToSave.Add(queuedRecords[i]);
 						}
 					}
 					// Records leave the queue only after the file write succeeds. The ones
