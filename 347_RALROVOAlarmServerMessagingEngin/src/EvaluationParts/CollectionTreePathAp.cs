@@ -41,9 +41,9 @@ namespace RALROVO.AlarmServer.Messaging.EngineV2.EvaluationParts
 
 		public string GetPointPath(AlarmPoint point)
 		{
-			string str = null;
-			m_ApToPath.TryGetValue(point, out str);
-			return str;
+			string path = null;
+			m_ApToPath.TryGetValue(point, out path);
+			return path;
 		}
 
 		private string AlarmPointItemPathCreator(AlarmPointTreeItem item)
