@@ -70,15 +70,15 @@ namespace RALROVO.Core.Collections
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Add(TItem item)
         {
-            var array = m_Array;
+            var items = m_Array;
             var count = m_Count;
 
             // The unsigned compare folds the bounds test into one check, so the fast path writes
             // with no resize.
-            if ((uint)count < (uint)array.Length)
+            if ((uint)count < (uint)items.Length)
             {
                 m_Count = count + 1;
-                array[count] = item;
+                items[count] = item;
             }
             else
             {
@@ -278,10 +278,10 @@ namespace RALROVO.Core.Collections
             public bool MoveNext()
             {
                 // Use unsigned comparison since we set index to dlist.count+1 when the list is exhausted.
-                var list = m_Owner;
-                if ((uint)m_Index < (uint)list.m_Count)
+                var owner = m_Owner;
+                if ((uint)m_Index < (uint)owner.m_Count)
                 {
-                    m_Current = list.m_Array[m_Index];
+                    m_Current = owner.m_Array[m_Index];
                     m_Index++;
                     return true;
                 }
