@@ -50,9 +50,9 @@ namespace RALROVO.Core.Collections
         {
             get
             {
-                var list = List;
-                if (list == null || list.IsReadOnly) throw new NotSupportedException("The wrapped sequence is read-only.");
-                return list;
+                var wrappedList = List;
+                if (wrappedList == null || wrappedList.IsReadOnly) throw new NotSupportedException("The wrapped sequence is read-only.");
+                return wrappedList;
             }
         }
 
