@@ -80,10 +80,10 @@ namespace RALROVO.Core.Collections
             // Notifications stay on if some outer scope had already disabled them. In that case
             // this call raises nothing, and the outer Enable reports the whole list.
             bool disabled = this.DisableNotifications();
-            var list = this.Items as List<T>;
-            if (list != null)
+            var itemList = this.Items as List<T>;
+            if (itemList != null)
             {
-                list.InsertRange(index, collection);
+                itemList.InsertRange(index, collection);
             }
             else
             {
@@ -666,7 +666,7 @@ namespace RALROVO.ApplicationModel
                         if (this.m_Task == null)
                         {
                             this.m_Task = new System.Threading.Tasks.TaskCompletionSource<bool>();
-                            this.Disposed += xx => xx.m_Task.TrySetResult(true);
+                            this.Disposed += context => context.m_Task.TrySetResult(true);
                         }
                     }
                 }
@@ -716,18 +716,18 @@ namespace RALROVO.ApplicationModel
 
         //// Не смогли придумать способ обработки исключений с ref-параметрами.
         //// при попытке использовать анонимные функции, компилятор сообщает об ошибке [CS1628: Cannot use 'handler' in an anonymous method, lambda expression, or query expression because it is a ref variable]
-        private void InvokeSafe(ref Action<ActivityContextBase> obj)
+        private void InvokeSafe(ref Action<ActivityContextBase> handler)
         {
-            if (obj == null)
+            if (handler == null)
             {
                 return;
             }
 
             try
             {
-                obj(this);
+                handler(this);
                 // The ref argument is cleared only after a handler runs without throwing.
-                obj = null;
+                handler = null;
             }
             catch (Exception exc)
             {
