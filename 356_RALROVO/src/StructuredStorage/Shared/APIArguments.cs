@@ -139,15 +139,15 @@ namespace RALROVO.StructuredStorage.Shared
             // The filter is optional; null is accepted.
             ctx.ValidateObject("filter", Filter, true);
             if (Sort != null) {
-                var list = Sort.ColumnOrderList;
-                for (int i = 0; i < list.Count; i++) {
+                var columnOrders = Sort.ColumnOrderList;
+                for (int i = 0; i < columnOrders.Count; i++) {
                     {
-                        bool invalid = !SSVerification.CheckColumnName(list[i].Column, out string error);
+                        bool invalid = !SSVerification.CheckColumnName(columnOrders[i].Column, out string error);
                         ctx.ValidateValue($"sort[{i}].column", invalid, error);
                     }
                     // Enum.IsDefined catches integer values that were cast into SSOrder without
                     // matching any member.
-                    ctx.ValidateValue($"sort[{i}].order", !Enum.IsDefined(typeof(SSOrder), list[i].Order), $"Order type '{list[i].Order}' is not defined.");
+                    ctx.ValidateValue($"sort[{i}].order", !Enum.IsDefined(typeof(SSOrder), columnOrders[i].Order), $"Order type '{columnOrders[i].Order}' is not defined.");
                 }
             }
         }
