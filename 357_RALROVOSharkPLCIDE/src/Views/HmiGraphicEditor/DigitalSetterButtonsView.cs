@@ -832,8 +832,8 @@ namespace RALROVO.SharkPLC.IDE.Views.HmiGraphicEditor
             HmiImageResource imageResource = HmiResourcesManager.Current.GetImageResource(mapping.ImageSource);
             if (imageResource != null)
             {
-                var list = m_ImageStates.GetCreate(imageResource, () => new List<HmiData.Image>());
-                list.Add(image);
+                var resourceImages = m_ImageStates.GetCreate(imageResource, () => new List<HmiData.Image>());
+                resourceImages.Add(image);
                 image.Source = imageResource.Source;
             }
 
