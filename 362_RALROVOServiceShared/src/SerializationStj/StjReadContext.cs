@@ -76,12 +76,12 @@ namespace RALROVO.Service.Shared.SerializationStj
 				}
 				else
 				{
-					T obj = new T();
-					obj.Read( ref reader, this );
+					T elem = new T();
+					elem.Read( ref reader, this );
 					// Read leaves the reader on the object's end token; this moves past it to the
 					// next element.
 					reader.Read();
-					list.Add( obj );
+					list.Add( elem );
 				}
 			}
 
@@ -684,12 +684,12 @@ namespace RALROVO.Service.Shared.SerializationStj
 					break;
 
 				case JsonTokenType.String:
-					string str = reader.GetString();
+					string stringValue = reader.GetString();
 					// Strings that the scalar reader accepts as special doubles become a double
 					// instead of staying a string.
-					if( !TryParseSpecialString( str, out value ) )
+					if( !TryParseSpecialString( stringValue, out value ) )
 					{
-						value = str;
+						value = stringValue;
 					}
 					break;
 
