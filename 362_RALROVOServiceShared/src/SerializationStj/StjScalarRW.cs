@@ -101,11 +101,11 @@ namespace RALROVO.Service.Shared.SerializationStj
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static char ReadChar(ref Utf8JsonReader reader, StjReadContext context)
 			{
-			var str = reader.GetString();
+			var text = reader.GetString();
 			// Null and empty are both rejected. A longer string is not rejected, and only its
 			// first character is kept, so "ab" reads as 'a'.
-			if (string.IsNullOrEmpty(str)) context.ThrowException("Cannot be empty.");
-			return str[0];
+			if (string.IsNullOrEmpty(text)) context.ThrowException("Cannot be empty.");
+			return text[0];
 			}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -370,10 +370,10 @@ namespace RALROVO.Service.Shared.SerializationStj
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		static string ConvertEnumOrFlagsToString(Type enumType, object value)
 			{
-			var str = value.ToString();
+			var enumText = value.ToString();
 			// Enum.ToString yields "0" only when no member has the value 0. A type with a named
 			// zero member writes that name and is left unchanged here.
-			if (str == "0")
+			if (enumText == "0")
 				{
 				// Is enum type a flags type?
 				bool enumTypeIsFlags;
@@ -386,9 +386,9 @@ namespace RALROVO.Service.Shared.SerializationStj
 				// Enum is flags type and value is "0" => Replace string value with "".
 				// This fix takes care of problems with Microsoft.Extensions.Configuration when writing enum flags.
 				if (enumTypeIsFlags)
-					str = "";
+					enumText = "";
 				}
-			return str;
+			return enumText;
 			}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
