@@ -124,32 +124,32 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.BACNet.Client
         /// </summary>
         public override string ToString()
         {
-            string str = "";
+            string text = "";
             try
             {
                 foreach (KeyValuePair<string, ObjectsPropertiesDevice> pair in this)
                 {
-                    str += "Device: " + pair.Key + "\r\n";
-                    foreach (KeyValuePair<int, ObjectProperties> obj in pair.Value)
+                    text += "Device: " + pair.Key + "\r\n";
+                    foreach (KeyValuePair<int, ObjectProperties> objectEntry in pair.Value)
                     {
-                        str += "\tObject: " + ((BacnetObject)(obj.Key >> 22)).ToString() + "/" + (obj.Key & 0x3FFFFF) + "\r\n";
-                        if (obj.Value != null)
+                        text += "\tObject: " + ((BacnetObject)(objectEntry.Key >> 22)).ToString() + "/" + (objectEntry.Key & 0x3FFFFF) + "\r\n";
+                        if (objectEntry.Value != null)
                         {
-                            foreach (KeyValuePair<BacnetProperty, ObjectPropertyValue> propVal in obj.Value)
+                            foreach (KeyValuePair<BacnetProperty, ObjectPropertyValue> propVal in objectEntry.Value)
                             {
-                                str += "\t\tProperty: " + propVal.Key.ToString() + ", Value = " + propVal.Value.Type + "/" + (propVal.Value.Value != null ? propVal.Value.Value.ToString() : "null") + "\r\n";
+                                text += "\t\tProperty: " + propVal.Key.ToString() + ", Value = " + propVal.Value.Type + "/" + (propVal.Value.Value != null ? propVal.Value.Value.ToString() : "null") + "\r\n";
                             }
                         }
                         else
-                            str += "\t\tNo properties\r\n";
+                            text += "\t\tNo properties\r\n";
                     }
                 }
             }
             catch (Exception excpt)
             {
-                str += "\n/\\/\\/\\ Exception: " + excpt.Message + "\n";
+                text += "\n/\\/\\/\\ Exception: " + excpt.Message + "\n";
             }
-            return str;
+            return text;
         }
         #endregion --Overrides--
 
