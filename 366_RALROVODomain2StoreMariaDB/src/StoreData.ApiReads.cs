@@ -496,8 +496,8 @@ namespace RALROVO.Domain2.Store.MariaDB
                         {                           
                             // Groups the direct user roles by group id inside each role, creating
                             // the list on first use.
-                            var list = roleUsers[rDbGroupUser.Role].ContainsKey(rDbGroupUser.Group) ? roleUsers[rDbGroupUser.Role][rDbGroupUser.Group] : null;
-                            if (list == null)
+                            var groupMembers = roleUsers[rDbGroupUser.Role].ContainsKey(rDbGroupUser.Group) ? roleUsers[rDbGroupUser.Role][rDbGroupUser.Group] : null;
+                            if (groupMembers == null)
                             {
                                 roleUsers[rDbGroupUser.Role].Add(rDbGroupUser.Group, new List<Tuple<Guid, DomainInfoRoleKeys_Role>>());
                             }
@@ -625,8 +625,8 @@ namespace RALROVO.Domain2.Store.MariaDB
                 List<TableData_TDomainUserRole> dbUsers = await m_Table_TDomainUserRole.GetData_TryGetTransaction(transactionName, null, (x) => x.Group == groupGuid && x.Role == role); //this is external role for the user
                 foreach (var dbGroupUser in dbUsers)
                 {
-                    var list = result.ContainsKey(dbGroupUser.Group) ? result[dbGroupUser.Group] : null;
-                    if (list == null)
+                    var groupMembers = result.ContainsKey(dbGroupUser.Group) ? result[dbGroupUser.Group] : null;
+                    if (groupMembers == null)
                     {
                         result.Add(dbGroupUser.Group, new List<Tuple<Guid, DomainInfoRoleKeys_Role>>());
                     }
