@@ -72,8 +72,8 @@ namespace RALROVO.SharkPLC.IDE.Api
 
                 // The requested log name can come back altered when a sibling log already has it.
                 // Callers should read the name from the returned item.
-                var uniqueName2 = SolutionRules.DetermineNonCollidingNewName(result, historyCollection, historyLogName);
-                result.SetName(uniqueName2);
+                var uniqueLogName = SolutionRules.DetermineNonCollidingNewName(result, historyCollection, historyLogName);
+                result.SetName(uniqueLogName);
                 result.Set(HistoryLogProperties.PlcHistoryProperty, true);
                 result.Set(HistoryLogProperties.GenerateDefaultKeysProperty, generateDefaultKeys);
                 historyCollection.Children.Add(result);
