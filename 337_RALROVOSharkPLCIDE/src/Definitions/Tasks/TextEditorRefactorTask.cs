@@ -929,12 +929,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 							select refactorElement).ToArray();
 
 			var matchingChunks = stChunks.SelectMany(c => GetPerformChanges(c)).ToList();
-			var reflectingChunks2 = stChunks.SelectMany(c => GetReflectChanges(c, managedCodeUnitItems, false)).ToList();
+			var reflectingChunks = stChunks.SelectMany(c => GetReflectChanges(c, managedCodeUnitItems, false)).ToList();
 
 			// Changes are sorted by descending start offset so that applying one never moves the
 			// offsets of those still pending in the same document; grouping per document keeps
 			// that order inside each group.
-			var allChanges = from c in matchingChunks.Concat(reflectingChunks2).OrderByDescending(c => c.Segment.StartOffset)
+			var allChanges = from c in matchingChunks.Concat(reflectingChunks).OrderByDescending(c => c.Segment.StartOffset)
 							 group c by c.Document into g
 							 select g;
 
