@@ -166,16 +166,16 @@ namespace RALROVO.Service.Shared.SerializationStj
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		public static object? ReadEnum(ref Utf8JsonReader reader, StjReadContext context, Type enumType)
 			{
-			object? o = null;
+			object? enumValue = null;
 			string value = reader.GetString();
 			value = FixStringForFlags(enumType, value);
 			// Unlike the generic overload, this parse is case-sensitive, so the two overloads can
 			// disagree on "red" versus "Red".
-			try { o = Enum.Parse(enumType, value); }
+			try { enumValue = Enum.Parse(enumType, value); }
 			catch (ArgumentNullException) { context.ThrowException("Enum value cannot be null."); }
 			catch (ArgumentException) { context.ThrowException("Enum value was not recognized."); }
 			catch (OverflowException) { context.ThrowException("Enum value is outside the range of the numeric type."); }
-			return o;
+			return enumValue;
 			}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
