@@ -716,15 +716,15 @@ namespace RALROVO.Service.Shared.SerializationStj
 		}
 
 		[MethodImpl( MethodImplOptions.AggressiveInlining )]
-		private bool TryParseSpecialString(string value, out object o )
+		private bool TryParseSpecialString(string value, out object parsed )
 		{
-			if( StjScalarRW.TryParseSpecialValue( value, out double d ) )
+			if( StjScalarRW.TryParseSpecialValue( value, out double number ) )
 			{
-				o = d;
+				parsed = number;
 				return true;
 			}
 
-			o = null;
+			parsed = null;
 			return false;
 		}
 
