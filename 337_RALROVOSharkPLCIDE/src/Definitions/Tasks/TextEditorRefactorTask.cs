@@ -730,8 +730,8 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			if (chunk.Original == null)
 				return true;
 
-			var v = chunk.Original.Element as TST::Variable;
-			if (v == null)
+			var originalVariable = chunk.Original.Element as TST::Variable;
+			if (originalVariable == null)
 				return true;
 
 			var np = TSC::Compiler.ParseName(chunk.FullName);
@@ -742,14 +742,14 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 			var curDepth = TC.LibraryElementReference.Create(nsStr, chunk.Original.GetModuleName());
 			var nameStr = np.Last();
 
-			if (v.VarKind == TST::Variable.Kind.EnumerationValue)
+			if (originalVariable.VarKind == TST::Variable.Kind.EnumerationValue)
 			{
 				// Enumeration values may move to any namespace, or to one that does not resolve
 				// yet; other variables must stay in their original parent element.
 				return !curDepth.IsResolved || curDepth.Element is TST::Namespace;
 			}
 
-			return curDepth.Element == v.ParentElement;
+			return curDepth.Element == originalVariable.ParentElement;
 		}
 
 		private static bool Match(TSC::Ast.STNode n, ActionVisitor visitor, TRM.ElementRefactorChunk chunk)
