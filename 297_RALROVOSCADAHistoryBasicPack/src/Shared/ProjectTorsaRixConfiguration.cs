@@ -43,16 +43,16 @@ namespace RALROVO.SCADA.History.BasicPack.Shared
         {
             if (other is ProjectTorsaRixConfiguration)
             {
-                var o = (ProjectTorsaRixConfiguration) other;
+                var otherConfiguration = (ProjectTorsaRixConfiguration) other;
 
                 // Both sides may be null. Profiles are concatenated without removing duplicate
                 // ids, so afterwards Profiles is never null.
-                var ls = new List<TorsaRixProfile>(Profiles ?? new TorsaRixProfile[0]);
-                if (o.Profiles != null)
+                var mergedProfiles = new List<TorsaRixProfile>(Profiles ?? new TorsaRixProfile[0]);
+                if (otherConfiguration.Profiles != null)
                 {
-                    ls.AddRange(o.Profiles);
+                    mergedProfiles.AddRange(otherConfiguration.Profiles);
                 }
-                Profiles = ls.ToArray();
+                Profiles = mergedProfiles.ToArray();
 
                 return true;
             }
