@@ -881,9 +881,9 @@ namespace RALROVO.Db.Server.Engine.Aggregation
             {
                 if ( pts.Count == 2 )
                 {
-                    double t = ( pts[ 1 ].Stamp - pts[ 0 ].Stamp ).TotalSeconds;
-                    double trapez = t * ( pts[ 0 ].Value + pts[ 1 ].Value );
-                    time += t;
+                    double seconds = ( pts[ 1 ].Stamp - pts[ 0 ].Stamp ).TotalSeconds;
+                    double trapez = seconds * ( pts[ 0 ].Value + pts[ 1 ].Value );
+                    time += seconds;
                     sum += trapez;
                     evaluated = true;
                 }
