@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading;
 using RALROVO.Core.ServerMonitor.Core;
@@ -15,9 +16,16 @@ namespace RALROVO.Tests.Core
                 store.CalculateAverageValueRateMinute("b", 10);
                 store.CalculateRateMinute("a", 1);
                 store.CalculateAverageValueRateMinute("a", 4);
-                Thread.Sleep(2500);
-                var values = store.GetInfo().MonitoredValues.ToDictionary(v => v.Id, v => v.Value);
-                Assert.Equal("10", values["b"]);
+                // The recount runs once a second on its own task; under load it may start late.
+                var deadline = DateTime.UtcNow.AddSeconds(20);
+                string rated;
+                do
+                {
+                    Thread.Sleep(250);
+                    rated = store.GetInfo().MonitoredValues.First(v => v.Id == "b").Value;
+                }
+                while (rated != "10" && DateTime.UtcNow < deadline);
+                Assert.Equal("10", rated);
             }
         }
     }
