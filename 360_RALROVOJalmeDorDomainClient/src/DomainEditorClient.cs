@@ -26,7 +26,7 @@ namespace RALROVO.JalmeDor.Domain.Client
             {
                 if (m_ServerIdentity.Uri.StartsWith("http"))
                 {
-                    binding = new BasicHttpBinding();
+                    binding = new BasicHttpBinding(m_ServerIdentity.Uri.StartsWith("https") ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
                 }
 
                 if (m_ServerIdentity.Uri.StartsWith("net.tcp"))

@@ -215,7 +215,7 @@ namespace RALROVO.JalmeDor.Domain.Client
                 }
             }
 
-            var httpBinding = new BasicHttpBinding();
+            var httpBinding = new BasicHttpBinding(uri.StartsWith("https") ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
             return new DomainClient(httpBinding, new EndpointAddress(uri));
         }
 

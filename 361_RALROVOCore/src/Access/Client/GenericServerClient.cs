@@ -43,7 +43,7 @@ namespace RALROVO.Core.Access.Client
                     if (m_ServerIdentity.Uri != null)
                     {
                         if (m_ServerIdentity.Uri.StartsWith("http"))
-                            binding = new BasicHttpBinding();
+                            binding = new BasicHttpBinding(m_ServerIdentity.Uri.StartsWith("https") ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
                         if (m_ServerIdentity.Uri.StartsWith("net.tcp"))
                             binding = new NetTcpBinding();
                     }

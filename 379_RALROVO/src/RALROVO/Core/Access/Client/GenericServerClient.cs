@@ -38,7 +38,7 @@ namespace RALROVO.Core.Access.Client
           Binding binding = null;
           if (m_ServerIdentity.Uri != null)
           {
-            if (m_ServerIdentity.Uri.StartsWith("http")) binding = new BasicHttpBinding();
+            if (m_ServerIdentity.Uri.StartsWith("http")) binding = new BasicHttpBinding(m_ServerIdentity.Uri.StartsWith("https") ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
             if (m_ServerIdentity.Uri.StartsWith("net.tcp")) binding = new NetTcpBinding();
           }
           if (binding is NetTcpBinding) (binding as NetTcpBinding).Security.Mode = SecurityMode.None;
