@@ -45,8 +45,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
 
             if (property != null)
             {
-                // Unboxing requires a parameter holding a double; a null parameter throws here.
-                var value = (double)parameter.Value;
+                // With non-interactive input no parameter is supplied, so the configured value is used.
+                var value = parameter != null ? (double)parameter.Value : m_NonInteractiveValue;
                 property.SetValue(value, Shared.Data.ValuePropertyAttributes.NowAndGood, false);
                 this.LogResultOfActionInDefaultManner(
                     "Setting Double of \"{1}\" by \"{0}\" on target property \"{2}\" to \"{3}\"", 

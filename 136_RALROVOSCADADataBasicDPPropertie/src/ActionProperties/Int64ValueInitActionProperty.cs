@@ -90,10 +90,11 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
             // misconfiguration is logged.
             if (targetProperty != null)
             {
-                // The parameter value is unboxed directly as long. This requires a wrapper whose
+                // Without a parameter (non-interactive input) the configured value is used. A
+                // parameter's value is unboxed directly as long. This requires a wrapper whose
                 // Value is a boxed Int64, such as the Int64 wrapper created above. Any other boxed
                 // type throws InvalidCastException.
-                long newValue = (long)parameter.Value;
+                long newValue = parameter != null ? (long)parameter.Value : m_NonInteractiveValue;
                 // The target is stamped as current with good quality.
                 targetProperty.SetValue(newValue, ValuePropertyAttributes.NowAndGood);
                 // The logged value is the exact Int64 written.

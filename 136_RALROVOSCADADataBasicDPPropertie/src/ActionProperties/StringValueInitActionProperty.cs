@@ -87,9 +87,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
             // A target that does not resolve is only logged as misconfigured.
             if (targetProperty != null)
             {
-                // The parameter value is cast to string. A null parameter throws
-                // NullReferenceException, and a non-string value throws InvalidCastException.
-                string newValue = (string)parameter.Value;
+                // Without a parameter (non-interactive input) the configured value is used. A
+                // parameter's value is cast to string; a non-string value throws InvalidCastException.
+                string newValue = parameter != null ? (string)parameter.Value : m_NonInteractiveValue;
                 // The new string is marked as current and good.
                 targetProperty.SetValue(newValue, ValuePropertyAttributes.NowAndGood);
                 // The exact string written is logged.

@@ -50,9 +50,9 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
 			string principalString = principal != null ? principal.Identity.Name : null;
 			if (targetProp != null)
 			{
-				// The parameter must be non-null and must hold a TimeSpan, otherwise the cast or
-				// the dereference throws.
-				TimeSpan newValue = (TimeSpan)parameter.Value;
+				// Without a parameter (non-interactive input) the configured value is used. A
+				// parameter must hold a TimeSpan, otherwise the cast throws.
+				TimeSpan newValue = parameter != null ? (TimeSpan)parameter.Value : m_NonInteractiveValue;
 				// The value is stamped as current and good, with the final flag passed as false.
 				targetProp.SetValue(newValue, ValuePropertyAttributes.NowAndGood, false);
 				// The arguments are passed in a different order from the placeholders, so {0}
