@@ -399,7 +399,7 @@ namespace WpfSetup.Model
                 (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "historyDatabaseFile" select configFileElement).First().Attribute("value").Value = System.IO.Path.Combine(RootInstallationPath, WarehouseFolderName, "History", "history.db");
                 (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "fileSystemStorageRoot" select configFileElement).Attributes("value").First().Value = System.IO.Path.Combine(RootInstallationPath, WarehouseFolderName);
                 (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "ServerMonitoringUserName" select configFileElement).Attributes("value").First().Value = "Admin";
-                (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "ServerMonitoringPassword" select configFileElement).Attributes("value").First().Value = "rw";
+                (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "ServerMonitoringPassword" select configFileElement).Attributes("value").First().Value = Guid.NewGuid().ToString("N");
                 
                 // The config must be saved before the service is registered, because the host is
                 // pointed at this file through the configFile argument.
@@ -512,7 +512,7 @@ namespace WpfSetup.Model
             (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "historyDatabaseFile" select configFileElement).First().Attribute("value").Value = System.IO.Path.Combine(RootInstallationPath, WarehouseFolderName, "History", "history.db");
             (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "fileSystemStorageRoot" select configFileElement).Attributes("value").First().Value = System.IO.Path.Combine(RootInstallationPath, WarehouseFolderName);
             (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "ServerMonitoringUserName" select configFileElement).Attributes("value").First().Value = "Admin";
-            (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "ServerMonitoringPassword" select configFileElement).Attributes("value").First().Value = "rw";
+            (from configFileElement in configFileElements where configFileElement.Attribute("key").Value == "ServerMonitoringPassword" select configFileElement).Attributes("value").First().Value = Guid.NewGuid().ToString("N");
             
             configFile.Save(System.IO.Path.Combine(InstallationPath, "Server", ConfigFileName));
 

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Xml.Linq;
+using System.Xml.XPath;
 using Microsoft.Win32;
 using WpfSetup.Controller;
 using WpfSetup.Model;
@@ -46,6 +49,7 @@ namespace RALROVO.Tests.Setup
         [Fact] public void WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider() => _Jobs.Run(nameof(InstallerJobs.WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider));
         [Fact] public void Licence_UnsignedFileIsRefused() => _Jobs.Run(nameof(InstallerJobs.Licence_UnsignedFileIsRefused));
         [Fact] public void ServiceExecutable_OutputLongerThanThePipeIsReadWhole() => _Jobs.Run(nameof(InstallerJobs.ServiceExecutable_OutputLongerThanThePipeIsReadWhole));
+        [Fact] public void AlarmServer_EachInstallWritesItsOwnMonitoringPassword() => _Jobs.Run(nameof(InstallerJobs.AlarmServer_EachInstallWritesItsOwnMonitoringPassword));
     }
 
     public class InstallerJobs : MarshalByRefObject, IDisposable
@@ -184,6 +188,35 @@ namespace RALROVO.Tests.Setup
         {
             // seq prints about 580 kB, far more than a pipe holds, and ends at once
             Assert.EndsWith("\n100000\n", ServiceController.RunServiceExecutable(_Dir, "/usr/bin/seq", "100000"));
+        }
+
+        public void AlarmServer_EachInstallWritesItsOwnMonitoringPassword()
+        {
+            var passwords = new List<string>();
+            // The constructor needs the installer's packages beside it, so the model is made bare.
+            var product = (ZalnofenAlarmServer)FormatterServices.GetUninitializedObject(typeof(ZalnofenAlarmServer));
+            try
+            {
+                foreach (string root in new[] { Path.Combine(_Dir, "first"), Path.Combine(_Dir, "second") })
+                {
+                    string server = Path.Combine(root, ZalnofenAlarmServer.InstallationFolderName, "Server");
+                    Directory.CreateDirectory(server);
+                    string config = Path.Combine(server, ZalnofenAlarmServer.ConfigFileName);
+                    File.WriteAllText(config, "<configuration><appSettings><add key=\"historyDatabaseFile\" value=\"\" /><add key=\"fileSystemStorageRoot\" value=\"\" />"
+                        + "<add key=\"ServerMonitoringUserName\" value=\"admin\" /><add key=\"ServerMonitoringPassword\" value=\"rw\" /></appSettings></configuration>");
+                    product.RootInstallationPath = root;
+                    product.LicenceFileService = new MemoryLicenceFileService();
+
+                    product.PostInstall(); // no host executable here: only its registration fails
+
+                    passwords.Add(XDocument.Load(config).XPathSelectElement("configuration/appSettings/add[@key='ServerMonitoringPassword']").Attribute("value").Value);
+                }
+            }
+            finally
+            {
+                RegistryController.DeleteProductFromRegistry(product.Name);
+            }
+            Assert.NotEqual(passwords[0], passwords[1]);
         }
 
         public void WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider()
