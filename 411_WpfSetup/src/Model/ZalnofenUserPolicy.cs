@@ -145,7 +145,7 @@ namespace WpfSetup.Model
         public const string ServiceName = "NetCoreServiceShell_ZalnofenDomainServer2";
         public const string FeaturePartName = "DomainServerTwo";
         private const string ServiceAccountLogin = "ds2service";
-        private const string ServiceAccountPassword = "<service-account-password>";
+        private static readonly string ServiceAccountPassword = Guid.NewGuid().ToString("N");
         public const string InstallationFolderName = "Zalnofen DS2";
         public const string ServiceExecutionName = "RALROVO.NetCoreServiceShell.exe";
         public const string LoggingFolderName = "Zalnofen DS2 Log";

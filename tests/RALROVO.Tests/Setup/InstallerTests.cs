@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -50,6 +51,14 @@ namespace RALROVO.Tests.Setup
         [Fact] public void Licence_UnsignedFileIsRefused() => _Jobs.Run(nameof(InstallerJobs.Licence_UnsignedFileIsRefused));
         [Fact] public void ServiceExecutable_OutputLongerThanThePipeIsReadWhole() => _Jobs.Run(nameof(InstallerJobs.ServiceExecutable_OutputLongerThanThePipeIsReadWhole));
         [Fact] public void AlarmServer_EachInstallWritesItsOwnMonitoringPassword() => _Jobs.Run(nameof(InstallerJobs.AlarmServer_EachInstallWritesItsOwnMonitoringPassword));
+
+        /// <summary>Each domain stands for one run of the installer.</summary>
+        [Fact]
+        public void UserPolicy_EachInstallerRunWritesItsOwnServiceAccountPassword()
+        {
+            using (var other = new InstallerTests())
+                Assert.NotEqual(_Jobs.UserPolicyServiceAccountPassword(), other._Jobs.UserPolicyServiceAccountPassword());
+        }
     }
 
     public class InstallerJobs : MarshalByRefObject, IDisposable
@@ -217,6 +226,22 @@ namespace RALROVO.Tests.Setup
                 RegistryController.DeleteProductFromRegistry(product.Name);
             }
             Assert.NotEqual(passwords[0], passwords[1]);
+        }
+
+        /// <summary>The service account password the user policy's install step writes into the domain server's settings.</summary>
+        public string UserPolicyServiceAccountPassword()
+        {
+            string install = Path.Combine(_Dir, ZalnofenUserPolicy.InstallationFolderName);
+            Directory.CreateDirectory(install);
+            string file = Path.Combine(install, "appsettings.json");
+            File.WriteAllText(file, "{ \"logging\": { \"file\": { \"path\": \"\" } }, \"storeModulesConfig\": { \"connectionStringMariaDb\": \"\" }, \"engineConfig\": { \"saveMonitoringToStatServer\": \"\" },"
+                + " \"authModulesConfig\": { \"authUsrPwdPepper\": \"\", \"authServiceAccountUsername\": \"\", \"authServiceAccountPassword\": \"\" } }");
+            var product = (ZalnofenUserPolicy)FormatterServices.GetUninitializedObject(typeof(ZalnofenUserPolicy));
+            product.RootInstallationPath = _Dir;
+
+            typeof(ZalnofenUserPolicy).GetMethod("ChangeConfigFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(product, null);
+
+            return new JsonController(file).GetPropertyValue("authModulesConfig.authServiceAccountPassword");
         }
 
         public void WebClientConfiguration_CarriesInstallerVersionAndHistoryProvider()
