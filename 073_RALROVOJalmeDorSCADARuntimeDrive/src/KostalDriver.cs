@@ -487,17 +487,17 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Kostal
                   }
 
                   if ((hwa.Offset + parserLength) >= responseLength)
+                  {
                         if (m_ClientChannel.PortMonitorActive)
-                        {
                               m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription
                                     ("Configuration mismatch. Too short response."));
-                              if (this.OnCommunicationError != null)
-                              {
-                                    m_CommunicationErrorKind = CommunicationErrorKind.UnexpectedValueEncodingError;
-                                    this.OnCommunicationError(this, itemToUpdate);
-                                    return false;
-                              }
+                        if (this.OnCommunicationError != null)
+                        {
+                              m_CommunicationErrorKind = CommunicationErrorKind.UnexpectedValueEncodingError;
+                              this.OnCommunicationError(this, itemToUpdate);
+                              return false;
                         }
+                  }
                   return true;
             }
 

@@ -27,6 +27,7 @@ namespace RALROVO.Tests.Drivers
         static readonly Guid DeltaDriver = new Guid("4c210091-777c-49ea-ade9-8dd8eb93c795");
         static readonly Guid CommLynxDriver = new Guid("6c090b18-ebe5-4d34-b17e-8cebc5e82c0a");
         static readonly Guid EesaDriver = new Guid("B7C8D258-36B8-4c4c-805F-53246A961348");
+        static readonly Guid KostalDriver = new Guid("211e34c1-f3e3-45c1-a923-64a460a0a042");
 
         static XmlReader Xml(string xml)
         {
@@ -269,6 +270,40 @@ namespace RALROVO.Tests.Drivers
                 try { driver.UpdateItem(heat); } finally { driver.StopDriver(); }
                 Assert.Null(failed);
                 Assert.Equal(12.5, Input(heat));
+            }
+        }
+
+        /// <summary>
+        /// A Kostal inverter's total-energy answer: 12 bytes whose first byte starts the chain of
+        /// increments that must end on the closing zero at byte 11; the energy 0x012345 is at
+        /// offset 2, low byte first.
+        /// </summary>
+        [Fact]
+        public void KostalDriverReportsAnOffsetPastTheResponseWithThePortMonitorOff()
+        {
+            byte[] reply = { 11, 0, 0x45, 0x23, 0x01, 0, 0, 0, 0, 0, 0, 0 };
+            using (var device = new PtyDevice(r => reply, f => f.Count >= 9))
+            {
+                var driver = device.Driver(KostalDriver);
+                var items = new UpdaterItemsList();
+                var energy = Register(driver, items, "etotal", 7, "<Address>1</Address><TelegramType>TotalEnergy</TelegramType><ValueKind>Energy</ValueKind><Offset>2</Offset>");
+                // Four bytes from offset 9 run past the 12-byte answer.
+                var beyond = Register(driver, items, "beyond", 7, "<Address>1</Address><TelegramType>TotalEnergy</TelegramType><ValueKind>Energy</ValueKind><Offset>9</Offset>");
+                driver.RegisterData(items);
+                UpdaterItem failed = null;
+                driver.OnCommunicationError += (d, i) => failed = i;
+                driver.InitDriver(null);
+                try
+                {
+                    driver.UpdateItem(energy);
+                    Assert.Null(failed);
+                    Assert.Equal(0x012345, Input(energy));
+
+                    driver.UpdateItem(beyond);
+                    Assert.Same(beyond, failed);
+                    Assert.Equal(7.0, Input(beyond));
+                }
+                finally { driver.StopDriver(); }
             }
         }
     }
