@@ -414,10 +414,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Kostal
                   while (pos != responseLength - 1);
 
                   // last byte must be zero
-                  if ((m_ReadBuffer[pos] != 0) && m_ClientChannel.PortMonitorActive)
+                  if (m_ReadBuffer[pos] != 0)
                   {
-                        m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription(
-                        "Bad integrity of response telegram. Last byte of response isn't zero."));
+                        if (m_ClientChannel.PortMonitorActive)
+                              m_ClientChannel.LaunchDataTransmissionEvent(new TransmittedDataDescription(
+                              "Bad integrity of response telegram. Last byte of response isn't zero."));
                         if (this.OnCommunicationError != null)
                         {
                               m_CommunicationErrorKind = CommunicationErrorKind.LinkLayerError;

@@ -306,5 +306,25 @@ namespace RALROVO.Tests.Drivers
                 finally { driver.StopDriver(); }
             }
         }
+
+        [Fact]
+        public void KostalDriverRejectsAnAnswerWhoseLastByteIsNotZeroWithThePortMonitorOff()
+        {
+            // The chain of increments runs 0, 1, 11 and ends on a 5 instead of the closing zero.
+            byte[] reply = { 1, 10, 0x45, 0x23, 0x01, 0, 0, 0, 0, 0, 0, 5 };
+            using (var device = new PtyDevice(r => reply, f => f.Count >= 9))
+            {
+                var driver = device.Driver(KostalDriver);
+                var items = new UpdaterItemsList();
+                var energy = Register(driver, items, "etotal", 7, "<Address>1</Address><TelegramType>TotalEnergy</TelegramType><ValueKind>Energy</ValueKind><Offset>2</Offset>");
+                driver.RegisterData(items);
+                UpdaterItem failed = null;
+                driver.OnCommunicationError += (d, i) => failed = i;
+                driver.InitDriver(null);
+                try { driver.UpdateItem(energy); } finally { driver.StopDriver(); }
+                Assert.Same(energy, failed);
+                Assert.Equal(7.0, Input(energy));
+            }
+        }
     }
 }
