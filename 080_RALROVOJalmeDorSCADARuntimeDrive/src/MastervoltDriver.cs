@@ -157,10 +157,10 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Mastervolt
 
 					// The detection map packs device id and sub id as (id << 4) | sub, so shifting
 					// right by 4 recovers the device id; e.g. 0x0032 gives device 3, sub 2. The
-					// sub id sent on the wire comes from the variable's own address, not from the
+					// sub id sent on the wire is the one detected with the serial number, from the
 					// map.
 					_device_id = (UInt16)(dev_id >> 4);
-					_sub_id = curr_adr.SubId;
+					_sub_id = (Byte)(dev_id & 0x0F);
 				}
 				else
 				{

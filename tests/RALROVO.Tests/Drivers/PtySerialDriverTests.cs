@@ -28,6 +28,7 @@ namespace RALROVO.Tests.Drivers
         static readonly Guid CommLynxDriver = new Guid("6c090b18-ebe5-4d34-b17e-8cebc5e82c0a");
         static readonly Guid EesaDriver = new Guid("B7C8D258-36B8-4c4c-805F-53246A961348");
         static readonly Guid KostalDriver = new Guid("211e34c1-f3e3-45c1-a923-64a460a0a042");
+        static readonly Guid MastervoltDriver = new Guid("686d9f5b-bd3c-4ea1-8e99-de9cd8a335c6");
 
         static XmlReader Xml(string xml)
         {
@@ -324,6 +325,52 @@ namespace RALROVO.Tests.Drivers
                 try { driver.UpdateItem(energy); } finally { driver.StopDriver(); }
                 Assert.Same(energy, failed);
                 Assert.Equal(7.0, Input(energy));
+            }
+        }
+
+        /// <summary>
+        /// A Mastervolt bus with one inverter at device 3 holding two units, sub 1 and sub 2: a
+        /// frame is target, source (each low byte first, the address as device &lt;&lt; 4 | sub),
+        /// command, data, and the sum of the bytes before it. The broadcast query (193) gets the
+        /// inverter's address; the serial number (180) reads "AB12C345" and the sub; the monitor
+        /// data (182) holds 100 for sub 1 and 200 for sub 2 at offset 6.
+        /// </summary>
+        static byte[] MastervoltBus(byte[] r)
+        {
+            int sub = r[0] & 0x0F;
+            List<byte> frame;
+            if (r[4] == 193)
+                frame = new List<byte> { r[2], r[3], 0x31, 0x00, 193, 1, 0, 0 };
+            else if ((r[0] >> 4 | r[1] << 4) != 3 || (sub != 1 && sub != 2))
+                return null;
+            else if (r[4] == 180)
+                frame = new List<byte> { r[2], r[3], r[0], r[1], 180, 0, 0, (byte)'A', (byte)'B', 0x12, (byte)'C', 0x34, (byte)(0x50 | sub) };
+            else
+                frame = new List<byte> { r[2], r[3], r[0], r[1], r[4], 0, (byte)(100 * sub), 0 };
+            frame.Add((byte)frame.Sum(b => b));
+            return frame.ToArray();
+        }
+
+        [Fact]
+        public void MastervoltDriverAsksTheUnitItDetectedWithTheSerialNumber()
+        {
+            using (var device = new PtyDevice(MastervoltBus, f => f.Count >= 9))
+            {
+                var driver = device.Driver(MastervoltDriver);
+                driver.LoadFromXML(Xml("<DriverParams><SerialNumbersAddressing>true</SerialNumbersAddressing></DriverParams>"));
+                var items = new UpdaterItemsList();
+                // The serial number is the one of sub 2; the address keeps the first unit.
+                var power = Register(driver, items, "pac", 0, "<DeviceId>1</DeviceId><SubId>1</SubId><CommandId>CurrentMonitorData</CommandId>"
+                    + "<Offset>6</Offset><ValueKind>UInt16</ValueKind><SerialNumber>AB12C3452</SerialNumber>");
+                driver.RegisterData(items);
+                UpdaterItem failed = null;
+                driver.OnCommunicationError += (d, i) => failed = i;
+                driver.InitDriver(null);
+                try { driver.UpdateItem(power); } finally { driver.StopDriver(); }
+                Assert.Null(failed);
+                Assert.Equal(200.0, Input(power));
+                lock (device.Requests)
+                    Assert.Equal(0x32, device.Requests.Last()[0]);
             }
         }
     }
