@@ -1094,7 +1094,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
       return result;
     }
 
-    public async Task<GlobalResponse<GetHistoryResponseV2>> V2DownloadHistoryAsync(GlobalRequest<GetDomainAuthPolicyRequestV2> request)
+    public async Task<GlobalResponse<GetHistoryResponseV2>> V2DownloadHistoryAsync(GlobalRequest<GetHistoryRequestV2> request)
     {
       GlobalResponse<GetHistoryResponseV2> result = await ExecuteRequestAsync(request, "api/v2/get/history?format=xml", stream =>
       {

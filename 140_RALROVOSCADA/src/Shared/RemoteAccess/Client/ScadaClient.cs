@@ -794,7 +794,7 @@ namespace RALROVO.SCADA.Shared.RemoteAccess.Client
 			}
 		}
 
-		public async Task<GlobalResponse<RALROVO.SCADA.Shared.Data.Rest.GetHistoryResponseV2>> V2DownloadHistoryAsync(GlobalRequest<GetDomainAuthPolicyRequestV2> request)
+		public async Task<GlobalResponse<RALROVO.SCADA.Shared.Data.Rest.GetHistoryResponseV2>> V2DownloadHistoryAsync(GlobalRequest<GetHistoryRequestV2> request)
 		{
 			return await ExecuteRequestAsync(request, "api/v2/get/history?format={format}".Replace("{format}", "xml"), (Stream stream) => new RalrovoXmlSerializer(stream).ReadRoot<GlobalResponse<RALROVO.SCADA.Shared.Data.Rest.GetHistoryResponseV2>>("http://dev.jalmedor.eu/core/globalRequestResponse", GlobalResponse<EmptyData>.DefaultNameForRoot));
 		}
