@@ -134,8 +134,9 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
             m_Buffer[8] = (byte)transmissionCause;
         }
         /// <summary>
-        /// Only the single, double, bitstring and float setpoint commands are built here. Any other
-        /// type leaves the item count at 0 and the offset at 0.
+        /// Builds the command types IsSupportedCommandType lets through: interrogation (the value is
+        /// the group), double, bitstring and float setpoint. Any other type leaves the item count at
+        /// 0 and the offset at 0.
         /// </summary>
         public void BuildCommandAPDU(ASDU_Types asduType, object valueToWrite, ASDU_Transmission_Causes transmissionCause, int informationObjectAddress)
         {
@@ -144,6 +145,16 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
             byte itemCount = 0;
             switch (asduType)
             {
+                case ASDU_Types.C_IC_NA_1:
+                    int groupNumber = 0;
+                    try
+                    {
+                        groupNumber = Convert.ToInt32(valueToWrite);
+                    }
+                    catch { }
+                    newInformationObjectOffset = Build_C_IC_NA_1(informationObjectOffset, informationObjectAddress, groupNumber);
+                    itemCount = 1;
+                    break;
                 case ASDU_Types.C_DC_NA_1:
                     long valueInt64 = 0;
                     try
@@ -269,6 +280,15 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
             // The trailing byte is the qualifier of command, which is always 0.
             m_Buffer[offset + 4] = 0;
             return offset + 5;
+        }
+
+        public int Build_C_IC_NA_1(int offset, int address, int groupNumber)
+        {
+            FillBufferWithParam(address, offset, m_DriverParams.InformationObjectAddressLength);
+            offset += m_DriverParams.InformationObjectAddressLength;
+            // The qualifier of interrogation is 20 plus the group number, as in Build_C_IC_Selection.
+            m_Buffer[offset++] = (byte)((int)ASDU_Transmission_Causes.ACQUISITION_GROUP_0 + groupNumber);
+            return offset;
         }
 
         public int Build_C_DC_NA_1(int offset, int address, long value)

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Xml;
 using RALROVO.JalmeDor.SCADA.Runtime.Channels.ClientUpdateChannels;
@@ -82,6 +84,22 @@ namespace RALROVO.Tests.Drivers
                 Assert.True(cycleUntil(() => switched.GetDouble(ValueSelection.Output, out _, ValueTransformation.None) == 2));
             }
             finally { client.StopDriver(); server.StopDriver(); }
+        }
+
+        // An interrogation item is a command type the client queues (IsSupportedCommandType), so its
+        // write goes out as one C_IC object: address 0 and qualifier 20 + group, here group 0.
+        [Fact]
+        public void AnInterrogationCommandIsBuiltAsAWholeFrame()
+        {
+            var telecontrol = Assembly.LoadFrom(DriverPluginTests.PluginFolder("Drivers") + "RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol.dll");
+            Func<string, Type> type = name => telecontrol.GetType("RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol." + name, true);
+            object builder = Activator.CreateInstance(type("TelegramBuilder"), Activator.CreateInstance(type("TelecontrolSharedDriverParameters")));
+            type("TelegramBuilder").GetMethod("BuildCommandAPDU").Invoke(builder,
+                new[] { Enum.Parse(type("ASDU_Types"), "C_IC_NA_1"), 0, Enum.Parse(type("ASDU_Transmission_Causes"), "ACTIVATION"), 0 });
+            var frame = (byte[])type("TelegramBuilder").GetProperty("Buffer").GetValue(builder);
+            // Start, length 14, control field, type 100, 1 object, cause 6, originator 1, common
+            // address 1, object address 0, qualifier 20.
+            Assert.Equal(new byte[] { 0x68, 14, 0, 0, 0, 0, 100, 1, 6, 1, 1, 0, 0, 0, 0, 20 }, frame.Take(16).ToArray());
         }
     }
 }
