@@ -207,6 +207,11 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
                     byte quality = GetQuality(attributes, destVariable.CommunicationBlock);
                     numofBytesInformationObject = Build_M_SP_NA_1(asduOffset, informationObjectAddress, quality, valueToSend);
                     break;
+                case ASDU_Types.M_SP_TB_1:
+                    valueToSend = destVariable.GetBool(ValueSelection.Runtime, out attributes, ValueTransformation.Transform);
+                    quality = GetQuality(attributes, destVariable.CommunicationBlock);
+                    numofBytesInformationObject = Build_M_SP_TB_1(asduOffset, informationObjectAddress, quality, valueToSend, attributes.Time);
+                    break;
                 case ASDU_Types.M_DP_NA_1:
                     // Only the low byte is kept. The double-point state is expected in bits 0..1
                     // so that it can be ORed with the quality bits.
@@ -307,6 +312,22 @@ namespace RALROVO.JalmeDor.SCADA.Runtime.Drivers.Shared.Telecontrol
             // Bit 0 carries the state, so it is forced to match value whatever the quality byte
             // holds.
             m_Buffer[offset++] = value ? (byte)(quality | 0x01): (byte)(quality & 0xFE);
+            return offset;
+        }
+
+        public int Build_M_SP_TB_1(int offset, int address, byte quality, bool value, DateTime time)
+        {
+            offset = Build_M_SP_NA_1(offset, address, quality, value);
+            // The seven-byte time tag of the value: milliseconds within the minute little-endian,
+            // then minute, hour, day of month, month and the year within the century.
+            int milliseconds = time.Second * 1000 + time.Millisecond;
+            m_Buffer[offset++] = (byte)(milliseconds & 0xFF);
+            m_Buffer[offset++] = (byte)(milliseconds >> 8);
+            m_Buffer[offset++] = (byte)time.Minute;
+            m_Buffer[offset++] = (byte)time.Hour;
+            m_Buffer[offset++] = (byte)time.Day;
+            m_Buffer[offset++] = (byte)time.Month;
+            m_Buffer[offset++] = (byte)(time.Year % 100);
             return offset;
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -144,6 +145,41 @@ namespace RALROVO.Tests.Drivers
                     Assert.Equal(21.5f, BitConverter.ToSingle(values, 15));
                     var termination = ReadApdu(stream);
                     Assert.Equal(new byte[] { 100, 10 }, new[] { termination[6], termination[8] }); // activation terminated
+                }
+            }
+            finally { driver.StopDriver(); }
+        }
+
+        [Fact]
+        public void ServerAnswersAGeneralInterrogationWithATimeTaggedSinglePoint()
+        {
+            var driver = Server(out int port);
+            var variable = new DoubleCommunicationVariable("p", "", ValueAccess.ReadWrite, 0, Guid.NewGuid());
+            driver.LoadCommunicationParametersFromXML(variable, XmlOf("<CommParams><InformationObjectAddress>100</InformationObjectAddress><TelegramType>M_SP_TB_1</TelegramType></CommParams>"));
+            variable.SetDoubleValue(ValueSelection.Output, 1, RuntimeValueAttributes.NowAndGood, ValueTransformation.None);
+            var item = new UpdaterItem(variable);
+            var items = new UpdaterItemsList();
+            items.Add(item);
+            driver.RegisterData(items);
+            try
+            {
+                using (var station = new TcpClient())
+                {
+                    // The update cycle stamps the value it takes over with its own time.
+                    var before = DateTime.UtcNow.AddSeconds(-1);
+                    var stream = Connect(station, port, driver, item);
+                    Assert.Equal(new byte[] { 0x68, 0x04, 0x0B, 0, 0, 0 }, Exchange(stream, 0x07)); // STARTDT act -> con
+
+                    var interrogation = new byte[] { 0x68, 0x0E, 0, 0, 0, 0, 100, 1, 6, 0, 1, 0, 0, 0, 0, 20 };
+                    stream.Write(interrogation, 0, interrogation.Length);
+                    var confirmation = ReadApdu(stream);
+                    Assert.Equal(new byte[] { 100, 7 }, new[] { confirmation[6], confirmation[8] }); // activation confirmed
+                    // M_SP_TB_1 (30), one object: address 100, state on, then the value's time tag
+                    // (milliseconds of the minute, minute, hour, day, month, year of the century).
+                    var values = ReadApdu(stream);
+                    Assert.Equal(new byte[] { 21, 30, 1, 100, 0, 0, 1 }, new[] { values[1], values[6], values[7] }.Concat(values.Skip(12).Take(4)).ToArray());
+                    var stamp = new DateTime(2000 + values[22], values[21], values[20], values[19], values[18], 0, DateTimeKind.Utc).AddMilliseconds(values[16] | values[17] << 8);
+                    Assert.InRange(stamp, before, DateTime.UtcNow);
                 }
             }
             finally { driver.StopDriver(); }
