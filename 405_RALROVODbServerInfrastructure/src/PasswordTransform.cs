@@ -15,8 +15,13 @@ namespace RALROVO.Db.Server.Infrastructure
         /// </summary>
         SHA1 = 1,
 
+        /// <summary>
+        /// Apply PBKDF2 (HMAC-SHA256) with a random salt; the salt heads the stored value.
+        /// </summary>
+        PBKDF2 = 2,
+
         // The names the engine (289) and User read the transforms by.
         Text = ClearText,
-        Standard = SHA1
+        Standard = PBKDF2
     }
 }

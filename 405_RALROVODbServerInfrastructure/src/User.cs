@@ -29,6 +29,40 @@ namespace RALROVO.Db.Server.Infrastructure
             }
         }
 
+        private const int Pbkdf2SaltLength = 16;
+
+        private const int Pbkdf2HashLength = 32;
+
+        private const int Pbkdf2Iterations = 10000;
+
+        /// <summary>
+        /// Returns the salt followed by the PBKDF2 (HMAC-SHA256) hash of the password. The salt is new
+        /// and random when stored is null, else it is the one that heads the stored value.
+        /// </summary>
+        private static byte[] GetPbkdf2(byte[] password, byte[] stored)
+        {
+            byte[] salt = new byte[Pbkdf2SaltLength];
+            if (stored == null)
+            {
+                using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+                {
+                    rng.GetBytes(salt);
+                }
+            }
+            else
+            {
+                Array.Copy(stored, salt, Math.Min(stored.Length, salt.Length));
+            }
+
+            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(password, salt, Pbkdf2Iterations, HashAlgorithmName.SHA256))
+            {
+                byte[] result = new byte[Pbkdf2SaltLength + Pbkdf2HashLength];
+                salt.CopyTo(result, 0);
+                pbkdf2.GetBytes(Pbkdf2HashLength).CopyTo(result, Pbkdf2SaltLength);
+                return result;
+            }
+        }
+
         private PasswordTransform m_PasswordTransform;
 
         public PasswordTransform PasswordTransform
@@ -93,9 +127,11 @@ namespace RALROVO.Db.Server.Infrastructure
         {
             CheckPasswordParameter(password);
 
-            m_PasswordTransform = transformation;
+            // A new password is always stored in the standard (salted PBKDF2) form, whatever
+            // transformation is asked for; ClearText and SHA1 are only checked, for users stored so.
+            m_PasswordTransform = PasswordTransform.Standard;
 
-            byte[] newPasswordValue = CreatePasswordBytes(password);
+            byte[] newPasswordValue = CreatePasswordBytes(password, null);
 
             m_Password = newPasswordValue;
         }
@@ -116,7 +152,7 @@ namespace RALROVO.Db.Server.Infrastructure
             }
         }
 
-        private byte[] CreatePasswordBytes(string password)
+        private byte[] CreatePasswordBytes(string password, byte[] stored)
         {
             byte[] passwordBytes = Encoding.UTF8.GetBytes(password);
 
@@ -124,10 +160,13 @@ namespace RALROVO.Db.Server.Infrastructure
             {
                 case PasswordTransform.Text:
                     break;
-                default:
-                    m_PasswordTransform = PasswordTransform.SHA1;
-
+                case PasswordTransform.SHA1:
                     passwordBytes = GetSha1(passwordBytes);
+                    break;
+                default:
+                    m_PasswordTransform = PasswordTransform.PBKDF2;
+
+                    passwordBytes = GetPbkdf2(passwordBytes, stored);
                     break;
             }
 
@@ -138,7 +177,7 @@ namespace RALROVO.Db.Server.Infrastructure
         {
             CheckPasswordParameter(password);
 
-            byte[] passwordBytes = CreatePasswordBytes(password);
+            byte[] passwordBytes = CreatePasswordBytes(password, m_Password);
 
             if (this.m_Password.Length != passwordBytes.Length)
                 return false;

@@ -17,6 +17,8 @@ using RALROVO.Db.Server.Infrastructure.FileBackend;
 using RALROVO.Db.Server.Shared;
 using Xunit;
 using KeyValuePair = RALROVO.Db.Server.Shared.KeyValuePair;
+using DbUser = RALROVO.Db.Server.Infrastructure.User;
+using PasswordTransform = RALROVO.Db.Server.Infrastructure.PasswordTransform;
 
 namespace RALROVO.Tests.DbServer
 {
@@ -168,6 +170,26 @@ namespace RALROVO.Tests.DbServer
             var data = history.GetData(me, new List<KeyValuePair[]> { Keys("a") }, t0, t0.AddHours(1), 0, 10, out _, 0, 100, out _, out rc);
             Assert.Equal(ReturnCodes.OK, rc);
             Assert.Equal(new double?[] { 1, 3 }, data.Single().Values.Select(v => v.DoubleValue).ToArray());
+        }
+
+        [Fact]
+        public void A_users_password_is_kept_salted_and_an_old_SHA1_one_still_checks()
+        {
+            // Two users given one password keep different values, and neither is its plain SHA-1.
+            var a = new DbUser("a", "secret", PasswordTransform.Standard);
+            var b = new DbUser("b", "secret", PasswordTransform.Standard);
+            byte[] sha1;
+            using (var sha = System.Security.Cryptography.SHA1.Create())
+                sha1 = sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes("secret"));
+            Assert.NotEqual(a.Password, b.Password);
+            Assert.NotEqual(sha1, a.Password);
+            Assert.True(a.CheckPassword("secret"));
+            Assert.False(a.CheckPassword("wrong"));
+
+            // A user the store already holds in the SHA-1 form still signs in.
+            var old = new DbUser { Name = "old", PasswordTransform = PasswordTransform.SHA1, Password = sha1 };
+            Assert.True(old.CheckPassword("secret"));
+            Assert.False(old.CheckPassword("wrong"));
         }
 
         [Fact]
