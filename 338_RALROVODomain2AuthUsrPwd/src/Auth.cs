@@ -26,7 +26,9 @@ namespace RALROVO.Domain2.Auth.UsrPwd
         private volatile bool m_IsInitialized = false;
 
         /// <summary> Store per createNewAuth | updateAuth </summary>
-        private Algorithm m_NewestAlgorithm = Algorithm.SHA256_DS2;
+        private Algorithm m_NewestAlgorithm = Algorithm.PBKDF2_DS2;
+
+        private const int Pbkdf2Iterations = 10000;
 
         private Auth()
         {
@@ -458,6 +460,7 @@ namespace RALROVO.Domain2.Auth.UsrPwd
             SHA256_DS2 = 0, // PEPPER + PASSWORD + SALT              sha256
             SHA256_DS1 = 1, // SALT + PASSWORD                       sha256
             NONE_INRESET = 2, // Pouze pro RESET - ktere si jej sam zadava
+            PBKDF2_DS2 = 3, // PEPPER + PASSWORD, SALT               pbkdf2 hmac-sha256
         }
 
         internal static byte[] GetPasswordHash(string pwd, string salt, string pepper, Algorithm algorithm)
@@ -472,6 +475,10 @@ namespace RALROVO.Domain2.Auth.UsrPwd
                 case Algorithm.SHA256_DS2:
                     saltAndPwd = pepper + pwd + salt;
                     break;
+
+                case Algorithm.PBKDF2_DS2:
+                    using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(Encoding.UTF8.GetBytes(pepper + pwd), Encoding.UTF8.GetBytes(salt), Pbkdf2Iterations, HashAlgorithmName.SHA256))
+                        return pbkdf2.GetBytes(32);
 
                 case Algorithm.NONE_INRESET:
                     throw new DomainException(DomainExceptionType.CHANGE_AFTER_1ST_LOGIN, "User is in RESET phase");

@@ -331,6 +331,26 @@ namespace RALROVO.Tests.Domain2
             });
         }
 
+        [Fact]
+        public void Job9_ANewPasswordIsNotKeptAsOneFastHash()
+        {
+            if (Skipped()) return;
+            mHost.Check(() =>
+            {
+                // The record holds more than the SHA-256 of pepper, password and salt, and the user still signs in with it
+                var t = mHost.Token("admin", "admin", "system");
+                Assert.Equal((uint)DomainExceptionType.OK, Result(NewUser(t, SystemDomain, "ola", "ola-pw1")));
+                var ola = User(t, SystemDomain, "ola");
+                var user = Arg("@u", ola.Guid.Value.ToByteArray());
+                string salt = Query("select CONVERT(AuthData1 USING utf8) from t_user_auth where User = @u and Type = 0", user).Single();
+                string hash = Query("select HEX(AuthData2) from t_user_auth where User = @u and Type = 0", user).Single();
+                string pepper = Regex.Match(File.ReadAllText(Path.Combine(HostDir, "appsettings.json")), "\"AuthUsrPwdPepper\": *\"([^\"]*)\"").Groups[1].Value;
+                using (var sha = System.Security.Cryptography.SHA256.Create())
+                    Assert.NotEqual(BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(pepper + "ola-pw1" + salt))).Replace("-", ""), hash);
+                mHost.Token("ola", "ola-pw1", "system");
+            });
+        }
+
         /// <summary>The bridge 299 (with 365) started with its shipped config pointed at this server's system domain.</summary>
         sealed class BridgeProcess : IDisposable
         {
