@@ -113,7 +113,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel
             if (defaultAdmin == null)
             {
                 defaultAdmin = new UserRightsParameters("Admin", 
-                    "admin", 
+                    UserRightsParameters.NewDefaultPassword(), 
                     "All", 
                     "All", 
                     isAdmin: true, 

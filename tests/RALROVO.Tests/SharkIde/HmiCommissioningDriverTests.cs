@@ -17,8 +17,8 @@ namespace RALROVO.Tests.SharkIde
     /// the controller's SSCP connection and decodes the reply. Run in a domain based in the shell's folder, where the
     /// IDE loads the HMI base from (it refers to WPF, which Mono lacks; the driver needs none of it), against the
     /// loopback SSCP peer. The type ids the HMI data gives variables, the stored number of an unknown inheritance
-    /// state, the program links' hash codes, a user struct type's saved parameters and the equality of array index
-    /// path parts are checked there too.
+    /// state, the program links' hash codes, a user struct type's saved parameters, the equality of array index
+    /// path parts and the passwords of a new configuration's default users are checked there too.
     /// </summary>
     [Collection(OtherFoldersLast.Collection)]
     public class HmiCommissioningDriverTests
@@ -89,6 +89,16 @@ namespace RALROVO.Tests.SharkIde
         {
             Assert.Equal(new[] { true, true }, InShellDomain(job => job.EmptyArrayIndexPartsEqual(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"))));
         }
+
+        [Fact]
+        public void Two_new_configurations_do_not_share_their_default_users_passwords()
+        {
+            var first = InShellDomain(job => job.DefaultUsersPasswords(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll")));
+            var second = InShellDomain(job => job.DefaultUsersPasswords(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll")));
+            Assert.Equal(3, first.Length);
+            Assert.NotEqual(first[0], second[0]);   // Admin
+            Assert.NotEqual(first[1], second[1]);   // Servis
+        }
     }
 
     public class HmiCommissioningJob : MarshalByRefObject
@@ -152,6 +162,24 @@ namespace RALROVO.Tests.SharkIde
             var xml = RalrovoXmlSerializer.ToXml(ns, "parameters", (IRalrovoSerializable)parameters, null);
             var read = typeof(RalrovoXmlSerializer).GetMethod("ReadFromXml").MakeGenericMethod(parametersType).Invoke(null, new object[] { ns, "parameters", xml, null, new object[0] });
             return (int)parametersType.GetProperty("FixedSize").GetValue(read);
+        }
+
+        /// <summary>The passwords of the default users a new controller configuration gets (Admin, Servis, Visitor).</summary>
+        public string[] DefaultUsersPasswords(string hmiBasePath)
+        {
+            var parametersType = Assembly.LoadFrom(hmiBasePath).GetType("RALROVO.SharkPLC.IDE.Definitions.UserRightsParameters");
+            // Parameters take their factory and definition manager from the composition container, as the shell composes
+            // them; the manager is initialised by the modules-changed event the module loader publishes at its end.
+            var appCore = parametersType.BaseType.Assembly;
+            var global = appCore.GetType("RALROVO.ApplicationModel.Infrastructure.GlobalContext");
+            global.GetProperty("UIContext").SetValue(null, new SynchronizationContext());
+            global.GetProperty("Container").SetValue(null, new System.ComponentModel.Composition.Hosting.CompositionContainer(new System.ComponentModel.Composition.Hosting.TypeCatalog(
+                appCore.GetType("RALROVO.ApplicationModel.Infrastructure.Document.Factory"), appCore.GetType("RALROVO.ApplicationModel.Infrastructure.Document.DefinitionManager"))));
+            appCore.GetType("RALROVO.ApplicationModel.Infrastructure.Document.DefinitionManager").GetProperty("Current").GetValue(null);
+            var modulesChanged = appCore.GetType("RALROVO.ApplicationModel.Definitions.Events.ApplicationEvents").GetField("ModulesChangedEvent").GetValue(null);
+            modulesChanged.GetType().GetMethod("Publish").Invoke(modulesChanged, new object[] { false });
+            var users = (System.Collections.IEnumerable)parametersType.GetMethod("GetDefaultData").Invoke(null, null);
+            return users.Cast<object>().Select(u => (string)parametersType.GetProperty("Password").GetValue(u)).ToArray();
         }
 
         /// <summary>An array index part with no indexes compared with itself, and a part just loaded (no index list) with it.</summary>

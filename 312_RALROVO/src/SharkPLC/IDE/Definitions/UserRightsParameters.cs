@@ -3,6 +3,7 @@ using RALROVO.ApplicationModel.Infrastructure.Document;
 using System;
 using RALROVO.Core.Persistence.Serialization;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 using RALROVO.SharkPLC.IDE.Definitions.DeployPlatformsModel;
 using RALROVO.SharkPLC.IDE.Definitions.Hmi.Base;
 using RALROVO.SharkPLC.IDE.Definitions.SolutionModel;
@@ -112,9 +113,26 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
             IsWriteGroupsLocked = isWriteGroupsLocked;
         }
 
+        /// <summary>
+        /// A new random password for a default account: 12 characters of the set the user editor allows
+        /// (letters, digits, '_' and '-').
+        /// </summary>
+        public static String NewDefaultPassword() {
+            const String chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789_-";
+            byte[] random = new byte[12];
+            using( RandomNumberGenerator rng = RandomNumberGenerator.Create() ) {
+                rng.GetBytes( random );
+            }
+            char[] password = new char[random.Length];
+            for( int i = 0; i < random.Length; i++ ) {
+                password[i] = chars[random[i] % chars.Length];
+            }
+            return new String( password );
+        }
+
         public static List<UserRightsParameters> GetDefaultData() {
-            return new List<UserRightsParameters>() { new UserRightsParameters() { Name = "Admin", Password = "admin", ReadGroups = "All", IsReadGroupsLocked = true, ReadWriteGroups = "All", IsWriteGroupsLocked = true, IsAdmin = true },
-                                                              new UserRightsParameters() { Name = "Servis", Password = "servis", ReadGroups = "All", IsReadGroupsLocked = true, ReadWriteGroups = "1" },
+            return new List<UserRightsParameters>() { new UserRightsParameters() { Name = "Admin", Password = NewDefaultPassword(), ReadGroups = "All", IsReadGroupsLocked = true, ReadWriteGroups = "All", IsWriteGroupsLocked = true, IsAdmin = true },
+                                                              new UserRightsParameters() { Name = "Servis", Password = NewDefaultPassword(), ReadGroups = "All", IsReadGroupsLocked = true, ReadWriteGroups = "1" },
                                                               new UserRightsParameters() { Name = "Visitor", ReadWriteGroups = "1", IsDefault = true }
             };
         }
