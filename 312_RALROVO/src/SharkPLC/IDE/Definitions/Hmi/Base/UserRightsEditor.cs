@@ -417,9 +417,9 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
         {
             var userRightsParameters = (UserRightsParameters)o;
             // Only the name and groups are taken from the pasted user. The name is made unique
-            // among current views, the password is reset to "password" and all four flags start
+            // among current views, the password is a new random one and all four flags start
             // false.
-            Children.Add(new UserRightsEditorUserParametersView(new UserRightsParameters(GetUniqueName(userRightsParameters.Name), "password", userRightsParameters.ReadWriteGroups, userRightsParameters.ReadGroups, false, false, false, false)));
+            Children.Add(new UserRightsEditorUserParametersView(new UserRightsParameters(GetUniqueName(userRightsParameters.Name), UserRightsParameters.NewDefaultPassword(), userRightsParameters.ReadWriteGroups, userRightsParameters.ReadGroups, false, false, false, false)));
         }
 
         public bool CanPaste(IRalrovoSerializable o)
@@ -494,7 +494,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
             var defaultGroupId = defaultGroup.ID.ToString();
 
             this.Children.Add(new UserRightsEditorUserParametersView(new UserRightsParameters(this.GetUniqueName("User"),
-                "password", defaultGroupId, defaultGroupId, false, false, false, false)));
+                UserRightsParameters.NewDefaultPassword(), defaultGroupId, defaultGroupId, false, false, false, false)));
         }
         #endregion
 
