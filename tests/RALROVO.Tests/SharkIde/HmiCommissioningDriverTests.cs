@@ -18,7 +18,7 @@ namespace RALROVO.Tests.SharkIde
     /// IDE loads the HMI base from (it refers to WPF, which Mono lacks; the driver needs none of it), against the
     /// loopback SSCP peer. The type ids the HMI data gives variables, the stored number of an unknown inheritance
     /// state, the program links' hash codes, a user struct type's saved parameters, the equality of array index
-    /// path parts and the passwords of a new configuration's default users are checked there too.
+    /// path parts and a new configuration's default users (their passwords, their flags saved and loaded) are checked there too.
     /// </summary>
     [Collection(OtherFoldersLast.Collection)]
     public class HmiCommissioningDriverTests
@@ -99,6 +99,15 @@ namespace RALROVO.Tests.SharkIde
             Assert.NotEqual(first[0], second[0]);   // Admin
             Assert.NotEqual(first[1], second[1]);   // Servis
         }
+
+        [Fact]
+        public void Default_users_keep_their_admin_default_and_lock_flags_when_saved_and_loaded()
+        {
+            var flags = InShellDomain(job => job.DefaultUsersFlagsAfterXml(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll")));
+            Assert.Equal(new[] { true, false, true, true }, flags[0]);     // Admin
+            Assert.Equal(new[] { false, false, true, false }, flags[1]);   // Servis
+            Assert.Equal(new[] { false, true, false, false }, flags[2]);   // Visitor
+        }
     }
 
     public class HmiCommissioningJob : MarshalByRefObject
@@ -164,22 +173,45 @@ namespace RALROVO.Tests.SharkIde
             return (int)parametersType.GetProperty("FixedSize").GetValue(read);
         }
 
-        /// <summary>The passwords of the default users a new controller configuration gets (Admin, Servis, Visitor).</summary>
-        public string[] DefaultUsersPasswords(string hmiBasePath)
+        /// <summary>
+        /// The default users a new controller configuration gets (Admin, Servis, Visitor). Parameters take their factory
+        /// and definition manager from the composition container, as the shell composes them; the manager is initialised
+        /// by the modules-changed event the module loader publishes at its end.
+        /// </summary>
+        static object[] DefaultUsers(string hmiBasePath, out Type parametersType)
         {
-            var parametersType = Assembly.LoadFrom(hmiBasePath).GetType("RALROVO.SharkPLC.IDE.Definitions.UserRightsParameters");
-            // Parameters take their factory and definition manager from the composition container, as the shell composes
-            // them; the manager is initialised by the modules-changed event the module loader publishes at its end.
+            parametersType = Assembly.LoadFrom(hmiBasePath).GetType("RALROVO.SharkPLC.IDE.Definitions.UserRightsParameters");
             var appCore = parametersType.BaseType.Assembly;
             var global = appCore.GetType("RALROVO.ApplicationModel.Infrastructure.GlobalContext");
             global.GetProperty("UIContext").SetValue(null, new SynchronizationContext());
             global.GetProperty("Container").SetValue(null, new System.ComponentModel.Composition.Hosting.CompositionContainer(new System.ComponentModel.Composition.Hosting.TypeCatalog(
                 appCore.GetType("RALROVO.ApplicationModel.Infrastructure.Document.Factory"), appCore.GetType("RALROVO.ApplicationModel.Infrastructure.Document.DefinitionManager"))));
-            appCore.GetType("RALROVO.ApplicationModel.Infrastructure.Document.DefinitionManager").GetProperty("Current").GetValue(null);
+            var manager = appCore.GetType("RALROVO.ApplicationModel.Infrastructure.Document.DefinitionManager").GetProperty("Current").GetValue(null);
             var modulesChanged = appCore.GetType("RALROVO.ApplicationModel.Definitions.Events.ApplicationEvents").GetField("ModulesChangedEvent").GetValue(null);
             modulesChanged.GetType().GetMethod("Publish").Invoke(modulesChanged, new object[] { false });
-            var users = (System.Collections.IEnumerable)parametersType.GetMethod("GetDefaultData").Invoke(null, null);
-            return users.Cast<object>().Select(u => (string)parametersType.GetProperty("Password").GetValue(u)).ToArray();
+            // the manager handles the event on the UI context, which posts it
+            SpinWait.SpinUntil(() => (bool)manager.GetType().GetProperty("Initialized").GetValue(manager), 10000);
+            return ((System.Collections.IEnumerable)parametersType.GetMethod("GetDefaultData").Invoke(null, null)).Cast<object>().ToArray();
+        }
+
+        /// <summary>The passwords of a new configuration's default users.</summary>
+        public string[] DefaultUsersPasswords(string hmiBasePath)
+        {
+            var users = DefaultUsers(hmiBasePath, out Type parametersType);
+            return users.Select(u => (string)parametersType.GetProperty("Password").GetValue(u)).ToArray();
+        }
+
+        /// <summary>Each default user written to XML and read back: its IsAdmin, IsDefault, IsReadGroupsLocked and IsWriteGroupsLocked.</summary>
+        public bool[][] DefaultUsersFlagsAfterXml(string hmiBasePath)
+        {
+            const string ns = "http://dev.jalmedor.eu/shark-ide-2";
+            var users = DefaultUsers(hmiBasePath, out Type parametersType);
+            return users.Select(u =>
+            {
+                var xml = RalrovoXmlSerializer.ToXml(ns, "parameters", (IRalrovoSerializable)u, null);
+                var read = typeof(RalrovoXmlSerializer).GetMethod("ReadFromXml").MakeGenericMethod(parametersType).Invoke(null, new object[] { ns, "parameters", xml, null, new object[0] });
+                return new[] { "IsAdmin", "IsDefault", "IsReadGroupsLocked", "IsWriteGroupsLocked" }.Select(p => (bool)parametersType.GetProperty(p).GetValue(read)).ToArray();
+            }).ToArray();
         }
 
         /// <summary>An array index part with no indexes compared with itself, and a part just loaded (no index list) with it.</summary>

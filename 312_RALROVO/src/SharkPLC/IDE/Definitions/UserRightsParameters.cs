@@ -21,6 +21,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
             Password = reader.ReadValueAsAttribute<string>( "http://schemas.vendor.example/shark-ide-2", "Password", String.Empty );
             ReadGroups = reader.ReadValueAsAttribute<string>( "http://schemas.vendor.example/shark-ide-2", "ReadGroups", String.Empty );
             ReadWriteGroups = reader.ReadValueAsAttribute<string>( "http://schemas.vendor.example/shark-ide-2", "ReadWriteGroups", String.Empty );
+            IsDefault = reader.ReadValueAsAttribute<bool>( "http://schemas.vendor.example/shark-ide-2", "IsDefault", false );
+            IsAdmin = reader.ReadValueAsAttribute<bool>( "http://schemas.vendor.example/shark-ide-2", "IsAdmin", false );
+            IsReadGroupsLocked = reader.ReadValueAsAttribute<bool>( "http://schemas.vendor.example/shark-ide-2", "IsReadGroupsLocked", false );
+            IsWriteGroupsLocked = reader.ReadValueAsAttribute<bool>( "http://schemas.vendor.example/shark-ide-2", "IsWriteGroupsLocked", false );
         }
 
         /// <summary>
@@ -32,6 +36,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions {
             writer.WriteValueAsAttribute<String>( "http://schemas.vendor.example/shark-ide-2", "Password", Password );
             writer.WriteValueAsAttribute<String>( "http://schemas.vendor.example/shark-ide-2", "ReadGroups", ReadGroups );
             writer.WriteValueAsAttribute<String>( "http://schemas.vendor.example/shark-ide-2", "ReadWriteGroups", ReadWriteGroups );
+            writer.WriteValueAsAttribute<bool>( "http://schemas.vendor.example/shark-ide-2", "IsDefault", IsDefault );
+            writer.WriteValueAsAttribute<bool>( "http://schemas.vendor.example/shark-ide-2", "IsAdmin", IsAdmin );
+            writer.WriteValueAsAttribute<bool>( "http://schemas.vendor.example/shark-ide-2", "IsReadGroupsLocked", IsReadGroupsLocked );
+            writer.WriteValueAsAttribute<bool>( "http://schemas.vendor.example/shark-ide-2", "IsWriteGroupsLocked", IsWriteGroupsLocked );
         }
 
         [ItemDefinition, Definition( typeof( UserRightsParameters ) )]
