@@ -337,9 +337,12 @@ namespace RALROVO.SharkPLC.IDE.Definitions.DpTableEditor
 
 					foreach (var template in templates)
 					{
-						// Only terminal templates are imported here. Any other type throws.
+						// The types the can-execute accepts import from the associated terminal. Any other type throws.
 						switch (template.TemplateType)
 						{
+							case HmiTemplateType.ProcessViewTemplate:
+							case HmiTemplateType.Faceplate:
+							case HmiTemplateType.ButtonFaceplate:
 							case HmiTemplateType.Terminal:
 								ImportHmiVariablesFromTerminal(template, overwrite);
 								break;
