@@ -332,8 +332,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 byte[] frameDiscriminator = new byte[8];
                 try
                 {
-                    // The byte order is read through the Modbus data-point property.
-                    frameDiscriminator = RealTimeChannelDeployHelper.TransformByteOrder(ModbusDataPointParameters.ByteOrderProperty.Get(p), byteCount);
+                    frameDiscriminator = RealTimeChannelDeployHelper.TransformByteOrder(EnoceanDataPointParameters.ByteOrderProperty.Get(p), byteCount);
                 }
                 catch (ArgumentException ex)
                 {
