@@ -118,10 +118,12 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
             // The calendar is only replaced when the definition property resolves.
             if (definitionProperty != null)
             {
-                // The parameter value is unboxed as PlanningCalendarEvents. A null parameter
-                // throws NullReferenceException, and a value of any other type throws
+                // The parameter value is unboxed as PlanningCalendarSetActionWrapperValue and its
+                // changes are applied to the calendar's current value. A null parameter throws
+                // NullReferenceException, and a value of any other type throws
                 // InvalidCastException.
-                definitionProperty.SetValue((ValueProperties.PlanningCalendarEvents)parameter.Value
+                definitionProperty.SetValue(definitionProperty.GetTypedValue<ValueProperties.PlanningCalendarEvents>()
+                    .CreateNewValueByApplyingChangesAndGetResult((PlanningCalendarSetActionWrapperValue)parameter.Value, out _)
                     , ValuePropertyAttributes.NowAndGood);
                 // Null is passed as the value, so the log records only that the calendar was set,
                 // not its content.

@@ -8,8 +8,8 @@ using RALROVO.SCADA.Shared.Events;
 namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
 {
   /// <summary>
-  /// Action that replaces a data point's planning calendar property with the calendar events passed
-  /// by the operator.
+  /// Action that applies the calendar changes passed by the operator to a data point's planning
+  /// calendar property.
   /// </summary>
   [SerializationGuid("E6625F08-D4A7-41BC-A861-2388B2837BCF")]
   public class PlanningCalendarSetActionProperty : DPActionProperty
@@ -64,14 +64,16 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
 
       // A missing property only writes the misconfigured log.
       DPValueProperty definitionProperty = m_ParentDataPoint.GetValueProperty (m_DefinitionPropertyName);
-      // parameter must be non-null and hold PlanningCalendarEvents; a null parameter throws
-      // NullReferenceException and another type throws InvalidCastException.
+      // parameter must be non-null and hold the PlanningCalendarSetActionWrapperValue of its
+      // wrapper; a null parameter throws NullReferenceException and another type throws
+      // InvalidCastException.
       if (definitionProperty != null)
       {
         //-----------------------------------------------------
-        // Set the new value
+        // Set the new value: the changes applied to the calendar's current value
         definitionProperty.SetValue (
-          (PlanningCalendarEvents) parameter.Value,
+          definitionProperty.GetTypedValue<PlanningCalendarEvents> ().CreateNewValueByApplyingChangesAndGetResult (
+            (PlanningCalendarSetActionWrapperValue) parameter.Value, out _),
           ValuePropertyAttributes.NowAndGood, false);
 
         // Write the standard action log
