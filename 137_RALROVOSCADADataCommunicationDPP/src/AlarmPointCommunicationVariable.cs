@@ -130,7 +130,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
             {
                 lock (SyncRoot)
                 {
-                    // When the fallback is on and the quality carries the NotACommFault flag, the
+                    // When the fallback is on and the quality carries the CommError flag, the
                     // incoming value is dropped and the fallback is stored, while value_data is
                     // still kept.
                     if (m_UseDefaultValueIfBadComm && (value_data.Quality & ValueQuality.CommError) ==

@@ -120,7 +120,7 @@ namespace RALROVO.SCADA.Data.CommunicationDPProperties
             {
                 lock (SyncRoot)
                 {
-                    // When the fallback is on and the NotACommFault flag is set, the incoming
+                    // When the fallback is on and the CommError flag is set, the incoming
                     // value is replaced by the fallback, while value_data is still stored.
                     if (m_UseDefaultValueIfBadComm && (value_data.Quality & ValueQuality.CommError) ==
                         ValueQuality.CommError)
