@@ -16,7 +16,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
         private static readonly Type[] m_SupportedSetTypes = new Type[] { typeof(DateTime) };
 
         /// <summary>
-        /// Set only by ReadContent; a property that was never read from storage has this null.
+        /// Set only by ReadContent; a property that was never read from storage has the empty
+        /// helper (a struct), which writes no time zone.
         /// </summary>
         private TimeZoneHelper m_TimeZoneHelper;
         
@@ -112,7 +113,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
         protected override void WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess(IWriter writer)
         {
             base.WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess(writer);
-            // Throws NullReferenceException if no time zone helper was read from storage first.
+            // A helper never read from storage is empty and writes no time zone attribute.
             this.m_TimeZoneHelper.WriteTo(writer);
         }
         #endregion

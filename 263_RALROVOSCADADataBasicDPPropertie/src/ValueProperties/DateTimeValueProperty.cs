@@ -63,8 +63,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ValueProperties
         protected override void WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess(IWriter writer)
         {
             base.WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess(writer);
-            // m_TimeZoneHelper is only assigned in ReadContent, so writing before any load
-            // dereferences the null-forgiven field.
+            // m_TimeZoneHelper is only assigned in ReadContent; before any load it is the empty
+            // helper (a struct), which writes no time zone attribute.
             m_TimeZoneHelper.WriteTo(writer);
         }
 
