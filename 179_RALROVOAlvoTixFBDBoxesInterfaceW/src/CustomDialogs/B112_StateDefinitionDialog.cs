@@ -251,9 +251,17 @@ namespace RALROVO.AlvoTix.FBDBoxes.Interface.WinForms.CustomDialogs
 		private void btRefresh_Click(object sender, EventArgs e)
 		{
 			// This writes to the node at once, so the new dimensions remain even if the dialog is
-			// then cancelled.
-			m_Node.DimX = Convert.ToInt32( tbDimX.Text );
-			m_Node.DimY = Convert.ToInt32( tbDimY.Text );
+			// then cancelled. Text that does not parse as an integer keeps the dimension it had.
+			try
+			{
+				m_Node.DimX = Convert.ToInt32( tbDimX.Text );
+				m_Node.DimY = Convert.ToInt32( tbDimY.Text );
+			}
+			catch
+			{
+				tbDimX.Text = m_Node.DimX.ToString();
+				tbDimY.Text = m_Node.DimY.ToString();
+			}
 			CheckAndFixDimensionBoundaries();
 			FillUpStateTable();	
 		}

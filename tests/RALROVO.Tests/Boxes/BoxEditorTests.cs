@@ -84,6 +84,29 @@ namespace RALROVO.Tests.Boxes
         }
 
         [Fact]
+        public void StateMapDialogRefreshKeepsTheDimensionForTextThatIsNoNumber()
+        {
+            var boxes = new BoxPluginsManipulation(FBoxLibrary);
+            FunctionNode map = boxes.CreateNode(new Guid("66D0C7AE-559A-4d50-8954-FB6F502DC094"), "RALROVO.AlvoTix.FBDBoxes.B112_StateMapNode", Guid.NewGuid());
+            object dimX = map.GetType().GetProperty("DimX").GetValue(map);
+            var extended = new CustomEditorExtendedParams { Eval = new Evaluation(), SetValue = (v, val, force) => { } };
+            Exception error = null;
+            string shown = null;
+
+            // The user empties the X dimension and presses Refresh.
+            EditAndOk(Editor(map).CustomDialog(map, extended), form =>
+            {
+                ((TextBox)form.Controls.Find("tbDimX", true).Single()).Text = "";
+                error = Record.Exception(() => ((Button)form.Controls.Find("btRefresh", true).Single()).PerformClick());
+                shown = ((TextBox)form.Controls.Find("tbDimX", true).Single()).Text;
+            });
+
+            Assert.Null(error);
+            Assert.Equal(dimX.ToString(), shown);
+            Assert.Equal(dimX, map.GetType().GetProperty("DimX").GetValue(map));
+        }
+
+        [Fact]
         public void BoolSchedulerDialogSavesTheStateNamesIntoTheBox()
         {
             var boxes = new BoxPluginsManipulation(FBoxLibrary);
