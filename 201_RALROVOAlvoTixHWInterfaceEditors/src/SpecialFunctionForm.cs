@@ -171,12 +171,14 @@ namespace RALROVO.AlvoTix.HW.Interface.Editors.Sbus {
                         // variable at 20 gets count 22 and the update period.
                         for (int i = 0; i < stationList.Value.Count; i++) {
                             SBusHwAddress addr = stationList.Value[i].CommunicationParameters as SBusHwAddress;
-                            // The first variable only opens the first block.
+                            // The first variable opens the first block.
                             if (i == 0) {
                                 //always first one
                                 elemCount++;
                                 curElem = addr.Element;
                                 curAddr = addr.ElementAddress;
+                                addr.ElementCount = GetMaxElementCount(curElem);
+                                stationList.Value[i].UpdatePeriod = TimeSpan.FromMinutes(0);
                             } else {
                                 if (addr.Element == curElem && addr.ElementAddress >= curAddr && addr.ElementAddress < curAddr + GetMaxElementCount(curElem)) {
                                     addr.ElementCount = curAddr + GetMaxElementCount(curElem) - addr.ElementAddress;

@@ -3,10 +3,13 @@ using System.Collections;
 using System.Configuration.Install;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using RALROVO.AlvoTix.Engine.Shared.Configuration;
 using RALROVO.AlvoTix.HW.Interface.Editors;
+using RALROVO.JalmeDor.SCADA.Runtime.Shared.Data;
 using RALROVO.JalmeDor.SCADA.Runtime.Shared.Plugins;
 using Xunit;
 
@@ -91,6 +94,46 @@ namespace RALROVO.Tests.Ide
                 }
                 Assert.Contains("<Address>12</Address>", xml.ToString());
             }
+        }
+
+        [Fact]
+        public void SbusUpdatePeriodModeGivesTheFirstBlockStarterTheWholeBlock()
+        {
+            // 201's special functions form over a station's registers R10 and R20 (each read alone, every 5 s).
+            new RALROVO.JalmeDor.SCADA.Runtime.Shared.Drivers.DriversManager(Path.Combine(Root, "plugins", "Drivers"));
+            Type formType = Assembly.LoadFrom(Path.Combine(HWEditors, "RALROVO.AlvoTix.HW.Interface.Editors.Sbus.dll")).GetType("RALROVO.AlvoTix.HW.Interface.Editors.Sbus.SpecialFunctionForm");
+            Type addressType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("RALROVO.JalmeDor.SCADA.Runtime.Drivers.SBus.SBusHwAddress")).First(t => t != null);
+            var list = new CommDataList(null, null, null);
+            foreach (int register in new[] { 10, 20 })
+            {
+                object address = Activator.CreateInstance(addressType);
+                addressType.GetProperty("StationAddress").SetValue(address, (byte)1);
+                addressType.GetProperty("Element").SetValue(address, 'R');
+                addressType.GetProperty("ElementAddress").SetValue(address, register);
+                addressType.GetProperty("ElementCount").SetValue(address, 1);
+                list.Add(new DoubleCommunicationVariable("R" + register, "", ValueAccess.ReadOnly, 0.0, Guid.NewGuid())
+                    { UpdatePeriod = TimeSpan.FromSeconds(5), CommunicationParameters = (ICommunicationParameters)address }, null);
+            }
+            var form = (Form)Activator.CreateInstance(formType, new AlvoTixChannels.ChannelInfo(null, null, list));
+
+            // The user ticks "set update period" and executes; the block count it reports is dismissed.
+            ((CheckBox)form.Controls.Find("cbSetUpdatePeriod", true).Single()).Checked = true;
+            var dismiss = new Timer { Interval = 100 };
+            dismiss.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().DeclaringType == typeof(MessageBox)).ToList())
+                    box.Close();
+            };
+            dismiss.Start();
+            formType.GetMethod("btExecute_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            dismiss.Stop();
+            form.Dispose();
+
+            // R10 starts the block and reads all 32 registers without pause; R20 inside it gets the chosen period.
+            var starter = list.Cast<CommunicationVariable>().First();
+            Assert.Equal(32, addressType.GetProperty("ElementCount").GetValue(starter.CommunicationParameters));
+            Assert.Equal(TimeSpan.Zero, starter.UpdatePeriod);
+            Assert.Equal(22, addressType.GetProperty("ElementCount").GetValue(list.Cast<CommunicationVariable>().Last().CommunicationParameters));
         }
 
         static Control FindText(Control parent, string text)
