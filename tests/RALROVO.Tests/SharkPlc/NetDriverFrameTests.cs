@@ -38,5 +38,12 @@ namespace RALROVO.Tests.SharkPlc
             Assert.Equal(1, frame[22]);
             Assert.Equal(0x80, frame[4]);
         }
+
+        // The enable/disable temperature point has the 32-bit type the driver reads it as.
+        [Fact]
+        public void Enable_disable_temperature_point_is_udint()
+        {
+            Assert.Equal(StTargetType.Udint, ItcHelpers.GetStType(ItcStatusKind.EnableDisableTemperature));
+        }
     }
 }

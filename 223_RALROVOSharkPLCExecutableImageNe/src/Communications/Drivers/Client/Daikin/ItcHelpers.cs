@@ -32,6 +32,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
         case ItcStatusKind.Status:
           return StTargetType.Sint;
         case ItcStatusKind.MalfunctionCode:
+        case ItcStatusKind.EnableDisableTemperature:
           return StTargetType.Udint;
         case ItcStatusKind.OnOffControl:
         case ItcStatusKind.OperationMode:
@@ -46,8 +47,6 @@ namespace RALROVO.SharkPLC.ExecutableImage.Net.DaikinITc.Communications.Drivers.
           return StTargetType.Bool;
         case ItcStatusKind.FilterSign:
           return StTargetType.Uint;
-        // EnableDisableTemperature has no case here, so asking for its type throws, even though
-        // IsWriteable accepts it.
         default:
           throw new ArgumentOutOfRangeException($"Unknown {nameof(ItcStatusKind)}: {variableKind}");
         }
