@@ -331,6 +331,19 @@ namespace RALROVO.Tests.Ide
         }
 
         [Fact]
+        public void AWireToAPointWalledInByBoxesGetsNoRoute()
+        {
+            // the schema's router as PLCSchemaDocument makes it, four boxes closing a ring around (100, 100)
+            var routing = new RALROVO.AlvoTix.IDE.Gadgets.LineRouting.PLCLineRoutingAlgorithm3(new System.Drawing.RectangleF(0, 0, 200, 200), 10,
+                new RALROVO.AlvoTix.IDE.Gadgets.LineRouting.PLCLineRoutingAlgorithm3.CCManhattanHeuristic());
+            routing.CurrentSchemaLayout.AddToCurrentLayout(new[] { new System.Drawing.RectangleF(60, 60, 80, 10), new System.Drawing.RectangleF(60, 130, 80, 10),
+                new System.Drawing.RectangleF(60, 60, 10, 80), new System.Drawing.RectangleF(130, 60, 10, 80) });
+            routing.CurrentSchemaLayout = routing.CurrentSchemaLayout;
+            Assert.NotNull(routing.ComputeRouteInCurrentLayout(OrthoDirection.NO_DIR_SPEC, OrthoDirection.NO_DIR_SPEC, new System.Drawing.PointF(20, 20), new System.Drawing.PointF(180, 20)));
+            Assert.Null(routing.ComputeRouteInCurrentLayout(OrthoDirection.NO_DIR_SPEC, OrthoDirection.NO_DIR_SPEC, new System.Drawing.PointF(20, 20), new System.Drawing.PointF(100, 100)));
+        }
+
+        [Fact]
         public void TheHWEditorAddsAChannelWithADeviceAndRemovesThem()
         {
             // the IDE's plug-ins as MainForm.CreateAutomationImplementation loads them (the drivers before the device tools)

@@ -84,7 +84,8 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
             closed.Clear();
 
             IList valid = null;
-            // With an invalid start or goal the result is null, not an empty list.
+            // With an invalid start or goal, or no path between them, the result is null, not an
+            // empty list.
             if(start.IsValidState && goal.IsValidState)
             {
                 //estimated steps (stating from start, without start)
@@ -184,17 +185,20 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
                 // Keeps the closed states of the last run for inspection.
                 traversedStates.Clear();
                 traversedStates.AddRange(closed.Values);
-                valid = new ArrayList();
-                // If open empties without reaching the goal, the path is still built back from the
-                // last expanded node, so it may not end at the goal.
-                while (best.HasPredecessor)
+                // If open empties without reaching the goal, there is no path and the result stays
+                // null.
+                if (best.Equals(goal))
                 {
+                    valid = new ArrayList();
+                    while (best.HasPredecessor)
+                    {
+                        valid.Insert(0, best);
+
+                        best = best.Predecessor;
+                    }
+
                     valid.Insert(0, best);
-
-                    best = best.Predecessor;
                 }
-
-                valid.Insert(0, best);
                 runCounter++;
                 this.overallSteps = estimatedSteps;
                 stepsAccumulator += estimatedSteps;
