@@ -106,9 +106,9 @@ namespace RALROVO.AlvoTix.IDE.NodeEditor
 		{
 			get
 			{
-                // Unlike the setter, the getter does not check the cast result, so reading it on a
-                // terminal that is not an output terminal fails.
-                return (Terminal.SafeTypeCastToOutputTerminal(m_terminal).OutputMode).GetInt64Value();
+                OutputTerminal terminal = Terminal.SafeTypeCastToOutputTerminal(m_terminal);
+                // A terminal that is not an output terminal reads as 0 (Automatic).
+                return terminal == null ? 0 : terminal.OutputMode.GetInt64Value();
 			}
 			set
 			{
