@@ -721,7 +721,7 @@ namespace RALROVO.AlvoTix.IDE.DialogsForms
 								Directory.CreateDirectory(m_local_path + dir_name);
 								FillFromLocalPath(m_local_path, localPanel.SelectedItemIndex);
 							}
-							catch (IOException ex)
+							catch (Exception ex)
 							{
 								MessageBox.Show("Cannot create directory: "+ex.Message);
 							}
