@@ -449,17 +449,16 @@ namespace RALROVO.StructuredStorage.Engine.Sqlite
             uint lastInsertedRowId = 0;
             using (SQLiteCommand cmd = this.CreateCommandInTransactionText(sb.ToString()))
             {
+                if (this.m_DMLSyncNeeded)
+                {
+                    this.m_CmdLocks.WaitAndBeginDML(
+                        input.DatabaseName,
+                        input.DatabaseToken,
+                        this.m_CancellationToken,
+                        this.m_LogScope);
+                }
                 try
                 {
-                    if (this.m_DMLSyncNeeded)
-                    {
-                        this.m_CmdLocks.WaitAndBeginDML(
-                            input.DatabaseName,
-                            input.DatabaseToken,
-                            this.m_CancellationToken,
-                            this.m_LogScope);
-                    }
-
                     this.m_KeyLocks.Lock(
                         true,
                         lockIdToUnlock,
