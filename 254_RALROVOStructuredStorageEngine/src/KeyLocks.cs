@@ -63,8 +63,8 @@ namespace RALROVO.StructuredStorage.Engine
                 // If the sum lands exactly on zero, a fresh random step replaces it, because zero
                 // is what ConvertId returns for an unparsable string.
                 m_LastId = m_LastId != 0 ? m_LastId : m_Rnd_ReqLock.Next(1000000, 10000000);
+                return m_LastId;
             }
-            return m_LastId;
         }
 
         private String ConvertId(long id)

@@ -183,5 +183,14 @@ namespace RALROVO.Tests.DbServer
             using (var facade = Facade(bookmarks))
                 Assert.Equal(new[] { "bob:1:2026-01-05" }, await ReadAsync(facade, null));
         }
+
+        [Fact]
+        public void Lock_ids_handed_out_on_several_threads_at_once_are_all_different()
+        {
+            var locks = new RALROVO.StructuredStorage.Engine.KeyLocks(null, null);
+            var ids = new System.Collections.Concurrent.ConcurrentBag<string>();
+            Parallel.For(0, 200000, i => ids.Add(locks.GenerateNextIdStr()));
+            Assert.Equal(ids.Count, ids.Distinct().Count());
+        }
     }
 }
