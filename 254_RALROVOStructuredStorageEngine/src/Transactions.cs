@@ -56,8 +56,8 @@ namespace RALROVO.StructuredStorage.Engine
 			{
 				m_LastId += m_Rnd_ReqLock.Next(1000000, 10000000);
 				m_LastId = m_LastId != 0 ? m_LastId : m_Rnd_ReqLock.Next(1000000, 10000000);
+				return m_LastId;
 			}
-			return m_LastId;
 		}
 
 		private String ConvertId(long id)

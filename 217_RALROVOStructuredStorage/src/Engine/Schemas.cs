@@ -268,10 +268,8 @@ namespace RALROVO.StructuredStorage.Engine
 				// Zero is reserved to mean "unparsable id" in ConvertId(string), so a sum of zero
 				// is replaced by a fresh random value.
 				m_LastId = m_LastId != 0 ? m_LastId : m_Rnd_ReqLock.Next(1000000, 10000000);
+				return m_LastId;
 			}
-			// m_LastId is read after the lock is released, so a concurrent call may change it
-			// before it is returned.
-			return m_LastId;
 		}
 
 		private string ConvertId(long id)

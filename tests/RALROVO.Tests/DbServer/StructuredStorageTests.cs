@@ -192,5 +192,14 @@ namespace RALROVO.Tests.DbServer
             Parallel.For(0, 200000, i => ids.Add(locks.GenerateNextIdStr()));
             Assert.Equal(ids.Count, ids.Distinct().Count());
         }
+
+        [Fact]
+        public void Transaction_ids_handed_out_on_several_threads_at_once_are_all_different()
+        {
+            var transactions = new RALROVO.StructuredStorage.Engine.Transactions<System.Data.IDbTransaction>(null, null);
+            var ids = new System.Collections.Concurrent.ConcurrentBag<string>();
+            Parallel.For(0, 200000, i => ids.Add(transactions.GenerateNextIdStr()));
+            Assert.Equal(ids.Count, ids.Distinct().Count());
+        }
     }
 }
