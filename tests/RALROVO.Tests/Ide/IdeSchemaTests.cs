@@ -344,6 +344,22 @@ namespace RALROVO.Tests.Ide
         }
 
         [Fact]
+        public void AWireAcrossTheSchemaIsRoutedAroundABoxInItsWay()
+        {
+            var routing = new RALROVO.AlvoTix.IDE.Gadgets.LineRouting.PLCLineRoutingAlgorithm3(new System.Drawing.RectangleF(0, 0, 200, 200), 10,
+                new RALROVO.AlvoTix.IDE.Gadgets.LineRouting.PLCLineRoutingAlgorithm3.CCManhattanHeuristic());
+            var box = new System.Drawing.RectangleF(90, 40, 20, 120);
+            routing.CurrentSchemaLayout.AddToCurrentLayout(new[] { box });
+            routing.CurrentSchemaLayout = routing.CurrentSchemaLayout;
+            System.Drawing.PointF[] route = routing.ComputeRouteInCurrentLayout(OrthoDirection.NO_DIR_SPEC, OrthoDirection.NO_DIR_SPEC, new System.Drawing.PointF(20, 100), new System.Drawing.PointF(180, 100));
+            Assert.NotNull(route);
+            // no segment of the route runs through the box
+            for (int i = 0; i + 1 < route.Length; i++)
+                Assert.False(System.Drawing.RectangleF.FromLTRB(Math.Min(route[i].X, route[i + 1].X), Math.Min(route[i].Y, route[i + 1].Y),
+                    Math.Max(route[i].X, route[i + 1].X) + 0.01f, Math.Max(route[i].Y, route[i + 1].Y) + 0.01f).IntersectsWith(box), string.Join(" ", route));
+        }
+
+        [Fact]
         public void TheHWEditorAddsAChannelWithADeviceAndRemovesThem()
         {
             // the IDE's plug-ins as MainForm.CreateAutomationImplementation loads them (the drivers before the device tools)

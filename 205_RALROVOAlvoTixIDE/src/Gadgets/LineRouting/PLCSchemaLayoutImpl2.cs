@@ -267,7 +267,7 @@ namespace RALROVO.AlvoTix.IDE.Gadgets.LineRouting
 				for (int c = 0; c + 1 < cuts.Count; c++)
 				{
 					float mid = (cuts.Keys[c] + cuts.Keys[c + 1]) / 2, midAcross = (band.min + band.max) / 2;
-					GridSpaceState st = IsInFilledSpace(vert ? new PointF(midAcross, mid) : new PointF(mid, midAcross), o) ? GridSpaceState.FILLED : GridSpaceState.FREE;
+					GridSpaceState st = IsInFilledSpace(vert ? new PointF(midAcross, mid) : new PointF(mid, midAcross), o) ? GridSpaceState.FILLED : GridSpaceState.EMPTY;
 					if (row.Count > 0 && st == last)
 					{
 						Interval2D prev = (Interval2D)row[row.Count - 1];
