@@ -102,7 +102,7 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
         protected override void WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess(IWriter writer)
         {
             base.WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess(writer);
-            // Throws if no time zone helper was set or read, so it must be assigned before saving.
+            // An unset helper is the empty struct, which writes no time zone attribute.
             m_TimeZoneHelper.WriteTo(writer);
         }
     }

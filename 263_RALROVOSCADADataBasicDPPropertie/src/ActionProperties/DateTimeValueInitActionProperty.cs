@@ -120,8 +120,8 @@ namespace RALROVO.SCADA.Data.BasicDPProperties.ActionProperties
     {
       base.WriteContent_AlreadyLockedBySyncLockForDPPropertyAccess (writer);
 
-      // m_TimeZoneHelper has no default, so it must be set before saving or this line throws
-      // NullReferenceException.
+      // m_TimeZoneHelper is a struct: unless set or read, it is the empty helper, which writes no
+      // time zone attribute.
       m_TimeZoneHelper.WriteTo (writer);
     }
 
