@@ -113,8 +113,6 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
 
         public override void Read(BinaryReader br, ImagePartSimpleInfo partInfo)
         {
-            // Read does not consume the driver-extension byte or block written at the end of
-            // Write.
             base.Read(br, partInfo);
 
             m_AdrressLength = GenericBitConverter.ReadUInt8(Image.Endianness, br);
@@ -143,6 +141,12 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
                 byte[] registerValue = GenericBitConverter.ReadBytes(br, (int)registerValueLength);
 
                 m_RegistersContent.Add(new KeyValuePair<ushort, byte[]>(registerAddress, registerValue));
+            }
+            // no extension is the single None byte; an extension starts with its own type byte
+            if (GenericBitConverter.ReadUInt8(Image.Endianness, br) != (byte)DeviceExtensionType.None)
+            {
+                br.BaseStream.Seek(-1, SeekOrigin.Current);
+                m_DriverExtension = IImageDeviceExtension.Read(Image.Endianness, br);
             }
         }
     }

@@ -91,8 +91,6 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
             // Cleared first so reading the same section twice does not hit duplicate keys in Add.
             m_DeviceConfiguration.Clear();
 
-            // Read takes no extension bytes between the flag byte and the register count, so an
-            // image written with an extension or its zero byte does not line up with this read.
             ushort bufferCount = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
             for (ushort i = 0; i < bufferCount; i++)
             {
@@ -106,6 +104,13 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Platfor
 
                 byte value = GenericBitConverter.ReadUInt8(this.Image.Endianness, br);
                 m_DeviceConfiguration[address].NonRegisteredDevice = (value & 0x01) != 0;
+
+                // no extension is the single None byte; an extension starts with its own type byte
+                if (GenericBitConverter.ReadUInt8(this.Image.Endianness, br) != (byte)DeviceExtensionType.None)
+                {
+                    br.BaseStream.Seek(-1, SeekOrigin.Current);
+                    m_DeviceConfiguration[address].DriverExtension = IImageDeviceExtension.Read(this.Image.Endianness, br);
+                }
 
                 ushort regCount = GenericBitConverter.ReadUInt16(this.Image.Endianness, br);
                 for (ushort j = 0; j < regCount; j++)
