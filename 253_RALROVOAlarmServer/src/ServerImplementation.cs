@@ -839,6 +839,7 @@ namespace RALROVO.AlarmServer
 			try
 			{
 				ConnectedPrincipal principal = this.PrepareConnectedPrincipal(credentials);
+				Task<GetHistoryResult> history;
 
 				this.m_ConfigurationLock.EnterReadLock();
 				try
@@ -866,16 +867,19 @@ namespace RALROVO.AlarmServer
 					if (idsWithoutPermission != null)
 						ids = ids.Except(idsWithoutPermission).ToArray();
 
-					// fetch history for rights filtered ids
-					GetHistoryResult ghr = await m_History.GetAsync(ids, from, to, offset, count);
-
-					return new GetHistoryOfAlarmPointsResult()
-					{
-						NextOffset = ghr.NextOffset,
-						History = ghr.History
-					};
+					// fetch history for rights filtered ids; awaited once the read lock is released,
+					// as the lock belongs to this thread and the query may complete on another
+					history = m_History.GetAsync(ids, from, to, offset, count);
 				}
 				finally { m_ConfigurationLock.ExitReadLock(); };
+
+				GetHistoryResult ghr = await history;
+
+				return new GetHistoryOfAlarmPointsResult()
+				{
+					NextOffset = ghr.NextOffset,
+					History = ghr.History
+				};
 			}
 			finally { m_RequestCounter.LeavingRequest(); };
 		}

@@ -10,6 +10,7 @@ using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Threading;
+using System.Threading.Tasks;
 using alarmserver::RALROVO.AlarmServer;
 using alarmserver::RALROVO.AlarmServer.History;
 using alarmserver::RALROVO.AlarmServer.RemoteAccess;
@@ -213,6 +214,47 @@ namespace RALROVO.Tests.AlarmServer
             }
             finally
             {
+                try { Directory.Delete(dir, true); } catch { }
+            }
+        }
+
+        // A history whose query completes later, on another thread.
+        class LaterHistory : IHistoryAccess
+        {
+            public Exception Insert(AlarmRecord record) => null;
+            public Exception Insert(IEnumerable<AlarmRecord> records) => null;
+            public IList<AlarmRecord> Get(string id, DateTime from, DateTime to) => throw new NotSupportedException();
+            public IList<AlarmRecord> Get(DateTime from, DateTime to) => throw new NotSupportedException();
+            public IList<AlarmRecord> Get(string[] ids, DateTime from, DateTime to, int offset, int count, out int nextOffset) => throw new NotSupportedException();
+            public void GetLastValues(AlarmPointCollection alarmPoints) { }
+            public bool Initialized => true;
+
+            public async Task<GetHistoryResult> GetAsync(string[] ids, DateTime from, DateTime to, int offset, int count)
+            {
+                await Task.Delay(50);
+                return new GetHistoryResult { NextOffset = -1, History = new List<AlarmRecord>() };
+            }
+        }
+
+        // A history query of alarm points that completes on another thread is returned.
+        [Fact]
+        public void HistoryOfAlarmPoints_CompletingOnAnotherThread_IsReturned()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alarmserver_" + Guid.NewGuid().ToString("N"));
+            string alarmId = Guid.NewGuid().ToString();
+            var domain = StartDomain(out string domainUri);
+            try
+            {
+                StoreConfiguration(dir, domainUri, alarmId);
+                var server = CreateServer(dir);
+                Set(server, "m_History", new LaterHistory());
+                var credentials = new ServerCredentials("admin", new PasswordEntry(PasswordEncoding.ClearText, "pw"));
+                var result = server.GetHistoryOfAlarmPoints(credentials, new[] { alarmId }, DateTime.UtcNow.AddHours(-1), DateTime.UtcNow, 0, 10).Result;
+                Assert.Equal(-1, result.NextOffset);
+            }
+            finally
+            {
+                domain.Close();
                 try { Directory.Delete(dir, true); } catch { }
             }
         }
