@@ -143,11 +143,19 @@ namespace RALROVO.Domain2.Store
         /// </summary>
         public async Task AddUserToDomainAsync(UserInfoBase userInfoBase, DomainInfoRole domainInfoRole, string transactionName, AuditMessageCtx auditMessageCtx)
         {
+            bool isTransactionSet = StoreProvider.GetProvider().GetStore().IsTransactionSet(transactionName);
+
             using (StoreStatisticsOperator sso = new StoreStatisticsOperator(transactionName, "AddUserToDomain", auditMessageCtx))
             {
                 TimePerformanceVer2.GetInstance.Start(auditMessageCtx?.DebugDiagnostic?.DebugDiagnosticId, "Store.AddUserToDomain", null, false);
                 try
                 {
+                    if (!isTransactionSet)
+                    {
+                        transactionName = "AddUserToDomainAsync_" + Guid.NewGuid().ToString();
+                        StartTransaction(transactionName, false);
+                    }
+
                     // Every Guid and Role used below must have a value, because they are read with
                     // .Value without further checks.
                     if (domainInfoRole.DomainInfo == null || !domainInfoRole.DomainInfo.Guid.HasValue || !domainInfoRole.Role.HasValue || !userInfoBase.Guid.HasValue || userInfoBase.DomainInfoRole == null || !userInfoBase.DomainInfoRole.Role.HasValue) throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, "domainInfoRole and userInfoBase can't be null on UPDATE");
@@ -173,7 +181,8 @@ namespace RALROVO.Domain2.Store
 
                     // The limits are checked again after the provider insert, so the count now
                     // includes the new member. The admin limit can only be checked at this point,
-                    // because the new role is only counted once it is stored.
+                    // because the new role is only counted once it is stored; a failure rolls the
+                    // insert back with a transaction opened here.
                     await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.Users, transactionName, auditMessageCtx);
                     await StoreRules.CheckDomainLimits(domainInfoRole.DomainInfo.Guid.Value, DomainLimitation.DomainLimitationsKeys_Key.LIMITATION_INFO_MAX_ADMINS_IN_DOMAIN, transactionName, auditMessageCtx);
 
@@ -200,13 +209,26 @@ namespace RALROVO.Domain2.Store
                     ChangeController.Instance.UserChanged(userInfoBase, ChangeController.ChangeRegisterType.All);
 
                     ChangeController.Instance.DomainChanged(domainInfoRole.DomainInfo.Guid.Value, ChangeController.ChangeRegisterType.All);
+
+                    if (!isTransactionSet)
+                    {
+                        CommitTransaction(transactionName);
+                    }
                 }
                 catch (DomainException)
                 {
+                    if (!isTransactionSet)
+                    {
+                        RollbackTransaction(transactionName);
+                    }
                     throw;
                 }
                 catch (System.Exception ex)
                 {
+                    if (!isTransactionSet)
+                    {
+                        RollbackTransaction(transactionName);
+                    }
                     throw new DomainException(DomainExceptionType.UNKNOWN_ERROR, ex);
                 }
                 finally
