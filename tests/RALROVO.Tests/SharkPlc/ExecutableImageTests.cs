@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using RALROVO.SharkPLC.ExecutableImage;
+using RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleParser;
 using RALROVO.SharkPLC.ExecutableImage.Net.SollaRix.Communications.Drivers.Client.SollaRix;
 using RALROVO.SharkPLC.ImageParser.Utilities;
 using Xunit;
@@ -55,6 +56,31 @@ namespace RALROVO.Tests.SharkPlc
             Assert.NotNull(read.RealTimePartitionCommunications);
             var again = SharkExecutableImage.ReadFromStream(new MemoryStream(SharkImages.ToBytes(read)), false, null, new OemParametersStorage(new Dictionary<string, object>()));
             Assert.Equal(read.ImageGuid, again.ImageGuid);
+        }
+
+        // A simple-parser address of a built-in binary value, as 154's deploy writes it (its 8-entry
+        // byte order, then a key) reads back its byte order and its key to its end.
+        [Fact]
+        public void SimpleParserBinaryAddressIsReadBackAsWritten()
+        {
+            var image = SharkImages.Create("dmVuZG9y");
+            var section = new SimpleParserSection(image, new FqNameAndOffset("err", 0), new FqNameAndOffset("err", 0), 2);
+            var group = new ReadOnlyVariableGroup(section, System.TimeSpan.FromSeconds(1), new FqNameAndOffset("err", 0),
+                new FqNameAndOffset("stamp", 0), new FqNameAndOffset("block", 0), new FqNameAndOffset("force", 0));
+            var written = new SimpleParserVariableAddress(group, new FqNameAndOffset("temp", 0), null, 9, VariableParserType.Binary, 1, new[] { "T1" })
+            {
+                Binary = new IOBinaryParsingBaseParameters(IOBinaryParsingBaseParameters.VariableType.BuiltIn, 0, 0, 2, 0, false),
+                MultiByteOrder = new byte[] { 1, 0, 8, 8, 8, 8, 8, 8 },
+            };
+            var ms = new MemoryStream();
+            written.Write(new BinaryWriter(ms), image.UidMapper, new ImagePartSimpleInfo(2, 0, 1, false));
+
+            var read = new SimpleParserVariableAddress(group, FqNameAndOffset.Empty, null, 0, VariableParserType.None, 0, null);
+            var br = new BinaryReader(new MemoryStream(ms.ToArray()));
+            read.Read(br, new ImagePartSimpleInfo(2, 0, 1, false));
+
+            Assert.Equal(new byte[] { 1, 0, 8, 8, 8, 8, 8, 8 }, read.MultiByteOrder);
+            Assert.Equal(ms.Length, br.BaseStream.Position);
         }
 
         // A damaged image is refused by its checksum.

@@ -192,7 +192,7 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Net
     /// <returns> A <see cref="System.String" /> that represents this instance. </returns>
     public override string ToString()
     {
-      // Relies on m_CommParams being set; the real-time section creates addresses with it null.
+      // Relies on m_CommParams being set, as the Net section's factories set it.
       return m_CommParams.ToString();
     }
     #endregion

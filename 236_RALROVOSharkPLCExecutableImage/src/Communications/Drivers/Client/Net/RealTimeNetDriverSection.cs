@@ -81,9 +81,9 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.Net
     /// <returns> VariableAddress </returns>
     protected override VariableAddress CreateVariableAddressImplementation(SharkExecutableImage image)
     {
-      // Creates an address with null communication parameters, so a call that reads or writes them
-      // (versions 1 and 2) or ToString would fail on it.
-      return new NetVariableAddress(image, new FqNameAndOffset(), null, StTargetType.NotAvailable, null, m_SectionCustomDataLikeVersion);
+      // The section's addresses are real-time ones (base fields and the target type byte, no
+      // communication parameters); the Net address only gives them their empty fields.
+      return new RealTimeNetVariableAddress(image, new FqNameAndOffset(), new NetVariableAddress(image, new FqNameAndOffset(), null, StTargetType.NotAvailable, null, m_SectionCustomDataLikeVersion));
     }    
     #endregion
   }

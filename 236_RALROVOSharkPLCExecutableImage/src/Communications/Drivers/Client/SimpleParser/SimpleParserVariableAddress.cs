@@ -73,8 +73,8 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleP
 							m_Binary.Write(Image.Endianness, bw);
 							GenericBitConverter.WriteUInt16(Image.Endianness, m_MaxOffset, bw);
 							// For built-in binary types the byte-order table is written without a
-							// count, so the reader has to know its length from the type. Read does
-							// not consume it.
+							// count, so the reader has to know its length from the type (the deploy's
+							// table has 8 entries, as Read takes it).
 							if (m_Binary.Type == IOBinaryParsingBaseParameters.VariableType.BuiltIn)
 							{
 									// MultiByteOrder has no default, so it must be set before
@@ -131,6 +131,10 @@ namespace RALROVO.SharkPLC.ExecutableImage.Communications.Drivers.Client.SimpleP
 								// binary variable.
 								m_Binary.Read(Image.Endianness, br);
 								m_MaxOffset = GenericBitConverter.ReadUInt16(Image.Endianness, br);
+								if (m_Binary.Type == IOBinaryParsingBaseParameters.VariableType.BuiltIn)
+								{
+										m_MultiByteOrder = GenericBitConverter.ReadBytes(br, 8);
+								}
 								break;
 						case VariableParserType.String:
 								m_FormatString = GenericBitConverter.ReadTerminatedString(Image.Endianness, false, br);
