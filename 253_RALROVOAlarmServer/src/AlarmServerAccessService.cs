@@ -417,10 +417,10 @@ namespace RALROVO.AlarmServer
                     State newState = activityTrackItem.AlarmPoint.CurrentRecord.GenericState;
                     if (used)
                     {
-                        // A client that is reporting again moves from a warning (or no state yet)
-                        // to UsedByServer; a state that is already UsedByServer without Warning is
-                        // left alone so no duplicate record is written on every pass.
-                        if ((newState & State.Warning) == State.Warning || newState == State.Unknown)
+                        // A client that is reporting again moves from a warning, from Error (or no
+                        // state yet) to UsedByServer; a state that is already UsedByServer without
+                        // Warning is left alone so no duplicate record is written on every pass.
+                        if ((newState & State.Error) == State.Error || (newState & State.Warning) == State.Warning || newState == State.Unknown)
                         {
                             changeAvailable = true;
                             newState = State.UsedByServer;
