@@ -6,7 +6,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData
     /// Asks the operator for a single-precision floating-point number and writes it to the
     /// variable.
     /// </summary>
-    [SerializationGuid("E54178D6-BB74-4A69-AF87-5FD71741BBCB")]
+    [SerializationGuid("95726A12-B974-47CD-879A-E81ED2E4954E")]
     public class TextInputRealSetValueAction : TextInputSetValueAction<float>
     {
         public const string XML_ELEMENT_textInputRealSetValueAction = "textInputRealSetValueAction";

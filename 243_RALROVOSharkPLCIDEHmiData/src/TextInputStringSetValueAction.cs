@@ -3,8 +3,7 @@ using RALROVO.Core.Persistence.Serialization;
 namespace RALROVO.SharkPLC.IDE.HmiData
 {
     /// <summary>
-    /// Asks the operator for a string; this type shares its serialization GUID with
-    /// TextInputRealSetValueAction.
+    /// Asks the operator for a string.
     /// </summary>
     [SerializationGuid("E54178D6-BB74-4A69-AF87-5FD71741BBCB")]
     public class TextInputStringSetValueAction : TextInputSetValueAction<string>

@@ -5,7 +5,7 @@ namespace RALROVO.SharkPLC.IDE.HmiData
     /// <summary>
     /// Text-input action for a float value, with limits and step of the same type.
     /// </summary>
-    [SerializationGuid("E54178D6-BB74-4A69-AF87-5FD71741BBCB")]
+    [SerializationGuid("95726A12-B974-47CD-879A-E81ED2E4954E")]
     public class TextInputRealSetValueAction : TextInputSetValueAction<float>
     {
         public const string XML_ELEMENT_textInputRealSetValueAction = "textInputRealSetValueAction";

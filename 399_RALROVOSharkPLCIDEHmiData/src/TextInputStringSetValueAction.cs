@@ -3,8 +3,7 @@ using RALROVO.Core.Persistence.Serialization;
 namespace RALROVO.SharkPLC.IDE.HmiData
 {
     /// <summary>
-    /// Text-input action for a string value; this class carries the same SerializationGuid as
-    /// TextInputRealSetValueAction.
+    /// Text-input action for a string value.
     /// </summary>
     [SerializationGuid("E54178D6-BB74-4A69-AF87-5FD71741BBCB")]
     public class TextInputStringSetValueAction : TextInputSetValueAction<string>

@@ -87,6 +87,21 @@ namespace RALROVO.Tests.SharkIde
             Assert.Equal("Pump %1s", Child(pump, "stringFormat").Value);
             Assert.Equal("varref://plc/v1", Child(pump, "variable").Value);
         }
+
+        [Fact]
+        public void Real_text_input_action_reads_back_as_a_real_one()
+        {
+            var canvas = new RALROVO.SharkPLC.IDE.HmiData.Canvas();
+            canvas.Actions.Add(new RALROVO.SharkPLC.IDE.HmiData.TextInputRealSetValueAction { MaxValue = 1.5f });
+            canvas.Actions.Add(new RALROVO.SharkPLC.IDE.HmiData.TextInputStringSetValueAction());
+
+            var stream = new MemoryStream();
+            new RalrovoXmlSerializer(stream, null).WriteAbstractRoot("http://schemas.example/shark-hmi", "canvas", canvas);
+            var back = (RALROVO.SharkPLC.IDE.HmiData.Canvas)new RalrovoXmlSerializer(new MemoryStream(stream.ToArray()), null).ReadAbstractRoot("http://schemas.example/shark-hmi", "canvas");
+
+            Assert.Equal(1.5f, Assert.IsType<RALROVO.SharkPLC.IDE.HmiData.TextInputRealSetValueAction>(back.Actions[0]).MaxValue);
+            Assert.IsType<RALROVO.SharkPLC.IDE.HmiData.TextInputStringSetValueAction>(back.Actions[1]);
+        }
     }
 
     public class HmiTextExportJob : MarshalByRefObject

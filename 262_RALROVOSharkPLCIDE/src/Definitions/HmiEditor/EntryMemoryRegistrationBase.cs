@@ -146,7 +146,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.HmiEditor
             // При этом учитывается специфика, когда мы таскаем вложенность за собой!
             // Если тип HmiTextGadgetDefinitions.HmiTemplateGadget, то есть ещё один 
             // уровень подвложенности. 
-            if (!skipChildrenRegistration && gadget is ICustomChildrenTextGadget && m_NormalizedDisplayType == null)
+            if (!skipChildrenRegistration && gadget is ICustomChildrenTextGadget && displayType != null)
             {
                 // The old subscription is disposed before resubscribing, so one collection change
                 // is never handled twice.
