@@ -63,8 +63,8 @@ namespace RALROVO.SharkPLC.NetDriver.BasicChannels {
 		}
 
 		/// <summary>
-		/// Cts_Rts and Xon_Xoff only raise the RTS and DTR lines and leave Handshake unchanged;
-		/// AutoRts_AutoCts sets Handshake to XOnXOff.
+		/// RtsCts only raises the RTS and DTR lines and leaves Handshake unchanged; XonXoff raises
+		/// them too and sets Handshake to XOnXOff; RtsCtsX sets Handshake to RequestToSend.
 		/// </summary>
 		public static void SetFlowControl(SerialPort port, SerialPortFlowControl flowControl) {
 			switch (flowControl) {
@@ -76,10 +76,11 @@ namespace RALROVO.SharkPLC.NetDriver.BasicChannels {
 				case SerialPortFlowControl.XonXoff:
 					port.RtsEnable = true;
 					port.DtrEnable = true;
+					port.Handshake = System.IO.Ports.Handshake.XOnXOff;
 					break;
 
 				case SerialPortFlowControl.RtsCtsX:
-					port.Handshake = System.IO.Ports.Handshake.XOnXOff;
+					port.Handshake = System.IO.Ports.Handshake.RequestToSend;
 					break;
 
 				case SerialPortFlowControl.None: return;

@@ -45,9 +45,20 @@ namespace RALROVO.Tests.SharkPlc
             Assert.Equal(new[] { "start", "count" }, fb.Prototype.Variables.Select(v => v.NameIdentifier.Value));
         }
 
-        private static byte[] FbImage(string ns, string fbName, (string name, uint type, int offset, Flags flags, Metadata meta)[] fields)
+        // A function the image lists without a prototype has no library form: the namespace's library
+        // comes back without it, not the whole conversion failing.
+        [Fact]
+        public void SectionWithoutLibraryFormIsLeftOut()
         {
-            var names = new[] { ns, fbName }.Concat(fields.Select(f => f.name)).ToList();
+            var libs = ImageToLib.ConvertToLibrary(Image.Parse(FbImage("Lib", "Counter", new (string, uint, int, Flags, Metadata)[0], "Orphan")));
+
+            var lib = libs.Single(l => l.NameIdentifier.Value == "Lib");
+            Assert.Equal("Counter", Assert.IsType<FunctionBlockType>(Assert.Single(lib.DefaultNamespace.Children)).NameIdentifier.Value);
+        }
+
+        private static byte[] FbImage(string ns, string fbName, (string name, uint type, int offset, Flags flags, Metadata meta)[] fields, string funcName = null)
+        {
+            var names = new[] { ns, fbName }.Concat(fields.Select(f => f.name)).Concat(funcName == null ? new string[0] : new[] { funcName }).ToList();
             var idents = new MemoryStream();
             var offsets = new List<uint>();
             foreach (var name in names)
@@ -82,6 +93,13 @@ namespace RALROVO.Tests.SharkPlc
                 bw.Write(fields[i].offset);
                 bw.Write((uint)fields[i].flags);
                 bw.Write((uint)fields[i].meta);
+            }
+            if (funcName != null)
+            {
+                bw.Write((18u << 24) | 0x2u | 0x4u);    // function: UID, name, namespace UID (no prototype)
+                bw.Write(300u);
+                bw.Write(offsets[names.Count - 1]);
+                bw.Write(100u);
             }
             return ((MemoryStream)bw.BaseStream).ToArray();
         }

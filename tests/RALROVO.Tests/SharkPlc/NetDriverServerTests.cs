@@ -264,5 +264,17 @@ namespace RALROVO.Tests.SharkPlc
                 Directory.Delete(workDir, true);
             }
         }
+
+        // A serial channel set for automatic RTS/CTS gets the RTS/CTS handshake, one set for XOn/XOff the XON/XOFF one.
+        [Fact]
+        public void SerialFlowControlSetsTheMatchingHandshake()
+        {
+            var rtsCts = new System.IO.Ports.SerialPort();
+            RALROVO.SharkPLC.NetDriver.BasicChannels.SerialPortHelpers.SetFlowControl(rtsCts, RALROVO.SharkPLC.ExecutableImage.SerialPortFlowControl.RtsCtsX);
+            Assert.Equal(System.IO.Ports.Handshake.RequestToSend, rtsCts.Handshake);
+            var xonXoff = new System.IO.Ports.SerialPort();
+            RALROVO.SharkPLC.NetDriver.BasicChannels.SerialPortHelpers.SetFlowControl(xonXoff, RALROVO.SharkPLC.ExecutableImage.SerialPortFlowControl.XonXoff);
+            Assert.Equal(System.IO.Ports.Handshake.XOnXOff, xonXoff.Handshake);
+        }
     }
 }

@@ -109,11 +109,10 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
             // referenced but not copied into the new library.
             using (ILibraryElementEditChildrenTransaction editChildren = ((LibraryElement)newNamespace).EditChildren())
             {
-                // The indexer throws KeyNotFoundException for a non-internal child that produced
-                // no entry. An example is a program whose MethodKind is not None, since
-                // AfterVisitProgram returns without adding it.
+                // A non-internal child that produced no entry is left out. An example is a program
+                // whose MethodKind is not None, since AfterVisitProgram returns without adding it.
                 editChildren.AddRange(
-                    section.ChildSections.Where(s => !s.IsInternal() && !m_VisitedSectionMap[s].SkipLib)
+                    section.ChildSections.Where(s => !s.IsInternal() && m_VisitedSectionMap.ContainsKey(s) && !m_VisitedSectionMap[s].SkipLib)
                         .Select(s => m_VisitedSectionMap[s].Element));
             }
         }
@@ -336,7 +335,7 @@ namespace RALROVO.SharkPLC.ImageParser.Utilities
 
         /// <summary>
         /// Only programs of MethodKind None are modelled. Others get no map entry, so a namespace listing one as
-        /// a child will throw.
+        /// a child leaves it out.
         /// </summary>
         protected void AfterVisitProgram(ExecSection section)
         {
