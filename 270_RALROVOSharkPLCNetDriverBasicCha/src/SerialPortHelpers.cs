@@ -63,8 +63,8 @@ namespace RALROVO.SharkPLC.NetDriver.BasicChannels {
 		}
 
 		/// <summary>
-		/// RtsCts only raises the RTS and DTR lines and leaves Handshake unchanged; XonXoff raises
-		/// them too and sets Handshake to XOnXOff; RtsCtsX sets Handshake to RequestToSend.
+		/// Cts_Rts and Xon_Xoff only raise the RTS and DTR lines and leave Handshake unchanged;
+		/// AutoRts_AutoCts sets Handshake to RequestToSend.
 		/// </summary>
 		public static void SetFlowControl(SerialPort port, SerialPortFlowControl flowControl) {
 			switch (flowControl) {
@@ -76,7 +76,6 @@ namespace RALROVO.SharkPLC.NetDriver.BasicChannels {
 				case SerialPortFlowControl.XonXoff:
 					port.RtsEnable = true;
 					port.DtrEnable = true;
-					port.Handshake = System.IO.Ports.Handshake.XOnXOff;
 					break;
 
 				case SerialPortFlowControl.RtsCtsX:

@@ -272,9 +272,6 @@ namespace RALROVO.Tests.SharkPlc
             var rtsCts = new System.IO.Ports.SerialPort();
             RALROVO.SharkPLC.NetDriver.BasicChannels.SerialPortHelpers.SetFlowControl(rtsCts, RALROVO.SharkPLC.ExecutableImage.SerialPortFlowControl.RtsCtsX);
             Assert.Equal(System.IO.Ports.Handshake.RequestToSend, rtsCts.Handshake);
-            var xonXoff = new System.IO.Ports.SerialPort();
-            RALROVO.SharkPLC.NetDriver.BasicChannels.SerialPortHelpers.SetFlowControl(xonXoff, RALROVO.SharkPLC.ExecutableImage.SerialPortFlowControl.XonXoff);
-            Assert.Equal(System.IO.Ports.Handshake.XOnXOff, xonXoff.Handshake);
         }
     }
 }
