@@ -94,9 +94,12 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                 m_ParentDataPoint.AddValueProperty(m_Calendar);
 
                 // Looks up an existing TPGDefinition property and adds it again; if none exists
-                // the lookup yields null and that null is what gets added.
+                // nothing is added.
                 m_TpgDefinition = m_ParentDataPoint.GetValueProperty(TpgDefinitionPropertyName);
-                m_ParentDataPoint.AddValueProperty(m_TpgDefinition);
+                if (m_TpgDefinition != null)
+                {
+                    m_ParentDataPoint.AddValueProperty(m_TpgDefinition);
+                }
 
 
             }
