@@ -286,8 +286,8 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
         if (!m_FirstRun && !m_LastAlarmAckPresent)
         {
           localRunServices.AcknowledgeAlarm_WillLockSyncLockForAlarmAndBlockAccess("Local run acknowledged", "Rt2AlarmDpCore");
-          m_LastAlarmAckPresent = true;
         }
+        m_LastAlarmAckPresent = true;
       }
       else
       {

@@ -444,8 +444,8 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
                     {
                         localRunServices.AcknowledgeAlarm_WillLockSyncLockForAlarmAndBlockAccess(
                             "Local run acknowledged", SystemIdentity.Rt2AlarmDpCore);
-                        this.m_LastAlarmAckPresent = true;
                     }
+                    this.m_LastAlarmAckPresent = true;
                 }
                 else
                 {

@@ -299,8 +299,8 @@ namespace RALROVO.SCADA.Data.AlvoTixDPCores
           if (!m_FirstRun && !m_LastAlarmAckPresent)
           {
             localRunServices.AcknowledgeAlarm_WillLockSyncLockForAlarmAndBlockAccess("Local run acknowledged", SystemIdentity.Rt2AlarmDpCore);
-            m_LastAlarmAckPresent = true;
           }
+          m_LastAlarmAckPresent = true;
         }
         else
         {
