@@ -100,15 +100,17 @@ namespace RALROVO.SCADA.Modules.Schemas
    
                         IDictionary<object, Permissions> effectivePermissionTable = TaggableGroupPermissionCalculation<TaggableSchemaItem>.CalculateRightsWithExternalDomainRights(principalState.Principal, schemas.Schemas, schemas.SchemaGroups, true, false, domainPermissions, serverEnvironment.CreateProjectGetter<string>(p => p.Domain));
                         GenericEffectiveRightsTable rightsTable = new GenericEffectiveRightsTable(effectivePermissionTable);
-                        // The rights table is set on the cached ProjectSchemas shared by all
-                        // users, so the next caller's calculation overwrites it.
-                        schemas.SchemaRightsTable = rightsTable;
-                        schemas.DataVersion = cachedSchemasVersion;
+                        // The cached ProjectSchemas is shared by all users, so this user's rights
+                        // table goes on a ProjectSchemas of its own over the cached schemas and groups.
+                        ProjectSchemas userSchemas = new ProjectSchemas(rightsTable) { DataVersion = cachedSchemasVersion, SlideShow = schemas.SlideShow };
+                        userSchemas.SetProject(dataOperationContext.ProjectId);
+                        foreach (Schema schema in schemas.Schemas) userSchemas.AddSchema(schema);
+                        userSchemas.SchemaGroups.AddRange(schemas.SchemaGroups);
 
                         switch (filter)
                         {
                             case "GetProjectDataByParts":
-                                moduleDataIntroductions.Add(schemas);
+                                moduleDataIntroductions.Add(userSchemas);
                                 break;
                             case "GetProjects":
                                 // The second number is the count of entries in the effective

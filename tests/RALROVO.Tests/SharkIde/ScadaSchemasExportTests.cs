@@ -1,13 +1,22 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using RALROVO.AlarmServer.Shared.Data.Rights;
 using RALROVO.Core.Access.Authentication;
 using RALROVO.Core.Access.Control;
+using RALROVO.Core.Access.Server;
 using RALROVO.Core.Collections.Groups;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Persistence.Xml;
+using RALROVO.SCADA.Shared.Data;
+using RALROVO.SCADA.Shared.Plugins;
+using RALROVO.SCADA.Shared.Plugins.Modules;
+using RALROVO.SCADA.Shared.RemoteAccess;
 using Xunit;
 
 namespace RALROVO.Tests.SharkIde
@@ -37,6 +46,34 @@ namespace RALROVO.Tests.SharkIde
             var written = Run<ScadaSchemasWriteJob, byte[]>(ShellDir, job => job.Write(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.ExportImport.Scada.dll"), projectId, pageId, defaultRights));
             var read = Run<ScadaSchemasReadJob, string[]>(ScadaDir, job => job.Read(Path.Combine(ScadaDir, "Modules", "RALROVO.SCADA.Modules.Schemas.Shared.dll"), written));
             Assert.Equal(new[] { $"schema {pageId} Overview", "group schema_group: 1 schema" }.Concat(rights), read);
+        }
+
+        [Fact]
+        public void Each_user_asking_for_project_data_keeps_the_schema_rights_computed_for_them()
+        {
+            Assert.True(Run<ScadaSchemasRightsJob, bool>(ScadaDir, job => job.FirstAnswerKeepsItsRights(Path.Combine(ScadaDir, "Modules"))));
+        }
+
+        // Reading the rights of one owner over two groups (one grants View, the other a state change) gives them joined.
+        [Fact]
+        public void Extracting_one_owners_assignments_of_two_groups_leaves_the_groups_rights_as_they_were()
+        {
+            TaggableGroup<TaggableProjectItem> Group(AlarmPointPermission permission)
+            {
+                var rights = new Permissions();
+                rights.Add(new AlarmPointPermissionItem(permission, true));
+                var assignments = new PermissionAssignmentCollection();
+                assignments.Add(new PermissionAssignment(new PermissionOwner(PermissionOwnerType.Everyone, null), rights));
+                var group = new TaggableGroup<TaggableProjectItem>("group");
+                group.AddTag(new PermissionCollectionTag(assignments));
+                return group;
+            }
+            var first = Group(AlarmPointPermission.View);
+
+            var joined = TaggableGroupPermissionCalculation<TaggableProjectItem>.ExtractPermissionAssignment(new[] { first, Group(AlarmPointPermission.ChangeGenericState) }, elements => true);
+
+            Assert.Equal(2, Assert.Single(joined).Permissions.Count);
+            Assert.Single(first.Tags.OfType<PermissionCollectionTag>().Single().Assignments.Single().Permissions);
         }
 
         static TResult Run<TJob, TResult>(string baseDir, Func<TJob, TResult> call)
@@ -104,6 +141,47 @@ namespace RALROVO.Tests.SharkIde
                 .SelectMany(tag => tag.Assignments)
                 .Select(a => $"{a.PermissionOwner.Type} {a.PermissionOwner.Name}: " + string.Join(",", a.Permissions.Where(p => p.Allow).Select(p => p.Name)));
             return schemas.Concat(groupLines).Concat(rights).ToArray();
+        }
+    }
+
+    public class ScadaSchemasRightsJob : MarshalByRefObject
+    {
+        /// <summary>
+        /// Two users ask the SCADA schema module (234) in turn for a project's data, as the kernel asks each module
+        /// for GetProjectDataByParts, the project's schemas.config (data version 1) already in the module's cache:
+        /// whether the first user's answer still carries the rights table computed for that user.
+        /// </summary>
+        public bool FirstAnswerKeepsItsRights(string modulesDir)
+        {
+            var module = Assembly.LoadFrom(Path.Combine(modulesDir, "RALROVO.SCADA.Modules.Schemas.dll")).GetType("RALROVO.SCADA.Modules.Schemas.SchemasModule", true);
+            var schemasType = Assembly.LoadFrom(Path.Combine(modulesDir, "RALROVO.SCADA.Modules.Schemas.Shared.dll")).GetType("RALROVO.SCADA.Modules.Schemas.Shared.ProjectSchemas", true);
+            var projectId = Guid.NewGuid();
+            object cache = module.GetField("m_Cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            object loaded = cache.GetType().GetField("m_ProjectSchemas", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cache);
+            loaded.GetType().GetMethod("SetItem").Invoke(loaded, new object[] { projectId, Activator.CreateInstance(schemasType, "1"), TimeSpan.FromHours(1), false });
+            var schemasModule = (SystemModule)Activator.CreateInstance(module);
+            var environment = (IServerEnvironment)new DomainGetterOnly().GetTransparentProxy();
+            object Ask(string user)
+            {
+                var answer = new List<IRalrovoSerializable>();
+                var principal = new ConnectedPrincipal(new SessionLessPrincipal(new Identity(user), Guid.NewGuid(), new Group[0], null), user + "-token", Guid.NewGuid());
+                schemasModule.AddModuleDataIntroduction("GetProjectDataByParts", answer, null, environment, new DataOperationContext { ProjectId = projectId },
+                    new ScadaConnectedPrincipalState(principal, false, null, null));
+                return answer.Single();
+            }
+
+            object first = Ask("anna");
+            object rights = schemasType.GetProperty("SchemaRightsTable").GetValue(first);
+            Ask("boris");
+            return rights != null && rights == schemasType.GetProperty("SchemaRightsTable").GetValue(first);
+        }
+
+        /// <summary>The server environment as far as the module asks it here: the getter of a project's domain.</summary>
+        class DomainGetterOnly : RealProxy
+        {
+            public DomainGetterOnly() : base(typeof(IServerEnvironment)) { }
+
+            public override IMessage Invoke(IMessage msg) => new ReturnMessage((Func<Guid, string>)(id => null), null, 0, null, (IMethodCallMessage)msg);
         }
     }
 }

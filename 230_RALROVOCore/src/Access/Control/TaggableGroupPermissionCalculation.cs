@@ -435,14 +435,14 @@ namespace RALROVO.Core.Access.Control
                                     // owners from different groups are combined.
                                     if (permissions.TryGetValue(identification, out existingPermissions))
                                     {
-                                        // Merges into the first stored assignment's Permissions
-                                        // object, which is the tag's own instance, so that tag's
-                                        // data is changed.
+                                        // Merges into the stored assignment's own copy, so no
+                                        // tag's data is changed.
                                         Permissions.MergePermissions(existingPermissions.Permissions, assignment.Permissions, true, true);
                                     }
                                     else
                                     {
-                                        permissions.Add(identification, assignment);
+                                        permissions.Add(identification, new PermissionAssignment(assignment.PermissionOwner, new Permissions()));
+                                        Permissions.MergePermissions(permissions[identification].Permissions, assignment.Permissions, true, true);
                                     }
                                 }
                             }

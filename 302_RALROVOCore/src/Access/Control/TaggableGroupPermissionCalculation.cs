@@ -388,8 +388,8 @@ namespace RALROVO.Core.Access.Control
 								{
 									PermissionAssignment sameOwnerAssignment;
 									// Assignments are joined by the owner's identification string.
-									// The first one found is stored as it is, and later ones merge
-									// into its Permissions object in place, with deny preferred.
+									// The first one found is stored as a copy, and later ones merge
+									// into that copy's Permissions object, with deny preferred.
 									string key = assignment.PermissionOwner.ToStringIdentification();
 
 									if (permissions.TryGetValue(key, out sameOwnerAssignment))
@@ -398,7 +398,8 @@ namespace RALROVO.Core.Access.Control
 									}
 									else
 									{
-										permissions.Add(key, assignment);
+										permissions.Add(key, new PermissionAssignment(assignment.PermissionOwner, new Permissions()));
+										Permissions.MergePermissions(permissions[key].Permissions, assignment.Permissions, true, true);
 									}
 								}
 							}

@@ -383,8 +383,9 @@ namespace RALROVO.Core.Access.Control
                                         }
                                         else
                                         {
-                                            // Not included yet ... simply pocket it
-                                            permissions.Add(stringOwner, pa);
+                                            // Not included yet ... pocket a copy of it
+                                            permissions.Add(stringOwner, new PermissionAssignment(pa.PermissionOwner, new Permissions()));
+                                            Permissions.MergePermissions(permissions[stringOwner].Permissions, pa.Permissions, true, true);
                                         }
                                     }
                                 }
