@@ -91,6 +91,7 @@ namespace RALROVO.Tests.SharkIde
         [Fact]
         public void Real_text_input_action_reads_back_as_a_real_one()
         {
+            RalrovoXmlSerializer.PopulateAbstractObjectIdentificationTable(typeof(RALROVO.SharkPLC.IDE.HmiData.Canvas).Assembly); // loaded after the table was filled
             var canvas = new RALROVO.SharkPLC.IDE.HmiData.Canvas();
             canvas.Actions.Add(new RALROVO.SharkPLC.IDE.HmiData.TextInputRealSetValueAction { MaxValue = 1.5f });
             canvas.Actions.Add(new RALROVO.SharkPLC.IDE.HmiData.TextInputStringSetValueAction());
