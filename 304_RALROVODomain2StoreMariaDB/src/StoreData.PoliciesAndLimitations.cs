@@ -539,9 +539,6 @@ namespace RALROVO.Domain2.Store.MariaDB
                 //Connection handling
                 //
                 bool isTransactionSet = IsTransactionSet(transactionName);
-                var connAndTran = GetConn(transactionName);
-                var conn = connAndTran.Item1;
-                var tran = connAndTran.Item2;
 
                 // With no shared transaction, a uniquely named local one wraps the seeding and all
                 // updates, so a partial batch is never committed. The Guid suffix keeps concurrent
@@ -551,6 +548,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                     transactionName = "UpdateDomainAuthTypePolicyAsync_" + Guid.NewGuid().ToString();
                     StartTransaction(transactionName, false);
                 }
+                var connAndTran = GetConn(transactionName);
+                var conn = connAndTran.Item1;
+                var tran = connAndTran.Item2;
 
                 // Statistics are recorded under the local transaction name when one was created,
                 // so each standalone update is timed separately.
@@ -673,9 +673,6 @@ namespace RALROVO.Domain2.Store.MariaDB
                 //Connection handling
                 //
                 bool isTransactionSet = IsTransactionSet(transactionName);
-                var connAndTran = GetConn(transactionName);
-                var conn = connAndTran.Item1;
-                var tran = connAndTran.Item2;
 
                 // With no shared transaction, a uniquely named local one wraps the seeding and all
                 // updates, so a failure leaves the domain with no partial copy of the defaults.
@@ -684,6 +681,9 @@ namespace RALROVO.Domain2.Store.MariaDB
                     transactionName = "UpdateDomainLimitationsAsync_" + Guid.NewGuid().ToString();
                     StartTransaction(transactionName, false);
                 }
+                var connAndTran = GetConn(transactionName);
+                var conn = connAndTran.Item1;
+                var tran = connAndTran.Item2;
 
                 using (StoreStatisticsOperator storeStatsOperator = new StoreStatisticsOperator(transactionName, "UpdateDomainLimitations"))
                 {
