@@ -232,8 +232,7 @@ namespace RALROVO.AlarmServer2.ServerAccess
             });
         }
         /// <summary>
-        /// This notice also sends the graph prototype type, the same value the graph prototype path
-        /// uses.
+        /// This notice sends the actions prototype type, so the server reloads an actions prototype.
         /// </summary>
         public async Task<GlobalResponse<PrototypeChangedResponse>> StoreWithApi_InsertOrUpdateActionsPrototype(PrototypeActions prototype, bool doItImmediately)
         {
@@ -241,7 +240,7 @@ namespace RALROVO.AlarmServer2.ServerAccess
             return await DoItWithStore(async () =>
             {
                 await m_AlarmServer2Store.InsertOrUpdatePrototypeActions(prototype);
-                return await Api_PrototypeChanged(new GlobalRequest<PrototypeChangedRequest>(new CommonRequest(), new PrototypeChangedRequest { PrototypeId = prototype.PrototypeId, PrototypeType = NotificationLibrary.Shared.Data.Graph.PrototypeType, DoItImmediately = doItImmediately }));
+                return await Api_PrototypeChanged(new GlobalRequest<PrototypeChangedRequest>(new CommonRequest(), new PrototypeChangedRequest { PrototypeId = prototype.PrototypeId, PrototypeType = NotificationLibrary.Shared.Action.Actions.PrototypeType, DoItImmediately = doItImmediately }));
             });
         }
 

@@ -7,6 +7,9 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging.Abstractions;
+using RALROVO.AlarmServer2.ServerAccess;
+using RALROVO.AlarmServer2.Shared.Api;
+using RALROVO.AlarmServer2.Shared.Data;
 using RALROVO.NotificationGate.ServerAccess;
 using RALROVO.NotificationLibrary.Alarm;
 using RALROVO.NotificationLibrary.Alarm.Condition;
@@ -18,6 +21,7 @@ using RALROVO.NotificationLibrary.Shared;
 using RALROVO.NotificationLibrary.Shared.Action;
 using RALROVO.NotificationLibrary.Shared.Data;
 using RALROVO.NotificationLibrary.Shared.Event;
+using RALROVO.NotificationLibrary.Shared.Prototype;
 using RALROVO.NotificationLibrary.Shared.Store;
 using Xunit;
 
@@ -254,6 +258,64 @@ namespace RALROVO.Tests.AlarmServer
             var resolved = ActionMessageResolverBase.ResolveAllUpToIndex("{AP.Name} in alarm, check {AP.Name}",
                 new Dictionary<string, string> { { "{AP.Name}", "Boiler 1 of the east hall" } }, int.MaxValue);
             Assert.Equal("Boiler 1 of the east hall in alarm, check Boiler 1 of the east hall", resolved);
+        }
+
+        // Saving an actions prototype through the alarm server 2 client (286) writes it to the store and
+        // tells the server an actions prototype changed, the type its library reloads actions prototypes by.
+        [Fact]
+        public async Task SavingAnActionsPrototype_TellsTheServerAnActionsPrototypeChanged()
+        {
+            int port = AlarmServerServiceTests.FreePort();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            var notice = Task.Run(() =>
+            {
+                var ctx = listener.GetContext();
+                string body = ctx.Request.Url.AbsolutePath + " " + new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                byte[] reply = Encoding.UTF8.GetBytes("{\"Result\":{\"Code\":0},\"Data\":{}}");
+                ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+                ctx.Response.Close();
+                return body;
+            });
+            try
+            {
+                using (var client = new AlarmServer2Client(new Uri("http://127.0.0.1:" + port + "/"), new PrototypeStore()))
+                    await client.StoreWithApi_InsertOrUpdateActionsPrototype(new PrototypeActions { PrototypeId = Guid.NewGuid() }, true);
+                Assert.True(await Task.WhenAny(notice, Task.Delay(20000)) == notice, "no notice reached the server");
+                Assert.StartsWith("/api/prototype/changed ", notice.Result);
+                Assert.Contains("\"Actions\"", notice.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        // A store that takes the prototype write and keeps nothing.
+        class PrototypeStore : IAlarmServer2Store
+        {
+            public void SetStatServer(RALROVO.StatServer.Shared.StatServerClient c, string id, RALROVO.StatServer.Shared.ContextData[] d, string s) { }
+            public Task<IEnumerable<AlarmGroup>> GetAlarmGroups(Guid? groupId, Guid? graphId, Guid? projectId, Guid? graphPrototypeId, DateTime? lastChangeFrom, bool? enabled, string clientId) => throw new NotSupportedException();
+            public Task InsertOrUpdateGroup(AlarmGroup alarmGroup, bool processGraphs) => throw new NotSupportedException();
+            public Task InsertOrUpdateGroupsGraph(Guid alarmGroupId, AlarmGraph alarmGraph) => throw new NotSupportedException();
+            public Task DeleteGroup(Guid groupId) => throw new NotSupportedException();
+            public Task DeleteGroupsGraph(Guid groupId, Guid graphId) => throw new NotSupportedException();
+            public Task<IEnumerable<PrototypeGraph>> GetPrototypwelriRen(Guid? prototypeId, DateTime? lastChangeFrom) => throw new NotSupportedException();
+            public Task<IEnumerable<PrototypeActions>> GetPrototypesActions(Guid? prototypeId, DateTime? lastChangeFrom) => throw new NotSupportedException();
+            public Task InsertOrUpdatePrototypeGraph(PrototypeGraph prototype) => throw new NotSupportedException();
+            public Task InsertOrUpdatePrototypeActions(PrototypeActions prototype) => Task.CompletedTask;
+            public Task DeletePrototype(Guid prototypeId) => throw new NotSupportedException();
+            public Task<IEnumerable<AlarmHistoryIncident>> GetIncidents(Guid? incidentId, AlarmHistoryIncidentState? incidentState, Guid? projectId, Guid? pointId, DateTime? changedFrom, bool fillData) => throw new NotSupportedException();
+            public Task<AlarmHistoryIncident> GetLastIncidentForProjectAndPoint(Guid projectId, Guid pointId) => throw new NotSupportedException();
+            public Task SetNewIncident(AlarmHistoryIncident incident) => throw new NotSupportedException();
+            public Task UpdateIncidentState(uint incidentId, AlarmHistoryIncidentState incidentState) => throw new NotSupportedException();
+            public Task SetNewIncidentData(uint incidentId, AlarmHistoryIncidentData incidentData) => throw new NotSupportedException();
+            public Task<IEnumerable<MessageTemplate>> GetMessageTemplates(Guid? templateId, DateTime? changedFrom) => throw new NotSupportedException();
+            public Task InsertOrUpdateMessageTemplate(MessageTemplate messageTemplate) => throw new NotSupportedException();
+            public Task DeleteMessageTemplate(Guid templateId) => throw new NotSupportedException();
+            public Task<bool> Ping() => Task.FromResult(true);
+            public void Dispose() { }
         }
     }
 }
