@@ -314,11 +314,11 @@ namespace RALROVO.Domain2.Engine.ApiImpl
             // fixed at compile time.
             const PermissionDataKeys.PermissionContext permissionCtx = PermissionDataKeys.PermissionContext.Administration;
             // BaseResponseCreator hands the delegate the request together with info,
-            // allowExternalCall and messageCtx. The delegate here uses only the request. The four
+            // allowExternalCall and messageCtx; the delegate passes all four to the I_DS_API handler. The four
             // booleans and the trailing null are passed positionally, so reordering them changes
             // how the call is treated.
             return await getUserDevices.BaseResponseCreator(permissionCtx,
-                async (request1, info, allowExternalCall, messageCtx) => await GetUserDevicesAsync(request1),
+                async (request1, info, allowExternalCall, messageCtx) => await ((I_DS_API)this).GetUserDevices(request1, info, allowExternalCall, messageCtx),
                 true, true, false, false, null);
         }
     }
