@@ -792,7 +792,7 @@ public abstract class LegacyTextParser : IGenericParser
         {
             bytesWritten = 0;
 
-            if (!ReadValueAsSU64(MappingType.UInt64, out var signed, out var unsigned, value))
+            if (!ReadValueAsSU64(MappingType.Int64, out var signed, out var unsigned, value))
             {
                 return false;
             }

@@ -154,5 +154,16 @@ namespace RALROVO.Tests.SharkPlc
             Assert.True(xpath.GetResult(1, 0, out var second));
             Assert.Equal(new[] { "21.5", "19" }, new[] { first, second });
         }
+
+        // A stored negative LINT is printed with its sign.
+        [Fact]
+        public void NegativeInt64PrintsSigned()
+        {
+            var parser = RALROVO.SharkPLC.NetDriver.TextParser.LegacyTextParser.CreateFromVariableAddress(
+                new TextParserVariableAddress(null, FqNameAndOffset.Empty, null, StTargetType.Lint) { Type = TextParserVariableType.Int64 });
+            var output = new byte[32];
+            Assert.True(parser.WriteToOutput(BitConverter.GetBytes(-5L), output, out var written, false));
+            Assert.Equal("-5", Encoding.UTF8.GetString(output, 0, written));
+        }
     }
 }
