@@ -299,8 +299,7 @@ namespace RALROVO.JalmeDor.RT2Com.Shared
 					len = 1; break;
 				case VariableType.UInt8:
 				case VariableType.SInt8:
-					// Convert.ToByte throws for negative values, so SInt8 accepts only 0 to 255.
-					m_TmpBuffer[0] = Convert.ToByte(value);
+					m_TmpBuffer[0] = (Type == VariableType.SInt8) ? unchecked((byte)Convert.ToSByte(value)) : Convert.ToByte(value);
 					len = 1; break;
 				case VariableType.UInt16:
 					SetUint16ToBuffer(m_TmpBuffer, 0, Convert.ToUInt16(value));

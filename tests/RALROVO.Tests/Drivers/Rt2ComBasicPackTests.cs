@@ -10,7 +10,7 @@ namespace RALROVO.Tests.Drivers
     /// <summary>
     /// The S-Bus time program coder of 272's RT2Com drivers, called in the plug-in the SCADA server
     /// loads from plugins/Drivers. (The RcLink and SSCP coders read through ParsingHelpers, whose
-    /// licence check refuses here.)
+    /// licence check refuses here.) Also 293's placing of a value into a write telegram, which the drivers share.
     /// </summary>
     public class Rt2ComBasicPackTests
     {
@@ -33,6 +33,16 @@ namespace RALROVO.Tests.Drivers
 
             // Monday's pair 06:00-18:00 is written as 600 and 1800.
             Assert.Equal(new byte[] { 0x02, 0x58, 0x07, 0x08 }, buffer.Take(4));
+        }
+
+        [Fact]
+        public void Negative_SInt8_value_is_placed_for_a_write()
+        {
+            var parameters = new IOBinaryParsingBaseParameters(IOBinaryParsingBaseParameters.VariableType.SInt8, 0, 0, null);
+            var buffer = new byte[1];
+            int offset = 0;
+            Assert.True(parameters.PlaceValueToBuffer(buffer, ref offset, -5));
+            Assert.Equal(0xFB, buffer[0]);
         }
     }
 }
