@@ -32,9 +32,9 @@ public class ApplicationContext : IApplicationContext
         {
             lock (m_Lock)
             {
-                // Returns the live dictionary, not a copy, so changes made through it are seen by
-                // ApplicationName and ApplicationId.
-                return m_DiagnosticsMetadata;
+                // Returns a copy, so callers read and change it outside the lock without
+                // touching the context's own dictionary.
+                return new Dictionary<string, string>(m_DiagnosticsMetadata);
             }
         }
     }
