@@ -303,8 +303,11 @@ namespace RALROVO.SCADA.Modules.Schemas
 
         public void WriteTo(IWriter writer)
         {
-            // Only the data point ID is written. PropertyNames is not serialized.
             writer.WriteValueAsAttribute("http://dev.vendor.example/scada/datapoints", "dpId", DpId, Guid.Empty);
+            if (PropertyNames != null)
+            {
+                writer.WriteListOfValues("http://dev.vendor.example/scada/datapoints", "propNames", "propName", PropertyNames);
+            }
         }
     }
 

@@ -21,6 +21,8 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared
         public void ReadFrom(IReader reader)
         {
             DpId = reader.ReadValueAsAttribute("http://dev.jalmedor.eu/scada/datapoints", "dpId", System.Guid.Empty);
+            var propertyNames = reader.ReadListOfValues<string>("http://dev.jalmedor.eu/scada/datapoints", "propNames", "propName");
+            PropertyNames = propertyNames == null ? null : new System.Collections.Generic.List<string>(propertyNames);
         }
     }
 

@@ -34,7 +34,7 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared
         }
 
         /// <summary>
-        /// Only the dpId attribute is written.
+        /// The propNames list is written only when it is not null.
         /// </summary>
         public void WriteTo(IWriter writer)
         {
@@ -42,6 +42,13 @@ namespace RALROVO.SCADA.Modules.Schemas.Shared
                 "http://dev.jalmedor.eu/scada/datapoints",
                 "dpId",
                 DpId);
+
+            if (PropertyNames != null)
+                writer.WriteListOfValues(
+                    "http://dev.jalmedor.eu/scada/datapoints",
+                    "propNames",
+                    "propName",
+                    PropertyNames);
         }
     }
 

@@ -76,6 +76,14 @@ namespace RALROVO.Tests.SharkIde
             Assert.Single(first.Tags.OfType<PermissionCollectionTag>().Single().Assignments.Single().Permissions);
         }
 
+        // A data point's used properties, written as the schema module sends them, read back with their property names.
+        [Fact]
+        public void A_data_points_used_properties_keep_their_property_names_through_the_wire()
+        {
+            Assert.Equal(new[] { "Value", "State" }, Run<ScadaSchemasReadJob, string[]>(ScadaDir,
+                job => job.RoundTripUsedProperties(Path.Combine(ScadaDir, "Modules", "RALROVO.SCADA.Modules.Schemas.Shared.dll"), new[] { "Value", "State" })));
+        }
+
         static TResult Run<TJob, TResult>(string baseDir, Func<TJob, TResult> call)
         {
             var domain = AppDomain.CreateDomain("SCADA schemas " + typeof(TJob).Name, null, new AppDomainSetup { ApplicationBase = baseDir });
@@ -141,6 +149,21 @@ namespace RALROVO.Tests.SharkIde
                 .SelectMany(tag => tag.Assignments)
                 .Select(a => $"{a.PermissionOwner.Type} {a.PermissionOwner.Name}: " + string.Join(",", a.Permissions.Where(p => p.Allow).Select(p => p.Name)));
             return schemas.Concat(groupLines).Concat(rights).ToArray();
+        }
+
+        /// <summary>A data point's used properties written and read back as the schema module sends them.</summary>
+        public string[] RoundTripUsedProperties(string schemasSharedPath, string[] propertyNames)
+        {
+            var shared = Assembly.LoadFrom(schemasSharedPath);
+            RalrovoXmlSerializer.PopulateAbstractObjectIdentificationTable(shared);
+            var type = shared.GetType("RALROVO.SCADA.Modules.Schemas.Shared.DataPointUsedProperties", true);
+            var used = Activator.CreateInstance(type);
+            type.GetField("PropertyNames").SetValue(used, new List<string>(propertyNames));
+            var stream = new MemoryStream();
+            new RalrovoXmlSerializer(stream).WriteRoot("http://dev.jalmedor.eu/scada/datapoints", "dpp", (IRalrovoSerializable)used);
+            var read = typeof(RalrovoXmlSerializer).GetMethod("ReadRoot").MakeGenericMethod(type)
+                .Invoke(new RalrovoXmlSerializer(new MemoryStream(stream.ToArray()), new SerializationParameters()), new object[] { "http://dev.jalmedor.eu/scada/datapoints", "dpp", new object[0] });
+            return ((List<string>)type.GetField("PropertyNames").GetValue(read))?.ToArray();
         }
     }
 
