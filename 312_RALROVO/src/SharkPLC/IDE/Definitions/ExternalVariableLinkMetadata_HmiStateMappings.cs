@@ -7,7 +7,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions
     /// This GUID identifies the type in persisted data, so changing it breaks loading of content
     /// that was already saved.
     /// </summary>
-    [SerializationGuid("B9D69DFC-0349-4972-8001-40DF7E657531")]
+    [SerializationGuid("3DF3DFA8-1DE2-4873-8DB5-0E8EF6022280")]
     public class ExternalVariableLinkMetadata_HmiStateMappings : ExternalVariableLinkMetadata<HmiStateMappings>
     {
         public ExternalVariableLinkMetadata_HmiStateMappings(string key, HmiStateMappings value)
