@@ -347,7 +347,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Hmi.Base
 		{
 			const string supportedencodings = ".supportedencodings.encoding.id";
 			const string replacementchars = ".replacementchars.entry.id";
-			List<string> encodings = capabilities.TryGetValue(capsKey + supportedencodings, (List<string>)null);
+			List<string> encodings = capabilities.TryGetValue(capsKey + supportedencodings, (List<string>)null) ?? new List<string>();
 			List<int> ignoredCharacters = new List<int>(2);
 
 			int? separatorStart = capabilities.TryGetValue(capsKey + ".formatstringseparatorchar.start", -1);
