@@ -1,4 +1,5 @@
 using System;
+using RALROVO.Core.Extensions;
 using RALROVO.Core.Persistence.Serialization;
 using RALROVO.Core.Utility;
 using RALROVO.SharkPLC.IDE.Definitions.CommunicationModel;
@@ -42,8 +43,7 @@ public sealed class UnresolvedTypeParameters: TypeParametersBase
 
     public override RALROVO.SharkPLC.ImageParser.TypeModel.ITypeDefinition ComposeType<TBuilder>(TypeNode owner, TBuilder builder)
     {
-        // The formatted message is discarded and no diagnostic is raised here.
-        RALROVO.Core.Gettext.SH.Format(_("Unresolved type '{0}'"), owner.Name);
+        builder.Error(DiagnosticTarget.Type(owner.Name), RALROVO.Core.Gettext.SH.Format(_("Unresolved type '{0}'"), owner.Name));
         return new CommunicationModel.UnresolvedTypeDefinition(CasePreservingIdentifier.Create(owner.Name));
     }
 
