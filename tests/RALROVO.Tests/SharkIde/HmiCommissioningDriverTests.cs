@@ -18,7 +18,9 @@ namespace RALROVO.Tests.SharkIde
     /// IDE loads the HMI base from (it refers to WPF, which Mono lacks; the driver needs none of it), against the
     /// loopback SSCP peer. The type ids the HMI data gives variables, the stored number of an unknown inheritance
     /// state, the program links' hash codes, a user struct type's saved parameters, the equality of array index
-    /// path parts and a new configuration's default users (their passwords, their flags saved and loaded) are checked there too.
+    /// path parts, a new configuration's default users (their passwords, their flags saved and loaded), the two state-mapping
+    /// metadata of a link saved and loaded, the LCD text normalizer of a device naming no encoding and the diagnostic of a
+    /// user type left unresolved are checked there too.
     /// </summary>
     [Collection(OtherFoldersLast.Collection)]
     public class HmiCommissioningDriverTests
@@ -107,6 +109,25 @@ namespace RALROVO.Tests.SharkIde
             Assert.Equal(new[] { true, false, true, true }, flags[0]);     // Admin
             Assert.Equal(new[] { false, false, true, false }, flags[1]);   // Servis
             Assert.Equal(new[] { false, true, false, false }, flags[2]);   // Visitor
+        }
+
+        [Fact]
+        public void A_link_keeps_both_kinds_of_state_mapping_metadata_when_saved_and_loaded()
+        {
+            Assert.Equal(new[] { "ExternalVariableLinkMetadata_StateMappings True", "ExternalVariableLinkMetadata_HmiStateMappings True" },
+                InShellDomain(job => job.LinkMetadataAfterXml(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"))));
+        }
+
+        [Fact]
+        public void Lcd_texts_normalize_on_a_device_naming_no_encoding()
+        {
+            Assert.Equal("T1|", InShellDomain(job => job.NormalizeWithoutEncodings(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"), "T1|")));
+        }
+
+        [Fact]
+        public void A_user_type_with_unresolved_parameters_composes_with_an_error()
+        {
+            Assert.True(InShellDomain(job => job.UnresolvedTypeHasErrors(Path.Combine(ShellDir, "RALROVO.SharkPLC.IDE.Hmi.Base.dll"))));
         }
     }
 
@@ -212,6 +233,59 @@ namespace RALROVO.Tests.SharkIde
                 var read = typeof(RalrovoXmlSerializer).GetMethod("ReadFromXml").MakeGenericMethod(parametersType).Invoke(null, new object[] { ns, "parameters", xml, null, new object[0] });
                 return new[] { "IsAdmin", "IsDefault", "IsReadGroupsLocked", "IsWriteGroupsLocked" }.Select(p => (bool)parametersType.GetProperty(p).GetValue(read)).ToArray();
             }).ToArray();
+        }
+
+        /// <summary>A variable link with a state-mappings and an HMI state-mappings metadata, written to XML and read back: each entry's type and whether it has its value.</summary>
+        public string[] LinkMetadataAfterXml(string hmiBasePath)
+        {
+            const string ns = "http://dev.jalmedor.eu/shark-ide-2";
+            var hmiBase = Assembly.LoadFrom(hmiBasePath);
+            var linkType = hmiBase.GetType("RALROVO.SharkPLC.IDE.Definitions.ExternalVariableLink");
+            var link = Activator.CreateInstance(linkType);
+            foreach (var name in new[] { "ExternalVariableLinkMetadata_StateMappings", "ExternalVariableLinkMetadata_HmiStateMappings" })
+            {
+                var metadataType = hmiBase.GetType("RALROVO.SharkPLC.IDE.Definitions." + name);
+                var value = Activator.CreateInstance(metadataType.BaseType.GetGenericArguments()[0]);
+                linkType.GetMethod("AddMetadata").Invoke(link, new[] { Activator.CreateInstance(metadataType, name, value) });
+            }
+            RalrovoXmlSerializer.PopulateAbstractObjectIdentificationTable(AppDomain.CurrentDomain);
+            var xml = RalrovoXmlSerializer.ToXml(ns, "link", (IRalrovoSerializable)link, null);
+            var read = typeof(RalrovoXmlSerializer).GetMethod("ReadFromXml").MakeGenericMethod(linkType).Invoke(null, new object[] { ns, "link", xml, null, new object[0] });
+            return ((System.Collections.IEnumerable)linkType.GetProperty("Metadata").GetValue(read)).Cast<object>()
+                .Select(m => m.GetType().Name + " " + (m.GetType().GetProperty("Value").GetValue(m) != null)).ToArray();
+        }
+
+        /// <summary>The text normalized for an LCD whose capabilities list no encoding and give '|' as the format separator.</summary>
+        public string NormalizeWithoutEncodings(string hmiBasePath, string text)
+        {
+            var normalizerType = Assembly.LoadFrom(hmiBasePath).GetType("RALROVO.SharkPLC.IDE.Definitions.Hmi.Base.HmiTextNormalizer");
+            var fromCapabilities = normalizerType.GetConstructors().Single(c => c.GetParameters()[0].ParameterType != typeof(string));
+            var capabilitiesType = fromCapabilities.GetParameters()[0].ParameterType;
+            // capabilities are parameters, which take their factory from the composition container
+            capabilitiesType.BaseType.Assembly.GetType("RALROVO.ApplicationModel.Infrastructure.GlobalContext").GetProperty("Container").SetValue(null, new System.ComponentModel.Composition.Hosting.CompositionContainer(
+                new System.ComponentModel.Composition.Hosting.TypeCatalog(capabilitiesType.BaseType.Assembly.GetType("RALROVO.ApplicationModel.Infrastructure.Document.Factory"))));
+            var capabilities = Activator.CreateInstance(capabilitiesType);
+            capabilities.GetType().GetMethod("SetValueWithSimpleConvert").Invoke(capabilities, new object[] { "capabilities.lcd.formatstringseparatorchar.start", "124", false });
+            var normalizer = fromCapabilities.Invoke(new[] { capabilities, "capabilities.lcd" });
+            return (string)normalizerType.GetMethod("Normalize").Invoke(normalizer, new object[] { text, null });
+        }
+
+        /// <summary>Whether a dataset composing a user type whose parameters are the unresolved placeholder reports an error.</summary>
+        public bool UnresolvedTypeHasErrors(string hmiBasePath)
+        {
+            const string model = "RALROVO.SharkPLC.IDE.Definitions.HmiUserDatasetModel.";
+            var hmiBase = Assembly.LoadFrom(hmiBasePath);
+            var nodeType = hmiBase.GetType(model + "TypeNode");
+            var node = Activator.CreateInstance(nodeType);
+            nodeType.GetProperty("Name").SetValue(node, "Pump");
+            nodeType.GetProperty("TypeParameters").SetValue(node, hmiBase.GetType(model + "UnresolvedTypeParameters").GetField("Instance").GetValue(null));
+            var nodes = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(nodeType));
+            nodes.Add(node);
+            var instances = Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(hmiBase.GetType(model + "InstanceModel")));
+            var datasetType = hmiBase.GetType(model + "HmiUserDataset");
+            var dataset = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(datasetType);
+            datasetType.GetMethod("Compose").Invoke(dataset, new[] { nodes, instances, null });
+            return (bool)datasetType.GetProperty("HasErrors").GetValue(dataset);
         }
 
         /// <summary>An array index part with no indexes compared with itself, and a part just loaded (no index list) with it.</summary>
