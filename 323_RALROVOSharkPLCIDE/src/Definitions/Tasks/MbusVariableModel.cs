@@ -367,11 +367,11 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                     m_ValueMultiplier = Math.Pow(10, (m_RawVif[0] & 0x7) - 6);
                     break;
                 case 8: //E001 1nnn Credits Volume flow ext. 10nnn-7 m3/min 0.0001l/min to 1000l/min
-                    m_ValueInformation = ValueInformation.VolumeFlowM3s;
+                    m_ValueInformation = ValueInformation.VolumeFlowM3min;
                     m_ValueMultiplier = Math.Pow(10, (m_RawVif[0] & 0x7) - 7);
                     break;
-                case 9: // E010 0nnn Credits Volume flow ext. 10nnn-9 m3/h 0.001ml/h to 10000ml/h
-                    m_ValueInformation = ValueInformation.VolumeFlowM3min;
+                case 9: // E010 0nnn Credits Volume flow ext. 10nnn-9 m3/s 0.001ml/s to 10000ml/s
+                    m_ValueInformation = ValueInformation.VolumeFlowM3s;
                     m_ValueMultiplier = Math.Pow(10, (m_RawVif[0] & 0x7) - 9);
                     break;
                 case 10: // E010 1nnn Credits Mass flow 10nnn-3 kg/h 0.001kg/h to 10000kg/h
