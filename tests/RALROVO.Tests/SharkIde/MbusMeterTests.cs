@@ -8,7 +8,7 @@ namespace RALROVO.Tests.SharkIde
 {
     /// <summary>
     /// The M-Bus module (323): the records of a meter's reply as its explore and create wizards list them
-    /// (MbusVariableModel). Run in a domain
+    /// (MbusVariableModel), and its tasks as the IDE's start registers them with the task manager. Run in a domain
     /// based in the shell's folder, where the IDE loads the module from (it refers to WPF, which Mono lacks; none of
     /// it runs here).
     /// </summary>
@@ -36,6 +36,12 @@ namespace RALROVO.Tests.SharkIde
             // 32-bit records with the primary VIFs 0x40 (m3/min, 10^-7) and 0x48 (m3/s, 10^-9)
             Assert.Equal("VolumeFlowM3min/1E-07, VolumeFlowM3s/1E-09", Run(job => job.ValueInformation(0x40, 0x48)));
         }
+
+        [Fact]
+        public void The_task_manager_initializes_with_the_meter_tasks()
+        {
+            Assert.Equal("initialized", Run(job => job.InitializeTaskManager()));
+        }
     }
 
     public class MbusMeterJob : MarshalByRefObject
@@ -52,6 +58,21 @@ namespace RALROVO.Tests.SharkIde
                 var record = Activator.CreateInstance(model, 1, new byte[] { 1, 0x04, 1, vif, 4 }, 0, 0);
                 return model.GetProperty("ValueInformation").GetValue(record) + "/" + model.GetProperty("ValueMultiplier").GetValue(record);
             }));
+        }
+
+        /// <summary>AppCore's task manager started with the meter tasks (explore and create wizards) registered, as the IDE's start does.</summary>
+        public string InitializeTaskManager()
+        {
+            var appCore = Assembly.LoadFrom(Path.Combine(Dir, "RALROVO.AppCore.dll"));
+            try
+            {
+                RefactorEngineJob.StartTaskManager(appCore, new[] { "ExploreMeterTask", "ProcessMeterTask" }.Select(x => Mbus.GetType("RALROVO.SharkPLC.IDE.Definitions.Tasks." + x, true)));
+                return "initialized";
+            }
+            catch (TargetInvocationException e)
+            {
+                return e.InnerException.Message;
+            }
         }
     }
 }

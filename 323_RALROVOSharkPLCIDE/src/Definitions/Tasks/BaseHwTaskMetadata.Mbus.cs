@@ -26,6 +26,10 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
                 { "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.ProcessMeter", TaskOperationResult.Failed, GT._("Process meter failed") },
                 { "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.ProcessMeter", TaskOperationResult.Success, GT._("Process meter succeeded") },
 
+                { "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.ExploreMeter", TaskOperationResult.Cancelled, GT._("Process meter cancelled (cancelled by user)") },
+                { "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.ExploreMeter", TaskOperationResult.Failed, GT._("Process meter failed") },
+                { "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.ExploreMeter", TaskOperationResult.Success, GT._("Process meter succeeded") },
+
                 { "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.SearchForMeters", TaskOperationResult.Cancelled, GT._("Search for meters cancelled (cancelled by user)") },
                 { "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.SearchForMeters", TaskOperationResult.Failed, GT._("Search for meters failed") },
                 { "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.SearchForMeters", TaskOperationResult.Success, GT._("Search for meters succeeded") }

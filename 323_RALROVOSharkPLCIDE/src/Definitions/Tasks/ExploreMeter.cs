@@ -47,7 +47,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
 
     public static class ExploreMeterTask
     {
-        public const string ExploreMeterBundleKey = "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.ProcessMeter";
+        public const string ExploreMeterBundleKey = "RALROVO.SharkPLC.IDE.Definitions.Task.Mbus.ExploreMeter";
 
         [TaskBundle]
         public static readonly TaskBundleDefinition<TaskBundleParameters, ErrorCodes, Tuple<ExploreMeterResult>>
