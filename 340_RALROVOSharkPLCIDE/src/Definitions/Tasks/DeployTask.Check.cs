@@ -96,7 +96,7 @@ namespace RALROVO.SharkPLC.IDE.Definitions.Tasks
             }
 
             // number of cyclic task
-            count = hwCaps.TryGetValue<int>("capabilities.execute.tasks.item.id=cylic.maxcount", -1);
+            count = hwCaps.TryGetValue<int>("capabilities.execute.tasks.item.id=cyclic.maxcount", -1);
             if (count > -1 && taskCountByType[1] > count)
             {
                 EmitError(param.Controller, null, GT._("Cyclic task count ({0}) exceeded limit for target controller ({1})").Format(taskCountByType[1], count));
