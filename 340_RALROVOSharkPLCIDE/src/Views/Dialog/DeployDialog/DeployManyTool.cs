@@ -143,8 +143,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.DeployDialog
 			get { return m_DeployToggleButtonDefaultState; }
 			set
 			{
-				RaisePropertyChanged("DeployToggleButtonDefaultState");
 				m_DeployToggleButtonDefaultState = value;
+				RaisePropertyChanged("DeployToggleButtonDefaultState");
 			}  
 		}
 		public bool WebToggleButtonDefaultState
@@ -152,8 +152,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.DeployDialog
 			get { return m_WebToggleButtonDefaultState; }
 			set
 			{
-				RaisePropertyChanged("WebToggleButtonDefaultState");
 				m_WebToggleButtonDefaultState = value;
+				RaisePropertyChanged("WebToggleButtonDefaultState");
 			}
 		}
 		public bool GraphicToggleButtonDefaultState
@@ -161,8 +161,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.DeployDialog
 			get { return m_GraphicToggleButtonDefaultState; }
 			set
 			{
-				RaisePropertyChanged("GraphicToggleButtonDefaultState");
 				m_GraphicToggleButtonDefaultState = value;
+				RaisePropertyChanged("GraphicToggleButtonDefaultState");
 			}
 		}
 		public bool TargetSpecificToggleButtonDefaultState
@@ -170,8 +170,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.DeployDialog
 			get { return m_TargetSpecificToggleButtonDefaultState; }
 			set
 			{
-				RaisePropertyChanged("TargetSpecificToggleButtonDefaultState");
 				m_TargetSpecificToggleButtonDefaultState = value;
+				RaisePropertyChanged("TargetSpecificToggleButtonDefaultState");
 			}
 		}
 		public bool ProgramToggleButtonDefaultState
@@ -179,8 +179,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.DeployDialog
 			get { return m_ProgramToggleButtonDefaultState; }
 			set
 			{
-				RaisePropertyChanged("ProgramToggleButtonDefaultState");
 				m_ProgramToggleButtonDefaultState = value;
+				RaisePropertyChanged("ProgramToggleButtonDefaultState");
 			}
 		}
 		public bool LcdToggleButtonDefaultState
@@ -188,8 +188,8 @@ namespace RALROVO.SharkPLC.IDE.Views.Dialog.DeployDialog
 			get { return m_LcdToggleButtonDefaultState; }
 			set
 			{
-				RaisePropertyChanged("LcdToggleButtonDefaultState");
 				m_LcdToggleButtonDefaultState = value;
+				RaisePropertyChanged("LcdToggleButtonDefaultState");
 			}
 		}
 
